@@ -1,0 +1,13 @@
+namespace BRADADEX.PlayWithFriends.UI
+{
+    public enum AddBuddyResponseCode
+    {
+        /// <summary>
+        /// NONE is 0; FAILED and ERROR are kept as separate outcomes.
+        /// </summary>
+        NONE,
+        SUCCESS,
+        FAILED,
+        ERROR
+    }
+}

@@ -1,0 +1,11 @@
+using GameSparks.Api.Messages;
+using MyBox;
+
+namespace BRADADEX.WebService {
+    /// <summary>
+    /// Handles a GameSparks script message carrying a server response.
+    /// </summary>
+    public interface IResponse {
+        void HandleResponse(ScriptMessage message);
+    }
+}

@@ -1,0 +1,10 @@
+namespace SelneRa
+{
+    public interface IWaitList
+    {
+        /// <summary>
+        /// Implementers report through IsReady whether they are ready.
+        /// </summary>
+        bool IsReady();
+    }
+}

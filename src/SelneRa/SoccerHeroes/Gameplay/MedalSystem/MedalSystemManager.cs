@@ -1,0 +1,186 @@
+using UnityEngine;
+using System.Xml.Serialization;
+using SelneRa.SoccerHeroes.GamesparkCommands.TournamentManager;
+using GameSparks.Core;
+using SelneRa.Analytics;
+using SelneRa.SoccerHeroes.GamesparkCommands.Achievements;
+using SelneRa.SoccerHeroes.Gameplay.LevelRoad.Logic.Stats.Achievements;
+using GameSparks.Api.Requests;
+using SelneRa.SoccerHeroes.GamesparkCommands.GameLeaderboard;
+namespace SelneRa.SoccerHeroes.Gameplay.MedalSystem
+{
+	/// <summary>
+	/// Static facade over the medal rule set loaded from XML; every query falls back to 0 or false
+	/// rather than failing.
+	/// </summary>
+	public class MedalSystemManager
+	{
+		private static MedalSystemRuleSet mMedalSystemRuleSet;
+		private static MedalSystemRuleSet pMedalSystemRuleSet
+		{
+			get
+			{
+				if (mMedalSystemRuleSet != null)
+				{
+					return mMedalSystemRuleSet;
+				}
+				return null;
+			}
+		}
+
+		public static bool pIsReady
+		{
+			get
+			{
+				// Ready only after the XML has deserialized; a failed load leaves this false.
+				return mMedalSystemRuleSet != null;
+			}
+		}
+
+		/// <summary>
+		/// Public static switches with no reads in this class.
+		/// </summary>
+		public static bool _OverrideMedalsCountForTiers = false;
+		public static bool _OverrideMedalsCountForMode = false;
+
+		public static void Init()
+		{
+		}
+		private static void ReInit(string inAssetName)
+		{
+		}
+		private static void OnLoadingRuleSet(ResourceEvent inEvent, string inURL, object inObject, object inUserdata)
+		{
+			// Only COMPLETE and FAILED are handled; any other event is ignored.
+			if(inEvent == ResourceEvent.COMPLETE)
+			{
+				try
+				{
+					// On a parse error the field keeps its previous value, so a failed reload does
+					// not clear a rule set that loaded earlier.
+					mMedalSystemRuleSet = Utilities.DeserializeFromXml<MedalSystemRuleSet >(inObject as string, inURL, true);
+				}
+				catch(System.Exception outError)
+				{
+					CGDebug.LogException ("Failed to deseriazlie [medal_system_rule_set.xml] with error " + outError.Message,CGDebug.Priority.High);
+				}
+			}
+			else if(inEvent == ResourceEvent.FAILED)
+			{
+
+			}
+		}
+
+		#region PER TIER / TOTAL
+		/// <summary>
+		/// The queries below return 0 or false whether or not the rule set is ready.
+		/// </summary>
+		public static int GetTotalAmountWonForTier(int inTierNo, GameType inGameType)
+		{
+			return 0;
+		}
+		public static bool CanRewardBagForTier(int inTierNo, GameType inGameType)
+		{
+			bool l_UnlockBag = false;
+			return l_UnlockBag;
+		}
+		#endregion
+
+		#region PER STATE/TIER
+		public static bool CanRewardBagForState(string inState, int inTierNo)
+		{
+			return false;
+		}
+		public static int GetAmountWonForTier(int inTierNo, GameType inGameType)
+		{
+			return 0;
+		}
+		public static int GetTotalAmountWonForState(string inState, int inTier)
+		{
+			int l_Total = 0;
+			return l_Total;
+		}
+		public static int GetAmountWonForState(string inState, int inTier)
+		{
+			int l_Amount = 0;
+			return l_Amount;
+		}		
+		#endregion
+		#region PER MODE
+		public static int GetAmountOnWinForMode(GameType inMode, int inTierNo)
+		{
+			return 0;
+		}
+		public static int GetAmountOnLoseForMode(GameType inMode, int inTierNo)
+		{
+			return 0;
+		}
+		#endregion
+		#region GAMEMODE UNLOCK
+		public static int GetRequiredQuanitityToUnlockMode(GameType inGameType)
+		{	
+			return 0;
+		}
+		public static int GetRequiredQuantityToUnlockGameMode(string inGameMode)
+		{
+			int l_MedalsRequiredToUnlockMode = 0;
+			return l_MedalsRequiredToUnlockMode;
+		}
+		#endregion
+
+		public static int GetRequiredAmountToUnlockBagForTier(int inTierNo, GameType inGameMode)
+		{
+			return 0;
+		}
+		public static int GetTotalAmountToUnlockTier(int inTierNo, GameType inGameType)
+		{
+			return 0;
+		}
+
+		public static int GetCurrentMedalCount()
+		{
+			return 0;
+		}
+		public static int GetPlayersTotalMedals()
+		{
+			return 0;
+		}
+		/// <summary>
+		/// The add flag selects whether the amount is added or deducted.
+		/// </summary>
+		public static void AddOrDeductCurrentAmount(int amount, bool add)
+		{
+		}
+		public static void AddTotalAmount(int amount)
+		{
+		}
+		#region VALUE UNLOCKED BY STATE
+		/// <summary>
+		/// Overload without an amount; the other overload takes the amount explicitly.
+		/// </summary>
+		public static void AddAmountForTier(int tier, GameType gameType)
+		{
+		}
+		public static void AddAmountForTier(int tier, int amount, GameType gameType)
+		{
+		}
+		public static void AddExcessMedalsForState(string inState, int inTierNo)
+		{
+		}  
+		#endregion
+		#region VALUE UNLOCKED BY MODE
+		public static void AddExcessMedalsForMode(GameType inType, int inTierNo)
+		{
+		}        
+		/// <summary>
+		/// Resets are keyed per tier and per mode or state, matching the Add methods above.
+		/// </summary>
+		public static void ResetMedalsForMode(int inTierNo, GameType inGameType)
+		{
+		}
+		public static void ResetMedalsForState(string inState, int inTierNo)
+		{
+		}		
+		#endregion
+	}
+}
