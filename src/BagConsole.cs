@@ -1,6 +1,6 @@
 using SelneRa.SoccerHeroes.BagSlot.UI;
 using SelneRa.SoccerHeroes.Gameplay.BagSlot;
-using SelneRa.SoccerHeroes.Gameplay.BagSlot.BagSlots;
+using static SelneRa.SoccerHeroes.Gameplay.BagSlot.BagSlots;
 using SolraLin;
 using System.Collections.Generic;
 using UnityEngine;

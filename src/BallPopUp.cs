@@ -85,7 +85,7 @@ public class BallPopUp : GuiPanel
 			_CurrentBallsMenuItem.SetInUseStatus();
 	}
 
-	void HandleOnPurchaseClick(BRADADEX.WebService.GameItem.CostDetails.Details inDetails)
+	void HandleOnPurchaseClick(BallData.CostDetails.Details inDetails)
 	{
 		// Rounds animate only when the currency was actually subtracted; otherwise the hard
 		// currency store opens.

@@ -7,7 +7,6 @@ using SelneRa;
 using GameSparks.Core;
 using GameSparks.Api.Responses;
 using SelneRa.Gameplay.Avatar;
-using SelneRa.Gameplay.Rewards;
 using IapSetup;
 using SelneRa.UI;
 using SelneRa.Gameplay;

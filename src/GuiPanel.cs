@@ -3,6 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System;
 using SelneRa.UI.Animations;
+using UiAnimBase = AnimBase;
 
 [RequireComponent(typeof(UIPanel))]
 [RequireComponent(typeof(GuiPanelControl))]
@@ -125,7 +126,7 @@ public abstract class GuiPanel : CGUI
 		// Init runs first so the animation counts and cached components are current.
 		Init ();
 
-		if (!mute)	AudioController.PlaySFX(_InSFX);
+		if (!mute)	SelneRa.AudioController.PlaySFX(_InSFX);
 
 		// Outside play mode it only places and activates the panel, with no animations or events.
 		if (!Application.isPlaying)
@@ -183,7 +184,7 @@ public abstract class GuiPanel : CGUI
 	{
 		Init();
 
-		if (!mute && isShown && animate)	AudioController.PlaySFX(_OutSFX);
+		if (!mute && isShown && animate)	SelneRa.AudioController.PlaySFX(_OutSFX);
 
 		// With the Animator out path the rest of Hide runs after the clip ends through WaitAndHide
 		// calling Hide(false); an inactive object cannot start the coroutine and hides at once.

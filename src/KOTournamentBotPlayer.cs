@@ -1,5 +1,5 @@
 using SelneRa;
-using SelneRa.EmojiData;
+using static SelneRa.EmojiData;
 using SelneRa.Gameplay;
 using SelneRa.Networking;
 using BRADADEX.WebService;

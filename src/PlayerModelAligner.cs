@@ -20,6 +20,10 @@ public enum PositionMode
     MatchMakingIn,
     ChallengeAcceptedFromRight,
     FTUE,
+    DEFEATED,
+    RUN,
+    Position5,
+    Position6,
 }
 
 /// <summary>

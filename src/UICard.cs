@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using SelneRa;
 using JsonFx.Json;
-using BRADADEX.LocalPlayerData;
+using static BRADADEX.LocalPlayerData;
 using BRADADEX.Survey;
 using BRADADEX.WebService;
 using TalmeVia.UI.BallLoadOuts;

@@ -2,7 +2,6 @@ using System.Collections;
 using UnityEngine;
 using SelneRa;
 using Bradadex.Datastore;
-using Bradadex.WebService.Catalog;
 using BRADADEX.WebService;
 
 /// <summary>

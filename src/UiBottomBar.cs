@@ -6,7 +6,6 @@ using BRADADEX.WebService;
 using SelneRa;
 using static SelneRa.UI.CGUiUtility;
 using SelneRa.SoccerHeroes.Gameplay.Avatar;
-using SelneRa.SoccerHeroes.BRADADEX;
 
 /// <summary>
 /// Bottom navigation bar. It keeps two badges current: balls that can be upgraded or are new, and

@@ -1,7 +1,7 @@
 using UnityEngine;
 
 using SelneRa;
-using SelneRa.WSMessaging;
+using static SelneRa.WSMessaging;
 
 public class UiMessageItem : MonoBehaviour
 {

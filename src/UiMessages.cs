@@ -3,7 +3,7 @@ using System;
 using UnityEngine;
 
 using SelneRa;
-using SelneRa.WSMessaging;
+using static SelneRa.WSMessaging;
 
 public class UiMessages : GuiPanel {
 	#region VARIABLES

@@ -1,5 +1,6 @@
 using UnityEngine;
 using System;
+using SelneRa;
 
 public class UiModeSelection : GuiSingleton<UiModeSelection> {
 

@@ -685,7 +685,7 @@ public class UiOneVsOnePostMatch : GuiSingleton<UiOneVsOnePostMatch>
 
 			check |= player.IsBot;
 
-			if (!player.IsLocal && (player as KOTournamentPlayer).pAppStatus >= AppStatus.Background)
+			if (!player.IsLocal && (player as KOTournamentPlayer).pAppStatus >= Player.AppStatus.Background)
 			{
 				mCurrentPlayersInfo._Players[idx].OnPlayerLeft();
 			}

@@ -1,6 +1,6 @@
 using SelneRa;
 using Fibers;
-using PlayerIOManager;
+using static PlayerIOManager;
 using BRADADEX.WebService;
 using Firebase;
 using MiniJSON;

@@ -1,7 +1,7 @@
 using UnityEngine;
 using BRADADEX.WebService;
 using SelneRa;
-using PlayerIOManager;
+using static PlayerIOManager;
 using System;
 using BRADADEX;
 

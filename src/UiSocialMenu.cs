@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using SelneRa;
 using BRADADEX.WebService;
+using BRADADEX;
 
 public class UiSocialMenu : CGUIMenu
 {

@@ -2,7 +2,7 @@ using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 using SelneRa;
-using Localization = SelneRa.Localization;
+using SLocalization = SelneRa.Localization;
 using HutongGames.PlayMaker;
 using SelneRa.Networking; 
 using SelneRa.Gameplay;
@@ -105,7 +105,7 @@ public class UiStageSelection : UiStageSelectionBase
 	{
 		Instance = this;
 		base.Awake ();
-		Localization.onLocalize += OnLanguageChange;
+		SLocalization.onLocalize += OnLanguageChange;
 		mBackBtnCollider        = _BackButton.GetComponent<CGWidget>();
 		mCenterOnChild          = _ScrollView.GetComponentInChildren<UICenterOnChild>();
 		_ScrollView.centerOnChild = mCenterOnChild;
@@ -293,8 +293,8 @@ public class UiStageSelection : UiStageSelectionBase
 		if(showToggle)
 		{
 			bool oneVsOne = mShowingForState == "OneVsOne";
-			_LeftSelection._Widget.SetText(oneVsOne ? Localization.Get("onevsone") : Localization.Get("2rounds"), true);
-			_RightSelection._Widget.SetText(oneVsOne ? Localization.Get("onevsthree") : Localization.Get("3rounds"), true);
+			_LeftSelection._Widget.SetText(oneVsOne ? SLocalization.Get("onevsone") : SLocalization.Get("2rounds"), true);
+			_RightSelection._Widget.SetText(oneVsOne ? SLocalization.Get("onevsthree") : SLocalization.Get("3rounds"), true);
 			if(oneVsOne)
 			{
 				bool unlockVsThree = MedalSystemManager.GetPlayersTotalMedals() >= MedalSystemManager.GetRequiredQuanitityToUnlockMode(GameType.OneVsThree) || MedalSystemManager._OverrideMedalsCountForTiers;
@@ -397,8 +397,8 @@ public class UiStageSelection : UiStageSelectionBase
 		if(showToggle)
 		{
 			bool oneVsOne = mShowingForState == "OneVsOne";
-			_LeftSelection._Widget.SetText(oneVsOne ? Localization.Get("onevsone") : Localization.Get("2rounds"), true);
-			_RightSelection._Widget.SetText(oneVsOne ? Localization.Get("onevsthree") : Localization.Get("3rounds"), true);
+			_LeftSelection._Widget.SetText(oneVsOne ? SLocalization.Get("onevsone") : SLocalization.Get("2rounds"), true);
+			_RightSelection._Widget.SetText(oneVsOne ? SLocalization.Get("onevsthree") : SLocalization.Get("3rounds"), true);
 		}
 
         if (mSelectedTier == -1)
@@ -478,7 +478,7 @@ public class UiStageSelection : UiStageSelectionBase
 
     public void OnToolTipClicked()
     {
-        if(_LockedToolTip._Label.text != Localization.Get(mUnlockedToolTipKey))
+        if(_LockedToolTip._Label.text != SLocalization.Get(mUnlockedToolTipKey))
             _LockedToolTip.GetComponent<Anim3D>().PlayDefaultAnim();
     }
 
@@ -609,11 +609,11 @@ public class UiStageSelection : UiStageSelectionBase
             widget.alpha = 1.0f;
         if (unlocked)
         {
-            _LockedToolTip._Label.text = Localization.Get(mUnlockedToolTipKey);
+            _LockedToolTip._Label.text = SLocalization.Get(mUnlockedToolTipKey);
         }
         else
         {
-            _LockedToolTip._Label.text = string.Format(Localization.Get("win_to_unlock"),
+            _LockedToolTip._Label.text = string.Format(SLocalization.Get("win_to_unlock"),
                 MedalSystemManager.GetRequiredQuanitityToUnlockMode(type) - MedalSystemManager.GetPlayersTotalMedals());
         }
     
@@ -1400,11 +1400,11 @@ public class UiStageSelection : UiStageSelectionBase
             medalRequired = MedalSystemManager.GetRequiredQuanitityToUnlockMode(medalType);
         }
 
-        string titleText = string.Format(Localization.Get("medals_required"), medalRequired).ToUpper();
-        string text = string.Format(Localization.Get("medals_req_desc"),
+        string titleText = string.Format(SLocalization.Get("medals_required"), medalRequired).ToUpper();
+        string text = string.Format(SLocalization.Get("medals_req_desc"),
             MedalSystemManager.GetRequiredQuanitityToUnlockMode(medalType) - MedalSystemManager.GetPlayersTotalMedals(),
             medalType.ToString());
-        Singleton<GuiManager>.Instance.popupPanel.ShowPanel(text, Localization.Get("ok"), null, string.Empty, null, false, false, true, null, false, titleText);
+        Singleton<GuiManager>.Instance.popupPanel.ShowPanel(text, SLocalization.Get("ok"), null, string.Empty, null, false, false, true, null, false, titleText);
     }
 
     public static void TriggerOnStageSelectionEvent(CGMatchArenaSettings.CGMatchAreana inArena)

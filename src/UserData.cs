@@ -11,7 +11,7 @@ using SelneRa;
 using SelneRa.Gameplay.Bag;
 using SelneRa.SoccerHeroes.Gameplay.Bag;
 using SelneRa.SoccerHeroes.Gameplay.Avatar;
-using SelneRa.SoccerHeroes.XML.Bag.BagDrop.Multiplayer;
+using static SelneRa.SoccerHeroes.XML.Bag.BagDrop.Multiplayer;
 using BRADADEX.WebService;
 using GameSparks.Core;
 using Bag = SelneRa.SoccerHeroes.XML.Bag.BagDrop.Multiplayer.Drop.Bag;

@@ -15,7 +15,7 @@ namespace SelneRa
 			private const string Message = "Tickets full";
 			private const int mTicketFullLocalNotifID = 201850;
 
-			private BRADADEX.LocalPlayerData mDataGS;
+			private global::BRADADEX.LocalPlayerData mDataGS;
 			public int TicketFillDuration = 120;
 
 			void Start()

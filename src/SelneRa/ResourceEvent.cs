@@ -7,6 +7,12 @@ namespace SelneRa
         /// </summary>
         ERROR,
         COMPLETE,
-        PROGRESS
+        PROGRESS,
+        /// <summary>
+        /// FAILED and FAIL name the same failure as ERROR: callers test one of the three names, so
+        /// a failed load reaches each caller's own failure branch.
+        /// </summary>
+        FAILED = ERROR,
+        FAIL = ERROR
     }
 }

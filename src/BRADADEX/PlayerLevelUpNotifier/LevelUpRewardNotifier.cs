@@ -1,6 +1,6 @@
 using UnityEngine;
 using SelneRa;
-using BRADADEX.WebService.Catalog;
+using static BRADADEX.WebService.Catalog;
 using System;
 
 namespace Bradadex.PlayerLevelUpNotifier

@@ -19,6 +19,8 @@ namespace SelneRa.Gameplay
 			None = 0,
 			OutOfFocus,
 			Disconnected,
+			// The app in the background is out of focus.
+			Background = OutOfFocus,
 		}
 
 		public enum Status

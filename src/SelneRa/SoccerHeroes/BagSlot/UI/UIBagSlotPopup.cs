@@ -10,7 +10,7 @@ using SelneRa.SoccerHeroes.UI.Bag;
 using SelneRa.SoccerHeroes.XML.Bag;
 using UnityEngine;
 using System.Linq.Expressions;
-using SelneRa.SoccerHeroes.XML.Bag.Rewards;
+using static SelneRa.SoccerHeroes.XML.Bag.Rewards;
 
 namespace SelneRa.SoccerHeroes.BagSlot.UI
 {

@@ -1,4 +1,4 @@
-using SelneRa.SoccerHeroes.XML.Bag.Rewards;
+using static SelneRa.SoccerHeroes.XML.Bag.Rewards;
 using System;
 using System.Collections.Generic;
 using UnityEngine;

@@ -3,7 +3,7 @@ using UnityEngine;
 using System.Collections.Generic;
 using SelneRa.SoccerHeroes.Gameplay.Bag;
 using System.Collections;
-using SelneRa.SoccerHeroes.XML.Bag.Rewards;
+using static SelneRa.SoccerHeroes.XML.Bag.Rewards;
 using SelneRa.SoccerHeroes.Gameplay.MedalSystem;
 
 namespace SelneRa.SoccerHeroes.UI.Bag

@@ -3,7 +3,7 @@ using UnityEngine;
 
 namespace SelneRa.SoccerHeroes.UI.Bag
 {
-    using SelneRa.SoccerHeroes.XML.Bag.ProbabilityRule.Rule.Declaration;
+    using static SelneRa.SoccerHeroes.XML.Bag.ProbabilityRule.Rule.Declaration;
 
     public class UiPurchaseBagConfirmationPopup : GuiPanel
     {

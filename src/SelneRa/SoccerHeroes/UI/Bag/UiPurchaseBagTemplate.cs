@@ -4,7 +4,7 @@ using System;
 
 namespace SelneRa.SoccerHeroes.UI.Bag
 {
-    using SelneRa.SoccerHeroes.XML.Bag.ProbabilityRule.Rule.Declaration;
+    using static SelneRa.SoccerHeroes.XML.Bag.ProbabilityRule.Rule.Declaration;
 
     [Serializable]
     public class UiBagInfo

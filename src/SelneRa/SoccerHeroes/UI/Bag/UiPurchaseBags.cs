@@ -5,7 +5,7 @@ using System.Linq;
 
 namespace SelneRa.SoccerHeroes.UI.Bag
 {
-    using SelneRa.SoccerHeroes.XML.Bag.ProbabilityRule.Rule.Declaration;
+    using static SelneRa.SoccerHeroes.XML.Bag.ProbabilityRule.Rule.Declaration;
 
     public class UiPurchaseBags : GuiPanel
     {

@@ -7,7 +7,7 @@ using UnityEngine;
 using SelneRa.Gameplay.Achievements;
 using SelneRa.SoccerHeroes.Gameplay.Cards;
 using SelneRa.SoccerHeroes.Gameplay.Bag;
-using SelneRa.SoccerHeroes.XML.Bag.Rewards;
+using static SelneRa.SoccerHeroes.XML.Bag.Rewards;
 
 namespace SelneRa.SoccerHeroes.UI.Bag
 {

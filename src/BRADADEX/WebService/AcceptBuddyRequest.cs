@@ -1,0 +1,38 @@
+using System;
+using GameSparks.Api.Messages;
+using SelneRa;
+
+namespace BRADADEX.WebService
+{
+	/// <summary>
+	/// Handles the server message sent when a buddy accepted the player's request: its data is read as a banner and handed to the
+	/// OnAcceptBuddyRequest listeners.
+	/// </summary>
+	public class AcceptBuddyRequest : IRequest
+	{
+		public static event Action<BannerNotificationManager.BannerMessageData> OnAcceptBuddyRequest;
+
+		public void HandleRequest(ScriptMessage message)
+		{
+			if (message == null || message.Data == null)
+			{
+				return;
+			}
+
+			BannerNotificationManager.BannerMessageData data = null;
+			try
+			{
+				data = message.Data.JSON.FromJson<BannerNotificationManager.BannerMessageData>();
+			}
+			catch (Exception e)
+			{
+				CGDebug.LogException(e, CGDebug.Priority.High);
+			}
+
+			if (data != null && OnAcceptBuddyRequest != null)
+			{
+				OnAcceptBuddyRequest(data);
+			}
+		}
+	}
+}

@@ -1,0 +1,7 @@
+/// <summary>
+/// State names for BullyFSM.ChangeState, as States holds them.
+/// </summary>
+public static class StateNames
+{
+	public const string OneVsOne = States.OneVsOne;
+}

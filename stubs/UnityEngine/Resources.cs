@@ -1,0 +1,145 @@
+// Stand-in for UnityEngine.Resources (Unity engine). Reads the game's data folder: the environment
+// variable UNITY_RESOURCES_PATH, else "Resources" beside the running program. A TextAsset comes from
+// <path>.txt/.xml/.json/.bytes/.csv; a ScriptableObject type from <path>.json (Newtonsoft.Json, fields
+// as Unity serializes them); a texture asked for is a blank placeholder (there is no art); anything
+// else that is not there (prefabs, audio...) is a failed load: null.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using Newtonsoft.Json;
+
+namespace UnityEngine
+{
+    public class ResourceRequest : AsyncOperation
+    {
+        private readonly Object m_Asset;
+        internal ResourceRequest(Object asset) : base(null) { m_Asset = asset; }
+        public Object asset { get { return m_Asset; } }
+    }
+
+    public static class Resources
+    {
+        private static readonly string[] TextExtensions = { ".txt", ".xml", ".json", ".bytes", ".csv" };
+
+        internal static string Root
+        {
+            get
+            {
+                string env = Environment.GetEnvironmentVariable("UNITY_RESOURCES_PATH");
+                return string.IsNullOrEmpty(env) ? Path.Combine(AppContext.BaseDirectory, "Resources") : env;
+            }
+        }
+
+        public static Object Load(string path) { return Load(path, typeof(Object)); }
+
+        public static T Load<T>(string path) where T : Object { return (T)Load(path, typeof(T)); }
+
+        public static Object Load(string path, Type systemTypeInstance)
+        {
+            if (string.IsNullOrEmpty(path) || systemTypeInstance == null) return null;
+            path = path.Replace('\\', '/').Trim('/');
+            Type t = systemTypeInstance;
+            if (typeof(ScriptableObject).IsAssignableFrom(t) && t != typeof(ScriptableObject) && !t.IsAbstract)
+                return LoadScriptable(path, t);
+            if (t.IsAssignableFrom(typeof(TextAsset)))
+                return LoadText(path);
+            if (typeof(Texture).IsAssignableFrom(t))
+                return Placeholder(path, t);
+            return null;
+        }
+
+        private static string FullPath(string path) { return Path.Combine(Root, path.Replace('/', Path.DirectorySeparatorChar)); }
+
+        private static TextAsset LoadText(string path)
+        {
+            string full = FullPath(path);
+            foreach (string ext in TextExtensions)
+            {
+                string file = full + ext;
+                if (!File.Exists(file)) continue;
+                TextAsset a = new TextAsset(File.ReadAllBytes(file));
+                a.name = Path.GetFileName(path);
+                return a;
+            }
+            return null;
+        }
+
+        private static ScriptableObject LoadScriptable(string path, Type t)
+        {
+            string file = FullPath(path) + ".json";
+            if (!File.Exists(file)) return null;
+            ScriptableObject so = ScriptableObject.CreateInstance(t);
+            if (so == null) return null;
+            try
+            {
+                JsonConvert.PopulateObject(File.ReadAllText(file), so, UnityJson.Settings);
+            }
+            catch (JsonException e)
+            {
+                Debug.LogException(e);
+                return null;
+            }
+            so.name = Path.GetFileName(path);
+            return so;
+        }
+
+        private static Object Placeholder(string path, Type t)
+        {
+            Type make = t.IsAbstract || t == typeof(Texture) ? typeof(Texture2D) : t;
+            Object tex;
+            try { tex = (Object)Activator.CreateInstance(make, true); }
+            catch (MissingMethodException) { tex = (Object)System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(make); }
+            tex.name = Path.GetFileName(path);
+            return tex;
+        }
+
+        public static Object[] LoadAll(string path) { return LoadAll(path, typeof(Object)); }
+
+        public static T[] LoadAll<T>(string path) where T : Object
+        {
+            List<T> list = new List<T>();
+            foreach (Object o in LoadAll(path, typeof(T))) list.Add((T)o);
+            return list.ToArray();
+        }
+
+        public static Object[] LoadAll(string path, Type systemTypeInstance)
+        {
+            List<Object> list = new List<Object>();
+            string dir = FullPath((path ?? "").Replace('\\', '/').Trim('/'));
+            if (!Directory.Exists(dir)) return list.ToArray();
+            HashSet<string> seen = new HashSet<string>();
+            List<string> files = new List<string>(Directory.GetFiles(dir, "*", SearchOption.AllDirectories));
+            files.Sort(StringComparer.Ordinal);
+            foreach (string file in files)
+            {
+                string rel = Path.GetRelativePath(Root, file).Replace(Path.DirectorySeparatorChar, '/');
+                int dot = rel.LastIndexOf('.');
+                if (dot > 0) rel = rel.Substring(0, dot);
+                if (!seen.Add(rel)) continue;
+                Object o = Load(rel, systemTypeInstance);
+                if (o != null) list.Add(o);
+            }
+            return list.ToArray();
+        }
+
+        public static ResourceRequest LoadAsync(string path) { return new ResourceRequest(Load(path)); }
+        public static ResourceRequest LoadAsync<T>(string path) where T : Object { return new ResourceRequest(Load(path, typeof(T))); }
+        public static ResourceRequest LoadAsync(string path, Type type) { return new ResourceRequest(Load(path, type)); }
+
+        public static AsyncOperation UnloadUnusedAssets() { return new AsyncOperation(null); }
+
+        public static void UnloadAsset(Object assetToUnload) { }
+
+        public static T[] FindObjectsOfTypeAll<T>() where T : Object
+        {
+            List<T> list = new List<T>();
+            foreach (Object o in EngineLoop.EnumerateObjects(typeof(T), true)) list.Add((T)o);
+            return list.ToArray();
+        }
+
+        public static Object[] FindObjectsOfTypeAll(Type type)
+        {
+            return new List<Object>(EngineLoop.EnumerateObjects(type, true)).ToArray();
+        }
+    }
+}
