@@ -1,5 +1,5 @@
-// Stand-in for UnityEngine.Input (Unity engine): there is no device. Every input is idle unless a test
-// sets it (SetKey, SetMouseButton, mousePosition, SetTouches); "Down"/"Up" hold for the first frame after
+// Stand-in for UnityEngine.Input and UnityEngine.Screen (Unity engine): there is no device. Every input is
+// idle unless a test sets it (SetKey, SetMouseButton, mousePosition, SetTouches); "Down"/"Up" hold for the first frame after
 // a change, as in Unity.
 using System.Collections.Generic;
 
