@@ -1,5 +1,4 @@
 using SelneRa;
-using TalmeVia.AchievementSystem;
 using TalmeVia.GamePlay.AimControlSystem;
 using TalmeVia.GamePlay.ViewObserver;
 using SelneRa.Networking;

@@ -1,7 +1,6 @@
 using UnityEngine;
 using SelneRa;
 using TalmeVia.GamePlay.AimControlSystem;
-using TalmeVia.NetworkingSystem;
 using System.Collections;
 using System;
 using System.Collections.Generic;

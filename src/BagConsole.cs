@@ -1,7 +1,6 @@
 using SelneRa.SoccerHeroes.BagSlot.UI;
 using SelneRa.SoccerHeroes.Gameplay.BagSlot;
 using static SelneRa.SoccerHeroes.Gameplay.BagSlot.BagSlots;
-using SolraLin;
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -40,7 +39,7 @@ public class BagConsole : BaseBehaviour, SelneRa.IConsole
                 {
                     if (Utilities.Equals(args[1], bagTypes[i]))
                     {
-                        BagSlotsManager.SetBagSlot(new BagSlot(bagTypes[i], 60, 10), true);
+                        BagSlotsManager.SetBagSlot(new BagSlot(bagTypes[i], 60, 10, 0), true);
 
                         // The slot UI is refreshed only if it currently exists.
                         if (UiBagSlots.HasInstance())

@@ -1,4 +1,3 @@
-using SelneRa.SoccerHeroes.State;
 using System.Collections.Generic;
 using System.Xml.Serialization;
 

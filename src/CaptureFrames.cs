@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.IO;
 using SelneRa.SoccerHeroes;
-using SolraLin;
 
 /**
  * Simple script for capturing incremental frames from the screen

@@ -1,6 +1,5 @@
 using UnityEngine;
 using SelneRa;
-using SelneRa.DebugMenu;
 using System.Collections.Generic;
 /// <summary>
 /// Fades each stage's music with the camera: full at the stage's middle, down toward its start and

@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using SelneRa;
-using SelneRa.Tutorial;
 using SelneRa.Facebook;
 
 public class CareerMapPanel : GuiPanel 

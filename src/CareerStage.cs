@@ -3,10 +3,8 @@ using SelneRa;
 using SelneRa.SoccerHeroes;
 using System.Collections.Generic;
 using SelneRa.SoccerHeroes.Gameplay.Bag;
-using SelneRa.SoccerHeroes.Gameplay.Loot;
 using SelneRa.SoccerHeroes.UI;
 using SelneRa.SoccerHeroes.UI.Bag;
-using SelneRa.SoccerHeroes.UI.Loot;
 using System;
 
 /// <summary>
@@ -102,10 +100,10 @@ public class CareerStage : MonoBehaviour
 
         }
 
-        // Backlot never needs a gate; any other stage counts as unlocked only once its gate was
+        // Street never needs a gate; any other stage counts as unlocked only once its gate was
         // opened, else the previous stage stays current.
         Stage currentStage = StageManager.Instance.GetStageByIndex(StageManager.CurrentStageMatchInfo.Length);
-        if (UserData.pInstance.pUnlockedGates.Contains(currentStage.ToString()) || currentStage == Stage.Backlot)
+        if (UserData.pInstance.pUnlockedGates.Contains(currentStage.ToString()) || currentStage == Stage.Street)
         {
             StageManager.pCurrentUnlockedStage = currentStage;
         }
@@ -329,8 +327,8 @@ public class CareerStage : MonoBehaviour
 
     void OnMatchButtonPressed(int id)
     {
-        // With all matches unlocked or on Backlot, the gate check is skipped.
-        if (StageManager.Instance.UnlockAllMatches || _Stage == Stage.Backlot )
+        // With all matches unlocked or on Street, the gate check is skipped.
+        if (StageManager.Instance.UnlockAllMatches || _Stage == Stage.Street )
         {
             // Blocks a second press while the pre-level panel is loading or shown; it is cleared
             // when the panel tweens out.

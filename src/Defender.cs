@@ -4,32 +4,13 @@ using System;
 using System.Collections.Generic;
 using SelneRa;
 using SelneRa.Networking;
-using SelneRa.Localization;
 using SelneRa.SoccerHeroes;
-using SelneRa.SoccerHeroes.GameData;
-using SelneRa.SoccerHeroes.ContentDownload;
-using SelneRa.SoccerHeroes.Live;
-using SelneRa.SoccerHeroes.Home;
-using SelneRa.SoccerHeroes.Logger;
-using SelneRa.SoccerHeroes.Store;
-using SelneRa.SoccerHeroes.Tutorial;
-using SelneRa.SoccerHeroes.TimedEvents;
-using SelneRa.SoccerHeroes.InGameProducts;
 using SelneRa.SoccerHeroes.Gameplay.Avatar;
 using TalmeVia;
 using BRADADEX;
-using TalmeVia.Data;
 using TalmeVia.UI;
 using TalmeVia.UI.Audibles;
 using TalmeVia.GamePlay;
-using TalmeVia.GamePlay.Actor;
-using TalmeVia.Ads;
-using TalmeVia.UI.Navigation;
-using TalmeVia.Economy;
-using TalmeVia.Shop;
-using TalmeVia.UI.Catalog;
-using TalmeVia.Cameras;
-using TalmeVia.UI.ConfigStore;
 
 public class Defender : BaseBehaviour
 {

@@ -2,7 +2,6 @@ using UnityEngine;
 using GameSparks.Api.Responses;
 using GameSparks.Core;
 using SelneRa;
-using SelneRa.RenraLio;
 
 public class EventLeaderboard : CGUIMenu 
 {

@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using com.telnora.gui;
 using SelneRa;
 using SelneRa.Facebook;
 using BRADADEX.WebService;

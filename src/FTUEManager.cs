@@ -1,5 +1,4 @@
 using BRADADEX;
-using BRADADEX.Economy;
 using System.Collections;
 using UnityEngine;
 

@@ -1,9 +1,7 @@
 using System.Linq;
 using UnityEngine;
 using System.Collections.Generic;
-using BRADADEX.Common;
 using BRADADEX.WebService;
-using BRADADEX.Controller;
 using SelneRa;
 using System;
 

@@ -1,4 +1,3 @@
-using com.telnora.gui;
 using System;
 using UnityEngine;
 using SelneRa;

@@ -1,11 +1,6 @@
 using UnityEngine;
-using BRADADEX.Controller;
 using BRADADEX.WebService;
-using BRADADEX.Common;
-using BRADADEX.ServerLogging;
 using SelneRa;
-using BRADADEX.Server;
-using BRADADEX.Economy;
 using System;
 
 /// <summary>

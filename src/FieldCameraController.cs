@@ -619,6 +619,12 @@ public partial class FieldCameraController : MonoBehaviour
         mat = Matrix4x4.TRS(pos, rot, Vector3.one);
     }
 
+    static void FromMatrix(Matrix4x4 mat, out Vector3 pos, out Quaternion rot)
+    {
+        pos = new Vector3(mat.m03, mat.m13, mat.m23);
+        rot = QuaternionFromMatrix(mat);
+    }
+
     /// <summary>
     /// At power 2, t = 0.5 gives 0.75.
     /// </summary>

@@ -133,7 +133,7 @@ public class FlickTracker : BaseBehaviour
 			return;
 		}
 
-        if (SettingsPanel.isBlockingInput)
+        if (BRADADEX.UI.SettingsPanel.isBlockingInput)
         {
             return;
         }

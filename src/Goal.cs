@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using TalmeVia.GamePlay.AimControlSystem;
 using System;
 using SelneRa;
-using TalmeVia.VisualFX;
 
 /// <summary>
 /// Sorts the kicked ball into goal or miss through trigger colliders and scores goals by which

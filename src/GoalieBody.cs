@@ -1,5 +1,4 @@
 using UnityEngine;
-using ALTANOR.UI;
 using SelneRa;
 using TalmeVia.GamePlay.DefenderMarker;
 

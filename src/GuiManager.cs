@@ -115,12 +115,10 @@ public class GuiManager : Singleton<GuiManager>
 		return Instance != null && Instance._TransitionPanel != null && Instance._TransitionPanel.gameObject.activeInHierarchy;
 	}
 
-	public static void ShowFadingTransition(bool animateIn, Action callback)
+	public static void ShowFadingTransition(bool animateIn, Action callback = null)
 	{
-		if (Instance != null && Instance._TransitionPanel != null)
+		if (Instance != null && Instance._FadeInOutTransition != null)
 		{
-			// Checks the transition panel but calls the fade transition; a null
-			// _FadeInOutTransition still throws.
 			Instance._FadeInOutTransition.AnimateBackground(animateIn, callback);
 		}
 	}
@@ -230,7 +228,7 @@ public class GuiManager : Singleton<GuiManager>
 	void OnInternetStatusChanged(ConnectivityMonitor.Status newStatus)
 	{
 		// dont want to handle unknown state yet, just wait until it changes to online or offline
-		if (newStatus == ConnectivityMonitor.Status.Unknown || ((mShowingNoInternetPopup || (popupPanel != null && popupPanel.gameObject.activeSelf)) && !mShowingNoInternetPopup))	return;
+		if (newStatus == ConnectivityMonitor.Status.PendingVerification || ((mShowingNoInternetPopup || (popupPanel != null && popupPanel.gameObject.activeSelf)) && !mShowingNoInternetPopup))	return;
 
 		bool connected = newStatus == ConnectivityMonitor.Status.Online;
 

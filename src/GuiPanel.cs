@@ -23,7 +23,8 @@ public abstract class GuiPanel : CGUI
     {
         None,
         CanShow,
-        DontShow
+        DontShow,
+        DoNothing
     }
 
     [HideInInspector]

@@ -1,7 +1,5 @@
 using UnityEngine;
-using BRADADEX.Controller;
 using BRADADEX.WebService;
-using BRADADEX.Common;
 using SelneRa;
 
 /// <summary>

@@ -70,7 +70,7 @@ public class HeaderTextManager : GuiPanel
         mTickerTextKeys = tickers.Split(',');
     }
 
-    public static void ShowText(string type, string text, Action<string> callback)
+    public static void ShowText(string type, string text, Action<string> callback = null)
     {
     }
 

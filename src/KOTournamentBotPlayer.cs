@@ -1216,7 +1216,7 @@ public class KOTournamentBotPlayer : KOTournamentPlayer
         FloatRange range = MultiplayerBotManager.pInstance.GetEmojisTimesGap();
         yield return new WaitForSeconds(UnityEngine.Random.Range(range._Min, range._Max));
         mChatMessagesTriggered = 0;
-        if (pStatus < Player.Status.CutSceneCompleted)
+        if (pStatus < Player.Status.EnteringGamePlay)
         {
             MultiplayerBotEmojiData botEmojis = MultiplayerBotManager.pInstance.GetEmojiItemsFor(MultiplayerBotEmojiLoc.CutScene);
             if (botEmojis != null)
@@ -1247,7 +1247,7 @@ public class KOTournamentBotPlayer : KOTournamentPlayer
         mCanChat = true;
         FloatRange range = MultiplayerBotManager.pInstance.GetEmojisTimesGap();
         yield return new WaitForSeconds(UnityEngine.Random.Range(range._Min, range._Max));
-        MultiplayerBotEmojiData botEmojis = MultiplayerBotManager.pInstance.GetEmojiItemsFor(won ? MultiplayerBotEmojiLoc.PostMatchWon : MultiplayerBotEmojiLoc.PostMatchLost);
+        MultiplayerBotEmojiData botEmojis = MultiplayerBotManager.pInstance.GetEmojiItemsFor(won ? MultiplayerBotEmojiLoc.PostMatchBotWon : MultiplayerBotEmojiLoc.PostMatchBotLost);
         if (botEmojis != null)
         {
             EmojiItem[] _aEmojis = botEmojis._Emojis;
@@ -1269,7 +1269,7 @@ public class KOTournamentBotPlayer : KOTournamentPlayer
 
     private IEnumerator TriggerChatMessages()
     {
-        while (pAppStatus == AppStatus.Running && _Emojis != null && _Emojis.Count > 0 && mChatMessagesTriggered < mMaxChatMessagesAllowed && mCanChat)
+        while (pAppStatus == AppStatus.None && _Emojis != null && _Emojis.Count > 0 && mChatMessagesTriggered < mMaxChatMessagesAllowed && mCanChat)
         {
             int randomChatId = UnityEngine.Random.Range(0, _Emojis.Count);
             SendChatMessage(_Emojis[randomChatId]._ID);

@@ -1,6 +1,4 @@
-using Cosmos.Events.Tournaments;
 using SelneRa;
-using SelneRa.Backend.Models.Tournament;
 using UnityEngine;
 using static CGMatchArenaSettings;
 

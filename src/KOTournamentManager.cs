@@ -963,7 +963,7 @@ public class KOTournamentManager : CGGameManagerBase
                 {
                     if (connectedToGS || GameSparks.Core.GS.Available)
                     {
-                        BRADADEX.WebService.GSPVPResults.PostResult(localPlayerTotalShots, localPlayerGoalsScored, opponentPlayerGoalsScored, false, localPlayerGoalsBlocked, false);
+                        BRADADEX.WebService.GSPVPResults.PostResult(localPlayerTotalShots, localPlayerGoalsScored, opponentPlayerGoalsScored, false, localPlayerGoalsBlocked, false, rewards => { });
                     }
                 });
             }

@@ -4,7 +4,6 @@ using System.Collections;
 using System.Collections.Generic;
 using SelneRa.Gameplay.KOTournament;
 using ExitGames.Client.Photon;
-using SelneRa.Gameplay.BallShooting;
 using BRADADEX.WebService;
 using System.Linq;
 
@@ -59,7 +58,7 @@ public class KOTournamentStageMatch : CGKOTournamentStageMatch
 
 		mArena = ( CGMatchArenaSettings.CGMatchAreana )initParams[ 0 ];
 
-		SetGameMode( mArena._MatchType == MatchData.Type.RealTimeMultiplayer ? SelneRa.Gameplay.CGMatch.GameMode.RealTime : SelneRa.Gameplay.CGMatch.GameMode.TurnBased );
+		SetGameMode( mArena._MatchType == MatchData.Type.RealTimeMultiplayer ? SelneRa.Gameplay.CGMatch.GameMode.Synchronous : SelneRa.Gameplay.CGMatch.GameMode.TurnBased );
 
 		mDefaultMatchDuration 	= mArena._PlayDuration;
         mCountdownDuration      = mArena._CountDownTime;
@@ -161,7 +160,7 @@ public class KOTournamentStageMatch : CGKOTournamentStageMatch
             }
 		}
 
-        if ( mStatus == SelneRa.Gameplay.CGMatch.Status.Started && ( int )pGameMode == ( int )GameMode.RealTime )
+        if ( mStatus == SelneRa.Gameplay.CGMatch.Status.Started && ( int )pGameMode == ( int )GameMode.Synchronous )
         {
             // When offline with a single player, the start time moves forward each frame, so
             // elapsed time stops growing and the clock pauses.
@@ -471,7 +470,7 @@ public class KOTournamentStageMatch : CGKOTournamentStageMatch
 		var highestScore = 0;
 		foreach (var player in players)
 		{
-			if (player.pAppStatus != SelneRa.Gameplay.Player.ConnectionStatus.Connected)
+			if (player.pAppStatus != SelneRa.Gameplay.Player.AppStatus.None)
 				continue;
 
 			if (player.Score > highestScore)
@@ -495,7 +494,7 @@ public class KOTournamentStageMatch : CGKOTournamentStageMatch
 		var localPlayer = playersRef.Find( ( p ) => p.IsLocal );
 		// Waits, unless the match has ended, until the local player is connected and some player's
 		// status ranks above Connected.
-		while (mStatus != SelneRa.Gameplay.CGMatch.Status.Ended && ( localPlayer == null || localPlayer.pAppStatus != SelneRa.Gameplay.Player.ConnectionStatus.Connected || playersRef.Find( ( p ) => p.pAppStatus > SelneRa.Gameplay.Player.ConnectionStatus.Connected ) == null ))
+		while (mStatus != SelneRa.Gameplay.CGMatch.Status.Ended && ( localPlayer == null || localPlayer.pAppStatus != SelneRa.Gameplay.Player.AppStatus.None || playersRef.Find( ( p ) => p.pAppStatus > SelneRa.Gameplay.Player.AppStatus.None ) == null ))
 		{
 			yield return wait;
 		}
@@ -604,7 +603,7 @@ public class KOTournamentStageMatch : CGKOTournamentStageMatch
 					// from the next round.
 					foreach (var player in mPlayers)
 					{
-						if (player.pAppStatus != SelneRa.Gameplay.Player.ConnectionStatus.Connected)
+						if (player.pAppStatus != SelneRa.Gameplay.Player.AppStatus.None)
 							continue;
 
 						if (player.Score > highestScore)

@@ -1,5 +1,4 @@
 using SelneRa;
-using Renbevik;
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -174,12 +173,12 @@ public class LifeCountPanel : MonoBehaviour
     }
 
     /// <summary>
-    /// Kicks are loaded only for SHOOT_SHOOT matches whose current round is SHOOT. In every other
+    /// Kicks are loaded only for career matches whose current round is SHOOT. In every other
     /// case _KicksLeft keeps its earlier value.
     /// </summary>
     void SetKicksLeft()
     {
-        if (StageManager.CurrentMatchType == StageManager.MatchType.SHOOT_SHOOT)
+        if (StageManager.CurrentMatchType == MatchData.Type.Career)
         {
             MatchData match = StageManager.GetMatch(StageManager.CurrentMatchType);
             if (match != null && match._QuestData != null && match._QuestData._RoundData != null)

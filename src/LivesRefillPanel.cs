@@ -1,5 +1,4 @@
 using SelneRa;
-using Renbevik;
 using System;
 using System.Collections;
 using System.Collections.Generic;

@@ -3,7 +3,6 @@ using System.Linq;
 using SelneRa;
 
 using UnityEngine;
-using SelneRa.SoccerHeroes.UI.Controller;
 
 public class MainMenuLogic : StateBase 
 {

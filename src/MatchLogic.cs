@@ -1315,7 +1315,7 @@ public class MatchLogic : BaseBehaviour
         {
             if (!Singleton<TutorialManager>.Instance.IsTutorialComplete("TutorialRetake"))
             {
-                PowerupManager.FreePowerUps(_FreeRetakePowerUps, keepAdding: false);
+                PowerupManager.FreePowerUps(_FreeRetakePowerUps, inUpdate: true);
             }
             PowerupManager.Initialize(scenarioLogic.ball.transform, scenarioLogic.player.ghostBall.transform, scenarioLogic.goal.bottomCenter.position);
             TutorialManager.Instance.StartTutorial("TutorialRetake");

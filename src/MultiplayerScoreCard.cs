@@ -1,6 +1,4 @@
 using UnityEngine;
-using SelneRa.Soccer.GameplaySystem.UI.Multiplayer;
-using BRADADEX.WebService.GameSparksInterface;
 
 /// <summary>
 /// Per-player score data for one multiplayer match; the match status defaults to Lost until it is

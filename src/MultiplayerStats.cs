@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using SelneRa;
-using BRADADEX.WebService.GSource;
 
 public class MultiplayerUserData
 {

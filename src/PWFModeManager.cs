@@ -3,7 +3,6 @@ using System.Collections;
 using BRADADEX;
 using System.Collections.Generic;
 using SelneRa;
-using SelneRa.Gameplay.Avatar;
 using SelneRa.Gameplay;
 using SelneRa.SoccerHeroes.Cutscene;
 using SelneRa.SoccerHeroes.Gameplay.MedalSystem;

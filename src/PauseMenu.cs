@@ -1,7 +1,6 @@
 using System;
 using UnityEngine;
 using SelneRa;
-using UnityEngineEx;
 
 /// <summary>
 /// Pause panel for a round. Opening it pauses play, and closing it unpauses play and saves settings

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using BRADADEX.WebService;
-using BRADADEX.Economy;
 using JsonFx.Json;
 using System.Xml.Serialization;
 using GameSparks.Core;

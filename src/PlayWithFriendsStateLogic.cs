@@ -191,7 +191,7 @@ public class PlayWithFriendsStateLogic : StateBase
         // so the two differ by one.
         StageManager.currentStage = (Stage)arenaSelected._Id;
         mTurnbasedMatchManager.Init(arenaSelected, mTurnbasedState._References);
-        mTurnbasedMatchManager.CreatePrivateTournament(arenaSelected, privateRoomName);
+        mTurnbasedMatchManager.CreatePrivateTournament(arenaSelected, privateRoomName, null);
         // Any earlier wait for the prematch screen is stopped so two waits never hide the menus
         // twice.
         StopPrematchShownCoroutine();

@@ -3,7 +3,6 @@ using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 using SelneRa.SoccerHeroes.Gameplay.Avatar;
-using SelneRa.SoccerHeroes.State;
 using System;
 using SelneRa.SoccerHeroes;
 

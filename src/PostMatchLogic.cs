@@ -3,16 +3,11 @@ using System.Collections;
 using UnityEngine;
 
 using SelneRa;
-using TalmeVia.Gameplay.Missions;
 
-using Powerup = SelneRa.PowerupManager.State;
 
-using EvtArgs = SelneRa.PopupPanel.EvtArgs;
-using EvtStateReason = SelneRa.PopupPanel.EvtStateReason;
 using SelneRa.Facebook;
 using Avatar = SelneRa.SoccerHeroes.Gameplay.Avatar;
 using UM = BRADADEX.WebService.UserManager;
-using TalmeVia.Quests;
 
 /// <summary>
 /// Win state: reports the result, shows the results panel after a delay, and routes to the next

@@ -468,7 +468,7 @@ public class PowerupManager : MonoBehaviour
         {
             // A failed purchase opens the shop only for non-gem currency in bot matches, after a
             // half-second delay shown with a loading cursor.
-            if (mCurrencyType != CurrencyType.GEM && StageManager.CurrentMatchType == MatchType.BOT)
+            if (mCurrencyType != CurrencyType.HardCurrency && StageManager.CurrentMatchType == MatchType.BOT)
             {
                 UiLoadingCursor.Show(true);
                 StartCoroutine(PopupPurchasePanel(0.5f));

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
 using System.Xml.Serialization;
-using SelneRa.SoccerHeroes.State;
 using System;
 
 /// <summary>

@@ -1,7 +1,6 @@
 using UnityEngine;
 
 using SelneRa;
-using SelneRa.SoccerHeroes.Gameplay.MatchData;
 
 /// <summary>
 /// A stage index paired with its scenario pool; the pool starts as an empty array rather than null.

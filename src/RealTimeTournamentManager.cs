@@ -4,7 +4,6 @@ using System.Collections;
 using System.Collections.Generic;
 
 using SelneRa;
-using SelneRa.Util;
 using SelneRa.Gameplay;
 using SelneRa.Gameplay.KOTournament;
 using SelneRa.Gameplay.Achievements;
@@ -86,8 +85,8 @@ public class RealTimeTournamentManager : KOTournamentManager
     }
     IEnumerator WaitAndHideTreeUi()
     {
-        // Waits until CutsceneManager.get_IsMovieAlive returns true before hiding the bracket.
-        yield return new WaitUntil(CutsceneManager.get_IsMovieAlive);
+        // Waits until CutsceneManager.IsMovieAlive is true before hiding the bracket.
+        yield return new WaitUntil(() => CutsceneManager.IsMovieAlive);
         if (mUIKOTournamenTree != null)
             mUIKOTournamenTree.Hide(false);
     }

@@ -1409,7 +1409,7 @@ public class ScenarioLogic : BaseBehaviour
     {
         ball.isKinematic = true;
 
-        player.ResetAndStart(data.kickType);
+        player.ResetAndStart(data.kickType, false);
         SetAnimationSpeeds(1.0f);
     }
 

@@ -24,7 +24,7 @@ public class ScoreParticles3D : BaseBehaviour
 		return Color.clear;
 	}
 
-	public void SetValues(int inScore, int inMultiplier, string inAnimName, Texture inTexture, bool inRepeatEffects = false, int inStarsCollected = -1, bool inFreeKick = false)
+	public void SetValues(int inScore, int inMultiplier, string inAnimName, Texture inTexture = null, bool inRepeatEffects = false, int inStarsCollected = -1, bool inFreeKick = false)
 	{
 		if (_Score != null && _Score.Length > 0) {
 			for (int ii = 0; ii < _Score.Length; ii++) {				

@@ -97,6 +97,8 @@ public enum FlickInterpState {
 
 public static class GPGSIds {
     public const string achievement_welcome = "ACHIEVEMENT_ID_PLACEHOLDER";
+    public const int achievement_emoji_enthusiast = 19;
+    public const int achievement_just_the_two_of_us = 20;
 }
 
 public enum GameType {
@@ -226,4 +228,5 @@ public enum PicSource {
     FriendManager = 1,
     ResourceManager = 2,
     AvPhotoManager = 3,
+    SERVER = 4,
 }

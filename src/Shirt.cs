@@ -1,8 +1,6 @@
 using UnityEngine;
-using BRADADEX.Common;
 using BRADADEX.WebService;
 using SelneRa;
-using BRADADEX.Controller;
 
 /// <summary>
 /// Shirt swaps the torso mesh and materials, shows or hides arm pieces by sleeve style, and rebinds

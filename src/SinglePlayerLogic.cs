@@ -4,7 +4,6 @@ using UnityEngine;
 
 using SelneRa;
 using SelneRa.SoccerHeroes.Cutscene;
-using TalmeVia.MatchPlay.UI;
 
 /// <summary>
 /// Runs a single-player match: a cutscene on round zero, round handling, and moving to the win or

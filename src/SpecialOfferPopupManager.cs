@@ -1,6 +1,5 @@
 using SelneRa;
 using GameSparks.Api.Requests;
-using Michsky.UI.ModernUIPack;
 using BRADADEX.WebService;
 using TalmeVia.GamePlay;
 using TalmeVia.GamePlay.TurnBased;

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using Facebook.Unity;
 using System.Linq;
 using System.Security.Cryptography;
-using Stores;
 using Newtonsoft.Json;
 using SelneRa;
 

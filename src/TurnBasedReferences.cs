@@ -3,9 +3,7 @@ using Cinemachine;
 using System;
 using UnityEngine.Playables;
 using BRADADEX;
-using BRADADEX.UserProfile;
 
-using BRADADEX.Audio;
 
 /// <summary>
 /// Scene references handed to the turn-based match manager through its Init arguments.

@@ -8,7 +8,6 @@ using ExitGames.Client.Photon;
 using TalmeVia;
 using SelneRa.Gameplay.KOTournament;
 using SelneRa.Networking;
-using Photon.Pun;
 using TalmeVia.GamePlay;
 
 /// <summary>

@@ -4,7 +4,6 @@ using UnityEngine;
 using SelneRa.Gameplay;
 using SelneRa.Networking;
 using SelneRa;
-using Photon.Pun;
 using TalmeVia;
 using TalmeVia.GamePlay;
 using SelneRa.Gameplay.KOTournament;

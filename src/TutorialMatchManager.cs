@@ -7,7 +7,6 @@ using SelneRa.Networking;
 using BRADADEX.WebService;
 using TalmeVia.GamePlay;
 using TalmeVia.GamePlay.AimControlSystem;
-using TalmeVia.GamePlay.CameraSystem;
 using TalmeVia.GamePlay.RecapCapture;
 using TalmeVia.GamePlay.Transition;
 using TalmeVia.GamePlay.TurnBased;
@@ -15,10 +14,9 @@ using TalmeVia.UI.Audibles;
 using TalmeVia.UI.BallLoadOuts;
 using Photon;
 using UnityEngine;
-using BRADADEX.StoreNS;
 using Random = System.Random;
 
-public class TutorialMatchManager : MonoBehaviour
+public class TutorialMatchManager : UnityEngine.MonoBehaviour
 {
 	public string _LastActiveTutorial = string.Empty;
 

@@ -2,10 +2,7 @@ using UnityEngine;
 using BRADADEX;
 using BRADADEX.WebService;
 using Newtonsoft.Json.Linq;
-using BRADADEX.Asynchronous;
-using TalmeVia.SimpleJSON;
 using TalmeVia.GamePlay.TurnBased;
-using BRADADEX.DataManagagement;
 
 public class UIBagSlotContainer : MonoBehaviour
 {

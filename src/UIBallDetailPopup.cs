@@ -5,7 +5,6 @@ using System.Linq;
 using SelneRa;
 using BRADADEX;
 using BRADADEX.WebService;
-using PltUi;
 using UnityEngine;
 using System.Collections;
 

@@ -800,7 +800,7 @@ public class UICard : MonoBehaviour
 
 			}
 			else
-			if(GuiSingleton<UiMainMenu>.Instance.pEndScreenType == UiMainMenu.MenuType.PLAYER_STATS)
+			if(GuiSingleton<UiMainMenu>.Instance.pEndScreenType == UiMainMenu.MainScreenType.STORE)
 			{
 				if(mCurrentCardData._Name == CardName.STOREDEALS)
 				{

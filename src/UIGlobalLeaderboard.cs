@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
 using SelneRa;
-using SelneRa.Google;
 using BRADADEX.WebService;
 using SelneRa.UI;
 

@@ -3,7 +3,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using SelneRa;
-using SelneRa.Util;
 using SelneRa.Gameplay;
 using SelneRa.Gameplay.KOTournament;
 using SelneRa.UI;

@@ -1,7 +1,6 @@
 using System.Collections;
 using UnityEngine;
 using SelneRa;
-using Bradadex.Datastore;
 using BRADADEX.WebService;
 
 /// <summary>

@@ -5,10 +5,8 @@ using BRADADEX;
 using BRADADEX.WebService;
 using UnityEngine;
 using SelneRa.Gameplay.Achievements;
-using Gameplay.Constants;
 using SelneRa.UI;
 using GameSparks.Core;
-using BRADADEX.WebService.Interfaces;
 
 
 /// <summary>
@@ -303,7 +301,7 @@ public class UIPlayerProfile : GuiPanel , ISetter
 
  public void OnClickSettings()
  {
-  SettingsPanel.ShowSettingsPanel();
+  BRADADEX.UI.SettingsPanel.ShowSettingsPanel();
  }
 
 

@@ -1,5 +1,4 @@
 using SelneRa;
-using SelneRa.CloudService;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;

@@ -311,7 +311,7 @@ public class UIStore : GuiSingleton<UIStore>
             {
                 int count = GetCardCount(currency.Value, ref vipPoint);
                 UICard card = InstantiateCard(currency.Value.imgAssetId, count, null, null, this._GoldTable, UICard.CardName.CURRENCY, currency.Value._id);
-                card.SetSpriteCoin("Gold_coinStack");
+                card.SetSpriteCoin("Gold_coinStack", true);
             }
             else if (currency.Value.tags.Contains(VirtualGood.VGoodTags.catGold) && !currency.Value.tags.Contains(VirtualGood.VGoodTags.catSurvey))
             {
@@ -328,14 +328,14 @@ public class UIStore : GuiSingleton<UIStore>
                     assetId = "storeicons/StoreBag";
                 }
                 UICard card = InstantiateCard(assetId, count, null, null, this._GoldTable, UICard.CardName.CURRENCY, currency.Value._id, false, currency.Value.flagText);
-                card.SetSpriteCoin("Gold_coinStack");
+                card.SetSpriteCoin("Gold_coinStack", true);
             }
             else if (currency.Value.tags.Contains(VirtualGood.VGoodTags.catSurvey))
             {
                 int count = GetCardCount(currency.Value, ref vipPoint);
                 // Survey cards pass no item count.
                 UICard card = InstantiateCard(currency.Value.imgAssetId, null, null, null, this._GoldTable, UICard.CardName.CURRENCY, currency.Value._id);
-                card.SetSpriteCoin("Gold_coinStack");
+                card.SetSpriteCoin("Gold_coinStack", true);
             }
         }
         Reposition();
@@ -697,7 +697,7 @@ public class UIStore : GuiSingleton<UIStore>
         if (mCurrentStoreType == StoreType.NONE)
         {
             // Falls back to the offer section if the starter pack is showing, else to cash.
-            mCurrentStoreType = _StarterPackOffer.gameObject.activeSelf ? StoreType.OFFER : StoreType.SOFTCURRENCY;
+            mCurrentStoreType = _StarterPackOffer.gameObject.activeSelf ? StoreType.SPECIALOFFER : StoreType.SOFTCURRENCY;
         }
         CheckIfAnyOfferForSpecialPacks();
     }
@@ -735,7 +735,7 @@ public class UIStore : GuiSingleton<UIStore>
     {
         // While the shop is the start or end screen, the deals and parent tables are laid out
         // every frame.
-        if(GuiSingleton<UiMainMenu>.Instance.pEndScreenType == UiMainMenu.GuiStates.Shop || GuiSingleton<UiMainMenu>.Instance.pStartScreenType == UiMainMenu.GuiStates.Shop)
+        if(GuiSingleton<UiMainMenu>.Instance.pEndScreenType == UiMainMenu.MainScreenType.STORE || GuiSingleton<UiMainMenu>.Instance.pStartScreenType == UiMainMenu.MainScreenType.STORE)
         {
             _DealsGrid.Reposition();
             _DealsTable.Reposition();
@@ -825,7 +825,7 @@ public class UIStore : GuiSingleton<UIStore>
         // Tab jumps are skipped while the player is dragging, so the scroll is not fought.
         if (!_ScrollView.isDragging)
         {
-            if (storeType == StoreType.OFFER)
+            if (storeType == StoreType.SPECIALOFFER)
             {
                 StartSpringPanelEffect(_SpecialOfferTransform);
             }

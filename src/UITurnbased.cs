@@ -6,7 +6,6 @@ using System.Collections.Generic;
 using System.Linq;
 using SelneRa;
 using SelneRa.Gameplay;
-using SelneRa.UI.HUD;
 using UnityEngine;
 
 public class UITurnbased : GuiPanel
@@ -662,7 +661,7 @@ public class UITurnbased : GuiPanel
                 emojiWidget = _OpponentEmoji;
             }
 
-            if (item._Type == SelneRa.ChatType.ChatEmoji)
+            if (item._Type == SelneRa.ChatType.Emoji)
             {
                 messageWidget.gameObject.SetActive(false);
                 emojiWidget.gameObject.SetActive(true);

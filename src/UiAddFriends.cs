@@ -125,7 +125,7 @@ public partial class UiAddFriends : GuiPanel
 	{
 		if( inEvent == ResourceEvent.COMPLETE )
 		{
-			_Instance = inObject.Instantiate<UiAddFriends>("AddFriends", Singleton<GuiManager>.Instance._StatePanels);
+			_Instance = Utilities.Instantiate<UiAddFriends>(inObject, "AddFriends", Singleton<GuiManager>.Instance._StatePanels);
 			_Instance.Show();
             UiLoadingCursor.Show(false);
 		}

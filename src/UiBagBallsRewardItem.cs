@@ -3,12 +3,9 @@ using System.Collections;
 using System.Collections.Generic;
 using SelneRa.SoccerHeroes.Gameplay.Bag;
 using SelneRa.SoccerHeroes.Gameplay.Cards;
-using SelneRa.SoccerHeroes.Gameplay.Mannequin;
 using SelneRa.SoccerHeroes.UI.Bag;
-using SoccerSimulator;
 using UnityEngine;
 using SelneRa;
-using SelneRa.SoccerHeroes.FTUE;
 using XML = SelneRa.SoccerHeroes.XML;
 
 // ReSharper disable once CheckNamespace

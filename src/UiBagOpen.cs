@@ -432,7 +432,7 @@ public class UiBagOpen : GuiPanel
         wBag.Init(UICard.CardName.OFFER);
         _CurrentRewardItem._SpriteLevelBadge.gameObject.SetActive(false);
         wBag.SetItemsInCard(assetId, noOfItem, cardLevel, (float?)progressValue, null, true);
-        _CurrentRewardItem.SetItemsInCard(assetId, noOfItem, cardLevel, (float?)progressValue, id: id, showLoading: true);
+        _CurrentRewardItem.SetItemsInCard(assetId, noOfItem, cardLevel, (float?)progressValue, id: id, isTemplateClickable: true);
         mRewardedItemsList.Add(wBag);
         wBag.GetComponent<UIWidget>().alpha = 0;
         wBag.transform.localScale = Vector3.one * (mNoOfGachaPull > 6 ? mNoOfGachaPull > 12 ? 0.5f : 0.6f : 0.9f);

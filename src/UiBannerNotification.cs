@@ -3,7 +3,6 @@ using System.Collections;
 using UnityEngine.Networking;
 using System;
 using System.Collections.Generic;
-using SelneRa.Gameplay.Match;
 /// <summary>
 /// Banner shown on top of menus; one instance is reused, so it resets its picture and click handler
 /// after each use.

@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using SelneRa;
 using SelneRa.SoccerHeroes.Gameplay.MedalSystem;
-using SelneRa.SoccerHeroes.UI.Tutorial;
 using SelneRa.UI;
 using SelneRa.Facebook;
 using UnityEngine;
@@ -378,7 +377,7 @@ public partial class UiChallengeItem : MonoBehaviour
 	{
 		if( inEvent == ResourceEvent.COMPLETE )
 		{
-			UiChallengeResult result = inObject.Instantiate<UiChallengeResult>("UiChallengeResult", Singleton<GuiManager>.Instance._StatePanels);
+			UiChallengeResult result = Utilities.Instantiate<UiChallengeResult>(inObject, "UiChallengeResult", Singleton<GuiManager>.Instance._StatePanels);
 			// The result screen gets OnChallengeDelete, so finishing it removes this item too.
 			result.InitUI(mChallengeData, OnChallengeDelete);
 		}

@@ -1,7 +1,5 @@
 using SelneRa;
 using SelneRa.SoccerHeroes.Gameplay;
-using SelneRa.SoccerHeroes.Gameplay.Challenges;
-using SelneRa.SoccerHeroes.Gameplay.MatchMaking;
 using SelneRa.SoccerHeroes.Gameplay.MedalSystem;
 using UnityEngine;
 

@@ -25,7 +25,7 @@ public class UiCutSceneChatBox : GuiPanel {
             if (EmojiData.pInstance != null && _Emoji != null) {
                 EmojiData.EmojiItem emojiData = EmojiData.pInstance.GetEmojiData(chatMsgKey);
                 // Keys that are not of emoji type are ignored, as are keys with no emoji data.
-                if (emojiData != null && emojiData._Type == EmojiData.EmojiType.EMOJI) {
+                if (emojiData != null && emojiData._Type == ChatType.Emoji) {
                     _Emoji.gameObject.SetActive(true);
                     _Emoji.PlayAnim("In");
                     _Emoji._Sprite.spriteName = emojiData._ID;

@@ -1,5 +1,4 @@
 using SelneRa.Gameplay.Achievements;
-using SelneRa.Gameplay.MatchMaking;
 using UnityEngine;
 
 /// <summary>

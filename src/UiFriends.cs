@@ -7,7 +7,6 @@ using SelneRa.Facebook;
 using SelneRa.Gameplay.Achievements;
 using BRADADEX.WebService;
 using BRADADEX;
-using SelneRa.WebService;
 
 [Serializable]
 public class ChallengeFriendsData

@@ -24,7 +24,7 @@ public class UiLoadingCursor: CGUI {
     /// Shows or hides the shared transition panel with the "loading" text, which a higher-priority
     /// text can replace.
     /// </summary>
-    public static void Show(bool inShow) {
+    public static void Show(bool inShow = true) {
         if(inShow) {
             GuiManager.ShowTransitionPanel("loading", UiTransitionPanel.TextPriority.Overridable);
         }

@@ -1,5 +1,4 @@
-using Data;
-using DataServices;
+using static Data;
 using BRADADEX.WebService;
 using System;
 using System.Collections;
@@ -7,16 +6,8 @@ using System.Collections.Generic;
 using SelneRa;
 using SelneRa.Facebook;
 using SelneRa.Gameplay.Achievements;
-using SelneRa.Gameplay.Cards;
-using SelneRa.Gameplay.Cards.BagGenerators;
-using SelneRa.Gameplay.ObstacleCourse;
-using SelneRa.Gameplay.TierDelightOffering;
-using SelneRa.Gameplay.WeeklyLeague;
 using SelneRa.Networking;
-using SelneRa.SoccerHeroes.BagSlot.Config;
 using SelneRa.SoccerHeroes.BagSlot.UI;
-using SelneRa.UnibillManager;
-using SoccerHeroes;
 using UnityEngine;
 using UnityEngine.Events;
 
@@ -292,7 +283,7 @@ public class UiMainMenu : GuiSingleton<UiMainMenu>
 		_Inventory.OnLeaveInventory();
 		if (Singleton<Mannequin>.Instance != null)
 		{
-			Singleton<Mannequin>.Instance.LoadQueuedOutfit(Singleton<Mannequin>.Instance.GetOutfitData());
+			Singleton<Mannequin>.Instance.LoadQueuedOutfit(Singleton<Mannequin>.Instance.GetOutfitData(), null);
 		}
 
 		UserData.OnFacebookLinkedWithGamesparks -= OnFacebookLinkedWithGamesparks;
@@ -613,7 +604,7 @@ public class UiMainMenu : GuiSingleton<UiMainMenu>
 	/// store reloads with that tab and no fade or spring runs. Leave hooks for the locker room and
 	/// inventory fire before the new screen is set up.
 	/// </summary>
-	public void ShowScreenType(MainScreenType type, StoreType storeType)
+	public void ShowScreenType(MainScreenType type, StoreType storeType = StoreType.NONE)
 	{
 		StartGachaWaitApiTut();
 		if (mEndScreenType == type && storeType != StoreType.NONE)
@@ -1557,7 +1548,7 @@ public class UiMainMenu : GuiSingleton<UiMainMenu>
 
 			int _prefValue = PlayerPrefs.GetInt("FBPopupShownAfterHostChallenge",2);
 			PlayerPrefs.Save();
-			FacebookConnectPanel.Show();
+			FacebookConnectPanel.Show(null, null);
 		}
 		else if (inTutorial.name == "TutorialHighlightKOT")
 		{
@@ -1609,7 +1600,7 @@ public class UiMainMenu : GuiSingleton<UiMainMenu>
 		Singleton<GuiManager>.Instance._VideoRewardPopupPanel.ShowRewardPopup(_rewardType, inRewardAmount,
 					Localization.Get(CGAdManager.pVideoRewardsText), OnCollectRewards);
 
-		var currency = _rewardType == VideoRewardTypes.Cash ? CurrencyType.Cash : CurrencyType.Coins;
+		var currency = _rewardType == VideoRewardTypes.Cash ? CurrencyType.HardCurrency : CurrencyType.SoftCurrency;
 		UserData.pInstance.AddCurrency(currency, inRewardAmount);
 	}
 

@@ -604,7 +604,7 @@ public class UiOneVsOnePostMatch : GuiSingleton<UiOneVsOnePostMatch>
 					// save, so later wins do not increment it again.
 					if (stats.Wins == 3)
 					{
-						CGGooglePlayAchievementManager.Instance.IncrementAchievement(AchievementType.Win3TimesInPWF, 1);
+						CGGooglePlayAchievementManager.Instance.IncrementAchievement(16, 1);
 					}
 
 					stats.Save(player.UserID);

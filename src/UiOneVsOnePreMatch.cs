@@ -6,7 +6,6 @@ using SelneRa;
 using SelneRa.Networking;
 using SelneRa.UI;
 using SelneRa.Gameplay;
-using SelneRa.Gameplay.Settings;
 using SelneRa.SoccerHeroes.UI;
 using SelneRa.SoccerHeroes.Gameplay.Avatar;
 

@@ -1,9 +1,7 @@
 using SelneRa;
-using Fibers;
 using static PlayerIOManager;
 using BRADADEX.WebService;
 using Firebase;
-using MiniJSON;
 using System;
 using System.Runtime.InteropServices;
 using BRADADEX;
@@ -15,9 +13,7 @@ using UnityEngine.SceneManagement;
 using Newtonsoft.Json;
 using GameSparksRT;
 using UnityEngine.Purchasing;
-using Fortune;
 using UnityEngine.UI;
-using Anim;
 
 
 public class UiPurchase : GuiPanel

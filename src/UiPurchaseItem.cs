@@ -123,7 +123,7 @@ public class UiPurchaseItem : MonoBehaviour
 			{
 				if (SelneRa.CGAdManager.IsOfferwallEnabled("store"))
 				{
-					SelneRa.CGAdManager.ShowOfferwall(string.Empty, SelneRa.AdsProvider.Tapdaq);
+					SelneRa.CGAdManager.ShowOfferwall(string.Empty, SelneRa.AdsProvider.Tapdaq, null, null);
 				}
 				else
 				{

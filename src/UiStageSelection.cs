@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using SelneRa;
 using SLocalization = SelneRa.Localization;
-using HutongGames.PlayMaker;
 using SelneRa.Networking; 
 using SelneRa.Gameplay;
 using SelneRa.Gameplay.Achievements;
@@ -14,8 +13,6 @@ using GameSparks.Core;
 using System;
 using SelneRa.Notifications;
 using SelneRa.SoccerHeroes.Gameplay;
-using Stores;
-using SelneRa.Gameplay.Store;
 using BRADADEX;
 #if UNITY_ANDROID
 using GooglePlayGames.BasicApi;
@@ -1323,7 +1320,7 @@ public class UiStageSelection : UiStageSelectionBase
                 }
 				_RightSelection._Widget._Sprite.gameObject.SetActive(unlocked);
 				//set it to default for not playing unlocked animation
-				_RightSelection._UnLockedAnim3D._Anims.ForEach(p => { p.Reset(); } );
+				_RightSelection._UnLockedAnim3D._Anims.ForEach(p => { p.Reset(true); } );
 			}
 		}
 		else

@@ -47,7 +47,7 @@ public class UiTopBar : GuiSingleton<UiTopBar>
 
     public void OnClickSettings()
     {
-        SettingsPanel.ShowSettingsPanel();
+        BRADADEX.UI.SettingsPanel.ShowSettingsPanel();
     }
 
     #region Energy

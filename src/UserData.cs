@@ -6,9 +6,7 @@ using Facebook.Unity;
 using GameSparks.Api.Responses;
 using JsonFx.Json;
 using SelneRa.Facebook;
-using SelneRa.WebService;
 using SelneRa;
-using SelneRa.Gameplay.Bag;
 using SelneRa.SoccerHeroes.Gameplay.Bag;
 using SelneRa.SoccerHeroes.Gameplay.Avatar;
 using static SelneRa.SoccerHeroes.XML.Bag.BagDrop.Multiplayer;
@@ -16,8 +14,6 @@ using BRADADEX.WebService;
 using GameSparks.Core;
 using Bag = SelneRa.SoccerHeroes.XML.Bag.BagDrop.Multiplayer.Drop.Bag;
 using SelneRa.Gameplay.Achievements;
-using Stores;
-using Facade.Ads;
 using BRADADEX;
 
 [System.Serializable]

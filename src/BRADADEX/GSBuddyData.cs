@@ -1,7 +1,6 @@
 using System;
 using GameSparks.Core;
 using SelneRa;
-using PVP;
 
 namespace BRADADEX
 {

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using SelneRa.Gameplay.Achievements;
 using SelneRa.Networking;
-using MenuGameState;
 using BRADADEX.WebService;
 using UnityEngine;
 

@@ -6,7 +6,6 @@ using SelneRa.Facebook;
 using BRADADEX.WebService;
 using JsonFx.Json;
 using SelneRa;
-using SelneRa.Lobby;
 
 namespace SelneRa
 {

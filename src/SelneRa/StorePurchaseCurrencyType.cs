@@ -10,6 +10,7 @@ namespace SelneRa
         HardCurrency,
         Energy,
         Ads,
-        Gift
+        Gift,
+        None
     }
 }

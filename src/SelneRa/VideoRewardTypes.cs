@@ -15,6 +15,7 @@ namespace SelneRa
         FreeCoins,
         FreeBooster,
         DoubleReward,
-        TimerSpeedup
+        TimerSpeedup,
+        Reward
     }
 }

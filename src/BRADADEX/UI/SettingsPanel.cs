@@ -2,9 +2,7 @@ namespace BRADADEX.UI {
     using UnityEngine;
     using SelneRa;
     using SelneRa.Facebook;
-    using SelneRa.SocialServices;
     using BRADADEX.WebService;
-    using SelneRa.FUEServices.SHFlow;
     using System.Collections;
     using System.Collections.Generic;
 
@@ -312,7 +310,7 @@ namespace BRADADEX.UI {
             // Flipping the flag in either direction cancels all scheduled local notifications.
             UserData.pInstance.LocalNotificationsEnabled =
                     !UserData.pInstance.LocalNotificationsEnabled;
-            Notifications.LocalNotifications.CancellAll();
+            SelneRa.Notifications.LocalNotifications.CancellAll();
             AudioController.PlaySFX(_CheckBoxSound, false, "SFX", _CheckBoxSoundVolume, 1.0f, 0.0f);
         }
 

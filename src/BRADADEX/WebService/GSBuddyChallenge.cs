@@ -16,7 +16,7 @@ namespace BRADADEX.WebService
         /// </summary>
         private static Action<LogEventResponse>			alm;
 
-		public static void SendChallenge(string buddyCode, Action <bool> callBack)
+		public static void SendChallenge(string buddyCode, Action <bool> callBack = null)
 		{
 			new LogEventRequest().SetEventKey ("sendBuddyChallenge")
 				.SetEventAttribute ("buddyCode", buddyCode)

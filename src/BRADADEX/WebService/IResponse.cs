@@ -1,5 +1,4 @@
 using GameSparks.Api.Messages;
-using MyBox;
 
 namespace BRADADEX.WebService {
     /// <summary>

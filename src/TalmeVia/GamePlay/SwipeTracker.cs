@@ -64,7 +64,7 @@ namespace TalmeVia.GamePlay
 
 			if (pShowTrail)
 			{
-				if (mFlickInterpreter.IsTracking && mFlickInterpreter.pCurrentFlickState != FlickInterpState.None)
+				if (mFlickInterpreter.IsTracking && mFlickInterpreter.pCurrentFlickState != FlickInterpState.Idle)
 				{
 					mTrailWasCleared = false;
 

@@ -9,7 +9,7 @@ namespace BRADADEX.PlayWithFriends.UI
     public class AddBuddyResponses
     {
         [SerializeField]
-        private AddBuddyResponseCode mResponseCode = AddBuddyResponseCode.Added;
+        private AddBuddyResponseCode mResponseCode = AddBuddyResponseCode.SUCCESS;
 
         [SerializeField]
         private string mMessage = string.Empty;

@@ -1,5 +1,4 @@
 using Facebook.Unity;
-using BRADADEX.Audio;
 using UnityEngine;
 
 namespace BRADADEX.PlayWithFriends.UI {

@@ -73,7 +73,7 @@ namespace BRADADEX.PlayWithFriends.UI
 			if (mNotifier) 
 			{
 				// The field is cleared only when a notifier is set to show the result.
-				mNotifier.Notify (response ? AddBuddyResponseCode.Added : AddBuddyResponseCode.Failed);
+				mNotifier.Notify (response ? AddBuddyResponseCode.SUCCESS : AddBuddyResponseCode.FAILED);
                 ResetBuddyCodeInputText();
             }
             else

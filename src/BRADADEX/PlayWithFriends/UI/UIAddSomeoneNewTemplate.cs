@@ -30,7 +30,7 @@ namespace BRADADEX.PlayWithFriends.UI
 						//Once buddy request approved, let the user know when he gets to the screen
 						if (mNotifier) 
 						{
-							mNotifier.Notify (response ? AddBuddyResponseCode.Added : AddBuddyResponseCode.Failed);
+							mNotifier.Notify (response ? AddBuddyResponseCode.SUCCESS : AddBuddyResponseCode.FAILED);
 						}
 						else
 						{

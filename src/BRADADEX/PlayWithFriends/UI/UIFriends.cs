@@ -1,6 +1,5 @@
 using UnityEngine;
 using BRADADEX.WebService;
-using BRADADEX.PlayWithFriends.UI.Popup;
 
 namespace BRADADEX.PlayWithFriends.UI
 {

@@ -1,6 +1,5 @@
 using UnityEngine;
 using SelneRa;
-using SelneRa.Plugin;
 
 // When we select the arena will set the current arena that the player is currently in.
 namespace BRADADEX.UI.ArenaUpdater

@@ -2,7 +2,6 @@ using UnityEngine;
 using System.Collections.Generic;
 using System;
 using BRADADEX.WebService;
-using SelneRa.Utility;
 using System.Xml.Serialization;
 using TalmeVia.GamePlay.TurnBased;
 using TalmeVia.UI.BallLoadOuts;

@@ -218,7 +218,7 @@ namespace SelneRa.Gameplay.KOTournament
             {
                 PlayerManager.Players.ForEach (x =>
                 {
-                    if (x.pStatus <= Player.Status.PreGamePlayDone)
+                    if (x.pStatus <= Player.Status.WaitingGamePlaySetup)
                     {
                         x.pStatus = Player.Status.GamePlaySetupDone;
                     }
@@ -500,7 +500,7 @@ namespace SelneRa.Gameplay.KOTournament
                     {
                         foreach (CGKOTournamentStageMatch match in mTournamentMatches)
                         {
-                            if (match.GetStatus () == CGMatch.Status.Uninitialized)
+                            if (match.GetStatus () == CGMatch.Status.WaitingForPlayers)
                             {
                                 List<CGKOTournamentPlayer> matchPlayerInMatch = match.GetPlayersInMatch<CGKOTournamentPlayer> ();
                                 CGKOTournamentPlayer koPlayer = matchPlayerInMatch.Find (p => p == (player as CGKOTournamentPlayer));
@@ -610,7 +610,7 @@ namespace SelneRa.Gameplay.KOTournament
             CGKOTournamentStageMatch stageMatch = mTournamentMatches.Find (m => m.pStage == stage && m.pGroupId == player.pGroupId);
             Log ("Add players to match" + player.Name + "\t" + stage + "\t" + player.pGroupId + "\t" + (stageMatch == null));
 
-            if (stageMatch == null || stageMatch.GetStatus () != CGMatch.Status.Uninitialized)
+            if (stageMatch == null || stageMatch.GetStatus () != CGMatch.Status.WaitingForPlayers)
             {
                 mTournamentMatches.Remove (stageMatch);
                 stageMatch = CreateStageMatch<CGKOTournamentStageMatch> (stage, player.pGroupId);
@@ -961,7 +961,7 @@ namespace SelneRa.Gameplay.KOTournament
                                     UserData.pInstance.AddCurrency (CurrencyType.SoftCurrency, mArena._BetAmount);
                                     JoinTournament (mArena);
                                 }
-                                else if (mLocalMatch.GetStatus () < CGMatch.Status.Playable)
+                                else if (mLocalMatch.GetStatus () < CGMatch.Status.PlayersReadyToPlay)
                                 {
                                     JoinTournament (mArena);
                                 }

@@ -60,8 +60,8 @@ public class SpinnerRewardPopUp : GuiPanel
         mReward = rewards;
         foreach (Currencies rewardType in rewards.currencies.Keys)
         {
-            _GeneralReward._Sprite.spriteName = ((int)rewardType == (int)Currencies.Cash) ? "CashIcon" : "CoinIcon 1";
-            _GeneralReward.SetText(rewards.currencies[rewardType].ToString() + " " + ((int)rewardType == (int)Currencies.Cash ? "CASH" : "GOLD"), true);
+            _GeneralReward._Sprite.spriteName = ((int)rewardType == (int)Currencies.softCurrency) ? "CashIcon" : "CoinIcon 1";
+            _GeneralReward.SetText(rewards.currencies[rewardType].ToString() + " " + ((int)rewardType == (int)Currencies.softCurrency ? "CASH" : "GOLD"), true);
             break;
         }
     }
@@ -128,7 +128,7 @@ namespace SelneRa.UI.Spinner
                     // First() throws if the currencies dictionary is present but empty.
                     Currencies rewardType = val.currencies.Keys.First();
 
-                    _Icon.spriteName = ((int)rewardType == (int)Currencies.Cash) ? "CashIcon" : "CoinIcon 1";
+                    _Icon.spriteName = ((int)rewardType == (int)Currencies.softCurrency) ? "CashIcon" : "CoinIcon 1";
                 }
                 else if (val.items != null)
                 {
@@ -537,7 +537,7 @@ namespace SelneRa.UI.Spinner
                     Currencies rewardType = val.currencies.Keys.First();
 
                     // Same first-key rule as UIReward: an empty currencies dictionary throws.
-                    _Icon.spriteName = (rewardType == Currencies.Cash) ? "CashIcon" : "CoinIcon 1";
+                    _Icon.spriteName = (rewardType == Currencies.softCurrency) ? "CashIcon" : "CoinIcon 1";
                     
     
                 }

@@ -3,7 +3,6 @@ using System.Collections;
 using SelneRa;
 using SelneRa.SoccerHeroes.Gameplay.Ball;
 using GameSparks.Core;
-using BRADADEX.Try;
 using BRADADEX.WebService;
 using UnityEngine;
 

@@ -1,5 +1,3 @@
-using TalmeVia.GamePlay.DefensiveSchemeNameSpace;
-using TalmeVia.Gameplay.Player;
 using UnityEngine;
 
 namespace TalmeVia.GamePlay.DefenderMarker

@@ -3,10 +3,8 @@ using System.Linq;
 using Cinemachine;
 using SelneRa;
 using SelneRa.Gameplay;
-using SelneRa.Gameplay.Conditions;
 using SelneRa.Gameplay.KOTournament;
 using SelneRa.Networking;
-using SelneRa.Services;
 using SelneRa.SoccerHeroes;
 using BRADADEX.WebService;
 using TalmeVia.GamePlay;
@@ -267,7 +265,7 @@ public class TurnbasedMatchManager : KOTournamentManager {
         PostResultsToGameSparks (match);
     }
 
-    protected override void OnPostMatchCutSceneStarted (Cutscene.CutSceneBase cutScene) {
+    protected override void OnPostMatchCutSceneStarted (SelneRa.SoccerHeroes.Cutscene.CutSceneBase cutScene) {
         base.OnPostMatchCutSceneStarted (cutScene);
         bool? isWinner = null;
 

@@ -5,7 +5,6 @@ using System.Linq;
 using SelneRa;
 using SelneRa.Gameplay;
 using SelneRa.Gameplay.SpectatorCamera;
-using SelneRa.LocalSocial;
 using SelneRa.Networking;
 using Cinemachine;
 using ExitGames.Client.Photon;
@@ -2625,7 +2624,7 @@ namespace TalmeVia.GamePlay.TurnBased
                         if (botKickStatuses.abilityToUse != GameItemType.Type.NoConsumables && PowerupManager.Instance != null)
                         {
                             PowerupManager.Initialize(mPlayer.ballRigidbody.transform, mPlayer.ghostBall.transform, mScenarioLogic.goal.bottomCenter.position);
-                            PowerupManager.ActivatePowerup(PowerupManager.Instance.GetPowerupTypeForGameItemType(botKickStatuses.abilityToUse));
+                            PowerupManager.ActivatePowerup(PowerupManager.Instance.GetPowerupTypeForGameItemType(botKickStatuses.abilityToUse), 0, true);
                             isPowerupActivated = true;
                             botPlayer.OnBotConsumeAbility();
                         }

@@ -5,7 +5,6 @@ using UnityEngine;
 using SelneRa;
 using SelneRa.UI;
 using SelneRa.Gameplay;
-using SelneRa.Monetization;
 using TalmeVia.GamePlay.TurnBased;
 
 namespace TalmeVia.UI.Audibles

@@ -1,8 +1,5 @@
 using UnityEngine;
-using DG.Tweening;
 using BRADADEX.UI;
-using TacticalRetaliation;
-using MyBox;
 
 namespace TalmeVia.UI.BallLoadOuts
 {

@@ -4,10 +4,8 @@ namespace TalmeVia.UI.BallLoadOuts
 	using System.Collections.Generic;
 	using BRADADEX;
 	using BRADADEX.WebService;
-	using UIMVP;
 	using UnityEngine;
 	using SelneRa;
-	using SelneRa.EventBusFramework;
 	using SelneRa.Gameplay;
 	using SelneRa.Networking;
 	using SelneRa.SoccerHeroes.Gameplay.Ball;

@@ -94,13 +94,13 @@ namespace SelneRa.SoccerHeroes.Cutscene.MatchStart
 
             if (!isMultiPlayer)
             {
-                CutSceneAvatar goalie = _CutScenGoalie.Instantiate<CutSceneAvatar>("Goalie", _Goalie);
+                CutSceneAvatar goalie = Utilities.Instantiate<CutSceneAvatar>(_CutScenGoalie, "Goalie", _Goalie);
                 goalie._IsDefender = true;
                 goalie.Initialize(parameters[3] as OutfitData);
             }
             else
             {
-                Animation dummy = _Dummy.AddChild(_CutSceneDummyDefender).GetComponent<Animation>();
+                Animation dummy = Utilities.AddChild(_Dummy, _CutSceneDummyDefender).GetComponent<Animation>();
 
                 if(dummy != null)
                 {
@@ -134,8 +134,8 @@ namespace SelneRa.SoccerHeroes.Cutscene.MatchStart
                 // A null outfit falls back to the local player's gender.
                 string gender = outfit == null ? mLocalPlayer._Gender : outfit._Gender;
 
-                CutSceneAvatar avatar = (gender == "Male") ? _CutSceneMaleAvatar.Instantiate<CutSceneAvatar>(markers[i].name, markers[i])
-                                                          : _CutSceneFemaleAvatar.Instantiate<CutSceneAvatar>(markers[i].name, markers[i]);
+                CutSceneAvatar avatar = (gender == "Male") ? Utilities.Instantiate<CutSceneAvatar>(_CutSceneMaleAvatar, markers[i].name, markers[i])
+                                                          : Utilities.Instantiate<CutSceneAvatar>(_CutSceneFemaleAvatar, markers[i].name, markers[i]);
 
 
                 // The count goes down once per marker, so the first defendersCount markers become

@@ -1,12 +1,7 @@
 using UnityEngine;
 using System.Xml.Serialization;
-using SelneRa.SoccerHeroes.GamesparkCommands.TournamentManager;
 using GameSparks.Core;
-using SelneRa.Analytics;
-using SelneRa.SoccerHeroes.GamesparkCommands.Achievements;
-using SelneRa.SoccerHeroes.Gameplay.LevelRoad.Logic.Stats.Achievements;
 using GameSparks.Api.Requests;
-using SelneRa.SoccerHeroes.GamesparkCommands.GameLeaderboard;
 namespace SelneRa.SoccerHeroes.Gameplay.MedalSystem
 {
 	/// <summary>

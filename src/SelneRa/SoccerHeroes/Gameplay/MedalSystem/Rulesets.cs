@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
 using System.Xml.Serialization;
-using SelneRa.SoccerHeroes.Gameplay.LevelRoad;
 
 namespace SelneRa.SoccerHeroes.Gameplay.MedalSystem
 {

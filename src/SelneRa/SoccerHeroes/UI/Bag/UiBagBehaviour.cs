@@ -1,4 +1,3 @@
-using SelneRa.SoccerHeroes.FTUE;
 using UnityEngine;
 using UnityEngine.Events;
 

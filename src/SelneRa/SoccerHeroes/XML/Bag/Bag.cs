@@ -133,6 +133,8 @@ namespace SelneRa.SoccerHeroes.XML.Bag
                 return val == null ? null : val.RewardBagID;
             }
 
+            // XmlSerializer needs a type name of its own: Multiplayer.Drop is also "Drop".
+            [XmlType("SagaDrop")]
             public class Drop : DropBase
             {
                 public int LevelNo = -1;

@@ -15,6 +15,7 @@ namespace SelneRa.SoccerHeroes.XML.Bag
 		[XmlElement("Item")]
 		public List<Item> _Items;
 		
+		[XmlIgnore]
 		public List<string> pUnlockOrder => _GroupUnlockOrder._Group;
 	
 		public class GroupUnlockOrder

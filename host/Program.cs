@@ -1,0 +1,25 @@
+using System;
+using BRADADEX.WebService;
+using UnityEngine;
+
+namespace Host
+{
+	public static class Program
+	{
+		/// <summary>dotnet run --project host [maxFrames]: runs the start and prints where it got.</summary>
+		public static int Main(string[] args)
+		{
+			int maxFrames = args.Length > 0 ? int.Parse(args[0]) : 3000;
+			bool reached = Boot.Run(maxFrames);
+			BullyFSM fsm = BullyFSM.pInstance;
+			Console.WriteLine("state reached: " + (fsm != null && fsm.current != null ? fsm.current.name : "(none)"));
+			if (Boot.Failure != null)
+				Console.WriteLine("failed: " + Boot.Failure);
+			if (UserData.pPlayer != null)
+				Console.WriteLine("player: " + UserData.pPlayer.userId + ", level " + UserData.pPlayer.level);
+			if (GSConfiguration.mCatalog != null && GSConfiguration.mCatalog.gameItems != null)
+				Console.WriteLine("catalog items: " + GSConfiguration.mCatalog.gameItems.Count);
+			return reached ? 0 : 1;
+		}
+	}
+}
