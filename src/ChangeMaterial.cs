@@ -18,12 +18,12 @@ public class ChangeMaterial : MonoBehaviour {
         {
             for (int i = 0; i < _Groups.Length; ++i)
             {
-                // Only the part after the first slash is used as the resource name, e.g.
+                // Only the part after the last slash is used as the resource name, e.g.
                 // "Folder/Grass" loads "Grass".
                 string name = _Groups[i]._MaterialName;
                 if (name.Contains("/"))
                 {
-                    name = name.Split(new char[] { '/' })[1];
+                    name = name.Substring(name.LastIndexOf('/') + 1);
                 }
 
                 Material material = ResourceManager.LoadFromResources<Material>(name);

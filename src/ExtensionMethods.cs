@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
+using SelneRa;
 
 /// <summary>
 /// JSON in and out of the game's objects (Newtonsoft.Json). A value read into an `object` slot
@@ -81,5 +82,25 @@ public static class ExtensionMethods
     public static T FromJson<T>(this string inJson)
     {
         return JsonConvert.DeserializeObject<T>(inJson, mSettings);
+    }
+
+    public static void ShuffleList<T>(this List<T> inList)
+    {
+        Utilities.ShuffleList(inList);
+    }
+
+    /// <summary>
+    /// The player's currency that a store currency type adds to or takes from; real money and gifts have none.
+    /// </summary>
+    public static CurrencyType GetUserDataCurrencyTypeFor(this StorePurchaseCurrencyType inType)
+    {
+        switch (inType)
+        {
+            case StorePurchaseCurrencyType.SoftCurrency: return CurrencyType.SoftCurrency;
+            case StorePurchaseCurrencyType.HardCurrency: return CurrencyType.HardCurrency;
+            case StorePurchaseCurrencyType.Energy: return CurrencyType.Energy;
+            case StorePurchaseCurrencyType.Ads: return CurrencyType.Ads;
+            default: return CurrencyType.None;
+        }
     }
 }

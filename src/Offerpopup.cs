@@ -558,14 +558,14 @@ public class Offerpopup : GuiPanel
 	}
 
 	/// <summary>
-	/// Points the last key of the default animation at outMarker so the exit animation ends there.
+	/// Points the end position of the default animation at outMarker so the exit animation ends there.
 	/// </summary>
 	private void UpdateAnimPosition()
 	{
 		if(anim3D != null)
 		{
 			var nodeAnim = anim3D._Anims.Find(e=> e._Name.Equals(anim3D._DefaultAnim));
-			nodeAnim._PositionData._Keys[nodeAnim._PositionData._Keys.Length - 1] = outMarker.localPosition;
+			nodeAnim._ToPosition = outMarker.localPosition;
 		}
 			
 	}

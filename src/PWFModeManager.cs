@@ -518,7 +518,7 @@ public class PWFModeManager : Photon.PunBehaviour
 
         // The score is passed as user data and returns as inUserData, where it fills the
         // "challenge sent" message.
-        WSChallengeSystem.SendChallenge(OnChallengeSent, challengeData.ToJson<CGChallengeData>(), player.Score.ToString());
+        WSChallengeSystem.SendChallenge(OnChallengeSent, challengeData.ToJson(), player.Score.ToString());
         // The challenge is saved locally as soon as sending starts, before the server reply, so it
         // is stored even if the request later fails.
         SaveToSentChallenges(challengeData);
@@ -622,7 +622,7 @@ public class PWFModeManager : Photon.PunBehaviour
         if (mChallengeData.ChallengeOwnerUUID != HostSystem.GetHostUserID())
         {
             UiLoadingCursor.Show(true);
-            WSChallengeSystem.SendChallenge(OnChallengeSent, challenge.ToJson<CGChallengeData>());
+            WSChallengeSystem.SendChallenge(OnChallengeSent, challenge.ToJson());
         }
         else
         {
@@ -683,7 +683,7 @@ public class PWFModeManager : Photon.PunBehaviour
         // A null or empty list deletes the stored key instead of saving an empty array.
         if (history != null && history.Count != 0)
         {
-            PlayerPrefs.SetString("SentChallenges", history.ToJson<List<CGChallengeData>>());
+            PlayerPrefs.SetString("SentChallenges", history.ToJson());
             PlayerPrefs.Save();
         }
         else
@@ -830,7 +830,7 @@ public class PWFModeManager : Photon.PunBehaviour
         else
             challengeData.BuzzExpireTime = ServerTime.pCurrentTime.AddMinutes(2880);
 
-        WSChallengeSystem.SendChallenge(OnChallengeSent, challengeData.ToJson<CGChallengeData>(), player.Score.ToString());
+        WSChallengeSystem.SendChallenge(OnChallengeSent, challengeData.ToJson(), player.Score.ToString());
         SaveToSentChallenges(challengeData);
         UiLoadingCursor.Show(true);
     }

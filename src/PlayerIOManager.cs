@@ -76,7 +76,7 @@ public class PlayerIOManager : Singleton<PlayerIOManager>
             {
                 Instance._energySystem = EnergyManager.GetInstance();
             }
-            else
+            else if (Instance == null)
             {
                 return EnergyManager.GetInstance();
             }

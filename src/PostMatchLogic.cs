@@ -177,7 +177,7 @@ public class PostMatchLogic : StateBase
             {
                 foreach (var round in match._QuestData._RoundData)
                 {
-                    round._Scenarios.ShuffleList();
+                    Utilities.ShuffleList(round._Scenarios);
                 }
             }
             fsm.ChangeState(States.SinglePlayer);
@@ -222,7 +222,7 @@ public class PostMatchLogic : StateBase
                     {
                         foreach (var round in match._QuestData._RoundData)
                         {
-                            round._Scenarios.ShuffleList();
+                            Utilities.ShuffleList(round._Scenarios);
                         }
                     }
                     break;

@@ -175,6 +175,8 @@ public class PowerupManager : MonoBehaviour
 
         activePowerups = new Dictionary<PowerupType, PowerupEffect>();
 
+        SelneRa.ResourceManager.Load("booster_data.xml", OnBoosterDataLoaded, SelneRa.ResourceManager.ResourceType.Text);
+
         if (_PurchaseBooster != null)
         {
             _PurchaseBooster.OnBoosterPurchased += HandleOnBoosterPurchased;

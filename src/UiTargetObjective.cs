@@ -200,7 +200,7 @@ public class UiTargetObjective : GuiPanel
     }
 
     /// <summary>
-    /// Each enable adds the event handlers again.
+    /// Each enable adds the event handlers; OnDisable removes them.
     /// </summary>
     void OnEnable()
     {
@@ -225,14 +225,20 @@ public class UiTargetObjective : GuiPanel
 
     void HandleOnMatchEnded()
     {
-        Ondisable();
+        OnDisable();
     }
 
-    void Ondisable()
+    void OnDisable()
     {
         HideObjectives();
        
+        if (QuestManager.Instance != null)
+        {
+            QuestManager.Instance.OnItemCollect -= OnCollect;
+        }
         Goal.OnGoal -= OnGoal;
+        Goal.OnMiss -= HandleMiss;
+        MatchLogic.OnDeinit -= HandleOnMatchEnded;
     }
 
     public void SetEnabled(GameObject inObj, bool inStatus)

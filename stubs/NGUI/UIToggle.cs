@@ -57,7 +57,7 @@ public class UIToggle : UIWidgetContainer
 		value = !mIsActive;
 	}
 
-	public void Set(bool state, bool notify)
+	public void Set(bool state, bool notify = true)
 	{
 		if (mIsActive == state) return;
 

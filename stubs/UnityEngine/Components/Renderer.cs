@@ -115,4 +115,22 @@ namespace UnityEngine
 		/// <summary>Drops the trail's points; none are recorded here.</summary>
 		public void Clear() { }
 	}
+
+	/// <summary>A line through points; the points set are kept, nothing is drawn.</summary>
+	public class LineRenderer : Renderer
+	{
+		Vector3[] m_Positions = new Vector3[0];
+		public float widthMultiplier { get; set; } = 1f;
+		public int positionCount
+		{
+			get { return m_Positions.Length; }
+			set { System.Array.Resize(ref m_Positions, value); }
+		}
+		public void SetPositions(Vector3[] positions)
+		{
+			for (int i = 0; i < positions.Length && i < m_Positions.Length; i++)
+				m_Positions[i] = positions[i];
+		}
+		public Vector3 GetPosition(int index) { return m_Positions[index]; }
+	}
 }

@@ -1716,11 +1716,11 @@ namespace TalmeVia.GamePlay.TurnBased
 
                 int total_views = 0;
 
-                // This waits until the local player owns the views again after revoking them.
-                // total_views is never reset, so it counts owned views across frames and the loop
-                // ends once the running total reaches the number of views.
+                // This waits until the local player owns all the views again after revoking them;
+                // the owned views are counted afresh on every pass.
                 while (total_views < this.mNetworkViews.Count)
                 {
+                    total_views = 0;
                     for (int i = 0; i < this.mNetworkViews.Count; i++)
                     {
                         if (this.mNetworkViews[i].ownerId == PhotonNetwork.player.ID)

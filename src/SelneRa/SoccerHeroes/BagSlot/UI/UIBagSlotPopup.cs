@@ -165,11 +165,10 @@ namespace SelneRa.SoccerHeroes.BagSlot.UI
             {
                 if (!mCurrentSlot.pIsLocked)
                 {
-                    // Time.Hours is only the hours part of the day, so 26h30m shows as 02h:30m
-                    // here, while Show uses TotalHours. Seconds are passed but the format only
-                    // prints hours and minutes.
+                    // Whole TotalHours, as in Show, so 26h30m shows as 26h:30m. Seconds are
+                    // passed but the format only prints hours and minutes.
                     TimeSpan time = TimeSpan.FromSeconds(mCurrentSlot.pRemainingTime.TotalSeconds);
-                    float hours = Mathf.Floor((float)time.Hours);
+                    float hours = Mathf.Floor((float)time.TotalHours);
                     string formatedString = string.Format("{0:00}h:{1:00}m", hours, time.Minutes, time.Seconds);
 
                     // Under one hour the format switches to minutes and seconds, e.g. 754 s shows

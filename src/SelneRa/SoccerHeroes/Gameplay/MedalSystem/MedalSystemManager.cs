@@ -40,9 +40,11 @@ namespace SelneRa.SoccerHeroes.Gameplay.MedalSystem
 
 		public static void Init()
 		{
+			ReInit("medal_system_rule_set.xml");
 		}
 		private static void ReInit(string inAssetName)
 		{
+			ResourceManager.Load(inAssetName, OnLoadingRuleSet, ResourceManager.ResourceType.Text);
 		}
 		private static void OnLoadingRuleSet(ResourceEvent inEvent, string inURL, object inObject, object inUserdata)
 		{
@@ -68,7 +70,7 @@ namespace SelneRa.SoccerHeroes.Gameplay.MedalSystem
 
 		#region PER TIER / TOTAL
 		/// <summary>
-		/// The queries below return 0 or false whether or not the rule set is ready.
+		/// The rule-set queries return 0 until the rule set is ready; the others return 0 or false.
 		/// </summary>
 		public static int GetTotalAmountWonForTier(int inTierNo, GameType inGameType)
 		{
@@ -104,21 +106,21 @@ namespace SelneRa.SoccerHeroes.Gameplay.MedalSystem
 		#region PER MODE
 		public static int GetAmountOnWinForMode(GameType inMode, int inTierNo)
 		{
-			return 0;
+			return pIsReady ? pMedalSystemRuleSet.GetAmountOnWinForMode(inMode, inTierNo) : 0;
 		}
 		public static int GetAmountOnLoseForMode(GameType inMode, int inTierNo)
 		{
-			return 0;
+			return pIsReady ? pMedalSystemRuleSet.GetAmountOnLoseForMode(inMode, inTierNo) : 0;
 		}
 		#endregion
 		#region GAMEMODE UNLOCK
 		public static int GetRequiredQuanitityToUnlockMode(GameType inGameType)
 		{	
-			return 0;
+			return pIsReady ? pMedalSystemRuleSet.GetRequiredQuantityToUnlockMode(inGameType) : 0;
 		}
 		public static int GetRequiredQuantityToUnlockGameMode(string inGameMode)
 		{
-			int l_MedalsRequiredToUnlockMode = 0;
+			int l_MedalsRequiredToUnlockMode = pIsReady ? pMedalSystemRuleSet.GetRequiredAmountToUnlockGameMode(inGameMode) : 0;
 			return l_MedalsRequiredToUnlockMode;
 		}
 		#endregion
@@ -129,7 +131,7 @@ namespace SelneRa.SoccerHeroes.Gameplay.MedalSystem
 		}
 		public static int GetTotalAmountToUnlockTier(int inTierNo, GameType inGameType)
 		{
-			return 0;
+			return pIsReady ? pMedalSystemRuleSet.GetTotalAmountToUnlockTier(inTierNo, inGameType) : 0;
 		}
 
 		public static int GetCurrentMedalCount()

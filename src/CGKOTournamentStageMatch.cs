@@ -1,0 +1,44 @@
+using SelneRa;
+using SelneRa.Gameplay;
+using SelneRa.Networking;
+
+/// <summary>
+/// One match of a knock-out tournament: the stage it belongs to and the group of that stage.
+/// Players added to it have reached its stage.
+/// </summary>
+public class CGKOTournamentStageMatch : CGMatch
+{
+	public TournamentStages pStage { get; set; }
+
+	/// <summary>
+	/// Group within the stage, from 1.
+	/// </summary>
+	public int pGroupId { get; set; }
+
+	/// <summary>
+	/// The player's stage becomes this match's stage; written by the master (for everyone, bots
+	/// included) or by the player's own client.
+	/// </summary>
+	public override void AddPlayersToMatch<T>(T inPlayer)
+	{
+		base.AddPlayersToMatch<T>(inPlayer);
+
+		CGKOTournamentPlayer koPlayer = inPlayer as CGKOTournamentPlayer;
+		if (koPlayer != null && (CGMultiplayerManager.pIsMaster || koPlayer.IsLocal) && koPlayer.pCurrentStage != pStage)
+		{
+			koPlayer.pCurrentStage = pStage;
+		}
+	}
+
+	/// <summary>
+	/// Called by the tournament manager with the room properties that changed.
+	/// </summary>
+	public virtual void OnRoomPropertiesUpdated(ExitGames.Client.Photon.Hashtable propertiesThatChanged)
+	{
+	}
+
+	public override string ToString()
+	{
+		return "Stage match " + pStage + " group " + pGroupId + " (" + GetStatus() + ", " + mPlayers.Count + " players)";
+	}
+}
