@@ -16,7 +16,9 @@ namespace Host
 			if (Boot.Failure != null)
 				Console.WriteLine("failed: " + Boot.Failure);
 			if (UserData.pPlayer != null)
-				Console.WriteLine("player: " + UserData.pPlayer.userId + ", level " + UserData.pPlayer.level);
+				Console.WriteLine("player: " + UserData.pPlayer.playerId + ", level " + UserData.pPlayer.level
+					+ ", soft currency " + UserData.pPlayer.softCurrency + ", hard currency " + UserData.pPlayer.hardCurrency
+					+ ", energy " + UserData.pPlayer.energyCurrent);
 			if (GSConfiguration.mCatalog != null && GSConfiguration.mCatalog.gameItems != null)
 				Console.WriteLine("catalog items: " + GSConfiguration.mCatalog.gameItems.Count);
 			return reached ? 0 : 1;
