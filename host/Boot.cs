@@ -1,6 +1,8 @@
 using System;
+using System.Collections.Generic;
 using BRADADEX.WebService;
 using SelneRa;
+using SelneRa.SoccerHeroes.Gameplay.MedalSystem;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 
@@ -31,8 +33,28 @@ namespace Host
 			EngineLoop.Step();
 			CreateStartupScene();
 			EngineLoop.Step();
+			// Start-up calls that nothing in the game makes: the quality table (its manager has run Start now) and
+			// the medal rule set.
+			QualityManager.Init();
+			MedalSystemManager.Init();
 			Login();
-			return EngineLoop.RunUntil(() => Failure != null || InMainMenu, maxFrames) && Failure == null;
+			bool reached = EngineLoop.RunUntil(() => Failure != null || InMainMenu, maxFrames) && Failure == null;
+			if (Failure != null)
+				// The game's failure popup is queued; GuiManager shows it on the next frame.
+				EngineLoop.RunUntil(() => Popup != null, 10);
+			return reached;
+		}
+
+		/// <summary>The text of the game's popup when one is showing, else null.</summary>
+		public static string Popup
+		{
+			get
+			{
+				GuiManager gui = Singleton<GuiManager>.Instance;
+				if (gui == null || gui.popupPanel == null || !gui.popupPanel.gameObject.activeInHierarchy || gui.popupPanel.lblInfo == null)
+					return null;
+				return gui.popupPanel.lblInfo.text;
+			}
 		}
 
 		public static bool InMainMenu
@@ -42,21 +64,21 @@ namespace Host
 
 		static void CreateStartupScene()
 		{
-			SceneWiring.Create<ConnectivityMonitor>("ConnectivityMonitor");
-			CreateGui();
-			SceneWiring.Create<UiLoadingScreen>("LoadingScreen");
-			SceneWiring.Create<QualityManager>("QualityManager");
+			SceneWiring.Open(StartupLevel, scene =>
+			{
+				scene.Add<ConnectivityMonitor>("ConnectivityMonitor");
+				AddGui(scene);
+				scene.Add<UiLoadingScreen>("LoadingScreen");
+				scene.Add<QualityManager>("QualityManager");
+			});
 		}
 
-		static void CreateGui()
+		/// <summary>GuiManager with its popup and transition panels; the other panels it names are filled in when the scene opens.</summary>
+		static void AddGui(SceneWiring.Scene scene)
 		{
-			GameObject root = new GameObject("[UI]");
-			root.SetActive(false);
-			GuiManager gui = root.AddComponent<GuiManager>();
-			gui.popupPanel = SceneWiring.Create<PopupPanel>("PopupPanel", root.transform);
-			gui._TransitionPanel = SceneWiring.Create<UiTransitionPanel>("TransitionPanel", root.transform);
-			SceneWiring.Wire(gui, 2);
-			root.SetActive(true);
+			GuiManager gui = scene.Add<GuiManager>("[UI]");
+			gui.popupPanel = scene.Add<PopupPanel>("PopupPanel", gui.transform);
+			gui._TransitionPanel = scene.Add<UiTransitionPanel>("TransitionPanel", gui.transform);
 		}
 
 		/// <summary>The start-up controller: login, then configuration, then user data, then the level load.</summary>
@@ -76,6 +98,8 @@ namespace Host
 						Failure = "configuration_failed";
 						return;
 					}
+					// The default avatar of a new player is drawn from the article catalogue, so it is built first.
+					ArticleCatalogue.Load();
 					UserData.Load();
 					ResourceManager.LoadLevel(MainLevel);
 				});
@@ -85,52 +109,83 @@ namespace Host
 		static void OnSceneLoaded(Scene scene, LoadSceneMode mode)
 		{
 			if (scene.name == TransitionLevel)
-				SceneWiring.Create<Transition>("Transition");
+				SceneWiring.Open(TransitionLevel, transition => transition.Add<Transition>("Transition"));
 			else if (scene.name == MainLevel)
-				CreateMainScene();
+				SceneWiring.Open(MainLevel, CreateMainScene);
 		}
 
-		static void CreateMainScene()
+		static void CreateMainScene(SceneWiring.Scene scene)
 		{
-			CreateGui();
-			SceneWiring.Create<PlayerIOManager>("PlayerIOManager");
-			SceneWiring.Create<TutorialManager>("TutorialManager");
-			SceneWiring.Create<StageManager>("StageManager");
-			SceneWiring.Create<PowerupManager>("PowerupManager");
-			SceneWiring.Create<GachaManager>("GachaManager");
-			SceneWiring.Create<CGNotificationManager>("CGNotificationManager");
-			SceneWiring.Create<FriendManager>("FriendManager");
-			SceneWiring.Create<UiTopBar>("UiTopBar");
-			SceneWiring.Create<UiBottomBar>("UiBottomBar");
-			SceneWiring.Create<UiMainMenu>("UiMainMenu");
+			// The FSM first: the scene's other objects refer to it.
+			BullyFSM fsm = scene.Add<BullyFSM>("FSM");
+			HomeLogic home = State<HomeLogic>(scene, fsm, States.Home);
+			home.gameObject.AddComponent<WaitList>();
+			home._LoginUI = scene.Add<GenericGuiPanel>("LoginUI", home.transform, 0);
+			State<MainMenuLogic>(scene, fsm, States.MainMenu);
+			LockerRoomLogic lockerRoom = State<LockerRoomLogic>(scene, fsm, States.LockerRoom);
+			lockerRoom.lockerRoomCamera = scene.Add<LockerRoomCamera>("LockerRoomCamera", lockerRoom.transform, 0);
+			State<CareerMapLogic>(scene, fsm, States.CareerMap);
+			State<SinglePlayerLogic>(scene, fsm, States.SinglePlayer);
+			PostMatchLogic postMatch = State<PostMatchLogic>(scene, fsm, States.PostMatch);
+			postMatch.postMatchPanel = scene.Add<PostMatchPanel>("PostMatchPanel", postMatch.transform, 0);
+			State<PostMatchFailLogic>(scene, fsm, States.PostMatchFail);
+			State<BlitzLogic>(scene, fsm, States.Blitz);
+			State<BlitzPreMatchLogic>(scene, fsm, States.BlitzPreMatch);
+			State<MatchSelectLogic>(scene, fsm, States.MatchSelect);
+			State<KOTournamentLogic>(scene, fsm, States.KOTournament);
+			State<TurnBasedStateLogic>(scene, fsm, States.TurnBased);
+			State<PlayWithFriendsStateLogic>(scene, fsm, States.PlayWithFriends);
+			State<TurnbasedTargetShootingLogic>(scene, fsm, "TurnbasedTargetShooting");
 
-			GameObject fsm = new GameObject("FSM");
-			fsm.SetActive(false);
-			fsm.AddComponent<BullyFSM>();
-			State<HomeLogic>(fsm, States.Home).gameObject.AddComponent<WaitList>();
-			State<MainMenuLogic>(fsm, States.MainMenu);
-			State<LockerRoomLogic>(fsm, States.LockerRoom);
-			State<CareerMapLogic>(fsm, States.CareerMap);
-			State<SinglePlayerLogic>(fsm, States.SinglePlayer);
-			State<PostMatchLogic>(fsm, States.PostMatch);
-			State<PostMatchFailLogic>(fsm, States.PostMatchFail);
-			State<BlitzLogic>(fsm, States.Blitz);
-			State<BlitzPreMatchLogic>(fsm, States.BlitzPreMatch);
-			State<MatchSelectLogic>(fsm, States.MatchSelect);
-			State<KOTournamentLogic>(fsm, States.KOTournament);
-			State<TurnBasedStateLogic>(fsm, States.TurnBased);
-			State<PlayWithFriendsStateLogic>(fsm, States.PlayWithFriends);
-			State<TurnbasedTargetShootingLogic>(fsm, "TurnbasedTargetShooting");
-			fsm.SetActive(true);
+			AddGui(scene);
+			scene.Add<LevelInit>("LevelInit");
+			scene.Add<PlayerIOManager>("PlayerIOManager");
+			scene.Add<TutorialManager>("TutorialManager");
+			scene.Add<StageManager>("StageManager");
+			scene.Add<PowerupManager>("PowerupManager", null, 0);
+			scene.Add<GachaManager>("GachaManager");
+			scene.Add<DailyBagManager>("DailyBagManager");
+			scene.Add<CGNotificationManager>("CGNotificationManager");
+			scene.Add<FriendManager>("FriendManager");
+			scene.Add<PlayerModelAligner>("PlayerModelAligner");
+			UiMainMenu mainMenu = scene.Add<UiMainMenu>("UiMainMenu");
+			// The store page is a widget: the menu's grid takes its cell width from it.
+			mainMenu._StoreTransform = scene.Add<UIWidget>("StoreTransform", mainMenu.transform).transform;
+			mainMenu._Store = scene.Add<UIStore>("Store", mainMenu.transform);
+			mainMenu._Store._CardPrefab = CardTemplate(scene, mainMenu._Store.transform);
+			mainMenu._Inventory = scene.Add<UIInventory>("Inventory", mainMenu.transform);
+			mainMenu._Inventory._CardPrefab = CardTemplate(scene, mainMenu._Inventory.transform);
+			scene.Add<UiTopBar>("UiTopBar");
+			UiBottomBar bottomBar = scene.Add<UiBottomBar>("UiBottomBar");
+			// Its notification badges show their count in a label inside the badge.
+			bottomBar._BallNotification = Badge(scene, bottomBar.transform, "BallNotification");
+			bottomBar._LockeroomNotification = Badge(scene, bottomBar.transform, "LockeroomNotification");
 		}
 
-		static T State<T>(GameObject fsm, string name) where T : Component
+		/// <summary>A card template as the store and the inventory carry it: one settings entry per kind of card (every
+		/// option off) and one colour entry per rarity.</summary>
+		static UICard CardTemplate(SceneWiring.Scene scene, Transform parent)
 		{
-			GameObject go = new GameObject(name);
-			go.transform.SetParent(fsm.transform, false);
-			T state = go.AddComponent<T>();
-			SceneWiring.Wire(state, 1);
-			return state;
+			UICard card = scene.Add<UICard>("CardPrefab", parent);
+			card._CardData = new List<UICard.CardData>();
+			foreach (UICard.CardName kind in Enum.GetValues(typeof(UICard.CardName)))
+				card._CardData.Add(new UICard.CardData { _Name = kind });
+			card._CardColorData = new List<UICard.CardColorData>();
+			foreach (Rarity rarity in Enum.GetValues(typeof(Rarity)))
+				card._CardColorData.Add(new UICard.CardColorData { _Rarity = rarity });
+			return card;
+		}
+
+		static UISprite Badge(SceneWiring.Scene scene, Transform parent, string name)
+		{
+			UISprite badge = scene.Add<UISprite>(name, parent);
+			scene.Add<UILabel>("Count", badge.transform);
+			return badge;
+		}
+
+		static T State<T>(SceneWiring.Scene scene, BullyFSM fsm, string name) where T : Component
+		{
+			return scene.Add<T>(name, fsm.transform, 0);
 		}
 	}
 }

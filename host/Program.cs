@@ -14,7 +14,7 @@ namespace Host
 			BullyFSM fsm = BullyFSM.pInstance;
 			Console.WriteLine("state reached: " + (fsm != null && fsm.current != null ? fsm.current.name : "(none)"));
 			if (Boot.Failure != null)
-				Console.WriteLine("failed: " + Boot.Failure);
+				Console.WriteLine("failed: " + Boot.Failure + (Boot.Popup != null ? " (popup: " + Boot.Popup + ")" : ""));
 			if (UserData.pPlayer != null)
 				Console.WriteLine("player: " + UserData.pPlayer.playerId + ", level " + UserData.pPlayer.level
 					+ ", soft currency " + UserData.pPlayer.softCurrency + ", hard currency " + UserData.pPlayer.hardCurrency

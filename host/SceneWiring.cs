@@ -1,5 +1,6 @@
 using System;
 using System.Collections;
+using System.Collections.Generic;
 using System.Reflection;
 using UnityEngine;
 
@@ -12,6 +13,8 @@ namespace Host
 	/// </summary>
 	public static class SceneWiring
 	{
+		static readonly HashSet<UnityEngine.Object> sMadeForFields = new HashSet<UnityEngine.Object>();
+
 		public static T Create<T>(string name, Transform parent = null, int depth = 2) where T : Component
 		{
 			GameObject go = new GameObject(name);
@@ -24,22 +27,95 @@ namespace Host
 			return component;
 		}
 
+		/// <summary>
+		/// Loads a scene: build adds the scene's objects (Add) under an inactive holder, every object is wired (a field
+		/// finds the scene's object of its type whichever was added first), then the objects are taken out as root
+		/// objects of the scene one after the other in the order added, which switches them on (Awake, OnEnable).
+		/// An Awake finds the objects added before its own, so objects that others look up come first.
+		/// </summary>
+		public static void Open(string sceneName, Action<Scene> build)
+		{
+			Scene scene = new Scene(sceneName);
+			build(scene);
+			foreach (KeyValuePair<Component, int> part in scene.mParts)
+				Wire(part.Key, part.Value);
+			List<Transform> roots = new List<Transform>();
+			foreach (Transform child in scene.mHolder.GetComponentsInChildren<Transform>(true))
+				if (child.parent == scene.mHolder.transform)
+					roots.Add(child);
+			foreach (Transform root in roots)
+				root.SetParent(null, true);
+			UnityEngine.Object.Destroy(scene.mHolder);
+		}
+
+		/// <summary>The objects of one scene while it is being built.</summary>
+		public class Scene
+		{
+			internal readonly GameObject mHolder;
+			internal readonly List<KeyValuePair<Component, int>> mParts = new List<KeyValuePair<Component, int>>();
+
+			internal Scene(string name)
+			{
+				mHolder = new GameObject(name);
+				mHolder.SetActive(false);
+			}
+
+			/// <summary>An object of the scene with the component T, under parent (or at the top); its serialized fields
+			/// that are still unset when the scene opens are filled to depth.</summary>
+			public T Add<T>(string name, Transform parent = null, int depth = 2) where T : Component
+			{
+				GameObject go = new GameObject(name);
+				go.transform.SetParent(parent != null ? parent : mHolder.transform, false);
+				T component = go.AddComponent<T>();
+				mParts.Add(new KeyValuePair<Component, int>(component, depth));
+				return component;
+			}
+		}
+
 		/// <summary>Fills the serialized fields of a component that are still unset.</summary>
 		public static void Wire(Component component, int depth)
 		{
-			for (Type type = component.GetType(); type != null && type.Assembly != typeof(GameObject).Assembly; type = type.BaseType)
+			WireFields(component, component.GetType(), component.transform, depth, 0);
+		}
+
+		/// <summary>Fills the unset serialized fields of target (a component, or a [Serializable] class or struct the
+		/// editor keeps inside one, whose own fields it fills too); returns target (a struct is a copy).</summary>
+		static object WireFields(object target, Type targetType, Transform at, int depth, int nesting)
+		{
+			for (Type type = targetType; type != null && type.Assembly != typeof(GameObject).Assembly; type = type.BaseType)
 			{
 				foreach (FieldInfo field in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
 				{
 					if (field.IsInitOnly || field.IsNotSerialized || (!field.IsPublic && field.GetCustomAttribute<SerializeField>() == null))
 						continue;
-					if (field.GetValue(component) != null)
-						continue;
-					object value = Default(field.FieldType, field.Name, component.transform, depth);
-					if (value != null)
-						field.SetValue(component, value);
+					object value = field.GetValue(target);
+					if (value == null)
+					{
+						value = Default(field.FieldType, field.Name, at, depth);
+						if (value != null)
+							field.SetValue(target, value);
+					}
+					Type fieldType = field.FieldType;
+					if (value != null && nesting < 3 && fieldType.IsSerializable && !fieldType.IsPrimitive && !fieldType.IsEnum
+						&& fieldType != typeof(string) && !typeof(IList).IsAssignableFrom(fieldType) && !typeof(UnityEngine.Object).IsAssignableFrom(fieldType)
+						&& fieldType.Assembly != typeof(GameObject).Assembly && fieldType.Assembly != typeof(object).Assembly)
+						field.SetValue(target, WireFields(value, fieldType, at, depth, nesting + 1));
 				}
 			}
+			return target;
+		}
+
+		static bool IsManager(Type type)
+		{
+			for (Type t = type; t != null && t != typeof(MonoBehaviour); t = t.BaseType)
+			{
+				foreach (FieldInfo field in t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+					if (field.FieldType == type)
+						return true;
+				if (t.IsGenericType && t.GetGenericArguments()[0] == type)
+					return true;
+			}
+			return false;
 		}
 
 		static object Default(Type type, string name, Transform parent, int depth)
@@ -50,8 +126,7 @@ namespace Host
 				return Array.CreateInstance(type.GetElementType(), 0);
 			if (type.IsGenericType && typeof(IList).IsAssignableFrom(type) && type.GetConstructor(Type.EmptyTypes) != null)
 				return Activator.CreateInstance(type);
-			if (depth <= 0)
-				return null;
+			// Below depth no new component is made: objects already in the scene are linked, plain objects made.
 			// The editor keeps a [Serializable] plain class as an object of its own.
 			if (type.IsClass && type.IsSerializable && !typeof(UnityEngine.Object).IsAssignableFrom(type) && type.GetConstructor(Type.EmptyTypes) != null && !type.IsAbstract)
 				return Activator.CreateInstance(type);
@@ -69,14 +144,22 @@ namespace Host
 			}
 			if (typeof(Component).IsAssignableFrom(type) && !type.IsAbstract && type != typeof(Component) && type != typeof(Behaviour) && type != typeof(MonoBehaviour))
 			{
-				// A scene links one object from many places: a manager already in the scene is the one referred to.
-				UnityEngine.Object existing = UnityEngine.Object.FindObjectOfType(type);
-				if (existing != null)
-					return existing;
+				// A scene links one of the game's objects (a manager, a panel) from many places: one of that type put in
+				// the scene (switched on or not, not one made for another field) is the one referred to. Engine and widget
+				// parts are each their own.
+				if (type.Assembly != typeof(GameObject).Assembly)
+					foreach (UnityEngine.Object existing in Resources.FindObjectsOfTypeAll(type))
+						if (!sMadeForFields.Contains(existing))
+							return existing;
+				// Nor does a field get a manager of its own (a class that keeps its one instance in a static, other than a
+				// panel of the UI tree): that one is in the scene or absent.
+				if (depth <= 0 || (type.Assembly != typeof(GameObject).Assembly && IsManager(type) && !typeof(GuiPanel).IsAssignableFrom(type)))
+					return null;
 				GameObject child = new GameObject(name);
 				child.SetActive(false);
 				child.transform.SetParent(parent, false);
 				Component component = child.AddComponent(type);
+				sMadeForFields.Add(component);
 				Wire(component, depth - 1);
 				child.SetActive(true);
 				return component;

@@ -10,16 +10,15 @@ using UnityEngine;
 public class MatchData : ScriptableObject
 {
     /// <summary>
-    /// The mode a match is played in. Quest and QUEST, Stage, Custom and Friendly are kept for
-    /// the callers that name them.
+    /// The mode a match is played in. Quest and QUEST name the career quest mode (the same
+    /// value as Career: the score, scenario count and pause menu of a career match go through
+    /// them); Stage, Custom and Friendly are kept for the callers that name them.
     /// </summary>
     public enum Type
     {
         Career,
         Blitz,
         Challenge,
-        Quest,
-        QUEST,
         FREEKICK,
         FTUE,
         Stage,
@@ -27,7 +26,9 @@ public class MatchData : ScriptableObject
         Friendly,
         RealTimeMultiplayer,
         TurnBasedMultiplayer,
-        TurnbasedTargetShooting
+        TurnbasedTargetShooting,
+        Quest = Career,
+        QUEST = Career
     }
 
     /// <summary>

@@ -185,10 +185,10 @@ public class UiBottomBar : GuiSingleton<UiBottomBar>
 		ballCount += number;
 		// Update the ball notification.
 		_BallNotification.gameObject.SetActive(ballCount != 0);
-		_BallNotification.GetComponentInChildren<UILabel>().text = ballCount.ToString();
+		_BallNotification.GetComponentInChildren<UILabel>(true).text = ballCount.ToString();
 
 		_LockeroomNotification.gameObject.SetActive(newBals.Length - number != 0);
-		_LockeroomNotification.GetComponentInChildren<UILabel>().text = (newBals.Length - number).ToString();
+		_LockeroomNotification.GetComponentInChildren<UILabel>(true).text = (newBals.Length - number).ToString();
 		if (OnNewItemSaved != null)
 		{
 			OnNewItemSaved.Invoke();

@@ -229,7 +229,8 @@ namespace SelneRa
 
             string key = GetAssetPath(inRequest._URL);
             object asset;
-            if (mLoadedAssets.TryGetValue(key, out asset))
+            // A cached data object that has been destroyed since is read again.
+            if (mLoadedAssets.TryGetValue(key, out asset) && !(asset is UnityEngine.Object && (UnityEngine.Object)asset == null))
                 return asset;
 
             bool isWebURL = !inRequest._BaseURLPath || key.Contains("://");

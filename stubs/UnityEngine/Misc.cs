@@ -1,5 +1,5 @@
-// Stand-ins for the smaller Unity engine services the game calls: AssetBundle (none is ever there: the
-// loader answers null), Social (never signed in), WWW (no network: it ends at once with an error),
+// Stand-ins for the smaller Unity engine services the game calls: AssetBundle (a bundle is a folder of
+// the game's data: Resources.Load of a folder's path gives one holding its data objects), Social (never signed in), WWW (no network: it ends at once with an error),
 // ScreenCapture (prints), and the immediate-mode GUI used by debug panels (draws nothing, returns the
 // values it was given: no button is ever pressed).
 using System;
@@ -10,6 +10,8 @@ namespace UnityEngine
     public class AssetBundle : Object
     {
         private readonly List<Object> m_Assets = new List<Object>();
+
+        internal void Add(Object asset) { if (asset != null) m_Assets.Add(asset); }
 
         public T LoadAsset<T>(string name) where T : Object
         {

@@ -2,7 +2,9 @@
 // variable UNITY_RESOURCES_PATH, else "Resources" beside the running program. A TextAsset comes from
 // <path>.txt/.xml/.json/.bytes/.csv; a ScriptableObject type from <path>.json (Newtonsoft.Json, fields
 // as Unity serializes them); a texture asked for is a blank placeholder (there is no art); anything
-// else that is not there (prefabs, audio...) is a failed load: null.
+// else that is not there (prefabs, audio...) is a failed load: null. A folder asked for as an AssetBundle (or
+// an Object) is a bundle of its files: a JSON file whose "m_Script" names a ScriptableObject class is read as
+// that class, as Unity's asset files are; other text files are TextAssets.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -42,9 +44,49 @@ namespace UnityEngine
             if (typeof(ScriptableObject).IsAssignableFrom(t) && t != typeof(ScriptableObject) && !t.IsAbstract)
                 return LoadScriptable(path, t);
             if (t.IsAssignableFrom(typeof(TextAsset)))
-                return LoadText(path);
+            {
+                TextAsset text = LoadText(path);
+                if (text != null || !t.IsAssignableFrom(typeof(AssetBundle))) return text;
+            }
             if (typeof(Texture).IsAssignableFrom(t))
                 return Placeholder(path, t);
+            if (t.IsAssignableFrom(typeof(AssetBundle)))
+                return LoadBundle(path);
+            return null;
+        }
+
+        private static AssetBundle LoadBundle(string path)
+        {
+            string dir = FullPath(path);
+            if (!Directory.Exists(dir)) return null;
+            AssetBundle bundle = new AssetBundle();
+            bundle.name = Path.GetFileName(path);
+            List<string> files = new List<string>(Directory.GetFiles(dir));
+            files.Sort(StringComparer.Ordinal);
+            foreach (string file in files)
+            {
+                string rel = path + "/" + Path.GetFileNameWithoutExtension(file);
+                Type script = Path.GetExtension(file) == ".json" ? ScriptType(File.ReadAllText(file)) : null;
+                bundle.Add(script != null ? LoadScriptable(rel, script) : LoadText(rel));
+            }
+            return bundle;
+        }
+
+        private static Type ScriptType(string json)
+        {
+            string name;
+            try
+            {
+                Newtonsoft.Json.Linq.JObject o = Newtonsoft.Json.Linq.JObject.Parse(json);
+                name = (string)o["m_Script"];
+            }
+            catch (JsonException) { return null; }
+            if (string.IsNullOrEmpty(name)) return null;
+            foreach (System.Reflection.Assembly a in AppDomain.CurrentDomain.GetAssemblies())
+            {
+                Type type = a.GetType(name, false);
+                if (type != null && typeof(ScriptableObject).IsAssignableFrom(type)) return type;
+            }
             return null;
         }
 
@@ -139,7 +181,11 @@ namespace UnityEngine
 
         public static Object[] FindObjectsOfTypeAll(Type type)
         {
-            return new List<Object>(EngineLoop.EnumerateObjects(type, true)).ToArray();
+            // Like the engine, the array is of the type asked for, so callers can cast it (as X[]).
+            List<Object> list = new List<Object>(EngineLoop.EnumerateObjects(type, true));
+            Object[] found = (Object[])Array.CreateInstance(type, list.Count);
+            list.CopyTo(found);
+            return found;
         }
     }
 }

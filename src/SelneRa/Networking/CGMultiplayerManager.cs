@@ -44,6 +44,7 @@ namespace SelneRa.Networking
         static PhotonCallbacks mCallbacks;
         static bool mAllowRetryConnectionPopUp = true;
         static bool mDisconnecting;
+        static bool mConnectionReported;
 
         #region State
 
@@ -169,7 +170,10 @@ namespace SelneRa.Networking
             {
                 return;
             }
-            PhotonNetwork.playerName = UserData.GetName();
+            if (UserData.pPlayer != null)
+            {
+                PhotonNetwork.playerName = UserData.GetName();
+            }
             PhotonNetwork.autoJoinLobby = true;
             PhotonNetwork.ConnectUsingSettings(Application.version);
         }
@@ -488,9 +492,27 @@ namespace SelneRa.Networking
         /// </summary>
         class PhotonCallbacks : Photon.PunBehaviour
         {
+            /// <summary>
+            /// Connected: reported once per connection (PUN calls OnConnectedToPhoton, then
+            /// OnConnectedToMaster unless it goes on into the lobby).
+            /// </summary>
+            public override void OnConnectedToPhoton()
+            {
+                ReportConnected();
+            }
+
             public override void OnConnectedToMaster()
             {
-                RaiseEvent(CGNetworkEventCode.ConnectedToServer);
+                ReportConnected();
+            }
+
+            void ReportConnected()
+            {
+                if (!mConnectionReported)
+                {
+                    mConnectionReported = true;
+                    RaiseEvent(CGNetworkEventCode.ConnectedToServer);
+                }
             }
 
             public override void OnJoinedLobby()
@@ -543,6 +565,7 @@ namespace SelneRa.Networking
 
             public override void OnDisconnectedFromPhoton()
             {
+                mConnectionReported = false;
                 RaiseEvent(CGNetworkEventCode.ConnectionLost);
                 if (!mDisconnecting && mAllowRetryConnectionPopUp && Singleton<GuiManager>.HasInstance() && Singleton<GuiManager>.Instance.popupPanel != null)
                 {

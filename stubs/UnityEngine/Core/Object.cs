@@ -196,7 +196,11 @@ namespace UnityEngine
 
         public static Object[] FindObjectsOfType(Type type)
         {
-            return new List<Object>(EngineLoop.EnumerateObjects(type, false)).ToArray();
+            // Like the engine, the array is of the type asked for, so callers can cast it (as X[]).
+            List<Object> list = new List<Object>(EngineLoop.EnumerateObjects(type, false));
+            Object[] found = (Object[])Array.CreateInstance(type, list.Count);
+            list.CopyTo(found);
+            return found;
         }
     }
 }

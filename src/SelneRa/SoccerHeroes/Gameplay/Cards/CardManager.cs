@@ -68,7 +68,7 @@ namespace SelneRa.SoccerHeroes.Gameplay.Cards
 			var lKey = GetKey(ID);
 			
 			Log("Adding " + cardsAmount + " card/cards for "+ lKey + " to owned list.");
-			if (UserData.pInstance.IsItemOwned(lKey))
+			if (UserData.pInstance.PlayerOwnedItems.ContainsKey(lKey))
 			{
 				var lCardsOwned = 0;
 				int.TryParse(UserData.pInstance.PlayerOwnedItems[lKey], out lCardsOwned);
