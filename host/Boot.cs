@@ -42,6 +42,8 @@ namespace Host
 			if (Failure != null)
 				// The game's failure popup is queued; GuiManager shows it on the next frame.
 				EngineLoop.RunUntil(() => Popup != null, 10);
+			// The start is over: later scene loads are the game's own.
+			SceneManager.sceneLoaded -= OnSceneLoaded;
 			return reached;
 		}
 

@@ -8,8 +8,10 @@ namespace Host
 {
 	/// <summary>
 	/// Stands in for what a Unity scene file holds: objects are made inactive, their components added, the serialized
-	/// fields filled as the editor would leave them (strings empty, arrays and lists empty, references to components and
-	/// objects given a child object of their own), and only then switched on, so Awake sees its fields set.
+	/// fields filled as the editor would leave them (strings empty, arrays and lists empty, [Serializable] classes and
+	/// structs filled in turn; a reference to one of the game's classes goes to the object of that type put in the scene,
+	/// other references, within depth, to a child object of their own; a manager, a class that keeps its one instance in
+	/// a static, is never made for a field), and only then switched on, so Awake sees its fields set.
 	/// </summary>
 	public static class SceneWiring
 	{
@@ -29,7 +31,7 @@ namespace Host
 
 		/// <summary>
 		/// Loads a scene: build adds the scene's objects (Add) under an inactive holder, every object is wired (a field
-		/// finds the scene's object of its type whichever was added first), then the objects are taken out as root
+		/// finds the scene's object of its type whichever order they were added in), then the objects are taken out as root
 		/// objects of the scene one after the other in the order added, which switches them on (Awake, OnEnable).
 		/// An Awake finds the objects added before its own, so objects that others look up come first.
 		/// </summary>

@@ -23,6 +23,8 @@ public class ItemsTests : IDisposable
 		EngineLoop.Reset();
 		GSLocalServer.Reset();
 		PlayerPrefs.DeleteAll();
+		// A new player's default outfit is drawn at random: the same draw (a white shirt) every run.
+		UnityEngine.Random.InitState(4);
 		typeof(UserData).GetField("mInstance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
 		mData = Path.Combine(Path.GetTempPath(), "items-gs-" + Guid.NewGuid().ToString("N"));
 		Directory.CreateDirectory(mData);

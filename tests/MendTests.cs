@@ -87,6 +87,8 @@ public class MendTests
 	[Fact]
 	public void TargetObjectiveIgnoresGoalsWhileDisabled()
 	{
+		// Goal's events are static: handlers left by earlier tests' objects go.
+		typeof(Goal).GetField("OnGoal", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
 		SceneWiring.Create<QuestManager>("QuestManager");
 		SceneWiring.Create<StageManager>("StageManager");
 		StageManager.matchStateData = new MatchStateData(0, MatchData.Type.Career);

@@ -183,5 +183,49 @@ public class MultiplayerTests : IDisposable
 		Assert.Equal(1, bot.pGroupId);
 		Assert.False(PhotonNetwork.room.IsOpen);
 		Assert.False(PhotonNetwork.room.IsVisible);
+
+		// After the pre-match wait the tournament starts: both players are set up and the stage match is ready.
+		Assert.True(EngineLoop.RunUntil(() => CGMatch.pCurrentMatch.GetStatus() == CGMatch.Status.PlayersReadyForMatch, 60 * 12));
+		Assert.All(PlayerManager.Players, p => Assert.Equal(Player.Status.GamePlaySetupDone, p.pStatus));
+		// The bot plans its kicks (the regular turns plus the tie-break one) with the player's own loadout balls.
+		KOBotKickStatuses[] kicks = bot.pBotKickStatus;
+		Assert.Equal(6, kicks.Length);
+		Assert.All(kicks, k => Assert.Contains(k.ballToUse, UserData.pPlayer.loadout));
+		Assert.All(kicks, k => Assert.InRange(k.shot, 0, 1));
+	}
+
+	[Fact]
+	public void TacticCardsPlayedAreWrittenToTheRoomAndDefenderCardsAreConsumedAtOnce()
+	{
+		Login();
+		EnterRoom(new Dictionary<string, object> { { "GAME_MODE", "TurnBasedMultiplayer" }, { "SI", 1 } }, 2);
+		AudibleManager cards = Host.SceneWiring.Create<AudibleManager>("AudibleManager", null, 3);
+		cards.Init();
+		List<AudibleManager.AudibleType> consumed = new List<AudibleManager.AudibleType>();
+		AudibleManager.OnAudibleConsumed = consumed.Add;
+		try
+		{
+			// Rain cuts the opponent's accuracy by 40 %, a deflated ball the speed by 80 %: the card and its effect go
+			// to the room for the other side to apply.
+			cards.TriggerAudible(AudibleManager.AudibleType.Rain);
+			Assert.Equal("Rain", CGMultiplayerManager.GetRoomProperty("CurrentAudibleKey", string.Empty));
+			Assert.Equal(40f, CGMultiplayerManager.GetRoomProperty("Accuracy_Changed", 0f));
+			cards.TriggerAudible(AudibleManager.AudibleType.DeflateBall);
+			Assert.Equal(80f, CGMultiplayerManager.GetRoomProperty("Speed_Changed", 0f));
+			cards.TriggerAudible(AudibleManager.AudibleType.Goalie);
+			Assert.Equal(10f, CGMultiplayerManager.GetRoomProperty("Buff_Goalie_Speed", 0f));
+			Assert.Empty(consumed);
+			// A defender card is consumed on the spot; a silent one is broadcast but not counted.
+			cards.TriggerAudible(AudibleManager.AudibleType.Wall);
+			Assert.Equal(new[] { AudibleManager.AudibleType.Wall }, consumed);
+			cards.TriggerAudible(AudibleManager.AudibleType.Guard, true);
+			Assert.Equal("Guard", CGMultiplayerManager.GetRoomProperty("CurrentAudibleKey", string.Empty));
+			Assert.Single(consumed);
+		}
+		finally
+		{
+			AudibleManager.OnAudibleConsumed = null;
+			cards.DeInit();
+		}
 	}
 }

@@ -712,7 +712,7 @@ namespace SelneRa.Gameplay.KOTournament
         {
             get
             {
-                return PlayerManager.Players.Count == mArena._PlayersCount && PlayerManager.Players.Find (x => x.pStatus < Player.Status.GamePlaySetupDone) == null;
+                return PlayerManager.Players.Count == mArena._PlayersCount && PlayerManager.Players.Find (x => x.pStatus < Player.Status.InitCompleted) == null;
             }
         }
 

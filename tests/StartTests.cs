@@ -1,0 +1,82 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Reflection;
+using BRADADEX.WebService;
+using GameSparks.Core;
+using UnityEngine;
+using Xunit;
+
+/// <summary>The start (issue 12; job J1): the host's start-up run in-process against a data folder of the test's own.</summary>
+public class StartTests : IDisposable
+{
+	readonly string mData;
+
+	public StartTests()
+	{
+		EngineLoop.Reset();
+		GSLocalServer.Reset();
+		PlayerPrefs.DeleteAll();
+		// Objects of earlier scenes stay subscribed to these static events (BannerNotificationManager, BlitzPreMatchLogic
+		// never leave them).
+		typeof(GuiPanel).GetField("OnAnyPanelShow", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+		typeof(SelneRa.ConnectivityMonitor).GetField("OnInternetStateChange", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+		typeof(UserData).GetField("mInstance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+		mData = Path.Combine(Path.GetTempPath(), "start-gs-" + Guid.NewGuid().ToString("N"));
+		Directory.CreateDirectory(mData);
+		foreach (string f in Directory.GetFiles(Path.Combine(AppContext.BaseDirectory, "GameSparks", "data"), "*.json"))
+			File.Copy(f, Path.Combine(mData, Path.GetFileName(f)));
+		Environment.SetEnvironmentVariable(GSLocalServer.DataPathVariable, mData);
+	}
+
+	public void Dispose()
+	{
+		Environment.SetEnvironmentVariable(GSLocalServer.DataPathVariable, null);
+		EngineLoop.Reset();
+		try { Directory.Delete(mData, true); } catch (IOException) { }
+	}
+
+	static List<string> Sent()
+	{
+		List<string> names = new List<string>();
+		foreach (GSData request in GSLocalServer.Requests)
+			names.Add(GSLocalServer.AnswerName(request));
+		return names;
+	}
+
+	[Fact]
+	public void StartReachesMainMenuThroughLoginConfigurationAndTheLevelLoad()
+	{
+		Assert.True(Host.Boot.Run(3000));
+
+		Assert.Null(Host.Boot.Failure);
+		Assert.Equal(States.MainMenu, BullyFSM.pInstance.current.name);
+		Assert.Equal(States.Home, BullyFSM.pInstance.pPreviousState.name);
+		Assert.Equal("mainscene", SelneRa.ResourceManager.pCurrentLevel);
+		// Login before configuration, the answers read into the player and the catalog.
+		List<string> sent = Sent();
+		Assert.True(sent.IndexOf("DeviceAuthenticationRequest") < sent.IndexOf("systemGetConfiguration"));
+		Assert.Equal("5c0000000000000000000001", UserData.pPlayer.playerId);
+		Assert.True(GSConfiguration.mCatalog.gameItems.ContainsKey("ball_classic"));
+		// The new player's default outfit was drawn from the article catalogue and saved.
+		Assert.NotEmpty(LockerRoomLogic.articleCat.skins);
+		Assert.True(PlayerPrefs.HasKey("playerData.json"));
+		// The server clock started at login.
+		Assert.NotNull(GameObject.Find("TimeManager"));
+	}
+
+	[Fact]
+	public void StartWithoutAuthenticationAnswerEndsInTheFailurePopup()
+	{
+		File.Delete(Path.Combine(mData, "DeviceAuthenticationRequest.json"));
+
+		Assert.False(Host.Boot.Run(600));
+
+		Assert.Equal("authentication_failed", Host.Boot.Failure);
+		Assert.Equal(Localization.Get("authentication_failed"), Host.Boot.Popup);
+		// Nothing goes on: no configuration asked for, no level loaded.
+		Assert.DoesNotContain("systemGetConfiguration", Sent());
+		Assert.Null(BullyFSM.pInstance);
+		Assert.Equal("Startup", SelneRa.ResourceManager.pCurrentLevel);
+	}
+}
