@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using SelneRa;
 using SelneRa.Gameplay;
 using SelneRa.Networking;
@@ -27,6 +28,25 @@ public class CGKOTournamentStageMatch : CGMatch
 		if (koPlayer != null && (CGMultiplayerManager.pIsMaster || koPlayer.IsLocal) && koPlayer.pCurrentStage != pStage)
 		{
 			koPlayer.pCurrentStage = pStage;
+		}
+	}
+
+	/// <summary>
+	/// Once the players of this match are ready for it they enter gameplay: each client moves its
+	/// own player on, the master the bots; when all have, the match is beginning. In a tie replay
+	/// only the tied players take part.
+	/// </summary>
+	protected override void EnterGamePlay()
+	{
+		base.EnterGamePlay();
+
+		List<Player> players = new List<Player>(mScoreTiedPlayers.Count > 0 ? mScoreTiedPlayers : mPlayers);
+		foreach (Player player in players)
+		{
+			if ((player.IsLocal || (player.IsBot && CGMultiplayerManager.pIsMaster)) && player.pStatus < Player.Status.EnteringGamePlay)
+			{
+				player.pStatus = Player.Status.EnteringGamePlay;
+			}
 		}
 	}
 

@@ -361,6 +361,8 @@ public class EconomyTests : IDisposable
 		Answer("offerStart", @"{""scriptData"": {""offers"": [{""_id"": ""starter_pack"", ""type"": ""playerTimer"",
 			""offerStatus"": {""status"": ""active"", ""expires"": 1700086400}}]}}");
 		StartSession();
+		// Managers of earlier scenes stay subscribed to the static link event; this scene's is the one under test.
+		typeof(UserData).GetField("OnFacebookLinkedWithGamesparks", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
 		SceneWiring.Create<TutorialManager>("TutorialManager");
 		SceneWiring.Create<UserNotifyManager>("UserNotifyManager");
 		SpecialOfferPopupManager lOffers = SceneWiring.Create<SpecialOfferPopupManager>("SpecialOfferPopupManager");

@@ -184,9 +184,9 @@ public class MultiplayerTests : IDisposable
 		Assert.False(PhotonNetwork.room.IsOpen);
 		Assert.False(PhotonNetwork.room.IsVisible);
 
-		// After the pre-match wait the tournament starts: both players are set up and the stage match is ready.
-		Assert.True(EngineLoop.RunUntil(() => CGMatch.pCurrentMatch.GetStatus() == CGMatch.Status.PlayersReadyForMatch, 60 * 12));
-		Assert.All(PlayerManager.Players, p => Assert.Equal(Player.Status.GamePlaySetupDone, p.pStatus));
+		// After the pre-match wait the tournament starts: both players are set up and enter gameplay.
+		Assert.True(EngineLoop.RunUntil(() => CGMatch.pCurrentMatch.GetStatus() >= CGMatch.Status.BeginningMatch, 60 * 12));
+		Assert.All(PlayerManager.Players, p => Assert.True(p.pStatus >= Player.Status.EnteringGamePlay));
 		// The bot plans its kicks (the regular turns plus the tie-break one) with the player's own loadout balls.
 		KOBotKickStatuses[] kicks = bot.pBotKickStatus;
 		Assert.Equal(6, kicks.Length);
