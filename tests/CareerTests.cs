@@ -12,12 +12,9 @@ public class CareerTests : IDisposable
 {
 	public CareerTests()
 	{
-		EngineLoop.Reset();
-		GSLocalServer.Reset();
-		PlayerPrefs.DeleteAll();
+		TestGame.Reset();
 		TutorialManager._TutorialsComplete = false;
-		// The player's data is a static of UserData: each test starts without a loaded player.
-		typeof(UserData).GetField("mInstance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+		TestGame.ClearUserData();
 	}
 
 	public void Dispose()
@@ -166,14 +163,7 @@ public class CareerTests : IDisposable
 	/// pass a goal or miss.</summary>
 	static ScoringSystem StartCareerMatch()
 	{
-		bool? loggedIn = null, configured = null;
-		BRADADEX.WebService.GSAuthentication.DeviceLogin(ok => loggedIn = ok);
-		EngineLoop.RunUntil(() => loggedIn.HasValue, 10);
-		BRADADEX.WebService.GSConfiguration.GetConfiguration(ok => configured = ok);
-		EngineLoop.RunUntil(() => configured.HasValue, 10);
-		Assert.True(loggedIn == true && configured == true);
-		ArticleCatalogue.Load();
-		UserData.Load();
+		TestGame.Login();
 		SceneWiring.Create<Data>("Data");
 		SceneWiring.Create<QuestManager>("QuestManager");
 		SceneWiring.Create<TutorialManager>("TutorialManager");
@@ -263,23 +253,11 @@ public class CareerTests : IDisposable
 		Assert.DoesNotContain(UserData.pInstance.pCareerProgress, m => m.index == 0);
 	}
 
-	/// <summary>The GuiManager with its popup panel, as the main scene has it.</summary>
-	static GuiManager CreateGui()
-	{
-		GameObject ui = new GameObject("[UI]");
-		ui.SetActive(false);
-		GuiManager gui = ui.AddComponent<GuiManager>();
-		gui.popupPanel = SceneWiring.Create<PopupPanel>("PopupPanel", ui.transform);
-		SceneWiring.Wire(gui, 2);
-		ui.SetActive(true);
-		return gui;
-	}
-
 	[Fact]
 	public void PauseMenuPausesAndGivingUpFailsTheRound()
 	{
 		StartCareerMatch();
-		CreateGui();
+		TestGame.Gui(2, false);
 		SceneWiring.Create<PauseManager>("PauseManager");
 		PauseMenu menu = SceneWiring.Create<PauseMenu>("PauseMenu");
 		menu._PlayerLogic = null;
@@ -309,7 +287,7 @@ public class CareerTests : IDisposable
 	public void BoostersArePricedFromTheirDataBoughtAndUsedInTheMatch()
 	{
 		StartCareerMatch();
-		CreateGui();
+		TestGame.Gui(2, false);
 		SceneWiring.Create<PauseManager>("PauseManager");
 		CreateFsm(States.MainMenu, (States.MainMenu, typeof(MainMenuLogic)));
 		SceneWiring.Create<PlayerIOManager>("PlayerIOManager");
@@ -359,7 +337,7 @@ public class CareerTests : IDisposable
 	public void BlitzIsDrawnFromTheStagePacksLockedUntilItsReplayTimeAndScored()
 	{
 		ScoringSystem scoring = StartCareerMatch();
-		CreateGui();
+		TestGame.Gui(2, false);
 		SceneWiring.Create<PlayerIOManager>("PlayerIOManager");
 		PlayerIOManager.Instance.SetDatabase();   // as HomeLogic does at login
 		BlitzData blitz = null;
@@ -403,7 +381,7 @@ public class CareerTests : IDisposable
 	public void FreeKickMiniGameStartsOnTheStageAndStartsItsCooldown()
 	{
 		StartCareerMatch();
-		CreateGui();
+		TestGame.Gui(2, false);
 		FreeKickManager freeKick = SceneWiring.Create<FreeKickManager>("FreeKickManager");
 		// SinglePlayerLogic's match start needs the avatar (Mannequin, art): the state only takes the hand-over.
 		BullyFSM fsm = CreateFsm(States.CareerMap, (States.CareerMap, typeof(StateBase)), (States.SinglePlayer, typeof(StateBase)));
@@ -453,7 +431,7 @@ public class CareerTests : IDisposable
 	public void CareerWinReachesPostMatchReportsTheResultAndLeadsToTheNextMatch()
 	{
 		ScoringSystem scoring = StartCareerMatch();
-		CreateGui();
+		TestGame.Gui(2, false);
 		// A win animation as the scene names it.
 		SceneWiring.Create<PlayerModelAligner>("PlayerModelAligner")._WinAnims = new[] { "Win_Celebration" };
 		PutInPlayerAvatar();
@@ -484,7 +462,7 @@ public class CareerTests : IDisposable
 	public void CareerFailPanelTriesAgainFromRoundZeroOrLeavesToTheMap()
 	{
 		StartCareerMatch();
-		CreateGui();
+		TestGame.Gui(2, false);
 		SceneWiring.Create<PlayerIOManager>("PlayerIOManager");
 		PostMatchFailPanel panel = SceneWiring.Create<PostMatchFailPanel>("PostMatchFailPanel");
 		BullyFSM fsm = CreateFsm(States.CareerMap, (States.SinglePlayer, typeof(StateBase)), (States.PostMatchFail, typeof(PostMatchFailLogic)), (States.CareerMap, typeof(StateBase)));
@@ -511,7 +489,7 @@ public class CareerTests : IDisposable
 	public void FirstTimeTutorialMatchIsPreparedFromTheTutorialScenarios()
 	{
 		StartCareerMatch();
-		CreateGui();
+		TestGame.Gui(2, false);
 		SceneWiring.Create<PlayerIOManager>("PlayerIOManager");
 		SceneWiring.Create<PowerupManager>("PowerupManager");
 		TutorialManager tutorials = TutorialManager.Instance;

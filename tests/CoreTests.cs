@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using System.Reflection;
 using GameSparks.Core;
 using Host;
 using SelneRa;
@@ -14,25 +13,8 @@ public class CoreTests
 {
 	public CoreTests()
 	{
-		EngineLoop.Reset();
-		GSLocalServer.Reset();
-		PlayerPrefs.DeleteAll();
-		// Objects of earlier scenes stay subscribed to these static events (BannerNotificationManager, BlitzPreMatchLogic
-		// never leave them).
-		typeof(GuiPanel).GetField("OnAnyPanelShow", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
-		typeof(SelneRa.ConnectivityMonitor).GetField("OnInternetStateChange", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
-	}
-
-	static GuiManager Gui()
-	{
-		GameObject root = new GameObject("[UI]");
-		root.SetActive(false);
-		GuiManager gui = root.AddComponent<GuiManager>();
-		gui.popupPanel = SceneWiring.Create<PopupPanel>("PopupPanel", root.transform);
-		gui._TransitionPanel = SceneWiring.Create<UiTransitionPanel>("TransitionPanel", root.transform);
-		SceneWiring.Wire(gui, 1);
-		root.SetActive(true);
-		return gui;
+		TestGame.Reset();
+		TestGame.ClearStaticEvents();
 	}
 
 	[Fact]
@@ -76,7 +58,7 @@ public class CoreTests
 	[Fact]
 	public void GuiSingletonPanelIsShownAndHiddenThroughTheFrameLoop()
 	{
-		Gui();
+		TestGame.Gui(1);
 		BuddyChallengePopup popup = SceneWiring.Create<BuddyChallengePopup>("BuddyChallengePopup");
 		popup._UseAnimatorOut = true;
 		EngineLoop.Step();
@@ -122,7 +104,7 @@ public class CoreTests
 		SceneManager.LoadScene("mainscene");
 		EngineLoop.Step();
 		SceneWiring.Create<ConnectivityMonitor>("ConnectivityMonitor");
-		GuiManager gui = Gui();
+		GuiManager gui = TestGame.Gui(1);
 		EngineLoop.Step();
 		Assert.Equal(ConnectivityMonitor.Status.Online, ConnectivityMonitor.pStatus);
 
@@ -143,8 +125,8 @@ public class CoreTests
 	[Fact]
 	public void ResourceManagerLoadsShippedDataAndAMissingAssetReachesTheCallersFailure()
 	{
-		typeof(MedalSystemManager).GetField("mMedalSystemRuleSet", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
-		GuiManager gui = Gui();
+		TestGame.SetStatic(typeof(MedalSystemManager), "mMedalSystemRuleSet", null);
+		GuiManager gui = TestGame.Gui(1);
 		EngineLoop.Step();
 
 		// A shipped text file: the medal rule set arrives on the next frame.

@@ -11,9 +11,7 @@ public class DataTests
 {
 	public DataTests()
 	{
-		EngineLoop.Reset();
-		GameSparks.Core.GSLocalServer.Reset();
-		PlayerPrefs.DeleteAll();
+		TestGame.Reset();
 	}
 
 	// stage_unlock_data.xml: each career gate's balls to collect and its skip price.

@@ -15,66 +15,34 @@ public class EconomyTests : IDisposable
 
 	public EconomyTests()
 	{
-		EngineLoop.Reset();
-		GSLocalServer.Reset();
-		PlayerPrefs.DeleteAll();
-		mData = Path.Combine(Path.GetTempPath(), "econ-gs-" + Guid.NewGuid().ToString("N"));
-		Directory.CreateDirectory(mData);
-		string lDefault = Path.Combine(AppContext.BaseDirectory, "GameSparks", "data");
-		foreach (string f in Directory.GetFiles(lDefault, "*.json"))
-			File.Copy(f, Path.Combine(mData, Path.GetFileName(f)));
-		Environment.SetEnvironmentVariable(GSLocalServer.DataPathVariable, mData);
+		TestGame.Reset();
+		mData = TestGame.CopyServerData("econ");
 	}
 
 	public void Dispose()
 	{
-		Environment.SetEnvironmentVariable(GSLocalServer.DataPathVariable, null);
-		try { Directory.Delete(mData, true); } catch (IOException) { }
+		TestGame.DropServerData(mData);
 	}
 
 	void Answer(string name, string json)
 	{
-		File.WriteAllText(Path.Combine(mData, name + ".json"), json);
-	}
-
-	static bool Configure()
-	{
-		bool? lDone = null;
-		GSConfiguration.GetConfiguration(ok => lDone = ok);
-		EngineLoop.RunUntil(() => lDone.HasValue, 10);
-		return lDone == true;
+		TestGame.Answer(mData, name, json);
 	}
 
 	/// <summary>The start-up scene's monitor and GUI, then device login, configuration and user data, as the start does.</summary>
 	static GuiManager StartSession()
 	{
 		SceneWiring.Create<ConnectivityMonitor>("ConnectivityMonitor");
-		GameObject lRoot = new GameObject("[UI]");
-		lRoot.SetActive(false);
-		GuiManager lGui = lRoot.AddComponent<GuiManager>();
-		lGui.popupPanel = SceneWiring.Create<PopupPanel>("PopupPanel", lRoot.transform);
-		lGui._TransitionPanel = SceneWiring.Create<UiTransitionPanel>("TransitionPanel", lRoot.transform);
-		SceneWiring.Wire(lGui, 2);
-		lRoot.SetActive(true);
+		GuiManager lGui = TestGame.Gui();
 		EngineLoop.Step();
-
-		bool? lLoggedIn = null;
-		GSAuthentication.DeviceLogin(ok => lLoggedIn = ok);
-		EngineLoop.RunUntil(() => lLoggedIn.HasValue, 10);
-		Assert.True(lLoggedIn);
-		Assert.True(Configure());
-		ArticleCatalogue.Load();
-		UserData.Load();
+		TestGame.Login();
 		return lGui;
 	}
 
 	/// <summary>Adds an entry to a data set of the configuration the test's server answers with.</summary>
 	void AddToConfiguration(string dataSet, string key, string json)
 	{
-		string lFile = Path.Combine(mData, "systemGetConfiguration.json");
-		Newtonsoft.Json.Linq.JObject lConfig = Newtonsoft.Json.Linq.JObject.Parse(File.ReadAllText(lFile));
-		lConfig["scriptData"][dataSet][key] = Newtonsoft.Json.Linq.JToken.Parse(json);
-		File.WriteAllText(lFile, lConfig.ToString());
+		TestGame.Configuration(mData, c => c[dataSet][key] = Newtonsoft.Json.Linq.JToken.Parse(json));
 	}
 
 	static string PopupText(GuiManager gui)
@@ -96,7 +64,7 @@ public class EconomyTests : IDisposable
 				""levels"": [{""speed"": 40, ""accuracy"": 60, ""curve"": 70}]},
 				""hair_test"": {""_id"": ""hair_test"", ""type"": ""Hair""}},
 			""virtualGoods"": {""gold_1"": {""_id"": ""gold_1"", ""hardCurrencyValue"": 100}}}}");
-		Assert.True(Configure());
+		Assert.True(TestGame.Configure());
 
 		GSData lRequest = GSLocalServer.Requests.Find(r => r.GetString("eventKey") == "systemGetConfiguration");
 		Assert.Contains("gameItems", lRequest.GetStringList("dataSets"));
@@ -113,7 +81,7 @@ public class EconomyTests : IDisposable
 
 		// A reply that cannot be parsed reports failure and keeps the catalog.
 		Answer("systemGetConfiguration", @"{""scriptData"": {""gameItems"": {""x"": {""type"": ""NoSuchType""}}}}");
-		Assert.False(Configure());
+		Assert.False(TestGame.Configure());
 		Assert.NotNull(GSConfiguration.GetItem("ball_test"));
 	}
 
@@ -362,7 +330,7 @@ public class EconomyTests : IDisposable
 			""offerStatus"": {""status"": ""active"", ""expires"": 1700086400}}]}}");
 		StartSession();
 		// Managers of earlier scenes stay subscribed to the static link event; this scene's is the one under test.
-		typeof(UserData).GetField("OnFacebookLinkedWithGamesparks", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
+		TestGame.SetStatic(typeof(UserData), "OnFacebookLinkedWithGamesparks", null);
 		SceneWiring.Create<TutorialManager>("TutorialManager");
 		SceneWiring.Create<UserNotifyManager>("UserNotifyManager");
 		SpecialOfferPopupManager lOffers = SceneWiring.Create<SpecialOfferPopupManager>("SpecialOfferPopupManager");

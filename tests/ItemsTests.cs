@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Reflection;
 using BRADADEX.WebService;
 using GameSparks.Core;
 using Newtonsoft.Json.Linq;
@@ -20,66 +19,27 @@ public class ItemsTests : IDisposable
 
 	public ItemsTests()
 	{
-		EngineLoop.Reset();
-		GSLocalServer.Reset();
-		PlayerPrefs.DeleteAll();
+		TestGame.Reset();
 		// A new player's default outfit is drawn at random: the same draw (a white shirt) every run.
 		UnityEngine.Random.InitState(4);
-		typeof(UserData).GetField("mInstance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
-		mData = Path.Combine(Path.GetTempPath(), "items-gs-" + Guid.NewGuid().ToString("N"));
-		Directory.CreateDirectory(mData);
-		foreach (string f in Directory.GetFiles(Path.Combine(AppContext.BaseDirectory, "GameSparks", "data"), "*.json"))
-			File.Copy(f, Path.Combine(mData, Path.GetFileName(f)));
-		Environment.SetEnvironmentVariable(GSLocalServer.DataPathVariable, mData);
-		// The shipped configuration has no skin, which a new player's default outfit needs.
-		Config(c => c["gameItems"]["skin_01"] = JObject.Parse(@"{""_id"": ""skin_01"", ""type"": ""SkinType"", ""previewImgId"": ""skin_01"", ""maleAssetId"": ""skin_01_m"", ""femaleAssetId"": ""skin_01_f"", ""rarity"": ""Common""}"));
+		TestGame.ClearUserData();
+		mData = TestGame.CopyServerData("items");
+		TestGame.AddSkin(mData);
 	}
 
 	public void Dispose()
 	{
-		Environment.SetEnvironmentVariable(GSLocalServer.DataPathVariable, null);
-		try { Directory.Delete(mData, true); } catch (IOException) { }
+		TestGame.DropServerData(mData);
 	}
 
 	void Answer(string name, string json)
 	{
-		File.WriteAllText(Path.Combine(mData, name + ".json"), json);
+		TestGame.Answer(mData, name, json);
 	}
 
 	void Config(Action<JObject> change)
 	{
-		string file = Path.Combine(mData, "systemGetConfiguration.json");
-		JObject answer = JObject.Parse(File.ReadAllText(file));
-		change((JObject)answer["scriptData"]);
-		File.WriteAllText(file, answer.ToString());
-	}
-
-	/// <summary>The start-up path: device login, configuration (the article catalogue built from it), then the user data.</summary>
-	static void Login()
-	{
-		bool? lDone = null;
-		GSAuthentication.DeviceLogin(ok =>
-		{
-			if (!ok) { lDone = false; return; }
-			GSConfiguration.GetConfiguration(configured => lDone = configured);
-		});
-		Assert.True(EngineLoop.RunUntil(() => lDone.HasValue, 20));
-		Assert.True(lDone.Value);
-		ArticleCatalogue.Load();
-		UserData.Load();
-		Assert.NotNull(UserData.pInstance);
-	}
-
-	/// <summary>The UI root as the start-up scene holds it (GuiManager, popup and transition panels).</summary>
-	static void Gui()
-	{
-		GameObject root = new GameObject("[UI]");
-		root.SetActive(false);
-		GuiManager gui = root.AddComponent<GuiManager>();
-		gui.popupPanel = Host.SceneWiring.Create<PopupPanel>("PopupPanel", root.transform);
-		gui._TransitionPanel = Host.SceneWiring.Create<UiTransitionPanel>("TransitionPanel", root.transform);
-		Host.SceneWiring.Wire(gui, 2);
-		root.SetActive(true);
+		TestGame.Configuration(mData, change);
 	}
 
 	static void Tap(Component button)
@@ -90,7 +50,7 @@ public class ItemsTests : IDisposable
 	[Fact]
 	public void SagaBagIsDrawnByTheXmlRulesAndAwardedToThePlayer()
 	{
-		Login();
+		TestGame.Login();
 		new GameObject("TutorialManager").AddComponent<TutorialManager>();
 		new GameObject("ItemsHistory").AddComponent<CGItemsHistoryManager>();
 		UIBagController controller = Host.SceneWiring.Create<UIBagController>("BagController");
@@ -147,8 +107,8 @@ public class ItemsTests : IDisposable
 			c["gameItems"]["tshirt_red"] = JObject.Parse(@"{""_id"": ""tshirt_red"", ""type"": ""TShirt"", ""previewImgId"": ""tshirt_red"", ""rarity"": ""Rare"", ""subcategory"": ""TShirt""}");
 			c["gameItems"]["tshirt_blue"] = JObject.Parse(@"{""_id"": ""tshirt_blue"", ""type"": ""TShirt"", ""previewImgId"": ""tshirt_blue"", ""rarity"": ""Rare"", ""subcategory"": ""TShirt""}");
 		});
-		Login();
-		Gui();
+		TestGame.Login();
+		TestGame.Gui();
 		new GameObject("TutorialManager").AddComponent<TutorialManager>();
 		Host.SceneWiring.Create<SelneRa.Facebook.FacebookManager>("FacebookManager");
 		Host.SceneWiring.Create<JerseyManager>("JerseyManager");
@@ -180,7 +140,7 @@ public class ItemsTests : IDisposable
 		Assert.Equal("tshirt_red", UserData.pInstance.GetCustomizationName(UserData.SHIRT_KEY));
 
 		// What was saved is what the next start reads.
-		typeof(UserData).GetField("mInstance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+		TestGame.ClearUserData();
 		UserData.Load();
 		Assert.Equal("tshirt_red", UserData.pInstance.GetCustomizationName(UserData.SHIRT_KEY));
 	}
@@ -196,9 +156,9 @@ public class ItemsTests : IDisposable
 		// The server adds the progress and answers with every achievement's value.
 		Answer("achievementUpdateProgress", @"{""scriptData"": {""achievementProgress"": {
 			""SurpriseLoot"": {""playerValue"": 3, ""tierIndexUnlocked"": -1}, ""CornerShots"": {""playerValue"": 1, ""tierIndexUnlocked"": -1}}}}");
-		Login();
+		TestGame.Login();
 		UiBagOpen.OnBagOpen = null;
-		typeof(SelneRa.Gameplay.Achievements.CGAchievementManager).GetField("mInstance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+		TestGame.SetStatic(typeof(SelneRa.Gameplay.Achievements.CGAchievementManager), "mInstance", null);
 		SelneRa.Gameplay.Achievements.CGAchievementManager manager = SelneRa.Gameplay.Achievements.CGAchievementManager.pInstance;
 		manager.OnGetPlayerData(new Dictionary<string, object> { { "NumberOfBagsOpened", 2 } });
 		Assert.Equal(0, UserData.pPlayer.GetNumberOfAchievementsUnlocked());
@@ -224,8 +184,8 @@ public class ItemsTests : IDisposable
 		Answer("gachaPull", @"{""scriptData"": {""softCurrencyBalance"": 575, ""hardCurrencyBalance"": 20, ""vipPointsBalance"": 0,
 			""rewards"": {""items"": [{""id"": ""ball_curver"", ""qty"": 3}]},
 			""rewardSlots"": {""slot_0"": {""gachaId"": """"}, ""slot_1"": {""gachaId"": ""bag_silver""}, ""slot_2"": {""gachaId"": """"}}}}");
-		Login();
-		Gui();
+		TestGame.Login();
+		TestGame.Gui();
 		new GameObject("TutorialManager").AddComponent<TutorialManager>();
 		Host.SceneWiring.Create<SelneRa.UserNotifyManager>("UserNotifyManager");
 		GachaManager gacha = Host.SceneWiring.Create<GachaManager>("GachaManager");
@@ -259,8 +219,8 @@ public class ItemsTests : IDisposable
 	{
 		Answer("equipmentUpgrade", @"{""scriptData"": {""softCurrencyBalance"": 480, ""hardCurrencyBalance"": 20, ""vipPointsBalance"": 0,
 			""inventory"": {""ball_classic"": {""_id"": ""ball_classic"", ""level"": 2, ""owned"": 0, ""itemType"": ""Ball""}}}}");
-		Login();
-		Gui();
+		TestGame.Login();
+		TestGame.Gui();
 		// Level 1 to 2 of the common path takes 2 cards and 20 cash; past its end the last step holds.
 		Assert.Equal(2, GSEquipment.GetReqQuantityToUpgrade("ball_common", 1, GSConfiguration.mCatalog));
 		Assert.Equal(20, GSEquipment.GetSoftCurrencyCostRequiredToUpgrate("ball_common", 1, GSConfiguration.mCatalog));
@@ -288,7 +248,7 @@ public class ItemsTests : IDisposable
 	public void LoadoutIsSavedAsTheServerKeepsIt()
 	{
 		Answer("equipmentSaveLoadout", @"{""scriptData"": {""loadout"": [""ball_curver"", ""ball_classic""]}}");
-		Login();
+		TestGame.Login();
 		List<string> saved = null;
 		GSEquipment.SaveLoadout(new List<string> { "ball_curver", "ball_classic", "ball_unknown" }, l => saved = l);
 		EngineLoop.Run(2);

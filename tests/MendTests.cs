@@ -17,9 +17,7 @@ public class MendTests
 {
 	public MendTests()
 	{
-		EngineLoop.Reset();
-		GameSparks.Core.GSLocalServer.Reset();
-		PlayerPrefs.DeleteAll();
+		TestGame.Reset();
 	}
 
 	[Fact]
@@ -46,7 +44,7 @@ public class MendTests
 		new GameObject("PlayerIOManager").AddComponent<PlayerIOManager>();
 		EnergyManager first = PlayerIOManager.Energy;
 		// A later GetInstance would hand out a new manager; the cached one is kept.
-		typeof(EnergyManager).GetField("mInstance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+		TestGame.SetStatic(typeof(EnergyManager), "mInstance", null);
 		Assert.Same(first, PlayerIOManager.Energy);
 	}
 
@@ -88,7 +86,7 @@ public class MendTests
 	public void TargetObjectiveIgnoresGoalsWhileDisabled()
 	{
 		// Goal's events are static: handlers left by earlier tests' objects go.
-		typeof(Goal).GetField("OnGoal", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+		TestGame.SetStatic(typeof(Goal), "OnGoal", null);
 		SceneWiring.Create<QuestManager>("QuestManager");
 		SceneWiring.Create<StageManager>("StageManager");
 		StageManager.matchStateData = new MatchStateData(0, MatchData.Type.Career);

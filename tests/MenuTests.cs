@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Reflection;
 using BRADADEX;
 using BRADADEX.WebService;
 using GameSparks.Core;
@@ -15,16 +14,14 @@ public class MenuTests : IDisposable
 {
 	public MenuTests()
 	{
-		EngineLoop.Reset();
-		GSLocalServer.Reset();
-		ClearPrefs();
-		SetStatic(typeof(GuiPanel), "OnAnyPanelShow", null);
-		SetStatic(typeof(ConnectivityMonitor), "OnInternetStateChange", null);
-		SetStatic(typeof(UserData), "mInstance", null);
-		SetStatic(typeof(Data), "mPersistent", null);
-		SetStatic(typeof(TutorialMatchManager), "mInstance", null);
-		SetStatic(typeof(UserNotifyManager), "mInstance", null);
-		SetStatic(typeof(UIPlayerProfile), "mInstance", null);
+		TestGame.Reset();
+		PlayerPrefs.Save();
+		TestGame.ClearStaticEvents();
+		TestGame.ClearUserData();
+		TestGame.SetStatic(typeof(Data), "mPersistent", null);
+		TestGame.SetStatic(typeof(TutorialMatchManager), "mInstance", null);
+		TestGame.SetStatic(typeof(UserNotifyManager), "mInstance", null);
+		TestGame.SetStatic(typeof(UIPlayerProfile), "mInstance", null);
 		TutorialManager._TutorialsComplete = false;
 	}
 
@@ -38,11 +35,6 @@ public class MenuTests : IDisposable
 	{
 		PlayerPrefs.DeleteAll();
 		PlayerPrefs.Save();
-	}
-
-	static void SetStatic(Type type, string name, object value)
-	{
-		type.GetField(name, BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Static).SetValue(null, value);
 	}
 
 	/// <summary>Starts the game with the tutorials named already finished on this device.</summary>
@@ -68,7 +60,7 @@ public class MenuTests : IDisposable
 		Assert.True(GameObject.Find(States.Home).GetComponent<WaitList>()._IsReady);
 
 		// Tutorial finished ("Congrats"): straight to the menu, no first-launch keys, the old tutorial flag closed.
-		SetStatic(typeof(UserData), "mInstance", null);
+		TestGame.ClearUserData();
 		ClearPrefs();
 		Boot("Congrats");
 		Assert.Equal(States.MainMenu, State);
@@ -140,8 +132,8 @@ public class MenuTests : IDisposable
 
 		// Nothing is shown while the onboarding is not over.
 		ClearPrefs();
-		SetStatic(typeof(UserData), "mInstance", null);
-		SetStatic(typeof(UserNotifyManager), "mInstance", null);
+		TestGame.ClearUserData();
+		TestGame.SetStatic(typeof(UserNotifyManager), "mInstance", null);
 		Boot();
 		notify = Host.SceneWiring.Create<UserNotifyManager>("UserNotifyManager");
 		notify._ShowAutoPopup = true;

@@ -45,7 +45,6 @@ public class MultiplayerTests : IDisposable
 	static void Login()
 	{
 		bool? lDone = null;
-		ArticleCatalogue.Load();
 		GSAuthentication.DeviceLogin(ok =>
 		{
 			if (!ok) { lDone = false; return; }
@@ -53,6 +52,7 @@ public class MultiplayerTests : IDisposable
 		});
 		Assert.True(EngineLoop.RunUntil(() => lDone.HasValue, 20));
 		Assert.True(lDone.Value);
+		ArticleCatalogue.Load();
 		UserData.Load();
 		Assert.NotNull(UserData.pInstance);
 		Host.SceneWiring.Create<PlayerIOManager>("PlayerIOManager").SetDatabase();

@@ -1,10 +1,8 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Reflection;
 using BRADADEX.WebService;
 using GameSparks.Core;
-using Newtonsoft.Json.Linq;
 using SelneRa;
 using SelneRa.Gameplay;
 using SelneRa.Networking;
@@ -20,42 +18,22 @@ public class PvpModeTests : IDisposable
 	public PvpModeTests()
 	{
 		PhotonNetwork.Disconnect();
-		EngineLoop.Reset();
-		GSLocalServer.Reset();
-		PlayerPrefs.DeleteAll();
-		typeof(UserData).GetField("mInstance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+		TestGame.Reset();
+		TestGame.ClearUserData();
 		((List<Player>)typeof(PlayerManager).GetField("mPlayers", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
-		mData = Path.Combine(Path.GetTempPath(), "pvp-gs-" + Guid.NewGuid().ToString("N"));
-		Directory.CreateDirectory(mData);
-		foreach (string f in Directory.GetFiles(Path.Combine(AppContext.BaseDirectory, "GameSparks", "data"), "*.json"))
-			File.Copy(f, Path.Combine(mData, Path.GetFileName(f)));
-		Environment.SetEnvironmentVariable(GSLocalServer.DataPathVariable, mData);
-		string file = Path.Combine(mData, "systemGetConfiguration.json");
-		JObject answer = JObject.Parse(File.ReadAllText(file));
-		answer["scriptData"]["gameItems"]["skin_01"] = JObject.Parse(@"{""_id"": ""skin_01"", ""type"": ""SkinType"", ""previewImgId"": ""skin_01"", ""maleAssetId"": ""skin_01_m"", ""femaleAssetId"": ""skin_01_f"", ""rarity"": ""Common""}");
-		File.WriteAllText(file, answer.ToString());
+		mData = TestGame.CopyServerData("pvp");
+		TestGame.AddSkin(mData);
 	}
 
 	public void Dispose()
 	{
 		PhotonNetwork.Disconnect();
-		Environment.SetEnvironmentVariable(GSLocalServer.DataPathVariable, null);
-		try { Directory.Delete(mData, true); } catch (IOException) { }
+		TestGame.DropServerData(mData);
 	}
 
 	static void Login()
 	{
-		bool? lDone = null;
-		GSAuthentication.DeviceLogin(ok =>
-		{
-			if (!ok) { lDone = false; return; }
-			GSConfiguration.GetConfiguration(configured => lDone = configured);
-		});
-		Assert.True(EngineLoop.RunUntil(() => lDone.HasValue, 20));
-		Assert.True(lDone.Value);
-		ArticleCatalogue.Load();
-		UserData.Load();
-		Assert.NotNull(UserData.pInstance);
+		TestGame.Login();
 		Host.SceneWiring.Create<PlayerIOManager>("PlayerIOManager").SetDatabase();
 		Host.SceneWiring.Create<TutorialManager>("TutorialManager");
 		Host.SceneWiring.Create<StageManager>("StageManager");
@@ -67,7 +45,7 @@ public class PvpModeTests : IDisposable
 
 	static void WriteAnswer(string dir, string eventKey, string scriptData)
 	{
-		File.WriteAllText(Path.Combine(dir, eventKey + ".json"), "{\"@class\": \".LogEventResponse\", \"scriptData\": " + scriptData + "}");
+		TestGame.Answer(dir, eventKey, "{\"@class\": \".LogEventResponse\", \"scriptData\": " + scriptData + "}");
 	}
 
 	/// <summary>The FSM of the main scene with the given states (the class of each state object).</summary>

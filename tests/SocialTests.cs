@@ -20,9 +20,7 @@ public class SocialTests : IDisposable
 	public SocialTests()
 	{
 		Environment.SetEnvironmentVariable(GSLocalServer.DataPathVariable, null);
-		EngineLoop.Reset();
-		GSLocalServer.Reset();
-		PlayerPrefs.DeleteAll();
+		TestGame.Reset();
 	}
 
 	public void Dispose()
@@ -39,7 +37,7 @@ public class SocialTests : IDisposable
 			Directory.CreateDirectory(mData);
 			Environment.SetEnvironmentVariable(GSLocalServer.DataPathVariable, mData);
 		}
-		File.WriteAllText(Path.Combine(mData, name + ".json"), json);
+		TestGame.Answer(mData, name, json);
 	}
 
 	/// <summary>The logged-in player as the login answer gives it, with some fields changed.</summary>
@@ -51,18 +49,6 @@ public class SocialTests : IDisposable
 		UserData.SetPlayerData(new GSData(player.ToObject<Dictionary<string, object>>()), false);
 	}
 
-	static GuiManager Gui()
-	{
-		GameObject root = new GameObject("[UI]");
-		root.SetActive(false);
-		GuiManager gui = root.AddComponent<GuiManager>();
-		gui.popupPanel = SceneWiring.Create<PopupPanel>("PopupPanel", root.transform);
-		gui._TransitionPanel = SceneWiring.Create<UiTransitionPanel>("TransitionPanel", root.transform);
-		SceneWiring.Wire(gui, 2);
-		root.SetActive(true);
-		return gui;
-	}
-
 	static GSData LastRequest(string key)
 	{
 		return GSLocalServer.Requests.LastOrDefault(r => r.GetString("eventKey") == key || r.GetString("@class") == "." + key);
@@ -72,7 +58,7 @@ public class SocialTests : IDisposable
 	[Fact]
 	public void LeaderboardScreenListsTheServerRows()
 	{
-		Gui();
+		TestGame.Gui();
 		Answer("LeaderboardDataRequest", "{\"data\":[{\"rank\":1,\"userId\":\"a\",\"userName\":\"Ann\",\"score\":900},{\"rank\":2,\"userId\":\"b\",\"userName\":\"Bob\",\"score\":750}]}");
 		UiLeaderboard board = SceneWiring.Create<UiLeaderboard>("Panel - Leaderboard");
 		// The row template as the prefab holds it: two labels of its own.
@@ -96,7 +82,7 @@ public class SocialTests : IDisposable
 	[Fact]
 	public void RankCheckKeepsABetterRankAndOtherwiseReportsFailure()
 	{
-		Gui();
+		TestGame.Gui();
 		Player("{\"playerId\":\"b\"}");
 		int failures = 0;
 		Action onFailed = () => failures++;
@@ -183,7 +169,7 @@ public class SocialTests : IDisposable
 	[Fact]
 	public void AddingABuddyTakesTheServerListAndAFailureShowsThePopup()
 	{
-		GuiManager gui = Gui();
+		GuiManager gui = TestGame.Gui();
 		Player();
 		Answer("buddyAdd", "{\"scriptData\":{\"buddies\":{\"p2\":{\"status\":\"Pending\"}}}}");
 		bool? ok = null;
@@ -258,7 +244,7 @@ public class SocialTests : IDisposable
 	[Fact]
 	public void DailySpinStopsOnTheDrawnSectorAndGrantsItsReward()
 	{
-		Gui();
+		TestGame.Gui();
 		Player("{\"softCurrency\":500}");
 		EnsureUserData();
 		new GameObject("UISpinController").AddComponent<SelneRa.UI.UISpinController>();
@@ -318,7 +304,7 @@ public class SocialTests : IDisposable
 	[Fact]
 	public void SettingsTogglesAreKeptInPlayerPrefs()
 	{
-		Gui();
+		TestGame.Gui();
 		Player();
 		EnsureUserData();
 		GameObject go = new GameObject("SettingsPanel");
@@ -363,7 +349,7 @@ public class SocialTests : IDisposable
 	[Fact]
 	public void PopupRequestIsShownOnTheNextFrameAndCancelRunsItsHandler()
 	{
-		GuiManager gui = Gui();
+		GuiManager gui = TestGame.Gui();
 		PopupPanel popup = gui.popupPanel;
 		popup.ShowPanel("fail_to_load");
 		bool cancelled = false;

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Reflection;
 using BRADADEX.WebService;
 using GameSparks.Core;
 using UnityEngine;
@@ -14,26 +13,16 @@ public class StartTests : IDisposable
 
 	public StartTests()
 	{
-		EngineLoop.Reset();
-		GSLocalServer.Reset();
-		PlayerPrefs.DeleteAll();
-		// Objects of earlier scenes stay subscribed to these static events (BannerNotificationManager, BlitzPreMatchLogic
-		// never leave them).
-		typeof(GuiPanel).GetField("OnAnyPanelShow", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
-		typeof(SelneRa.ConnectivityMonitor).GetField("OnInternetStateChange", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
-		typeof(UserData).GetField("mInstance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
-		mData = Path.Combine(Path.GetTempPath(), "start-gs-" + Guid.NewGuid().ToString("N"));
-		Directory.CreateDirectory(mData);
-		foreach (string f in Directory.GetFiles(Path.Combine(AppContext.BaseDirectory, "GameSparks", "data"), "*.json"))
-			File.Copy(f, Path.Combine(mData, Path.GetFileName(f)));
-		Environment.SetEnvironmentVariable(GSLocalServer.DataPathVariable, mData);
+		TestGame.Reset();
+		TestGame.ClearStaticEvents();
+		TestGame.ClearUserData();
+		mData = TestGame.CopyServerData("start");
 	}
 
 	public void Dispose()
 	{
-		Environment.SetEnvironmentVariable(GSLocalServer.DataPathVariable, null);
 		EngineLoop.Reset();
-		try { Directory.Delete(mData, true); } catch (IOException) { }
+		TestGame.DropServerData(mData);
 	}
 
 	static List<string> Sent()

@@ -1,0 +1,114 @@
+using System;
+using System.IO;
+using System.Reflection;
+using BRADADEX.WebService;
+using GameSparks.Core;
+using Host;
+using Newtonsoft.Json.Linq;
+using UnityEngine;
+using Xunit;
+
+/// <summary>The set-up the test classes share: a clean engine and server, a server data folder of the test's own,
+/// the start-up's login path and the UI root.</summary>
+internal static class TestGame
+{
+	/// <summary>No objects, no requests, no prefs.</summary>
+	internal static void Reset()
+	{
+		EngineLoop.Reset();
+		GSLocalServer.Reset();
+		PlayerPrefs.DeleteAll();
+	}
+
+	internal static void SetStatic(Type type, string name, object value)
+	{
+		type.GetField(name, BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Static).SetValue(null, value);
+	}
+
+	/// <summary>The player's data is a static of UserData: the next test starts without a loaded player.</summary>
+	internal static void ClearUserData()
+	{
+		SetStatic(typeof(UserData), "mInstance", null);
+	}
+
+	/// <summary>Objects of earlier scenes stay subscribed to these static events (BannerNotificationManager,
+	/// BlitzPreMatchLogic never leave them).</summary>
+	internal static void ClearStaticEvents()
+	{
+		SetStatic(typeof(GuiPanel), "OnAnyPanelShow", null);
+		SetStatic(typeof(SelneRa.ConnectivityMonitor), "OnInternetStateChange", null);
+	}
+
+	/// <summary>A temp copy of the shipped server answers, which the GameSparks stand-in is pointed at.</summary>
+	internal static string CopyServerData(string prefix)
+	{
+		string dir = Path.Combine(Path.GetTempPath(), prefix + "-gs-" + Guid.NewGuid().ToString("N"));
+		Directory.CreateDirectory(dir);
+		foreach (string f in Directory.GetFiles(Path.Combine(AppContext.BaseDirectory, "GameSparks", "data"), "*.json"))
+			File.Copy(f, Path.Combine(dir, Path.GetFileName(f)));
+		Environment.SetEnvironmentVariable(GSLocalServer.DataPathVariable, dir);
+		return dir;
+	}
+
+	internal static void DropServerData(string dir)
+	{
+		Environment.SetEnvironmentVariable(GSLocalServer.DataPathVariable, null);
+		try { Directory.Delete(dir, true); } catch (IOException) { }
+	}
+
+	internal static void Answer(string dir, string name, string json)
+	{
+		File.WriteAllText(Path.Combine(dir, name + ".json"), json);
+	}
+
+	/// <summary>Changes the scriptData of the configuration answer in dir.</summary>
+	internal static void Configuration(string dir, Action<JObject> change)
+	{
+		string file = Path.Combine(dir, "systemGetConfiguration.json");
+		JObject answer = JObject.Parse(File.ReadAllText(file));
+		change((JObject)answer["scriptData"]);
+		File.WriteAllText(file, answer.ToString());
+	}
+
+	/// <summary>The shipped configuration has no skin, which a new player's default outfit needs.</summary>
+	internal static void AddSkin(string dir)
+	{
+		Configuration(dir, c => c["gameItems"]["skin_01"] = JObject.Parse(@"{""_id"": ""skin_01"", ""type"": ""SkinType"", ""previewImgId"": ""skin_01"", ""maleAssetId"": ""skin_01_m"", ""femaleAssetId"": ""skin_01_f"", ""rarity"": ""Common""}"));
+	}
+
+	internal static bool Configure()
+	{
+		bool? done = null;
+		GSConfiguration.GetConfiguration(ok => done = ok);
+		EngineLoop.RunUntil(() => done.HasValue, 10);
+		return done == true;
+	}
+
+	/// <summary>The start-up path: device login, configuration, the article catalogue built from it, then the user data.</summary>
+	internal static void Login()
+	{
+		bool? loggedIn = null;
+		GSAuthentication.DeviceLogin(ok => loggedIn = ok);
+		EngineLoop.RunUntil(() => loggedIn.HasValue, 10);
+		Assert.True(loggedIn);
+		Assert.True(Configure());
+		ArticleCatalogue.Load();
+		UserData.Load();
+		Assert.NotNull(UserData.pInstance);
+	}
+
+	/// <summary>The UI root as the scenes hold it: GuiManager with its popup panel and (unless left to the wiring) its
+	/// transition panel, its other fields wired to depth.</summary>
+	internal static GuiManager Gui(int depth = 2, bool transitionPanel = true)
+	{
+		GameObject root = new GameObject("[UI]");
+		root.SetActive(false);
+		GuiManager gui = root.AddComponent<GuiManager>();
+		gui.popupPanel = SceneWiring.Create<PopupPanel>("PopupPanel", root.transform);
+		if (transitionPanel)
+			gui._TransitionPanel = SceneWiring.Create<UiTransitionPanel>("TransitionPanel", root.transform);
+		SceneWiring.Wire(gui, depth);
+		root.SetActive(true);
+		return gui;
+	}
+}
