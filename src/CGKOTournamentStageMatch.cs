@@ -51,6 +51,37 @@ public class CGKOTournamentStageMatch : CGMatch
 	}
 
 	/// <summary>
+	/// The player with the highest score wins (of the tied players in a tie replay; when the match
+	/// was aborted, of those still in it). Players level on the highest score are the match's tied
+	/// players and there is no winner; KOTournamentStageMatch settles ties between them.
+	/// </summary>
+	protected override void IdentifyWinner(bool isMatchAborted)
+	{
+		base.IdentifyWinner(isMatchAborted);
+
+		List<Player> players = new List<Player>(mScoreTiedPlayers.Count > 0 ? mScoreTiedPlayers : mPlayers);
+		if (isMatchAborted)
+			players.RemoveAll(p => p.pStatus == Player.Status.Exited);
+		if (players.Count == 0)
+			return;
+
+		int best = players[0].Score;
+		foreach (Player player in players)
+			if (player.Score > best)
+				best = player.Score;
+		List<Player> top = players.FindAll(p => p.Score == best);
+		if (top.Count == 1)
+		{
+			SetWinner(top[0]);
+		}
+		else
+		{
+			mScoreTiedPlayers.Clear();
+			mScoreTiedPlayers.AddRange(top);
+		}
+	}
+
+	/// <summary>
 	/// Called by the tournament manager with the room properties that changed.
 	/// </summary>
 	public virtual void OnRoomPropertiesUpdated(ExitGames.Client.Photon.Hashtable propertiesThatChanged)

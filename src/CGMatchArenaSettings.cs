@@ -36,7 +36,9 @@ public class CGMatchArenaSettings : ScriptableObject
 		/// times.
 		/// </summary>
 		public int _PlayDuration;
-		public int _CountDownTime;
+		// Quick play's arena (TurnBasedStateLogic) leaves it unset, and the bots only finish their
+		// countdown when it is above 0: the arenas that set it use 3.
+		public int _CountDownTime = 3;
 		public int _ExtraTimeOnMatchTie;
 		public int _MaxExtraTimeAllowed;
 
