@@ -895,16 +895,16 @@ public class KOTournamentManager : CGGameManagerBase
             // With more than one real opponent, the last one seen sets the opponent name.
             foreach (CGKOTournamentPlayer player in inMatch.GetPlayersInMatch<CGKOTournamentPlayer>())
             {
-                parameters.Add(player.IsLocal ? CGAnalyticEventsData.pInstance.PlayerGoalScored : CGAnalyticEventsData.pInstance.OpponentGoalScored, ((KOTournamentPlayer)player).GoalsScored);
+                parameters[player.IsLocal ? CGAnalyticEventsData.pInstance.PlayerGoalScored : CGAnalyticEventsData.pInstance.OpponentGoalScored] = ((KOTournamentPlayer)player).GoalsScored;
                 if (player.IsBot == true)
                 {
                     botvsreal = "Bot";
-                    parameters.Add(CGAnalyticEventsData.pInstance.Bot, true);
+                    parameters[CGAnalyticEventsData.pInstance.Bot] = true;
                 }
                 else if (!player.IsBot && !player.IsLocal)
                 {
                     botvsreal = player.Name;
-                    parameters.Add(CGAnalyticEventsData.pInstance.Bot, false);
+                    parameters[CGAnalyticEventsData.pInstance.Bot] = false;
                 }
             }
             parameters.Add(CGAnalyticEventsData.pInstance.OpponentName, botvsreal);

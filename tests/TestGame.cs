@@ -12,12 +12,22 @@ using Xunit;
 /// the start-up's login path and the UI root.</summary>
 internal static class TestGame
 {
-	/// <summary>No objects, no requests, no prefs.</summary>
+	/// <summary>No objects, no requests, no prefs, and no handlers of earlier scenes' objects on the game's static events.</summary>
 	internal static void Reset()
 	{
 		EngineLoop.Reset();
 		GSLocalServer.Reset();
 		PlayerPrefs.DeleteAll();
+		foreach (Type t in typeof(GuiManager).Assembly.GetTypes())
+			foreach (FieldInfo f in t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
+				if (typeof(Delegate).IsAssignableFrom(f.FieldType) && !t.ContainsGenericParameters && f.GetValue(null) is Delegate d)
+				{
+					Delegate kept = null;
+					foreach (Delegate h in d.GetInvocationList())
+						if (!(h.Target is UnityEngine.Object o) || o != null)
+							kept = Delegate.Combine(kept, h);
+					f.SetValue(null, kept);
+				}
 	}
 
 	internal static void SetStatic(Type type, string name, object value)
