@@ -27,6 +27,7 @@ namespace Host
 		{
 			Failure = null;
 			EngineLoop.Reset();
+			PrefabFile.fill = SceneWiring.WirePrefab;
 			SceneManager.sceneLoaded -= OnSceneLoaded;
 			SceneManager.sceneLoaded += OnSceneLoaded;
 			SceneManager.LoadScene(StartupLevel);

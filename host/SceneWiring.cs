@@ -16,6 +16,24 @@ namespace Host
 	public static class SceneWiring
 	{
 		static readonly HashSet<UnityEngine.Object> sMadeForFields = new HashSet<UnityEngine.Object>();
+		// While a prefab is filled, its own tree is what its fields link to (a prefab never links a scene's object).
+		static Transform sPrefab;
+
+		/// <summary>Fills the fields that a prefab file leaves unset by the same rules, within the prefab's own tree.</summary>
+		public static void WirePrefab(GameObject prefab)
+		{
+			sPrefab = prefab.transform;
+			try
+			{
+				foreach (Component component in prefab.GetComponentsInChildren<Component>(true))
+					if (!(component is Transform))
+						Wire(component, 2);
+			}
+			finally
+			{
+				sPrefab = null;
+			}
+		}
 
 		public static T Create<T>(string name, Transform parent = null, int depth = 2) where T : Component
 		{
@@ -150,7 +168,7 @@ namespace Host
 				// the scene (switched on or not, not one made for another field) is the one referred to. Engine and widget
 				// parts are each their own.
 				if (type.Assembly != typeof(GameObject).Assembly)
-					foreach (UnityEngine.Object existing in Resources.FindObjectsOfTypeAll(type))
+					foreach (UnityEngine.Object existing in sPrefab != null ? sPrefab.GetComponentsInChildren(type, true) : Resources.FindObjectsOfTypeAll(type))
 						if (!sMadeForFields.Contains(existing))
 							return existing;
 				// Nor does a field get a manager of its own (a class that keeps its one instance in a static, other than a

@@ -56,6 +56,8 @@ public class LivesRefillPanel : GuiSingleton<LivesRefillPanel>
         base.OnShown();
 		// This also fetches mEnergyManager, so it must run before the energy labels below use it.
 		CheckVideoAdButtonStatus();
+        mEnergyManager.OnEnergyUpdate += OnEnergyUpdate;
+        OnEnergyUpdate(mEnergyManager.EnergyCount, mEnergyManager.MaxEnergy);
         CGPurchaseManager.OnItemPurchaseStarted += HandleOnItemPurchaseStarted;
         CGPurchaseManager.OnItemPurchased += OnItemPurchased;
         CGPurchaseManager.OnItemPurchaseCancel += OnItemPurchaseCancel;
@@ -106,6 +108,8 @@ public class LivesRefillPanel : GuiSingleton<LivesRefillPanel>
 	public override void Hide(bool animate = true)
 	{
 		base.Hide (animate);
+        if (mEnergyManager != null)
+            mEnergyManager.OnEnergyUpdate -= OnEnergyUpdate;
         CGPurchaseManager.OnItemPurchaseStarted -= HandleOnItemPurchaseStarted;
         CGPurchaseManager.OnItemPurchased -= OnItemPurchased;
 		CGPurchaseManager.OnItemPurchaseCancel -= OnItemPurchaseCancel;

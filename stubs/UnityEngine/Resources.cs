@@ -1,8 +1,8 @@
 // Stand-in for UnityEngine.Resources (Unity engine). Reads the game's data folder: the environment
 // variable UNITY_RESOURCES_PATH, else "Resources" beside the running program. A TextAsset comes from
 // <path>.txt/.xml/.json/.bytes/.csv; a ScriptableObject type from <path>.json (Newtonsoft.Json, fields
-// as Unity serializes them); a texture asked for is a blank placeholder (there is no art); anything
-// else that is not there (prefabs, audio...) is a failed load: null. A folder asked for as an AssetBundle (or
+// as Unity serializes them); a prefab from <path>.prefab and art as a blank placeholder (PrefabFile.cs);
+// anything else that is not there is a failed load: null. A folder asked for as an AssetBundle (or
 // an Object) is a bundle of its files: a JSON file whose "m_Script" names a ScriptableObject class is read as
 // that class, as Unity's asset files are; other text files are TextAssets.
 using System;
@@ -48,11 +48,27 @@ namespace UnityEngine
                 TextAsset text = LoadText(path);
                 if (text != null || !t.IsAssignableFrom(typeof(AssetBundle))) return text;
             }
-            if (typeof(Texture).IsAssignableFrom(t))
+            if (t == typeof(GameObject) || t == typeof(Object) || typeof(Component).IsAssignableFrom(t))
+            {
+                GameObject prefab = PrefabFile.Load(FullPath(path));
+                if (prefab != null) return t == typeof(GameObject) || t == typeof(Object) ? (Object)prefab : prefab.GetComponent(t);
+            }
+            if (IsArt(t))
                 return Placeholder(path, t);
+            if (t == typeof(Object) || t == typeof(GameObject))
+            {
+                Object art = PrefabFile.LoadArt(FullPath(path));
+                if (art != null && t.IsInstanceOfType(art)) return art;
+            }
             if (t.IsAssignableFrom(typeof(AssetBundle)))
                 return LoadBundle(path);
             return null;
+        }
+
+        /// <summary>Art that a caller asks for by its type: a texture, material, mesh, clip or sound.</summary>
+        private static bool IsArt(Type t)
+        {
+            return typeof(Texture).IsAssignableFrom(t) || t == typeof(Material) || t == typeof(Mesh) || t == typeof(AnimationClip) || t == typeof(AudioClip);
         }
 
         private static AssetBundle LoadBundle(string path)
@@ -67,7 +83,7 @@ namespace UnityEngine
             {
                 string rel = path + "/" + Path.GetFileNameWithoutExtension(file);
                 Type script = Path.GetExtension(file) == ".json" ? ScriptType(File.ReadAllText(file)) : null;
-                bundle.Add(script != null ? LoadScriptable(rel, script) : LoadText(rel));
+                bundle.Add(script != null ? LoadScriptable(rel, script) : (Object)LoadText(rel) ?? PrefabFile.LoadArt(FullPath(rel)));
             }
             return bundle;
         }
@@ -127,12 +143,9 @@ namespace UnityEngine
 
         private static Object Placeholder(string path, Type t)
         {
-            Type make = t.IsAbstract || t == typeof(Texture) ? typeof(Texture2D) : t;
-            Object tex;
-            try { tex = (Object)Activator.CreateInstance(make, true); }
-            catch (MissingMethodException) { tex = (Object)System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(make); }
-            tex.name = Path.GetFileName(path);
-            return tex;
+            Object art = PrefabFile.Blank(t);
+            art.name = Path.GetFileName(path);
+            return art;
         }
 
         public static Object[] LoadAll(string path) { return LoadAll(path, typeof(Object)); }

@@ -111,7 +111,8 @@ namespace UnityEngine
         internal static IEnumerable<GameObject> AllGameObjects()
         {
             foreach (GameObject g in s_GameObjects.ToArray())
-                if (!g.m_Destroyed && !g.m_Building) yield return g;
+                // a tree whose root is still building is a clone being made or a prefab asset: in no scene
+                if (!g.m_Destroyed && !g.transform.root.gameObject.m_Building) yield return g;
         }
 
         internal static List<GameObject> RootObjects(int sceneHandle)

@@ -1,7 +1,7 @@
 // Part of the Unity engine stand-in: Object.Instantiate. A GameObject (or a component's GameObject) is
 // cloned with its whole tree; every component is created afresh and gets the fields that Unity would
 // serialize (public or [SerializeField], not [NonSerialized]; all fields of the stand-in's own engine
-// components), with references into the cloned tree pointing at the clones. Other objects (materials,
+// components but delegates and events, which Unity never copies), with references into the cloned tree pointing at the clones. Other objects (materials,
 // scriptable objects...) are copied field by field.
 using System;
 using System.Collections;
@@ -137,7 +137,7 @@ namespace UnityEngine
                     || t == typeof(ScriptableObject) || t == typeof(GameObject) || t == typeof(Transform)) continue;
                 if (engine)
                 {
-                    if ((f.Attributes & FieldAttributes.NotSerialized) != 0) continue;
+                    if ((f.Attributes & FieldAttributes.NotSerialized) != 0 || typeof(Delegate).IsAssignableFrom(f.FieldType)) continue;
                     if (!f.IsInitOnly || IsCollection(f.FieldType)) list.Add(f);
                     continue;
                 }
@@ -184,7 +184,8 @@ namespace UnityEngine
                 return map.TryGetValue(o, out mapped) ? mapped : o;
             }
             Type t = v.GetType();
-            if (t.IsPrimitive || t.IsEnum || v is string || v is Delegate || depth > MaxDepth) return v;
+            if (v is Delegate) return null;
+            if (t.IsPrimitive || t.IsEnum || v is string || depth > MaxDepth) return v;
             if (t.IsValueType)
             {
                 if (t.Assembly == s_EngineAssembly || t.Namespace == "System") return v;
