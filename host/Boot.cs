@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using BRADADEX.WebService;
 using SelneRa;
+using SelneRa.SoccerHeroes.Gameplay.Avatar;
 using SelneRa.SoccerHeroes.Gameplay.MedalSystem;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -71,7 +72,12 @@ namespace Host
 			{
 				scene.Add<ConnectivityMonitor>("ConnectivityMonitor");
 				AddGui(scene);
-				scene.Add<UiLoadingScreen>("LoadingScreen");
+				// The loading screen fades out once the main menu is shown, then takes itself away.
+				UiLoadingScreen loading = scene.Add<UiLoadingScreen>("LoadingScreen");
+				loading._Anim3D = scene.Add<Anim3D>("Fade", loading.transform);
+				loading._Anim3D._Anims = new List<AnimBase> { new AnimBase { _Name = "FadeIn", _AlphaDuration = 0.5f, _Alpha = AnimationCurve.Linear(0f, 0f, 1f, 1f), _FromAlpha = 1f, _ToAlpha = 0f } };
+				loading._Anim3D._OnAnimationDone = new CGAnim3DEvent();
+				loading._Anim3D._OnAnimationDone.AddListener((anim, name) => loading.OnAnimComplete(anim));
 				scene.Add<QualityManager>("QualityManager");
 			});
 		}
@@ -150,10 +156,31 @@ namespace Host
 			scene.Add<DailyBagManager>("DailyBagManager");
 			scene.Add<CGNotificationManager>("CGNotificationManager");
 			scene.Add<FriendManager>("FriendManager");
-			scene.Add<PlayerModelAligner>("PlayerModelAligner");
+			// The avatar: the content root that the player world is put under, its managers, and the challengers'
+			// prefabs that the challenger mannequin links.
+			scene.Add<Transform>("[CONTENT]");
+			scene.Add<CatalogueManager>("CatalogueManager");
+			scene.Add<JerseyManager>("JerseyManager");
+			scene.Add<AvatarManager>("AvatarManager");
+			scene.Add<AvPhotoManager>("AvPhotoManager");
+			scene.Add<AudioGameplayController>("AudioGameplayController");
+			scene.Add<UserNotifyManager>("UserNotifyManager");
+			scene.Add<SpecialOfferPopupManager>("SpecialOfferPopupManager");
+			scene.Add<SalePromoManager>("SalePromoManager");
+			// Its renderers are the current player's, found when the player is picked.
+			scene.Add<Mannequin>("Mannequin", null, 0);
+			ChallengerMannequin challengers = scene.Add<ChallengerMannequin>("ChallengerMannequin");
+			challengers._MaleChallengerPrefab = Resources.Load<GameObject>("challenger/Challenger_Male");
+			challengers._FemaleChallengerPrefab = Resources.Load<GameObject>("challenger/Challenger_Female");
+			PlayerModelAligner aligner = scene.Add<PlayerModelAligner>("PlayerModelAligner");
+			aligner._WinAnims = new[] { "Win" };
+			aligner._LostAnims = new[] { "Lose" };
 			UiMainMenu mainMenu = scene.Add<UiMainMenu>("UiMainMenu");
 			// The store page is a widget: the menu's grid takes its cell width from it.
 			mainMenu._StoreTransform = scene.Add<UIWidget>("StoreTransform", mainMenu.transform).transform;
+			// The home screen is the one shown when the scene opens.
+			mainMenu._MainMenu = scene.Add<MainScreen>("MainScreen", mainMenu.transform);
+			mainMenu._MainMenu.isShown = true;
 			mainMenu._Store = scene.Add<UIStore>("Store", mainMenu.transform);
 			mainMenu._Store._CardPrefab = CardTemplate(scene, mainMenu._Store.transform);
 			mainMenu._Inventory = scene.Add<UIInventory>("Inventory", mainMenu.transform);

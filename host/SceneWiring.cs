@@ -8,8 +8,8 @@ namespace Host
 {
 	/// <summary>
 	/// Stands in for what a Unity scene file holds: objects are made inactive, their components added, the serialized
-	/// fields filled as the editor would leave them (strings empty, arrays and lists empty, [Serializable] classes and
-	/// structs filled in turn; a reference to one of the game's classes goes to the object of that type put in the scene,
+	/// fields filled as the editor would leave them (strings empty, arrays and lists empty, curves empty, [Serializable] classes,
+	/// structs and list entries filled in turn; a reference to one of the game's classes goes to the object of that type put in the scene,
 	/// other references, within depth, to a child object of their own; a manager, a class that keeps its one instance in
 	/// a static, is never made for a field), and only then switched on, so Awake sees its fields set.
 	/// </summary>
@@ -116,6 +116,12 @@ namespace Host
 							field.SetValue(target, value);
 					}
 					Type fieldType = field.FieldType;
+					// The entries of a list that the scene gives are filled in turn.
+					if (value is IList && nesting < 3 && fieldType.IsGenericType && fieldType.GetGenericArguments()[0].IsSerializable && fieldType.GetGenericArguments()[0].IsClass
+						&& fieldType.GetGenericArguments()[0].Assembly != typeof(GameObject).Assembly && fieldType.GetGenericArguments()[0].Assembly != typeof(object).Assembly)
+						foreach (object entry in (IList)value)
+							if (entry != null)
+								WireFields(entry, entry.GetType(), at, depth, nesting + 1);
 					if (value != null && nesting < 3 && fieldType.IsSerializable && !fieldType.IsPrimitive && !fieldType.IsEnum
 						&& fieldType != typeof(string) && !typeof(IList).IsAssignableFrom(fieldType) && !typeof(UnityEngine.Object).IsAssignableFrom(fieldType)
 						&& fieldType.Assembly != typeof(GameObject).Assembly && fieldType.Assembly != typeof(object).Assembly)
@@ -142,6 +148,8 @@ namespace Host
 		{
 			if (type == typeof(string))
 				return string.Empty;
+			if (type == typeof(AnimationCurve))
+				return new AnimationCurve();
 			if (type.IsArray)
 				return Array.CreateInstance(type.GetElementType(), 0);
 			if (type.IsGenericType && typeof(IList).IsAssignableFrom(type) && type.GetConstructor(Type.EmptyTypes) != null)

@@ -4,7 +4,8 @@
 //     "components": { "TypeName": { "field or property": value, ... }, ... }, "children": [ { ... } ] }
 // A component type is named by its class name (or full name where two share it). A value given to a
 // reference (an Object field, or a list or array of them) is the path of an object of the same prefab,
-// relative to its root ("" is the root), taken as the field's type (GameObject, Transform or component);
+// relative to the component's object ("" is that object) or else to the root, taken as the field's type (GameObject, Transform or component);
+// a reference to art is the name of a blank placeholder; an Animation's "clips" lists its clips by name;
 // other values are JSON of the field's type. Resources.Load returns the tree as a GameObject asset: in no
 // scene, never switched on, never started; Instantiate clones it. The fields the file leaves unset are
 // filled by PrefabFile.fill, which the host sets to the same rules it uses for scene objects.
@@ -78,7 +79,7 @@ namespace UnityEngine
                 {
                     Component component = go.GetComponent(ComponentType(c.Name));
                     foreach (JProperty value in ((JObject)c.Value).Properties())
-                        Set(component, value.Name, value.Value, root);
+                        Set(component, value.Name, value.Value, go.transform, root);
                 }
             JArray children = node["children"] as JArray;
             if (children != null)
@@ -86,30 +87,37 @@ namespace UnityEngine
                     SetValues((JObject)children[i], go.transform.GetChild(i).gameObject, root);
         }
 
-        static void Set(object target, string name, JToken value, GameObject root)
+        static void Set(object target, string name, JToken value, Transform at, GameObject root)
         {
+            // An Animation's clips (blank, by name), as the editor lists them on the component.
+            if (target is Animation && name == "clips")
+            {
+                foreach (JToken clip in (JArray)value)
+                    ((Animation)target).AddClip((AnimationClip)Blank(typeof(AnimationClip), (string)clip), (string)clip);
+                return;
+            }
             for (Type t = target.GetType(); t != null; t = t.BaseType)
             {
                 FieldInfo f = t.GetField(name, Members | BindingFlags.DeclaredOnly);
                 if (f != null)
                 {
-                    f.SetValue(target, Value(value, f.FieldType, f.GetValue(target), root));
+                    f.SetValue(target, Value(value, f.FieldType, f.GetValue(target), at, root));
                     return;
                 }
                 PropertyInfo p = t.GetProperty(name, Members | BindingFlags.DeclaredOnly);
                 if (p != null && p.CanWrite)
                 {
-                    p.SetValue(target, Value(value, p.PropertyType, p.CanRead ? p.GetValue(target) : null, root));
+                    p.SetValue(target, Value(value, p.PropertyType, p.CanRead ? p.GetValue(target) : null, at, root));
                     return;
                 }
             }
             throw new MissingMemberException(target.GetType().Name, name);
         }
 
-        static object Value(JToken value, Type type, object current, GameObject root)
+        static object Value(JToken value, Type type, object current, Transform at, GameObject root)
         {
             if (value.Type == JTokenType.Null) return null;
-            if (typeof(Object).IsAssignableFrom(type)) return Reference((string)value, type, root);
+            if (typeof(Object).IsAssignableFrom(type)) return Reference((string)value, type, at, root);
             Type element = type.IsArray ? type.GetElementType()
                 : type.IsGenericType && typeof(IList).IsAssignableFrom(type) ? type.GetGenericArguments()[0] : null;
             if (element != null && value is JArray)
@@ -118,7 +126,7 @@ namespace UnityEngine
                 IList list = type.IsArray ? Array.CreateInstance(element, items.Count) : (IList)Activator.CreateInstance(type);
                 for (int i = 0; i < items.Count; i++)
                 {
-                    object item = Value(items[i], element, null, root);
+                    object item = Value(items[i], element, null, at, root);
                     if (type.IsArray) list[i] = item;
                     else list.Add(item);
                 }
@@ -128,16 +136,18 @@ namespace UnityEngine
             {
                 object made = current ?? Activator.CreateInstance(type, true);
                 foreach (JProperty member in ((JObject)value).Properties())
-                    Set(made, member.Name, member.Value, root);
+                    Set(made, member.Name, member.Value, at, root);
                 return made;
             }
             if (type == typeof(Vector3) && value is JArray) return value.ToObject<float[]>().ToVector3();
             return value.ToObject(type);
         }
 
-        static Object Reference(string path, Type type, GameObject root)
+        static Object Reference(string path, Type type, Transform from, GameObject root)
         {
-            Transform at = string.IsNullOrEmpty(path) ? root.transform : root.transform.Find(path);
+            // Art is named, and blank.
+            if (Resources.IsArt(type)) return Blank(type, path);
+            Transform at = string.IsNullOrEmpty(path) ? from : from.Find(path) ?? root.transform.Find(path);
             if (at == null) throw new ArgumentException("prefab " + root.name + ": no object at \"" + path + "\"");
             if (type == typeof(GameObject) || type == typeof(Object)) return at.gameObject;
             Component c = at.GetComponent(type);
@@ -191,7 +201,7 @@ namespace UnityEngine
             Object art;
             switch (ext)
             {
-                case ".mat": art = new Material((Shader)null); break;
+                case ".mat": art = Blank(typeof(Material)); break;
                 case ".anim": art = new AnimationClip(); break;
                 case ".wav": case ".ogg": case ".mp3": art = Blank(typeof(AudioClip)); break;
                 case ".fbx":
@@ -206,9 +216,17 @@ namespace UnityEngine
             return art;
         }
 
+        static Object Blank(Type type, string name)
+        {
+            Object art = Blank(type);
+            art.name = name;
+            return art;
+        }
+
         /// <summary>A blank placeholder of an art type asked for by type.</summary>
         internal static Object Blank(Type type)
         {
+            if (type == typeof(Material)) return new Material((Shader)null);
             Type make = type.IsAbstract || type == typeof(Texture) ? typeof(Texture2D) : type;
             try { return (Object)Activator.CreateInstance(make, true); }
             catch (MissingMethodException) { return (Object)System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(make); }

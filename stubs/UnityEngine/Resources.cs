@@ -66,7 +66,7 @@ namespace UnityEngine
         }
 
         /// <summary>Art that a caller asks for by its type: a texture, material, mesh, clip or sound.</summary>
-        private static bool IsArt(Type t)
+        internal static bool IsArt(Type t)
         {
             return typeof(Texture).IsAssignableFrom(t) || t == typeof(Material) || t == typeof(Mesh) || t == typeof(AnimationClip) || t == typeof(AudioClip);
         }
