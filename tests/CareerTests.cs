@@ -6,8 +6,7 @@ using Host;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Career, kick, tutorial and match-mode jobs (J9, J11-J16, J55, J56) through the game's own classes. Physics
-/// is not simulated: the test does the engine's step or sends the message a collider would.</summary>
+/// <summary>Career, kick, tutorial and match-mode jobs (J9, J11-J16, J55, J56) through the game's own classes.</summary>
 public class CareerTests : IDisposable
 {
 	public CareerTests()
@@ -54,18 +53,16 @@ public class CareerTests : IDisposable
 		kicker.ApplyKickImpact();
 		Assert.Equal(impulse, ball.velocity);
 
-		// KickHandler.FixedUpdate curls the velocity; the engine's step (gravity, then position) is done here.
-		// It lands where it crosses the upright plane through the target, square to the line of the shot.
+		// KickHandler.FixedUpdate curls the velocity; the engine's physics step (gravity, then position) moves the
+		// ball. It lands where it crosses the upright plane through the target, square to the line of the shot.
 		Vector3 flat = target - start;
 		flat.y = 0f;
 		Plane landing = new Plane(-flat.normalized, target);
 		Vector3 landed = Vector3.zero;
 		for (int i = 0; i < 300 && landed == Vector3.zero; i++)
 		{
-			EngineLoop.Step(Time.fixedDeltaTime);
 			Vector3 before = ball.position;
-			ball.velocity += Physics.gravity * Time.fixedDeltaTime;
-			ball.position = before + ball.velocity * Time.fixedDeltaTime;
+			EngineLoop.Step(Time.fixedDeltaTime);
 			float a = landing.GetDistanceToPoint(before), b = landing.GetDistanceToPoint(ball.position);
 			if (a > 0f && b <= 0f)
 				landed = Vector3.Lerp(before, ball.position, a / (a - b));

@@ -387,16 +387,13 @@ public class MultiplayerTests : IDisposable
 		Assert.Equal(local.TotalShots, (int)result.GetInt("shotsTaken"));
 	}
 
-	/// <summary>Plays the clips to their end (there is no animation clock): the approach camera's state named after
-	/// the kick, and the kicker's kick once it is taken over, which brings its impact.</summary>
+	/// <summary>Plays the approach camera's state named after the kick to its end (an Animator's states do not
+	/// advance).</summary>
 	static void StandInForAnimations(TurnBasedReferences refs)
 	{
 		Animator approach = refs._TurnbasedTransition._ApproachAnimator;
 		if (approach.enabled)
 			approach.Play(((PlayerState)approach.GetInteger("KickState")).ToString(), 0, 1f);
-		PrototypePlayer kicker = refs._MatchLogic.scenarioLogic.player;
-		if (kicker.pCurrentKickState == PrototypePlayer.KickAnimState.KickTakeOver)
-			kicker.pAnimation.Stop();
 	}
 
 	[Fact]

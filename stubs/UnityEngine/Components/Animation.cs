@@ -1,8 +1,13 @@
 // Stand-in for UnityEngine.Animation, AnimationState, AnimationClip and AnimationEvent (Unity engine,
-// legacy animation): clips and their states are kept and what is played is reported as playing until
-// stopped; time does not advance and no event fires.
+// legacy animation): clips and their states are kept; an enabled state is playing, and EngineLoop advances
+// it each frame (after Update, by the scaled frame time and the state's speed) until its clip's length, where
+// it stops and rewinds (and a queued clip starts). A clip with no length set (blank art) lasts one second.
+// An AnimationEvent of the clip fires when the time passes it: the scripts of the Animation's object that
+// have a method of that name are called with the event's parameter of the method's type. No pose is applied.
+using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Reflection;
 
 namespace UnityEngine
 {
@@ -18,12 +23,19 @@ namespace UnityEngine
 
 	public class AnimationClip : Object
 	{
+		internal const float BlankLength = 1f;
+
 		readonly List<AnimationEvent> m_Events = new List<AnimationEvent>();
+		float? m_Length;
 
 		public AnimationClip() { }
 
-		/// <summary>Length in seconds (0 for a clip with no keys, as every clip is here: there is no art).</summary>
-		public float length { get; set; }
+		/// <summary>Length in seconds; a clip whose length was never set (blank art) lasts BlankLength.</summary>
+		public float length
+		{
+			get { return m_Length ?? BlankLength; }
+			set { m_Length = value; }
+		}
 		public float frameRate { get; set; } = 60f;
 		public bool legacy { get; set; }
 
@@ -41,21 +53,32 @@ namespace UnityEngine
 
 	public sealed class AnimationState
 	{
+		Animation m_Animation; // not readonly: a clone's states point at the clone
 		float m_Time;
 		float m_NormalizedTime;
+		bool m_Enabled;
 
-		internal AnimationState(AnimationClip clip, string name)
+		internal AnimationState(Animation animation, AnimationClip clip, string name)
 		{
+			m_Animation = animation;
 			this.clip = clip;
 			this.name = name;
 		}
 
 		public AnimationClip clip { get; private set; }
 		public string name { get; set; }
-		public bool enabled { get; set; }
+		/// <summary>True while the state plays: it advances with the clock from its time.</summary>
+		public bool enabled
+		{
+			get { return m_Enabled; }
+			set
+			{
+				m_Enabled = value;
+				if (value) Animation.Track(m_Animation);
+			}
+		}
 		public float weight { get; set; }
 		public float speed { get; set; } = 1f;
-		internal bool playing { get; set; }
 
 		public float length { get { return clip != null ? clip.length : 0f; } }
 
@@ -89,6 +112,8 @@ namespace UnityEngine
 
 	public sealed class Animation : Behaviour, IEnumerable
 	{
+		static readonly List<Animation> s_Playing = new List<Animation>();
+
 		readonly List<AnimationState> m_States = new List<AnimationState>();
 		readonly Queue<string> m_Queued = new Queue<string>();
 
@@ -114,7 +139,7 @@ namespace UnityEngine
 		{
 			if (clip == null) return;
 			RemoveClip(newName);
-			m_States.Add(new AnimationState(clip, newName));
+			m_States.Add(new AnimationState(this, clip, newName));
 		}
 		public void RemoveClip(string clipName)
 		{
@@ -133,7 +158,7 @@ namespace UnityEngine
 			get
 			{
 				foreach (AnimationState s in m_States)
-					if (s.playing) return true;
+					if (s.enabled) return true;
 				return false;
 			}
 		}
@@ -141,7 +166,7 @@ namespace UnityEngine
 		public bool IsPlaying(string name)
 		{
 			AnimationState s = this[name];
-			return s != null && s.playing;
+			return s != null && s.enabled;
 		}
 
 		public bool Play()
@@ -159,23 +184,20 @@ namespace UnityEngine
 			foreach (AnimationState s in m_States)
 			{
 				if (s == target) continue;
-				s.playing = false;
 				s.enabled = false;
 				s.weight = 0f;
 			}
 			m_Queued.Clear();
-			target.enabled = true;
 			target.weight = 1f;
 			target.time = 0f;
-			target.playing = true;
+			target.enabled = true;
 			return true;
 		}
 
 		public void CrossFade(string animation) { Play(animation); }
 		public void CrossFade(string animation, float fadeLength) { Play(animation); }
 
-		/// <summary>Plays at once when nothing plays; otherwise waits behind the playing state (which, with no
-		/// time passing, ends only when stopped).</summary>
+		/// <summary>Plays at once when nothing plays; otherwise starts when the playing states have ended.</summary>
 		public AnimationState PlayQueued(string animation)
 		{
 			AnimationState s = this[animation];
@@ -190,7 +212,6 @@ namespace UnityEngine
 			m_Queued.Clear();
 			foreach (AnimationState s in m_States)
 			{
-				s.playing = false;
 				s.enabled = false;
 				s.time = 0f;
 			}
@@ -199,12 +220,85 @@ namespace UnityEngine
 		{
 			AnimationState s = this[name];
 			if (s == null) return;
-			s.playing = false;
 			s.enabled = false;
 			s.time = 0f;
 		}
 
 		/// <summary>Applies the enabled states' poses now; there are no poses here.</summary>
 		public void Sample() { }
+
+		// ---------------------------------------------------------------- the clock (EngineLoop)
+		internal static void Track(Animation animation)
+		{
+			if ((object)animation != null && !s_Playing.Contains(animation)) s_Playing.Add(animation);
+		}
+
+		/// <summary>Advances the playing states of every active, enabled Animation by dt seconds.</summary>
+		internal static void Advance(float dt)
+		{
+			foreach (Animation a in s_Playing.ToArray())
+			{
+				if (a.m_Destroyed) { s_Playing.Remove(a); continue; }
+				if (!a.isActiveAndEnabled) continue;
+				foreach (AnimationState s in a.m_States.ToArray())
+					if (s.enabled) a.Advance(s, dt);
+				if (!a.isPlaying && a.m_Queued.Count > 0) a.Play(a.m_Queued.Dequeue());
+				if (!a.isPlaying) s_Playing.Remove(a);
+			}
+		}
+
+		// the state's events from its time up to the new time (up to and at the end when it ends there)
+		void Advance(AnimationState state, float dt)
+		{
+			float from = state.time, to = from + dt * state.speed, length = state.length;
+			bool ends = to >= length;
+			foreach (AnimationEvent e in state.clip.events)
+			{
+				if (m_Destroyed || !state.enabled) return;
+				if (e.time >= from && (e.time < to || (ends && e.time <= length))) Fire(e);
+			}
+			if (!state.enabled) return;
+			if (ends)
+			{
+				state.enabled = false;
+				state.time = 0f;
+			}
+			else state.time = to;
+		}
+
+		// SendMessage to the object's scripts, each method given the event's parameter of its own type
+		void Fire(AnimationEvent e)
+		{
+			bool received = false;
+			foreach (MonoBehaviour mb in gameObject.GetComponents<MonoBehaviour>())
+			{
+				if (!mb) continue;
+				MethodInfo m = Receiver(mb.GetType(), e.functionName);
+				if (m == null) continue;
+				received = true;
+				ParameterInfo[] ps = m.GetParameters();
+				Messages.Call(mb, m, ps.Length == 0 ? null : Argument(ps[0].ParameterType, e));
+			}
+			if (!received)
+				Debug.LogError("AnimationEvent '" + e.functionName + "' on animation '" + name + "' has no receiver! Are you missing a component?");
+		}
+
+		static MethodInfo Receiver(Type type, string name)
+		{
+			for (Type t = type; t != null && t != typeof(MonoBehaviour); t = t.BaseType)
+				foreach (MethodInfo m in t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+					if (m.Name == name && !m.IsGenericMethodDefinition && m.GetParameters().Length <= 1) return m;
+			return null;
+		}
+
+		static object Argument(Type type, AnimationEvent e)
+		{
+			if (type == typeof(AnimationEvent)) return e;
+			if (type == typeof(string)) return e.stringParameter;
+			if (type == typeof(float)) return e.floatParameter;
+			if (type == typeof(int)) return e.intParameter;
+			if (type.IsEnum) return Enum.ToObject(type, e.intParameter);
+			return e.objectReferenceParameter;
+		}
 	}
 }

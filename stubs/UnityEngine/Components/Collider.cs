@@ -1,5 +1,6 @@
 // Stand-in for UnityEngine.Collider, BoxCollider, SphereCollider, Collider2D, PhysicMaterial, Collision and
-// ContactPoint (Unity engine): shapes and flags are kept; nothing collides (no physics is simulated).
+// ContactPoint (Unity engine): shapes and flags are kept; Physics' fixed step finds the colliders that meet and
+// sends their messages (a Collision with one contact point: the closest point of the other's bounds).
 namespace UnityEngine
 {
 	public class PhysicMaterial : Object
@@ -68,10 +69,19 @@ namespace UnityEngine
 		{
 			get
 			{
+				float d = WorldRadius * 2f;
+				return new Bounds(WorldCentre, new Vector3(d, d, d));
+			}
+		}
+
+		internal Vector3 WorldCentre { get { return transform.position + transform.rotation * Vector3.Scale(center, transform.lossyScale); } }
+
+		internal float WorldRadius
+		{
+			get
+			{
 				Vector3 ls = transform.lossyScale;
-				float scale = Mathf.Max(Mathf.Abs(ls.x), Mathf.Max(Mathf.Abs(ls.y), Mathf.Abs(ls.z)));
-				float d = radius * scale * 2f;
-				return new Bounds(transform.position + transform.rotation * Vector3.Scale(center, ls), new Vector3(d, d, d));
+				return radius * Mathf.Max(Mathf.Abs(ls.x), Mathf.Max(Mathf.Abs(ls.y), Mathf.Abs(ls.z)));
 			}
 		}
 	}
@@ -97,8 +107,7 @@ namespace UnityEngine
 		public Collider otherCollider { get; }
 	}
 
-	/// <summary>What OnCollisionEnter/Stay/Exit receives; with no physics the engine never makes one, a
-	/// caller (a test) may.</summary>
+	/// <summary>What OnCollisionEnter/Exit receives, made by Physics' fixed step for each side of the pair.</summary>
 	public class Collision
 	{
 		public Collision(Collider collider, ContactPoint[] contacts, Vector3 relativeVelocity)

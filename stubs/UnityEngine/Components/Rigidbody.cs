@@ -1,5 +1,6 @@
 // Stand-in for UnityEngine.Rigidbody (Unity engine): the body's state is kept and read back (a velocity set
-// is the velocity read); no physics step moves it. Position and rotation are the transform's.
+// is the velocity read). In each fixed step Physics moves a non-kinematic, awake body: gravity (with
+// useGravity) and drag change its velocity, then it moves by it. Position and rotation are the transform's.
 namespace UnityEngine
 {
 	public class Rigidbody : Component
@@ -28,7 +29,7 @@ namespace UnityEngine
 			set { transform.rotation = value; }
 		}
 
-		/// <summary>Moves the body to the position (at once: there is no physics step to wait for).</summary>
+		/// <summary>Moves the body to the position (at once, not at the next physics step).</summary>
 		public void MovePosition(Vector3 position) { transform.position = position; }
 		public void MoveRotation(Quaternion rot) { transform.rotation = rot; }
 
@@ -45,6 +46,15 @@ namespace UnityEngine
 				case ForceMode.Impulse: velocity += force / mass; break;
 				case ForceMode.VelocityChange: velocity += force; break;
 			}
+		}
+
+		// one physics step: velocity += g*dt, drag as v *= 1/(1 + drag*dt), then position += v*dt
+		internal void Move(float dt)
+		{
+			if (isKinematic || m_Sleeping) return;
+			if (useGravity) m_Velocity += Physics.gravity * dt;
+			if (drag > 0f) m_Velocity *= 1f / (1f + drag * dt);
+			transform.position += m_Velocity * dt;
 		}
 
 		/// <summary>Puts the body to sleep: it stops until something wakes it.</summary>

@@ -1,7 +1,7 @@
 // Part of the Unity engine stand-in: the player loop that the host and the tests drive. Not a Unity API.
-// One Step is one frame: clock, pending scene loads and async operations, Start, FixedUpdate, Update,
-// Invoke and coroutines, LateUpdate, end-of-frame coroutines, deferred Destroy. Every script message is
-// called through Messages.Call, which logs an exception and lets the frame go on.
+// One Step is one frame: clock, pending scene loads and async operations, Start, FixedUpdate and physics,
+// Update, Invoke and coroutines, animations, LateUpdate, end-of-frame coroutines, deferred Destroy. Every
+// script message is called through Messages.Call, which logs an exception and lets the frame go on.
 using System;
 using System.Collections.Generic;
 
@@ -42,6 +42,7 @@ namespace UnityEngine
                     Time.BeginFixed();
                     RunStarts();
                     Broadcast("FixedUpdate");
+                    Physics.FixedStep();
                     Coroutines.Resume(Coroutines.Wait.FixedUpdate);
                     Time.EndFixed();
                 }
@@ -51,6 +52,7 @@ namespace UnityEngine
             Broadcast("Update");
             Invokes.Run();
             Coroutines.Resume(Coroutines.Wait.Frame);
+            Animation.Advance(Time.deltaTime);
             RunStarts();
             Broadcast("LateUpdate");
             Coroutines.Resume(Coroutines.Wait.EndOfFrame);
