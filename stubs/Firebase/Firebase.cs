@@ -1,7 +1,10 @@
 // Stand-in for Firebase (app dependency check and Cloud Messaging): not rebuilt. The dependency check answers
-// available; no messaging token and no message ever arrive, as nothing is connected.
+// available; messaging, initialised when the game first listens for a token, hands each listener a token made
+// here (once per run) at the start of the next engine frame, as the service would once it has one; no message
+// ever arrives, as nothing is connected.
 using System;
 using System.Threading.Tasks;
+using UnityEngine;
 
 namespace Firebase
 {
@@ -49,8 +52,28 @@ namespace Firebase.Messaging
 
     public static class FirebaseMessaging
     {
-        /// <summary>Never raised: no token is handed out here.</summary>
-        public static event EventHandler<TokenReceivedEventArgs> TokenReceived;
+        private static readonly string sToken = "standin-" + Guid.NewGuid().ToString("N");
+        private static EventHandler<TokenReceivedEventArgs> sTokenReceived;
+
+        /// <summary>A listener added is handed the token on the next frame (if it still listens then).</summary>
+        public static event EventHandler<TokenReceivedEventArgs> TokenReceived
+        {
+            add
+            {
+                sTokenReceived += value;
+                EngineLoop.AtFrameStart(() =>
+                {
+                    if (sTokenReceived != null && Array.IndexOf(sTokenReceived.GetInvocationList(), value) >= 0)
+                    {
+                        value(null, new TokenReceivedEventArgs(sToken));
+                    }
+                });
+            }
+            remove
+            {
+                sTokenReceived -= value;
+            }
+        }
 
         /// <summary>Never raised: no message arrives here.</summary>
         public static event EventHandler<MessageReceivedEventArgs> MessageReceived;

@@ -1,6 +1,7 @@
 // Stand-in for Unity IAP's store (UnityEngine.Purchasing): billing is not rebuilt. Initializing knows every
-// product the builder lists, by id, with no price; every purchase answers failed (PaymentDeclined), unless a
-// test's own call to StandInBilling.ApproveNextPurchase lets one purchase of that product go through.
+// product the builder lists, by id, with no price; every purchase answers failed (PaymentDeclined) at the start
+// of the next engine frame, as a store answers later, unless a test's own call to
+// StandInBilling.ApproveNextPurchase lets one purchase of that product go through.
 using System;
 using System.Collections.Generic;
 
@@ -197,19 +198,26 @@ namespace UnityEngine.Purchasing
             if (product == null)
             {
                 Debug.LogWarning("[Unity IAP stand-in] unknown product " + productId);
-                mListener.OnPurchaseFailed(new Product(new ProductDefinition(productId, ProductType.Consumable), new ProductMetadata(string.Empty, string.Empty, string.Empty, string.Empty, 0m)), PurchaseFailureReason.ProductUnavailable);
+                Product unknown = new Product(new ProductDefinition(productId, ProductType.Consumable), new ProductMetadata(string.Empty, string.Empty, string.Empty, string.Empty, 0m));
+                EngineLoop.AtFrameStart(() => mListener.OnPurchaseFailed(unknown, PurchaseFailureReason.ProductUnavailable));
                 return;
             }
             InitiatePurchase(product);
         }
 
-        /// <summary>Unpaid: answers OnPurchaseFailed(PaymentDeclined), unless a test approved this product's next purchase.</summary>
+        /// <summary>Unpaid: answers OnPurchaseFailed(PaymentDeclined) on the next frame, unless a test approved this
+        /// product's next purchase.</summary>
         public void InitiatePurchase(Product product)
         {
             if (product == null)
             {
                 return;
             }
+            EngineLoop.AtFrameStart(() => Answer(product));
+        }
+
+        private void Answer(Product product)
+        {
             if (!StandInBilling.TakeApproval(product.definition.id))
             {
                 mListener.OnPurchaseFailed(product, PurchaseFailureReason.PaymentDeclined);
