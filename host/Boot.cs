@@ -14,7 +14,7 @@ namespace Host
 	/// data, then the level load through "Transition" into "mainscene"), the main scene's objects and its FSM, and the
 	/// frames stepped until the FSM shows the main menu.
 	/// </summary>
-	public static class Boot
+	public static partial class Boot
 	{
 		public const string StartupLevel = "Startup";
 		public const string TransitionLevel = "Transition";
@@ -190,7 +190,20 @@ namespace Host
 			// Its notification badges show their count in a label inside the badge.
 			bottomBar._BallNotification = Badge(scene, bottomBar.transform, "BallNotification");
 			bottomBar._LockeroomNotification = Badge(scene, bottomBar.transform, "LockeroomNotification");
+
+			// The objects of each part of the game, in a file of its own (Boot.<part>.cs).
+			AddHome(scene);
+			AddCareer(scene);
+			AddVersus(scene);
+			AddStore(scene);
+			AddSocial(scene);
 		}
+
+		static partial void AddHome(SceneWiring.Scene scene);
+		static partial void AddCareer(SceneWiring.Scene scene);
+		static partial void AddVersus(SceneWiring.Scene scene);
+		static partial void AddStore(SceneWiring.Scene scene);
+		static partial void AddSocial(SceneWiring.Scene scene);
 
 		/// <summary>A card template as the store and the inventory carry it: one settings entry per kind of card (every
 		/// option off) and one colour entry per rarity.</summary>
