@@ -20,7 +20,7 @@ public class DataTests
 	{
 		StageManager stages = SceneWiring.Create<StageManager>("StageManager");
 		stages.LoadStage(null);
-		Assert.True(EngineLoop.RunUntil(() => stages.Database != null, 10));
+		Assert.True(EngineLoop.RunUntil(() => stages.Database._Stages.Count > 0, 10));
 
 		StageData city = stages.Database.GetStageDataFromID(Stage.CityPlayground.ToString());
 		Assert.Equal(4, city.RequiredBalls);

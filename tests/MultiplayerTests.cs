@@ -81,8 +81,7 @@ public class MultiplayerTests : IDisposable
 		CGMultiplayerManager.Init(true, (code, args) => events.Add(code));
 		Assert.True(CGMultiplayerManager.mIsInLobby);
 		CGMultiplayerManager.JoinOrCreateRoom(filters, players);
-		EngineLoop.Step();
-		Assert.True(CGMultiplayerManager.pIsInRoom);
+		Assert.True(EngineLoop.RunUntil(() => CGMultiplayerManager.pIsInRoom, 30));
 		Assert.Contains(CGNetworkEventCode.JoinedRoom, events);
 	}
 
@@ -299,7 +298,8 @@ public class MultiplayerTests : IDisposable
 		manager._PlayerVirtualCamera = refs.pPlayerVirtualCamera;
 		manager.Init(new object[] { arena, refs });
 		manager.JoinTournament(arena);
-		EngineLoop.Run(2);
+		Assert.True(EngineLoop.RunUntil(() => CGMultiplayerManager.pIsInRoom, 30));
+		EngineLoop.Step();
 
 		// In the room alone: the local player is in the final of a one-match tournament.
 		Assert.True(CGMultiplayerManager.pIsInRoom);

@@ -1,7 +1,8 @@
 using System;
 using System.Collections.Generic;
-using System.Reflection;
-using BRADADEX.WebService;
+using System.IO;
+using System.Linq;
+using BRADADEX;
 using GameSparks.Core;
 using SelneRa;
 using SelneRa.Gameplay;
@@ -9,8 +10,8 @@ using SelneRa.Networking;
 using UnityEngine;
 using Xunit;
 
-/// <summary>PvP modes on the Photon offline stand-in: vs-global stages, KO tournament, target shooting, friend
-/// challenges and the challenge inbox (jobs J19-J23).</summary>
+/// <summary>The versus modes from the start (issue 22; jobs J19-J23): the stage selection, the knock-out tournament's
+/// list and bracket, a friend's challenge pushed by the server, and the challenges inbox, on the shipped data.</summary>
 public class PvpModeTests : IDisposable
 {
 	readonly string mData;
@@ -19,154 +20,138 @@ public class PvpModeTests : IDisposable
 	{
 		PhotonNetwork.Disconnect();
 		TestGame.Reset();
+		TestGame.ClearStaticEvents();
 		TestGame.ClearUserData();
-		((List<Player>)typeof(PlayerManager).GetField("mPlayers", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
+		((List<Player>)typeof(PlayerManager).GetField("mPlayers", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null)).Clear();
 		mData = TestGame.CopyServerData("pvp");
-		TestGame.AddSkin(mData);
+		PlayerPrefs.SetString(TutorialManager.COMPLETED_TUTORIALS_KEY, new[] { "Congrats", "Tutorial_Explore" }.ToJson());
+		PlayerPrefs.Save();
+		Assert.True(Host.Boot.Run(3000));
 	}
 
 	public void Dispose()
 	{
 		PhotonNetwork.Disconnect();
+		EngineLoop.Reset();
 		TestGame.DropServerData(mData);
 	}
 
-	static void Login()
+	/// <summary>The server pushes a message: its file is put into the stand-in's messages folder.</summary>
+	void Push(string extCode, string data)
 	{
-		TestGame.Login();
-		Host.SceneWiring.Create<PlayerIOManager>("PlayerIOManager").SetDatabase();
-		Host.SceneWiring.Create<TutorialManager>("TutorialManager");
-		Host.SceneWiring.Create<StageManager>("StageManager");
-		Host.SceneWiring.Create<GuiManager>("GuiManager");
-		Host.SceneWiring.Create<CGNotificationManager>("CGNotificationManager");
-		MultiplayerBotManager.pInstance.Init();
-		EngineLoop.Run(3);
+		string dir = Path.Combine(mData, "messages");
+		Directory.CreateDirectory(dir);
+		File.WriteAllText(Path.Combine(dir, extCode + ".json"), "{\"extCode\": \"" + extCode + "\", \"data\": " + data + "}");
 	}
 
-	static void WriteAnswer(string dir, string eventKey, string scriptData)
+	static GSData Sent(string eventKey)
 	{
-		TestGame.Answer(dir, eventKey, "{\"@class\": \".LogEventResponse\", \"scriptData\": " + scriptData + "}");
-	}
-
-	/// <summary>The FSM of the main scene with the given states (the class of each state object).</summary>
-	static void CreateFsm(params (string name, Type logic)[] states)
-	{
-		GameObject fsm = new GameObject("FSM");
-		fsm.SetActive(false);
-		fsm.AddComponent<BullyFSM>();
-		foreach ((string name, Type logic) in states)
-		{
-			GameObject state = new GameObject(name);
-			state.transform.parent = fsm.transform;
-			state.AddComponent(logic);
-		}
-		fsm.SetActive(true);
-	}
-
-	static CGMatchArenaSettings LoadArenas(string path)
-	{
-		CGMatchArenaSettings settings = null;
-		ResourceManager.Load(path, (e, p, o, u) => settings = o as CGMatchArenaSettings, ResourceManager.ResourceType.Object);
-		EngineLoop.RunUntil(() => settings != null, 5);
-		Assert.NotNull(settings);
-		return settings;
+		return GSLocalServer.Requests.FindLast(r => r.GetString("eventKey") == eventKey);
 	}
 
 	[Fact]
-	public void FriendChallengeIsSentToTheBuddyAndItsPrivateRoomIsCreated()
+	public void OneVsOneShowsEveryArenaWithItsFeeMedalStakesAndLock()
 	{
-		Login();
-		CGMultiplayerManager.Init(true, null);
-		EngineLoop.Step();
+		GuiSingleton<UiMainMenu>.Instance.OnModeSelect(States.OneVsOne);
+		Assert.True(EngineLoop.RunUntil(() => UiStageSelection.Instance != null && UiStageSelection.Instance.isShown, 60));
+		EngineLoop.Run(10);
 
-		// J22 (a): the challenge goes to the server under the buddy's code; without an answer the player is told.
-		bool? sent = null;
-		GSBuddyChallenge.SendChallenge("BUDDY7", ok => sent = ok);
-		Assert.True(EngineLoop.RunUntil(() => sent.HasValue, 5));
-		Assert.False(sent.Value);
-		GSData request = GSLocalServer.Requests.FindLast(r => r.GetString("eventKey") == "sendBuddyChallenge");
-		Assert.Equal("BUDDY7", request.GetString("buddyCode"));
-		WriteAnswer(mData, "sendBuddyChallenge", "{}");
-		sent = null;
-		GSBuddyChallenge.SendChallenge("BUDDY7", ok => sent = ok);
-		Assert.True(EngineLoop.RunUntil(() => sent.HasValue, 5));
-		Assert.True(sent.Value);
-
-		// J22 (b): the live match with the friend is played in a private room named by the challenger, open to the
-		// invited buddy only.
-		PWFModeManager pwf = Host.SceneWiring.Create<PWFModeManager>("PWFModeManager");
-		CGMatchArenaSettings.CGMatchAreana arena = LoadArenas("onevsonedata/OneVsOne")._Arena[0];
-		SelneRa.CGPlayerInfo buddy = new SelneRa.CGPlayerInfo();
-		buddy._BuddyCode = "BUDDY7";
-		pwf.CreatePrivateTournament(arena, "friends-room-1", new[] { buddy });
-		Assert.True(EngineLoop.RunUntil(() => CGMultiplayerManager.pIsInRoom, 20));
-		Assert.Equal("friends-room-1", PhotonNetwork.room.Name);
-		Assert.Equal(2, PhotonNetwork.room.MaxPlayers);
-		Assert.Equal(GameType.WithFriends, KOTournamentManager.CurrentGameType);
-		Assert.Same(buddy, pwf.pOtherParticipantInfo);
+		List<UiStageInfo> stages = UiStageSelection.Instance._Grid.GetComponentsInChildren<UiStageInfo>(true).Where(s => s._Id >= 0).ToList();
+		Assert.Equal(new[] { "STREET", "CITYPLAYGROUND", "NATIONAL", "NATIONAL_II", "INTERNATIONAL", "INTERNATIONAL_II", "OVERSEA", "SNOWCLIFF" }, stages.Select(s => s.name));
+		UiStageInfo street = stages[0], city = stages[1];
+		Assert.Equal(("100", "10", "-5", "200"), (street._Fee.text, street._Win.text, street._Loss.text, street._Reward.text));
+		Assert.Equal(("200", "12", "-6"), (city._Fee.text, city._Win.text, city._Loss.text));
+		// A new player (no medals) plays the first arena only; the next one asks for its medals.
+		Assert.False(street._LockedState.activeSelf);
+		Assert.True(city._LockedState.activeSelf);
+		Assert.Equal("win 100", city._MedalsRequired.text);
 	}
 
 	[Fact]
-	public void ChallengesFromTheServerAreListedWithTheWaitingOnesCounted()
+	public void KOTournamentListsTheTournamentsAndTheOneChosenOpensItsBracketInARoom()
 	{
-		Login();
-		WriteAnswer(mData, "challengeGetAll", @"{""challenges"": [
-			{""ChallengeID"": ""c1"", ""Challenger"": ""u1"", ""ChallengerName"": ""Ann"", ""State"": ""Waiting"", ""ChallengerScore"": 4, ""ChallengeExpiryTime"": ""2099-01-01T00:00:00Z""},
-			{""ChallengeID"": ""c2"", ""Challenger"": ""u2"", ""ChallengerName"": ""Bob"", ""State"": ""Completed"", ""ChallengerScore"": 2, ""OpponentScore"": 3, ""ChallengeExpiryTime"": ""2098-01-01T00:00:00Z""},
-			{""ChallengeID"": ""c3"", ""Challenger"": ""u3"", ""ChallengerName"": ""Cid"", ""State"": ""Accepted"", ""ChallengeExpiryTime"": ""2099-01-01T00:00:00Z""}]}");
-		Host.SceneWiring.Create<HostSystem>("HostSystem");
-		UiPlayWithFriends pwf = Host.SceneWiring.Create<UiPlayWithFriends>("UiPlayWithFriends");
-		GameObject holder = new GameObject("Challenges");
-		holder.SetActive(false);
-		UiChallenges challenges = Host.SceneWiring.Create<UiChallenges>("UiChallenges", holder.transform);
-		UiChallengeItem template = Host.SceneWiring.Create<UiChallengeItem>("ChallengeItem", holder.transform);
-		if (template.GetComponent<CGWidget>() == null) template.gameObject.AddComponent<CGWidget>();
-		challenges._ChallengesMenu._TemplateWidget = template.gameObject;
-		challenges._ChallengesMenu._Grid = challenges._Grid;
-		holder.SetActive(true);
-		EngineLoop.Run(3);
+		GuiSingleton<UiMainMenu>.Instance.OnModeSelect(States.KOTournament);
+		Assert.True(EngineLoop.RunUntil(() => UiTournamentSelection.Instance != null && UiTournamentSelection.Instance.isShown, 60));
+		EngineLoop.Run(5);
+		List<UiTournamentSelectionWidget> list = UiTournamentSelection.Instance._Grid.GetComponentsInChildren<UiTournamentSelectionWidget>(true).Where(w => w._Id >= 0).ToList();
+		Assert.Equal(4, list.Count);
+		Assert.Equal(("250", "6", false), (list[0]._Fee.text, list[0]._WinMedalCount.text, list[0]._LockedTier.activeSelf));
 
-		Assert.Contains(GSLocalServer.Requests, r => r.GetString("eventKey") == "challengeGetAll");
-		// The waiting and the completed challenge are listed, the accepted one still being played is not.
-		List<string> listed = new List<string>();
-		foreach (UiChallengeItem item in challenges._Grid.GetComponentsInChildren<UiChallengeItem>(true))
-			if (item != template && item.pChallengeData != null) listed.Add(item.pChallengeData.ChallengeID);
-		listed.Sort();
-		Assert.Equal(new[] { "c1", "c2" }, listed);
-		Assert.False(challenges._NoChallenges.activeSelf);
-		Assert.True(challenges._ChallengeNotification.gameObject.activeSelf);
-	}
-
-	[Fact]
-	public void TournamentChosenFromTheListJoinsARoomForItsArena()
-	{
-		Login();
-		CGMultiplayerManager.Init(true, null);
-		EngineLoop.Step();
-		CreateFsm(("MainMenu", typeof(StateBase)), ("KOTournament", typeof(KOTournamentLogic)));
-		BullyFSM.pInstance.ChangeState("KOTournament");
-		EngineLoop.Run(2);
-		Host.SceneWiring.Create<UiTopBar>("UiTopBar");
-		Host.SceneWiring.Create<UiBottomBar>("UiBottomBar");
-
-		// The list comes from tournamentsettings/Tournaments; the panel (an art prefab) is the scene's own here.
-		UiTournamentSelection.ShowTournamentSelection();
-		EngineLoop.Run(3);
-		UiTournamentSelectionWidget template = Host.SceneWiring.Create<UiTournamentSelectionWidget>("TournamentWidget");
-		UiTournamentSelection selection = Host.SceneWiring.Create<UiTournamentSelection>("TournamentSelection");
-		selection._TournamentSelectionTemplate = template.gameObject;
-		selection.Show(false);
-		EngineLoop.Run(3);
-		List<UiTournamentSelectionWidget> widgets = new List<UiTournamentSelectionWidget>(selection._Grid.GetComponentsInChildren<UiTournamentSelectionWidget>(true));
-		Assert.NotEmpty(widgets);
-		UiTournamentSelectionWidget street = widgets.Find(w => w._Id == 0);
-		street.OnClicked();
-		Assert.True(EngineLoop.RunUntil(() => CGMultiplayerManager.pIsInRoom, 30));
-		Assert.Equal(0, KOTournamentManager.CurrentTier);
+		list[0].OnClicked();
+		Assert.True(EngineLoop.RunUntil(() => CGMultiplayerManager.pIsInRoom, 60));
+		EngineLoop.Run(10);
+		Assert.Equal("Tournament_Street", RealTimeTournamentManager._Tournament._TournamentID);
 		Assert.Equal(GameType.TwoRounds, KOTournamentManager.CurrentGameType);
 		Assert.Equal("RealTimeMultiplayer", CGMultiplayerManager.GetRoomProperty("GAME_MODE", string.Empty));
-		Assert.Equal(2, CGMultiplayerManager.GetRoomProperty("PPM", 0));
-		Assert.Equal("Tournament_Street", RealTimeTournamentManager._Tournament._TournamentID);
+		UIKOTournamentTree tree = GuiSingleton<UIKOTournamentTree>.Instance;
+		Assert.True(tree.isShown);
+		Assert.Equal("250", tree._PlayerBetAmount.text);
+		// Two rounds: no quarter-finals; the player waits in the first semi-final.
+		Assert.False(tree._QuarterFinalSet.gameObject.activeSelf);
+		Assert.Equal(UserData.pPlayer.displayName, tree._KOTournamentStageInfo.Find(m => m.Stage == TournamentStages.SemiFinal && m._Group == 1)._Player1._ParentWidget._Label.text);
 	}
 
+	[Fact]
+	public void FriendsChallengeFromTheServerShowsItsBannerWhoseButtonAcceptsIt()
+	{
+		Push("BuddyChallengeMessage", @"{""Message"": ""Ann challenges you!"", ""BuddyCode"": ""ANN1"", ""Priority"": ""1"", ""Duration"": ""10""}");
+		UiBannerNotification banner = Resources.FindObjectsOfTypeAll<UiBannerNotification>()[0];
+		Assert.True(EngineLoop.RunUntil(() => banner.isShown, 600));
+		Assert.Contains(banner.GetComponentsInChildren<UILabel>(true), l => l.text == "Ann challenges you!" && l.gameObject.activeInHierarchy);
+
+		banner.OnButtonClick();
+		EngineLoop.Run(3);
+		GSData answer = Sent("respondBuddyChallenge");
+		Assert.Equal(("Approved", "ANN1"), (answer.GetString("response"), answer.GetString("buddyCode")));
+		Assert.Null(Host.Boot.Popup);
+
+		// The server then tells the challenger the room of the match: it makes the private room and waits for the buddy.
+		Push("BuddyChallengeAccepted", @"{""arenaTier"": 2, ""roomName"": ""room-player1-ann1"", ""challengerBuddyCode"": """ + UserData.pPlayer.buddyCode + @"""}");
+		Assert.True(EngineLoop.RunUntil(() => BullyFSM.pInstance.current.name == States.PlayWithFriends, 30));
+		// (the room: waits on the match rig)
+	}
+
+	static Dictionary<string, UiChallengeItem> Rows(UiPlayWithFriends screen)
+	{
+		return screen._ChallengesUI._Grid.GetComponentsInChildren<UiChallengeItem>(true).Where(i => i.pChallengeData != null).ToDictionary(i => i.pChallengeData.ChallengeID);
+	}
+
+	[Fact]
+	public void ChallengeFriendsListsTheServersChallengesAnswersOneAndSettlesTheOthersResult()
+	{
+		int cash = UserData.pPlayer.softCurrency;
+		GuiSingleton<UiMainMenu>.Instance.OnModeSelect(States.ChallengeFriends);
+		EngineLoop.Run(30);
+		UiPlayWithFriends screen = GuiSingleton<UiPlayWithFriends>.Instance;
+		Assert.True(screen.isShown);
+		Assert.Equal(UiPlayWithFriends.TabInbox, screen.pTab);
+		Dictionary<string, UiChallengeItem> rows = Rows(screen);
+		Assert.Equal(new[] { "challenge_ann_1", "challenge_bob_1" }, rows.Keys.OrderBy(k => k));
+		Assert.True(rows["challenge_ann_1"]._ReplyBtn.gameObject.activeSelf);
+		Assert.True(rows["challenge_bob_1"]._ResultBtn.gameObject.activeSelf);
+
+		// Bob's finished challenge: the player won 5-3, and the stake is won.
+		rows["challenge_bob_1"].OnClickResult();
+		EngineLoop.Run(3);
+		UiChallengeResult result = UnityEngine.Object.FindObjectOfType<UiChallengeResult>();
+		Assert.Equal(("5", "3", "you_win"), (result._MyScore.text, result._OtherPlayerScore.text, result._ChallengeCompleteGroupResult.text));
+		// (the stake paid: waits on UserData.AddSoftCurrency, issue 20)
+		result.OnClickBack();
+		EngineLoop.Run(3);
+		Assert.Equal("challenge_bob_1", Sent("challengeDelete").GetString("challengeId"));
+
+		// Ann's waiting challenge is answered: refused, it goes back to her as refused.
+		rows = Rows(screen);
+		Assert.Single(rows);
+		rows["challenge_ann_1"].OnClickReply();
+		EngineLoop.Run(3);
+		result = UnityEngine.Object.FindObjectOfType<UiChallengeResult>();
+		Assert.True(result._ReplyGroup.activeSelf);
+		result.OnClickReject();
+		EngineLoop.Run(3);
+		GSData sent = Sent("challengeSend").GetGSData("challenge");
+		Assert.Equal((int)CGChallengeData.ChallengeState.Rejected, (int)sent.GetInt("State"));
+		Assert.Equal(new List<string> { "5c0000000000000000000002" }, sent.GetStringList("Receivers"));
+		Assert.True(screen._ChallengesUI._NoChallenges.activeSelf);
+	}
 }

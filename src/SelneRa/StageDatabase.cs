@@ -5,8 +5,10 @@ namespace SelneRa
 {
     /// <summary>
     /// The stage unlock data (stage_unlock_data.xml): root StageDatabase, one Stage element per
-    /// stage with ID, DisplayName, RequiredBalls, HardCost and AssetPath.
+    /// stage with ID, DisplayName, RequiredBalls, HardCost and AssetPath. The stage manager keeps one in the scene (empty
+    /// until the file is loaded).
     /// </summary>
+    [System.Serializable]
     [XmlRoot("StageDatabase")]
     public class StageDatabase
     {

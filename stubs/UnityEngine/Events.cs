@@ -1,6 +1,7 @@
 // Stand-in for UnityEngine.Events (Unity engine): UnityEvent and UnityAction. Listeners added in code are
 // called by Invoke in the order added; persistent (inspector-set) calls are kept as target/method-name
-// pairs, none unless the object was set up with some.
+// pairs, none unless the object was set up with some (a prefab file names the target by its object: the
+// method is called on the script of that object that has it).
 using System;
 using System.Collections.Generic;
 
@@ -37,12 +38,38 @@ namespace UnityEngine.Events
         {
             foreach (PersistentCall call in m_PersistentCalls.ToArray())
             {
-                MonoBehaviour mb = call.target as MonoBehaviour;
-                if (!mb || string.IsNullOrEmpty(call.methodName)) continue;
-                System.Reflection.MethodInfo m = Messages.FindMethod(mb.GetType(), call.methodName, args.Length > 0 ? args[0] : null);
-                if (m != null) Messages.Call(mb, m, args.Length > 0 ? args[0] : null);
+                if (!call.target || string.IsNullOrEmpty(call.methodName)) continue;
+                GameObject go = call.target as GameObject;
+                MonoBehaviour[] scripts = go != null ? go.GetComponents<MonoBehaviour>() : new[] { call.target as MonoBehaviour };
+                foreach (MonoBehaviour mb in scripts)
+                {
+                    System.Reflection.MethodInfo m = mb ? FindCall(mb.GetType(), call.methodName, args) : null;
+                    if (m == null) continue;
+                    object[] taken = new object[m.GetParameters().Length];
+                    Array.Copy(args, taken, taken.Length);
+                    try { m.Invoke(mb, taken); }
+                    catch (System.Reflection.TargetInvocationException e) { Debug.LogException(e.InnerException); }
+                    break;
+                }
             }
             foreach (Delegate d in m_Listeners.ToArray()) d.DynamicInvoke(args);
+        }
+
+        // the method of that name taking the most of the event's arguments (leading ones, by type)
+        static System.Reflection.MethodInfo FindCall(Type type, string name, object[] args)
+        {
+            System.Reflection.MethodInfo best = null;
+            foreach (System.Reflection.MethodInfo m in type.GetMethods(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic))
+            {
+                if (m.Name != name) continue;
+                System.Reflection.ParameterInfo[] ps = m.GetParameters();
+                if (ps.Length > args.Length || (best != null && ps.Length <= best.GetParameters().Length)) continue;
+                bool fits = true;
+                for (int i = 0; i < ps.Length && fits; i++)
+                    fits = args[i] == null ? !ps[i].ParameterType.IsValueType : ps[i].ParameterType.IsInstanceOfType(args[i]);
+                if (fits) best = m;
+            }
+            return best;
         }
     }
 

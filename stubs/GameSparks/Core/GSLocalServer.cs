@@ -6,10 +6,13 @@
 // The data folder is the environment variable GAMESPARKS_DATA_PATH, or else the folder
 // GameSparks/data beside this assembly. Every request sent is kept, in order, in Requests.
 // Answers are delivered at the start of the next engine frame (never inside Send), as the SDK
-// delivers them on the main thread.
+// delivers them on the main thread. A server push is a JSON file put into the data folder's
+// messages/ folder: at the start of each frame, once the game listens (ScriptMessage.Listener),
+// each such file is taken away and handed to the listener as a ScriptMessage, in name order.
 using System;
 using System.Collections.Generic;
 using System.IO;
+using GameSparks.Api.Messages;
 using Newtonsoft.Json.Linq;
 
 namespace GameSparks.Core
@@ -23,6 +26,7 @@ namespace GameSparks.Core
 		static int sGeneration;
 		static bool sAvailable = true;
 		static bool sAuthenticated;
+		static object sMessagePoll;
 
 		/// <summary>The folder the answers are read from.</summary>
 		public static string DataPath
@@ -133,6 +137,52 @@ namespace GameSparks.Core
 			answer["@class"] = "." + ResponseType(requestType);
 			answer["error"] = new JObject(new JProperty("message", message));
 			return new GSObject(answer);
+		}
+
+		/// <summary>Starts looking for pushed messages at the start of every frame (again after an engine reset).</summary>
+		internal static void ListenForMessages()
+		{
+			object poll = sMessagePoll = new object();
+			UnityEngine.EngineLoop.AtFrameStart(() => PollMessages(poll));
+		}
+
+		static void PollMessages(object poll)
+		{
+			if (poll != sMessagePoll)
+				return;
+			UnityEngine.EngineLoop.AtFrameStart(() => PollMessages(poll));
+			string dir = Path.Combine(DataPath, "messages");
+			if (!Directory.Exists(dir))
+				return;
+			string[] files = Directory.GetFiles(dir, "*.json");
+			Array.Sort(files, StringComparer.Ordinal);
+			foreach (string file in files)
+			{
+				string text;
+				try
+				{
+					text = File.ReadAllText(file);
+					File.Delete(file);
+				}
+				catch (IOException)
+				{
+					// Still being written: the next frame takes it.
+					continue;
+				}
+				JObject message;
+				try
+				{
+					message = GSData.ParseObject(text);
+				}
+				catch (Exception e)
+				{
+					UnityEngine.Debug.LogWarning("GameSparks stand-in: message " + Path.GetFileName(file) + " is not JSON: " + e.Message);
+					continue;
+				}
+				Action<ScriptMessage> listener = ScriptMessage.Listener;
+				if (listener != null)
+					listener(new ScriptMessage(new GSData(message)));
+			}
 		}
 
 		/// <summary>Runs an answer at the start of the next engine frame (UnityEngine.EngineLoop), which
