@@ -5,8 +5,8 @@ using GameSparks.Api.Requests;
 namespace SelneRa.SoccerHeroes.Gameplay.MedalSystem
 {
 	/// <summary>
-	/// Static facade over the medal rule set loaded from XML; every query falls back to 0 or false
-	/// rather than failing.
+	/// Static facade over the medal rule set loaded from XML and the player's medals kept in
+	/// UserData; the rule-set queries fall back to 0 or false rather than failing.
 	/// </summary>
 	public class MedalSystemManager
 	{
@@ -70,7 +70,8 @@ namespace SelneRa.SoccerHeroes.Gameplay.MedalSystem
 
 		#region PER TIER / TOTAL
 		/// <summary>
-		/// The rule-set queries return 0 until the rule set is ready; the others return 0 or false.
+		/// The rule-set queries return 0 until the rule set is ready; the medals won are kept per
+		/// tier and mode in UserData.
 		/// </summary>
 		public static int GetTotalAmountWonForTier(int inTierNo, GameType inGameType)
 		{
@@ -78,19 +79,29 @@ namespace SelneRa.SoccerHeroes.Gameplay.MedalSystem
 		}
 		public static bool CanRewardBagForTier(int inTierNo, GameType inGameType)
 		{
-			bool l_UnlockBag = false;
+			// A tier that asks for no medals has no bag to hand out.
+			int l_Required = GetRequiredAmountToUnlockBagForTier(inTierNo, inGameType);
+			bool l_UnlockBag = l_Required > 0 && GetAmountWonForTier(inTierNo, inGameType) >= l_Required;
 			return l_UnlockBag;
 		}
 		#endregion
 
 		#region PER STATE/TIER
+		/// <summary>
+		/// A selection state (OneVsOne, KOTournament) holds two modes; the one its toggle chose is
+		/// KOTournamentManager.CurrentGameType.
+		/// </summary>
+		private static GameType GetModeForState(string inState)
+		{
+			return KOTournamentManager.CurrentGameType;
+		}
 		public static bool CanRewardBagForState(string inState, int inTierNo)
 		{
-			return false;
+			return CanRewardBagForTier(inTierNo, GetModeForState(inState));
 		}
 		public static int GetAmountWonForTier(int inTierNo, GameType inGameType)
 		{
-			return 0;
+			return UserData.pInstance.GetTierInfoForMode(inTierNo, inGameType).MedalsWon;
 		}
 		public static int GetTotalAmountWonForState(string inState, int inTier)
 		{
@@ -99,7 +110,7 @@ namespace SelneRa.SoccerHeroes.Gameplay.MedalSystem
 		}
 		public static int GetAmountWonForState(string inState, int inTier)
 		{
-			int l_Amount = 0;
+			int l_Amount = GetAmountWonForTier(inTier, GetModeForState(inState));
 			return l_Amount;
 		}		
 		#endregion
@@ -127,7 +138,12 @@ namespace SelneRa.SoccerHeroes.Gameplay.MedalSystem
 
 		public static int GetRequiredAmountToUnlockBagForTier(int inTierNo, GameType inGameMode)
 		{
-			return 0;
+			if (!pIsReady)
+			{
+				return 0;
+			}
+			var l_Bag = UserData.pInstance.GetTierBagForMode(inTierNo, inGameMode);
+			return l_Bag != null ? pMedalSystemRuleSet.GetAmountToWinBagForTier(inTierNo, inGameMode, l_Bag.ID) : 0;
 		}
 		public static int GetTotalAmountToUnlockTier(int inTierNo, GameType inGameType)
 		{
@@ -136,30 +152,36 @@ namespace SelneRa.SoccerHeroes.Gameplay.MedalSystem
 
 		public static int GetCurrentMedalCount()
 		{
-			return 0;
+			return UserData.pInstance.CurrentMedals;
 		}
 		public static int GetPlayersTotalMedals()
 		{
-			return 0;
+			return UserData.pInstance.GetTotalMedals();
 		}
 		/// <summary>
 		/// The add flag selects whether the amount is added or deducted.
 		/// </summary>
 		public static void AddOrDeductCurrentAmount(int amount, bool add)
 		{
+			UserData.UpdateCurrentMedalCount(amount, add);
 		}
 		public static void AddTotalAmount(int amount)
 		{
+			UserData.UpdateTotalMedals(amount);
 		}
 		#region VALUE UNLOCKED BY STATE
 		/// <summary>
-		/// Overload without an amount; the other overload takes the amount explicitly.
+		/// Overload without an amount: it adds the mode's win amount for the tier; the other
+		/// overload takes the amount explicitly.
 		/// </summary>
 		public static void AddAmountForTier(int tier, GameType gameType)
 		{
+			AddAmountForTier(tier, GetAmountOnWinForMode(gameType, tier), gameType);
 		}
 		public static void AddAmountForTier(int tier, int amount, GameType gameType)
 		{
+			UserData.pInstance.GetTierInfoForMode(tier, gameType).AddMedals(amount);
+			UserData.Save();
 		}
 		public static void AddExcessMedalsForState(string inState, int inTierNo)
 		{
@@ -174,6 +196,8 @@ namespace SelneRa.SoccerHeroes.Gameplay.MedalSystem
 		/// </summary>
 		public static void ResetMedalsForMode(int inTierNo, GameType inGameType)
 		{
+			UserData.pInstance.GetTierInfoForMode(inTierNo, inGameType).ResetMedals();
+			UserData.Save();
 		}
 		public static void ResetMedalsForState(string inState, int inTierNo)
 		{
