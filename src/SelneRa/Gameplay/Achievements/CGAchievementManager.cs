@@ -59,6 +59,8 @@ namespace SelneRa.Gameplay.Achievements
 
         public List<string> _UsedBoosters = new List<string>();
         public List<string> _FriendsLostTo = new List<string>();
+        public List<string> _StagesExplored = new List<string>();
+        public List<string> _PlayersWonAgainst = new List<string>();
         /// <summary>
         /// Maps a league name, as produced by Leagues.ToString(), to the achievement credited while
         /// the player sits in that league. A league missing here ends the scan in
@@ -516,8 +518,26 @@ namespace SelneRa.Gameplay.Achievements
         {
         }
 
+        /// <summary>
+        /// Builds pAchievements again from the configuration's achievements: one entry per
+        /// achievement, its id the AchievementType value and its counts the tiers' triggers.
+        /// </summary>
         public static void OnAchievementConfigLoaded()
         {
+            if (mAchievements == null)
+            {
+                return;
+            }
+
+            List<CGAchievementConfig> configs = new List<CGAchievementConfig>();
+            foreach (KeyValuePair<AchievementType, Achievement> pair in mAchievements)
+            {
+                CGAchievementConfig config = new CGAchievementConfig();
+                config.id = (int)pair.Key;
+                config.count = pair.Value.tiers != null ? pair.Value.tiers.ConvertAll(t => t.triggerValue).ToArray() : new int[0];
+                configs.Add(config);
+            }
+            pAchievements = configs.ToArray();
         }
 
         public static void GetAchievementsList()
@@ -528,13 +548,52 @@ namespace SelneRa.Gameplay.Achievements
         {
         }
 
+        /// <summary>
+        /// Reads the progress from the server, then hands over one entry per tier the player has
+        /// reached (index 1 for the first); null when the server gave no progress.
+        /// </summary>
         public static void GetCompletedAchievements(System.Action<CGAchievementData[]> OnCompletedAchListReady)
         {
+            AchievementProgress.GetAchievementProgress((success) =>
+            {
+                if (OnCompletedAchListReady == null)
+                {
+                    return;
+                }
+                if (!success || mAchievements == null || UserData.pPlayer.achievementProgress == null)
+                {
+                    OnCompletedAchListReady(null);
+                    return;
+                }
+
+                List<CGAchievementData> completed = new List<CGAchievementData>();
+                foreach (KeyValuePair<AchievementType, Achievement> pair in mAchievements)
+                {
+                    AchievementProgress progress;
+                    if (pair.Value.tiers == null || !UserData.pPlayer.achievementProgress.TryGetValue(pair.Key.ToString(), out progress))
+                    {
+                        continue;
+                    }
+                    for (int i = 0; i < pair.Value.tiers.Count && progress.playerValue >= pair.Value.tiers[i].triggerValue; i++)
+                    {
+                        CGAchievementData data = new CGAchievementData();
+                        data.id = (int)pair.Key;
+                        data.index = i + 1;
+                        data.rewards = pair.Value.tiers[i].rewards != null ? new Rewards[] { pair.Value.tiers[i].rewards } : null;
+                        completed.Add(data);
+                    }
+                }
+                OnCompletedAchListReady(completed.ToArray());
+            });
         }
 
         public static CGAchievementConfig GetAchievementConfig(int id)
         {
-            return null;
+            if (pAchievements == null)
+            {
+                return null;
+            }
+            return Array.Find(pAchievements, p => p.id == id);
         }
 
         static void OnCompletedAchievementsListLoaded(WebServiceEvent inEvent, string inData, object inUserData)
@@ -545,27 +604,58 @@ namespace SelneRa.Gameplay.Achievements
         {
         }
 
+        /// <summary>
+        /// Adds value to the achievement's progress on the server.
+        /// </summary>
         public static void SetAchievement(AchievementType achievementType, int value = 1)
         {
+            UpdateAchievementProgress(new Dictionary<AchievementType, int>() { { achievementType, value } });
         }
 
         public static void SetAchievementClaimed(int achievementType)
         {
         }
 
+        /// <summary>
+        /// Takes a streak achievement's progress back to 0; the server adds what it is sent, so
+        /// the current value is sent negated.
+        /// </summary>
         public static void ClearAchievement(int achievementId)
         {
+            AchievementType type = (AchievementType)achievementId;
+            AchievementProgress progress;
+            if (UserData.pPlayer.achievementProgress != null &&
+                UserData.pPlayer.achievementProgress.TryGetValue(type.ToString(), out progress) && progress.playerValue > 0)
+            {
+                SetAchievement(type, -progress.playerValue);
+            }
         }
 
+        /// <summary>
+        /// The trigger of the achievement's last tier; 0 when the configuration does not hold it.
+        /// </summary>
         public static int GetMaxCountFor(int id)
         {
             int count = 0;
+            Achievement achievement;
+            if (mAchievements != null && mAchievements.TryGetValue((AchievementType)id, out achievement) &&
+                achievement.tiers != null && achievement.tiers.Count > 0)
+            {
+                count = achievement.tiers[achievement.tiers.Count - 1].triggerValue;
+            }
             return count;
         }
 
+        /// <summary>
+        /// A reached tier is complete once its reward is claimed, that is once the server's
+        /// unlocked tier index has come up to it.
+        /// </summary>
         public bool IsComplete(CGAchievementData achievement)
         {
-            return false;
+            AchievementProgress progress;
+            return UserData.pPlayer.achievementProgress != null &&
+                UserData.pPlayer.achievementProgress.TryGetValue(((AchievementType)achievement.id).ToString(), out progress) &&
+                progress.tierIndexUnlocked >= achievement.index - 1;
         }
 
         #region REMOTECONFIG
@@ -605,20 +695,72 @@ namespace SelneRa.Gameplay.Achievements
         }
         #endregion
         #region Setters
+        /// <summary>
+        /// The Setters keep their record in PlayerPrefs under AchivementPrefix and the record's
+        /// name, as the streak counters are kept.
+        /// </summary>
+        private void SaveRecord(string inName, List<string> inRecord)
+        {
+            PlayerPrefs.SetString(AchivementPrefix + inName, string.Join(",", inRecord.ToArray()));
+            PlayerPrefs.Save();
+        }
+
+        /// <summary>
+        /// Each booster used for the first time counts one toward using them all.
+        /// </summary>
         public void SetAcquiredBooster(PowerupType type)
 		{
+			if (_UsedBoosters.Contains(type.ToString()))
+			{
+				return;
+			}
+			_UsedBoosters.Add(type.ToString());
+			SaveRecord("UsedBoosters", _UsedBoosters);
+			SetAchievement(AchievementType.UseAllBoosters, 1);
 		}
 
 		public void SetFriendLostTo(string buddyCode)
 		{
+			if (_FriendsLostTo.Contains(buddyCode))
+			{
+				return;
+			}
+			_FriendsLostTo.Add(buddyCode);
+			SaveRecord("FriendsLostTo", _FriendsLostTo);
 		}
 
+		/// <summary>
+		/// Each stage played for the first time counts one toward the explorer achievement.
+		/// </summary>
 		public void SetExplorerAchievement(string arena)
 		{
+			if (_StagesExplored.Contains(arena))
+			{
+				return;
+			}
+			_StagesExplored.Add(arena);
+			SaveRecord("StagesExplored", _StagesExplored);
+			SetAchievement(AchievementType.Explorer, 1);
         }
 
+		/// <summary>
+		/// Keeps the players won against: a win adds the buddy, a loss to the buddy removes them.
+		/// </summary>
 		public void SetDominationAchievement(string buddyCode, bool add)
 		{
+			if (add == _PlayersWonAgainst.Contains(buddyCode))
+			{
+				return;
+			}
+			if (add)
+			{
+				_PlayersWonAgainst.Add(buddyCode);
+			}
+			else
+			{
+				_PlayersWonAgainst.Remove(buddyCode);
+			}
+			SaveRecord("PlayersWonAgainst", _PlayersWonAgainst);
 		}
 
 		public void SetLeagueAchievements(int index)
