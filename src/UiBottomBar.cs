@@ -217,6 +217,10 @@ public class UiBottomBar : GuiSingleton<UiBottomBar>
 
 	public static void RefreshItemsHistoryCount()
 	{
+		if (HasInstance())
+		{
+			Instance.SetNumberOfBallCountReadyForUpgrade();
+		}
 	}
 
 	private void HandleOnTutorialFinished(Tutorial inTutorial)

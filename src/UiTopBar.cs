@@ -40,8 +40,27 @@ public class UiTopBar : GuiSingleton<UiTopBar>
     }
 
     #region Action
+    /// <summary>
+    /// Writes the balances to the main-scene or the carrier-map labels, as AnimationUI does, unless
+    /// updates are held (pUpdateCurrency) while a reward is shown.
+    /// </summary>
     private void OnCurrencyUpdateUI()
     {
+        if (!mUpdateCurrency)
+        {
+            return;
+        }
+
+        if (mIsInMainScene)
+        {
+            _LabelSoftCurrency.text = UserData.pPlayer.softCurrency.ToString();
+            _LabelHardCurrency.text = UserData.pPlayer.hardCurrency.ToString();
+        }
+        else
+        {
+            _LabelSoftCurrencyCarrier.text = UserData.pPlayer.softCurrency.ToString();
+            _LabelHardCurrencyCarrier.text = UserData.pPlayer.hardCurrency.ToString();
+        }
     }
     #endregion
 

@@ -424,6 +424,7 @@ public class UserData
     /// </summary>
     public void AddSoftCurrency(int value)
     {
+        UpdateCurrency(mPlayer.softCurrency + value, mPlayer.hardCurrency, mPlayer.vipPoints);
     }
 
     /// <summary>
@@ -431,6 +432,7 @@ public class UserData
     /// </summary>
     public void AddHardCurrency(int inValue)
     {
+        UpdateCurrency(mPlayer.softCurrency, mPlayer.hardCurrency + inValue, mPlayer.vipPoints);
     }
 
     /// <summary>
@@ -458,7 +460,12 @@ public class UserData
     public bool SubtractSoftCurrency(int inValue)
     {
         //Can be used to verify that there is enough currency to subtract and wehan not to.
-        bool lRet = true;
+        bool lRet = mPlayer.softCurrency >= inValue;
+
+        if (lRet)
+        {
+            UpdateCurrency(mPlayer.softCurrency - inValue, mPlayer.hardCurrency, mPlayer.vipPoints);
+        }
 
         return lRet;
     }
@@ -469,7 +476,12 @@ public class UserData
     public bool SubtractHardCurrency(int inValue)
     {
         //Can be used to verify that there is enough currency to subtract and wehan not to.
-        bool lRet = true;
+        bool lRet = mPlayer.hardCurrency >= inValue;
+
+        if (lRet)
+        {
+            UpdateCurrency(mPlayer.softCurrency, mPlayer.hardCurrency - inValue, mPlayer.vipPoints);
+        }
 
         return lRet;
     }

@@ -295,9 +295,14 @@ public class CGAdManager
         return AdsProvider.Tapdaq;
     }
 
+    /// <summary>
+    /// The offerwall of a placement is on when the "offerwall_" + placement switch is (off by
+    /// default).
+    /// </summary>
     public static bool IsOfferwallEnabled(string placement)
     {
-        return false;
+        bool can = CommonData.GetBool("offerwall_" + placement, false);
+        return can;
     }
 
     /// <summary>
@@ -414,9 +419,14 @@ public class CGAdManager
         return maxRewardHCAdsPerDay;
     }
 
+    /// <summary>
+    /// What a rewarded video of the type grants: "video_reward_" + the type in lower case, e.g.
+    /// video_reward_coins (0 when not configured).
+    /// </summary>
     public static int GetRewardValueForType(VideoRewardTypes inRewardType)
     {
-        return 0;
+        int reward = CommonData.GetInt("video_reward_" + inRewardType.ToString().ToLower());
+        return reward;
     }
 
     public static int GetMaxInterstialsAdPerSession()
