@@ -124,10 +124,15 @@ public class BlitzLogic : StateBase
     match.scenarioLogic._Countdown.OnCountDownDone -= OnCountDownDone;
   }
 
+  /// <summary>
+  /// The blitz (world tour) timer shows on the match's lives panel.
+  /// </summary>
   public void LoadBlitzTimerPanel()
   {
-
-    
+    if (match != null && match.scenarioLogic != null && match.scenarioLogic._LifeCountPanel != null)
+    {
+      match.scenarioLogic._LifeCountPanel.ShowingWorldTour(true, false);
+    }
   }
 
   /// <summary>

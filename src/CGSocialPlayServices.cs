@@ -34,6 +34,11 @@ public class CGSocialPlayServices
 
     public static void RevealAchievement(string achievementId)
     {
+#if UNITY_ANDROID
+        GooglePlayGames.PlayGamesPlatform.Instance.RevealAchievement(achievementId, (bool success) => {
+            Debug.Log("RevealAchievement " + (success ? "succeeded!" : "failed!"));
+        });
+#endif
     }
 
     public static void ReportAchievementProgress(string achievementId, float progress)

@@ -211,8 +211,14 @@ public class CrowdAudioController : MonoBehaviour
         reachedCurrentPitch = false;
     }
 
+    /// <summary>
+    /// Brings the crowd back up to normal pitch after slow motion.
+    /// </summary>
     public void StopBulletTimeAudio()
     {
+        StopCoroutine("AudioPitchScale");
+        StartCoroutine("AudioPitchScale", "Up");
+        reachedCurrentPitch = true;
     }
 
 	/// <summary>

@@ -211,6 +211,12 @@ public partial class FieldCameraController : MonoBehaviour
     /// <param name="newData"> The scenario data received from the web.</param>
     public void SetupScenarioData(ScenarioData newData)
     {
+        // A scenario without a camera setting for its kick type keeps the current framing.
+        if (newData != null && newData.pCamSetting != null)
+        {
+            m_kickCameraOffset = newData.pCamSetting._Offset;
+            pCamera.fieldOfView = newData.pCamSetting._FieldOfView;
+        }
     }
 
     /// <summary>

@@ -70,8 +70,24 @@ public class HeaderTextManager : GuiPanel
         mTickerTextKeys = tickers.Split(',');
     }
 
+    /// <summary>
+    /// Shows the header at once when the overlay is loaded; otherwise it is queued and the first
+    /// queued text loads the overlay, which then shows the queue.
+    /// </summary>
     public static void ShowText(string type, string text, Action<string> callback = null)
     {
+        if (mInstance != null)
+        {
+            mInstance.ShowHeader(type, text);
+            mInstance.OnTextShownCallback += callback;
+            return;
+        }
+
+        mQueuedTexts.Add(new HeaderData(type, text, callback));
+        if (mQueuedTexts.Count == 1)
+        {
+            ResourceManager.Load(BundlePath, OnHeaderLoaded);
+        }
     }
 
     public static void HideUi()

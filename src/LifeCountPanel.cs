@@ -330,6 +330,11 @@ public class LifeCountPanel : MonoBehaviour
 
     public void PlayClimaxAnimations(string inName = "Baloon")
     {
+        if (_LifeAnim != null)
+        {
+            _LifeAnim.gameObject.SetActive(true);
+            _LifeAnim.Play(inName);
+        }
     }
 
     void HandleOnClimaxActivated(bool obj)
@@ -430,24 +435,54 @@ public class LifeCountPanel : MonoBehaviour
         }
     }
 
+    /// <summary>
+    /// Every life icon back at its start, none lost.
+    /// </summary>
     public void ResetLives()
     {
+        for (int i = 0; i < lifeAnimations.Length; i++)
+        {
+            lifeAnimations[i].tweenFactor = 0f;
+            lifeAnimations[i].Sample(0f, true);
+            lifeAnimations[i].enabled = false;
+        }
     }
 
+    /// <summary>
+    /// Life x (1 for the first miss) plays its lost animation; there is no icon past the last.
+    /// </summary>
     public void ShowLife(int x)
     {
+        if (x > 0 && x <= lifeAnimations.Length)
+        {
+            lifeAnimations[x - 1].PlayForward();
+        }
     }
 
     public void HideLife(int x)
     {
+        if (x > 0 && x <= lifeAnimations.Length)
+        {
+            lifeAnimations[x - 1].PlayReverse();
+        }
     }
 
     public void ShowPanel()
     {
+        _isOpen = true;
+        for (int i = 0; i < slidePanelAnimation.Length; i++)
+        {
+            slidePanelAnimation[i].PlayForward();
+        }
     }
 
     public void HidePanel()
     {
+        _isOpen = false;
+        for (int i = 0; i < slidePanelAnimation.Length; i++)
+        {
+            slidePanelAnimation[i].PlayReverse();
+        }
     }
 
     /// <summary>

@@ -1527,9 +1527,18 @@ public class MatchLogic : BaseBehaviour
         }
     }
 
+    /// <summary>
+    /// The retake goes through the Retake booster, which calls ActivateRetake; true once the
+    /// retake has started.
+    /// </summary>
     bool DoMulligan(int price)
     {
-        return false;
+        if (!CanMulligan())
+        {
+            return false;
+        }
+        PowerupManager.ActivatePowerup(PowerupType.Retake, price, false);
+        return MulliganInProgress;
     }
     public void CancelMatch()
     {

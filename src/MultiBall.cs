@@ -28,6 +28,8 @@ public class MultiBall : PowerupEffect
 
 	private CollisionAnnouncer ballCollisionAnnouncer;
 	private Vector3 initScale;
+	// The extra balls still curled; one that has hit something leaves the track.
+	private BallTrack mCurlTrack = BallTrack.Both;
 
 
 	public override void Initialize(Transform ball, Transform foot, Vector3 goalPoint)
@@ -162,18 +164,29 @@ public class MultiBall : PowerupEffect
 	/// </summary>
 	public void ApplyCurl(Vector3 vel)
 	{
-		if (ballRigidbodyA != null)
+		if (ballRigidbodyA != null && (mCurlTrack == BallTrack.A || mCurlTrack == BallTrack.Both))
 		{
 			ballRigidbodyA.velocity += vel;
 		}
-		if (ballRigidbodyB!= null)
+		if (ballRigidbodyB!= null && (mCurlTrack == BallTrack.B || mCurlTrack == BallTrack.Both))
 		{
 			ballRigidbodyB.velocity += vel;
 		}
 	}
 
+	/// <summary>
+	/// An extra ball that hits a defender or a collider is no longer curled.
+	/// </summary>
 	private void HandleCollision(Rigidbody ball)
 	{
+		if (ball == ballRigidbodyA)
+		{
+			mCurlTrack = (mCurlTrack == BallTrack.Both || mCurlTrack == BallTrack.B) ? BallTrack.B : BallTrack.None;
+		}
+		else if (ball == ballRigidbodyB)
+		{
+			mCurlTrack = (mCurlTrack == BallTrack.Both || mCurlTrack == BallTrack.A) ? BallTrack.A : BallTrack.None;
+		}
 	}
 
 	protected override void Update()

@@ -317,6 +317,7 @@ public class PauseMenu : GuiPanel
 	
 	void ShowOutOfEnergyPopUp()
 	{
+		LivesRefillPanel.ShowEnergyPanel();
 	}
 
 	public void OnToggleSound()

@@ -1,4 +1,5 @@
 using System.Collections;
+using System.Collections.Generic;
 
 using UnityEngine;
 
@@ -102,6 +103,10 @@ public class PostMatchLogic : StateBase
 
     void RecordResultsClose()
     {
+        Dictionary<string, object> parameters = new Dictionary<string, object>();
+        parameters.Add(CGAnalyticEventsData.pInstance.MatchAction, "results_closed");
+        parameters.Add(CGAnalyticEventsData.pInstance.PlayerGoalScored, StageManager.matchStateData.goals);
+        CGAnalyticsManager.SendCustomEvent(CGAnalyticEventsData.pInstance.MatchEvent, parameters);
     }
 
     void HandleOnTwitterPressed()

@@ -1,13 +1,16 @@
 using UnityEngine;
 
 /// <summary>
-/// Every power up hook is currently empty, so calls here produce no sound.
+/// Power-up sounds play on their own layer, which each round starts clear of; the per-power hooks
+/// (AddPower, PlayGoalSFX) play nothing.
 /// </summary>
 public class PowerupAudioController : MonoBehaviour
 {
+    public const string PowerupLayer = "Powerup";
+
     public void Init()
     {
-
+        StopAllPowerupSFX();
     }
 
     public void DeInit()
@@ -46,6 +49,6 @@ public class PowerupAudioController : MonoBehaviour
 
     void StopAllPowerupSFX()
     {
-
+        SelneRa.AudioController.StopCategory(PowerupLayer);
     }
 }

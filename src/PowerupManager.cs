@@ -214,6 +214,7 @@ public class PowerupManager : MonoBehaviour
 
     public void DisableBoosterHighlight()
     {
+        mHasStartedHighlighting = false;
     }
 
     /// <summary>
@@ -243,8 +244,27 @@ public class PowerupManager : MonoBehaviour
     }
 
     #region FREE POWERUP
+    /// <summary>
+    /// Each booster's uses start again and its price goes back to the first cost step; a booster
+    /// the player holds free costs nothing.
+    /// </summary>
     private void ResetPowerUpUses()
     {
+        if (mPowerUpUsageDetails == null)
+        {
+            return;
+        }
+        if (powerupPrice == null)
+        {
+            powerupPrice = new Dictionary<PowerupType, int>();
+        }
+        foreach (PowerUpUsageDetail detail in mPowerUpUsageDetails)
+        {
+            detail.ResetUses();
+            int free = 0;
+            freePowerUps.TryGetValue(detail._Type, out free);
+            powerupPrice[detail._Type] = (free > 0 || detail._CostDetail == null || detail._CostDetail.Count == 0) ? 0 : detail._CostDetail[0]._Cost;
+        }
     }
     #endregion
 	#region POWER UPS

@@ -32,6 +32,8 @@ public class SHBasicsTutorialFlowManager : Singleton<SHBasicsTutorialFlowManager
 	public MatchLogic			_MatchLogic;
 	public GameObject			_SwipeParticles;
 	public GameObject			_CurlParticles;
+	public GameObject			_SwipeFingerGesture;
+	public GameObject			_CurlFingerGesture;
 	public string				_RewardBagIdvsBot = "Rare";
 	public Vector3				_SwipeParticlesOffset		= new Vector3(0.0f, 0.0f, 14.25f); // Offset from ball
 	public Vector3				_CurlParticlesOffset			= new Vector3(0.0f, 0.0f, 14.25f);
@@ -791,11 +793,18 @@ public class SHBasicsTutorialFlowManager : Singleton<SHBasicsTutorialFlowManager
 		_CurlParticles.SetActive(inActive);
 	}
 
+	/// <summary>
+	/// The finger hint for a swipe or for a curl, one at a time.
+	/// </summary>
 	public void ShowFingerGestures(bool swipe)
 	{
+		_SwipeFingerGesture.SetActive(swipe);
+		_CurlFingerGesture.SetActive(!swipe);
 	}
 
 	public void SetActiveFingerGesture(bool active)
 	{
+		_SwipeFingerGesture.SetActive(active);
+		_CurlFingerGesture.SetActive(active);
 	}
 }

@@ -1642,6 +1642,9 @@ public class ScenarioLogic : BaseBehaviour
 
     void RecordClimaxCompleted()
     {
+        Dictionary<string, object> parameters = new Dictionary<string, object>();
+        parameters.Add(CGAnalyticEventsData.pInstance.MatchAction, "climax_completed");
+        CGAnalyticsManager.SendCustomEvent(CGAnalyticEventsData.pInstance.MatchEvent, parameters);
     }
 
     /// <summary>

@@ -100,7 +100,6 @@ public class UiBagOpen : GuiPanel
         ResourceManager.Load(assetUrl, OnMatLoad, ResourceManager.ResourceType.Object);
         _LabelNoOfCard.text = mGachaPull.ToString();
 
-        // RecordEvents currently has an empty body, so this call has no effect.
         RecordEvents(rewards);
     }
 
@@ -123,8 +122,28 @@ public class UiBagOpen : GuiPanel
         UiLoadingCursor.Show(false);
     }
 
+    /// <summary>
+    /// Sends the opened bag and the currencies it gave.
+    /// </summary>
     private void RecordEvents(Rewards reward)
     {
+        Dictionary<string, object> customEventProperties = new Dictionary<string, object>();
+        customEventProperties.Add(CGAnalyticEventsData.pInstance.GachaId, mGachaContent.gachaId);
+        customEventProperties.Add(CGAnalyticEventsData.pInstance.GachaAction, "opened");
+        customEventProperties.Add(CGAnalyticEventsData.pInstance.Quantity, mGachaPull);
+        if (reward != null && reward.currencies != null)
+        {
+            int amount;
+            if (reward.currencies.TryGetValue(Currencies.softCurrency, out amount))
+            {
+                customEventProperties.Add(CGAnalyticEventsData.pInstance.SoftCurrencyEarned, amount);
+            }
+            if (reward.currencies.TryGetValue(Currencies.hardCurrency, out amount))
+            {
+                customEventProperties.Add(CGAnalyticEventsData.pInstance.HardCurrencyEarned, amount);
+            }
+        }
+        CGAnalyticsManager.SendCustomEvent(CGAnalyticEventsData.pInstance.GachaEvent, customEventProperties);
     }
 
     private void OnMatLoad(ResourceEvent inEvent, string inUrl, object inObj, object inData)

@@ -217,7 +217,13 @@ public class UiChallenges : MonoBehaviour
 		UiAddFriends.ShowUi();
 	}
 
+	/// <summary>
+	/// Fetches the list again, as on enable, so challenges of friends blocked meanwhile drop out.
+	/// </summary>
 	public void FriendStatusChanged()
 	{
+		_ChallengesMenu.ClearMenu();
+		UiLoadingCursor.Show();
+		WSChallengeSystem.GetChallenges(OnGetChallenges, null);
 	}
 }

@@ -307,8 +307,25 @@ public class UiPurchase : GuiPanel
 		UiLoadingCursor.Show(false);
 	}
 
+	/// <summary>
+	/// Keeps the sub tab for the next showing and, on the store that is open, selects that
+	/// currency's category and scrolls to it (springing, or at once).
+	/// </summary>
 	public static void ChangeSubTab(CurrencyType type, bool spring = true)
 	{
+		_SubTab = type;
+		UiPurchase purchase = FindObjectOfType<UiPurchase>();
+		if (purchase == null)
+		{
+			return;
+		}
+		PurchaseCategory category = purchase.mPurchaseCategory.Find(p => p._Type.GetUserDataCurrencyTypeFor() == type);
+		if (category != null)
+		{
+			category._ToggleButton.value = true;
+			purchase.mSpring = spring;
+			purchase.OnTabChange();
+		}
 	}
 	protected override void OnHidden()
 	{

@@ -169,10 +169,12 @@ public class UiTargetObjective : GuiPanel
 
     void HideObjectives()
     {
+        PlayAnimation(_GridObjective.gameObject, _HideAnimName);
     }
 
     void HandleOnObjectiveUIClosed()
     {
+        PlayAnimation(_GridObjective.gameObject, _ShowAnimName);
     }
 
     /// <summary>
