@@ -1,0 +1,177 @@
+using System;
+using System.Collections.Generic;
+using System.Reflection;
+using BRADADEX.WebService;
+using GameSparks.Core;
+using SelneRa;
+using SelneRa.SoccerHeroes.Gameplay.MedalSystem;
+using UnityEngine;
+using Xunit;
+
+/// <summary>Members the first commit left empty (issue 20), through their callers from the host's start. The lives
+/// panel, the match headers and the stage/tournament selection panels are not in the scene yet: their callers are
+/// not reached.</summary>
+public class EmptyMembersTests : IDisposable
+{
+	readonly string mData;
+
+	public EmptyMembersTests()
+	{
+		TestGame.Reset();
+		PlayerPrefs.Save();
+		TestGame.ClearStaticEvents();
+		TestGame.ClearUserData();
+		// The start sets up no ad provider (one left by an earlier test would try to show an ad).
+		TestGame.SetStatic(typeof(CGAdManager), "Instance", null);
+		TutorialManager._TutorialsComplete = false;
+		mData = TestGame.CopyServerData("empty");
+	}
+
+	public void Dispose()
+	{
+		EngineLoop.Reset();
+		TestGame.DropServerData(mData);
+	}
+
+	static void Boot()
+	{
+		Assert.True(Host.Boot.Run(3000));
+	}
+
+	/// <summary>A handler the ad network or a button calls back (private in the game).</summary>
+	static void Call(object target, string method, params object[] args)
+	{
+		target.GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).Invoke(target, args);
+	}
+
+	[Fact]
+	public void RewardedVideoOnTheHomeScreenPaysItsConfiguredCoins()
+	{
+		Boot();
+		UiMainMenu menu = GuiSingleton<UiMainMenu>.Instance;
+		// The top bar comes in with the menu's slide-in (UiMainMenu.cs:442), which OnShown does not reach here.
+		UiTopBar bar = GuiSingleton<UiTopBar>.Instance;
+		bar.Show(false);
+		VideoAdRewardPopup popup = Singleton<GuiManager>.Instance._VideoRewardPopupPanel;
+		int soft = UserData.GetSoftcurrency();
+
+		// The stand-in loads no ad: nothing is offered.
+		menu.OnFreeCashClicked();
+		EngineLoop.Run(2);
+		Assert.False(popup.isShown);
+
+		// A video watched to its end, as the network reports it: the popup offers video_reward_coins, collecting pays it.
+		Call(menu, "VideoAdStateHandler", null, AdState.AdCloseFinish);
+		Assert.True(popup.isShown);
+		popup.OnCollectClicked();
+		Assert.Equal(soft + 50, UserData.GetSoftcurrency());
+		Assert.Equal((soft + 50).ToString(), bar._LabelSoftCurrency.text);
+	}
+
+	[Fact]
+	public void DoubleRewardAfterACareerWinRaisesCashAndGoldAndNoPaymentGoesBelowZero()
+	{
+		Boot();
+		PostMatchPanel panel = BullyFSM.pInstance.GetComponentInChildren<PostMatchLogic>(true).postMatchPanel;
+		int soft = UserData.GetSoftcurrency(), hard = UserData.GetHardcurrency();
+		// The match's rewards as the panel lists them.
+		typeof(PostMatchPanel).GetField("newRewards", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(panel,
+			new List<ItemListData> { new ItemListData(ItemListType.CROWNS, 40), new ItemListData(ItemListType.CASH, 3) });
+
+		panel.OnDoubleReward();
+		Call(panel, "OnDoubleRewardAdCallback", null, AdState.AdCloseFinish);
+		// The collect button's click, run in the frame: the panel's double-reward button, which it disables last, is
+		// not in the scene yet (the engine logs that error).
+		Singleton<GuiManager>.Instance._VideoRewardPopupPanel.Invoke("OnCollectClicked", 0f);
+		EngineLoop.Step();
+		Assert.Equal(soft + 40, UserData.GetSoftcurrency());
+		Assert.Equal(hard + 3, UserData.GetHardcurrency());
+
+		// A payment the balance does not cover is refused and takes nothing.
+		Assert.False(UserData.pInstance.SubtractCurrency(CurrencyType.HardCurrency, hard + 4));
+		Assert.Equal(hard + 3, UserData.GetHardcurrency());
+		Assert.True(UserData.pInstance.SubtractCurrency(CurrencyType.SoftCurrency, 40));
+		Assert.Equal(soft, UserData.GetSoftcurrency());
+	}
+
+	/// <summary>What KOTournamentManager.WaitAndUpdateMatchEndStats does with the medals of a won final.</summary>
+	static void WinFinal(GameType inType, int inTier)
+	{
+		MedalSystemManager.AddAmountForTier(inTier, inType);
+		MedalSystemManager.AddTotalAmount(MedalSystemManager.GetAmountOnWinForMode(inType, inTier));
+		MedalSystemManager.AddOrDeductCurrentAmount(MedalSystemManager.GetAmountOnWinForMode(inType, inTier), true);
+	}
+
+	[Fact]
+	public void TournamentWinsEarnMedalsThatUnlockTheTierAndItsBagAndAreKeptAfterARestart()
+	{
+		Boot();
+		KOTournamentManager.CurrentGameType = GameType.TwoRounds;
+		// Tier 1 of the two-round tournament asks for 100 medals (medal_system_rule_set.xml); its bag too.
+		Assert.True(MedalSystemManager.GetTotalAmountToUnlockTier(1, GameType.TwoRounds) > MedalSystemManager.GetPlayersTotalMedals());
+
+		for (int i = 0; i < 4; i++)
+			WinFinal(GameType.TwoRounds, 1);
+		Assert.Equal(120, MedalSystemManager.GetPlayersTotalMedals());
+		Assert.Equal(120, MedalSystemManager.GetCurrentMedalCount());
+		Assert.False(MedalSystemManager.GetTotalAmountToUnlockTier(1, GameType.TwoRounds) > MedalSystemManager.GetPlayersTotalMedals());
+		Assert.Equal(120, MedalSystemManager.GetAmountWonForState(States.KOTournament, 1));
+		Assert.True(MedalSystemManager.CanRewardBagForState(States.KOTournament, 1));
+		// The medals earned go to the server as achievement progress.
+		GSData progress = GSLocalServer.Requests.FindLast(r => r.GetString("eventKey") == "achievementUpdateProgress").GetGSData("progress");
+		Assert.Equal(30, (int)progress.GetInt("ReachMedalCount"));
+
+		// The bag handed out, the tier's count starts again; the player's medals stay.
+		MedalSystemManager.ResetMedalsForMode(1, GameType.TwoRounds);
+		Assert.False(MedalSystemManager.CanRewardBagForTier(1, GameType.TwoRounds));
+
+		TestGame.ClearUserData();
+		Boot();
+		Assert.Equal(120, MedalSystemManager.GetPlayersTotalMedals());
+		Assert.Equal(0, MedalSystemManager.GetAmountWonForTier(1, GameType.TwoRounds));
+	}
+
+	static Notification PendingAchievements()
+	{
+		List<Notification> queue = (List<Notification>)typeof(CGNotificationManager).GetField("mNotificationQueue", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(Singleton<CGNotificationManager>.Instance);
+		return queue.Find(n => n._Type == NotificationType.PENDING_ACHIVEMENTS_NOTIFICATION);
+	}
+
+	[Fact]
+	public void AchievementTiersReachedButNotClaimedAreCountedOnTheHomeScreenOnlyWithTheServersAnswer()
+	{
+		// From the second session on the home screen asks the server for the progress: FirstVictory (one tier,
+		// triggered at 1) reached and not claimed.
+		TestGame.Answer(mData, "achievementGetProgress", @"{""scriptData"": {""achievementProgress"": {""FirstVictory"": {""playerValue"": 1, ""tierIndexUnlocked"": -1}}}}");
+		Boot();
+		EngineLoop.Run(2);
+		Assert.Equal("1", PendingAchievements()._ChallengeID);
+
+		// Claimed: nothing to count.
+		TestGame.Answer(mData, "achievementGetProgress", @"{""scriptData"": {""achievementProgress"": {""FirstVictory"": {""playerValue"": 1, ""tierIndexUnlocked"": 0}}}}");
+		TestGame.ClearUserData();
+		Boot();
+		EngineLoop.Run(2);
+		Assert.Null(PendingAchievements());
+
+		// No answer from the server: nothing is counted.
+		System.IO.File.Delete(System.IO.Path.Combine(mData, "achievementGetProgress.json"));
+		TestGame.ClearUserData();
+		Boot();
+		EngineLoop.Run(2);
+		Assert.Null(PendingAchievements());
+	}
+
+	[Fact]
+	public void NewBallsSavedShowOnTheBottomBarBadgeWhenItComesBack()
+	{
+		Boot();
+		UiBottomBar bar = (UiBottomBar)Resources.FindObjectsOfTypeAll(typeof(UiBottomBar))[0];
+		StringArrayPlayerPrefs.SetStringArray("new_item_key", new[] { "ball_speed", "hair_short" });
+
+		bar.Show();
+		Assert.True(bar._BallNotification.gameObject.activeSelf);
+		Assert.Equal("1", bar._BallNotification.GetComponentInChildren<UILabel>(true).text);
+		Assert.Equal("1", bar._LockeroomNotification.GetComponentInChildren<UILabel>(true).text);
+	}
+}
