@@ -83,6 +83,13 @@ namespace UnityEngine
             return cond();
         }
 
+        /// <summary>The player's window gains or loses focus (the user leaves the app or comes back): every live script
+        /// gets OnApplicationFocus, as the player sends it.</summary>
+        public static void SetFocus(bool focus)
+        {
+            BroadcastAll("OnApplicationFocus", focus);
+        }
+
         /// <summary>Destroys every object, clears scenes, invokes and coroutines, resets the clock and input,
         /// and forgets cached PlayerPrefs (the file is read again on next use).</summary>
         public static void Reset()
