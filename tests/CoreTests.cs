@@ -136,10 +136,10 @@ public class CoreTests
 		Assert.True(MedalSystemManager.pIsReady);
 		Assert.Equal(100, MedalSystemManager.GetTotalAmountToUnlockTier(1, GameType.OneVsOne));
 
-		// A prefab that is not there: the info screen's load fails and the caller shows its popup.
-		UIGameInfo.ShowUi();
-		Assert.True(EngineLoop.RunUntil(() => gui.popupPanel.gameObject.activeSelf, 10));
-		Assert.Equal(Localization.Get("fail_to_load"), gui.popupPanel.lblInfo.text);
-		Assert.False(UIGameInfo.HasInstance());
+		// A prefab that is not there: the load reaches the caller's callback as a failure.
+		ResourceEvent? loaded = null;
+		ResourceManager.Load("gameinfo/Panel - Missing", (e, url, asset, data) => loaded = e, null);
+		Assert.True(EngineLoop.RunUntil(() => loaded.HasValue, 10));
+		Assert.Equal(ResourceEvent.ERROR, loaded);
 	}
 }

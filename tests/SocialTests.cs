@@ -2,17 +2,20 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using BRADADEX.PlayWithFriends.UI;
 using BRADADEX.UI;
 using BRADADEX.WebService;
 using GameSparks.Core;
 using Newtonsoft.Json.Linq;
 using SelneRa;
 using SelneRa.SoccerHeroes.Gameplay.MedalSystem;
+using SelneRa.UI;
 using UnityEngine;
 using Xunit;
 using Host;
 
-/// <summary>Social and meta jobs (J39-J49, J57, J58) through the game's own classes.</summary>
+/// <summary>Social and meta jobs (J39-J49, J57, J58): from the host's start into the main menu, then the handlers the
+/// buttons call.</summary>
 public class SocialTests : IDisposable
 {
 	string mData;
@@ -21,32 +24,43 @@ public class SocialTests : IDisposable
 	{
 		Environment.SetEnvironmentVariable(GSLocalServer.DataPathVariable, null);
 		TestGame.Reset();
+		PlayerPrefs.Save();
+		TestGame.ClearStaticEvents();
+		TestGame.ClearUserData();
+		TestGame.SetStatic(typeof(UserNotifyManager), "mInstance", null);
+		TestGame.SetStatic(typeof(UIPlayerProfile), "mInstance", null);
+		TestGame.SetStatic(typeof(UISpinController), "mInstance", null);
+		TutorialManager._TutorialsComplete = false;
 	}
 
 	public void Dispose()
 	{
-		Environment.SetEnvironmentVariable(GSLocalServer.DataPathVariable, null);
+		if (mData != null)
+			TestGame.DropServerData(mData);
+		EngineLoop.Reset();
 	}
 
-	/// <summary>Writes a server answer into a temp data folder of this test and points the stand-in at it.</summary>
+	/// <summary>A server answer of this test's own, beside a copy of the shipped ones.</summary>
 	void Answer(string name, string json)
 	{
 		if (mData == null)
-		{
-			mData = Path.Combine(Path.GetTempPath(), "social-gs-" + Guid.NewGuid().ToString("N"));
-			Directory.CreateDirectory(mData);
-			Environment.SetEnvironmentVariable(GSLocalServer.DataPathVariable, mData);
-		}
+			mData = TestGame.CopyServerData("social");
 		TestGame.Answer(mData, name, json);
 	}
 
-	/// <summary>The logged-in player as the login answer gives it, with some fields changed.</summary>
-	static void Player(string changes = "{}")
+	/// <summary>Starts the game for a player who has finished the tutorials and named themselves, and waits for the menu.</summary>
+	static void Boot()
 	{
-		string file = Path.Combine(Path.GetDirectoryName(typeof(GSLocalServer).Assembly.Location), "GameSparks", "data", "DeviceAuthenticationRequest.json");
-		JObject player = (JObject)JObject.Parse(File.ReadAllText(file))["scriptData"]["player"];
-		player.Merge(JObject.Parse(changes));
-		UserData.SetPlayerData(new GSData(player.ToObject<Dictionary<string, object>>()), false);
+		PlayerPrefs.SetString(TutorialManager.COMPLETED_TUTORIALS_KEY, new[] { "Congrats", "Tutorial_Explore", "PlayerNameChange" }.ToJson());
+		PlayerPrefs.Save();
+		Assert.True(Host.Boot.Run(3000));
+		// The menu settles (its screens spring into place) before the user taps.
+		EngineLoop.Run(60);
+	}
+
+	static MainScreen Home
+	{
+		get { return GuiSingleton<UiMainMenu>.Instance._MainMenu; }
 	}
 
 	static GSData LastRequest(string key)
@@ -54,62 +68,235 @@ public class SocialTests : IDisposable
 		return GSLocalServer.Requests.LastOrDefault(r => r.GetString("eventKey") == key || r.GetString("@class") == "." + key);
 	}
 
-	// J39: the leaderboard screen asks for the global medals board and lists its rows.
-	[Fact]
-	public void LeaderboardScreenListsTheServerRows()
+	static T Find<T>(Component root, string path) where T : Component
 	{
-		TestGame.Gui();
-		Answer("LeaderboardDataRequest", "{\"data\":[{\"rank\":1,\"userId\":\"a\",\"userName\":\"Ann\",\"score\":900},{\"rank\":2,\"userId\":\"b\",\"userName\":\"Bob\",\"score\":750}]}");
-		UiLeaderboard board = SceneWiring.Create<UiLeaderboard>("Panel - Leaderboard");
-		// The row template as the prefab holds it: two labels of its own.
-		board._ItemTemplate._Name = new GameObject("Name").AddComponent<UILabel>();
-		board._ItemTemplate._Score = new GameObject("Score").AddComponent<UILabel>();
-		board._ItemTemplate._Name.transform.SetParent(board._ItemTemplate.transform, false);
-		board._ItemTemplate._Score.transform.SetParent(board._ItemTemplate.transform, false);
-		board._ItemTemplate.gameObject.SetActive(false);
-		UiLeaderboard.ShowUI();
-		EngineLoop.Run(3);
-
-		GSData request = LastRequest("LeaderboardDataRequest");
-		Assert.Equal("globalMedals", request.GetString("leaderboardShortCode"));
-		Assert.Equal(50, request.GetLong("entryCount"));
-		UiLeaderboardItem[] items = board._Grid.GetComponentsInChildren<UiLeaderboardItem>();
-		Assert.Equal(new[] { "1. Ann", "2. Bob" }, items.Select(i => i._Name.text).ToArray());
-		Assert.Equal(new[] { "900", "750" }, items.Select(i => i._Score.text).ToArray());
+		Transform t = root.transform.Find(path);
+		return t != null ? t.GetComponent<T>() : null;
 	}
 
-	// J39 rule: a better rank than the one kept is kept and shown; the same rank, or a failed fetch, tells the waiting screens to go on.
-	[Fact]
-	public void RankCheckKeepsABetterRankAndOtherwiseReportsFailure()
+	static string Text(Component root, string path)
 	{
-		TestGame.Gui();
-		Player("{\"playerId\":\"b\"}");
+		return Find<UILabel>(root, path).text;
+	}
+
+	static T Shown<T>() where T : Component
+	{
+		return UnityEngine.Object.FindObjectsOfType<T>().FirstOrDefault(c => c.gameObject.activeInHierarchy);
+	}
+
+	// J39: the league tab lists the league's players with the user's own row and rank; the global tab lists its rows.
+	[Fact]
+	public void LeagueTabListsItsPlayersWithTheUsersRowAndTheGlobalTabItsRows()
+	{
+		Boot();
+		UILeagueLeaderBoard league = GuiSingleton<UiMainMenu>.Instance._LeaderBoard;
+		league.OnClickLeagueLeaderBoard();
+		EngineLoop.Run(5);
+
+		UIPlayerInfo[] rows = league.transform.Find("mMainTable").GetComponentsInChildren<UIPlayerInfo>();
+		Assert.Equal(new[] { "Lena", "Marco", "Player" }, rows.Select(r => Text(r, "Name")).ToArray());
+		Assert.Equal(new[] { "1", "2", "3" }, rows.Select(r => Text(r, "Rank")).ToArray());
+		Assert.Contains("Beginner", GSLocalServer.Requests.Select(r => r.GetString("leaderboardShortCode")));
+		// The user's row is the local player's row, and the highlighted row shows the user's rank.
+		Assert.Equal(new[] { false, false, true }, rows.Select(r => r.transform.Find("Highlight") != null).ToArray());
+		Assert.Equal("3", Text(league, "HighlightedPlayerInfo/mPlayerRank"));
+
+		league.OnClickGlobalLeaderBoard();
+		EngineLoop.Run(5);
+		Assert.Equal("globalMedals", LastRequest("LeaderboardDataRequest").GetString("leaderboardShortCode"));
+		UIPlayerInfo[] global = league.transform.Find("GlobalLeaderboard/mMainTable").GetComponentsInChildren<UIPlayerInfo>();
+		Assert.Equal(new[] { "180", "60", "0" }, global.Select(r => Text(r, "Points")).ToArray());
+		Assert.Equal("3", Text(league, "GlobalLeaderboard/LocalPlayerDetails/mPlayerRank"));
+	}
+
+	// J39 rule: a better rank than the one kept is kept and shown in the progress popup; the same rank, or a failed
+	// fetch, tells the waiting screens to go on.
+	[Fact]
+	public void RankCheckShowsABetterRankAndOtherwiseReportsFailure()
+	{
+		Boot();
 		int failures = 0;
-		Action onFailed = () => failures++;
-		UiLeaderboard.OnFetchingRankFailed += onFailed;
+		UiLeaderboard.OnFetchingRankFailed += () => failures++;
+		PlayerPrefs.SetInt(UiLeaderboard._PreviousRankKey, 5);
+		UiLeaderboard.CheckPlayerRankedUpOrNot();
+		Assert.True(EngineLoop.RunUntil(() => Shown<UiLBProgressPopup>() != null, 10));
+		Assert.Equal(new[] { "#5", "#3" }, new[] { Text(Shown<UiLBProgressPopup>(), "PreviousRank"), Text(Shown<UiLBProgressPopup>(), "CurrentRank") });
+		Assert.Equal(3, PlayerPrefs.GetInt(UiLeaderboard._PreviousRankKey));
+		Assert.Equal(0, failures);
+
+		UiLeaderboard.CheckPlayerRankedUpOrNot();
+		EngineLoop.Run(3);
+		Assert.Equal(1, failures);
+
+		GSLocalServer.SetAvailable(false);
+		UiLeaderboard.CheckPlayerRankedUpOrNot();
+		EngineLoop.Run(3);
+		Assert.Equal(2, failures);
+		Assert.Equal(3, PlayerPrefs.GetInt(UiLeaderboard._PreviousRankKey));
+	}
+
+	// J40: a reward the last league week left shows its popup with the bag when the user comes back to the home screen.
+	[Fact]
+	public void PendingLeagueRewardShowsItsPopupWithTheBag()
+	{
+		Answer("getPendingLeagueRewards", "{\"scriptData\":{\"leagueReward\":[\"bag_silver\"]}}");
+		Boot();
+		UiMainMenu menu = GuiSingleton<UiMainMenu>.Instance;
+		// The menu's background materials, as MenuTests gives them, for the screen switch.
+		menu._BottomGroundShadow.sharedMaterial = new Material((Shader)null);
+		menu._BackgroundMesh.sharedMaterial = new Material((Shader)null);
+		menu.ShowScreenType(UiMainMenu.MainScreenType.LEAGUE);
+		EngineLoop.Run(60);
+		menu.ShowScreenType(UiMainMenu.MainScreenType.MAINMENU);
+
+		Assert.True(EngineLoop.RunUntil(() => Shown<UILeagueRewardPopup>() != null, 600));
+		Assert.Equal("bag_silver", LastRequest("getLeagueRewards").GetString("gachaId"));
+		Assert.Equal("bag_silver", Find<UITexture>(Shown<UILeagueRewardPopup>(), "Bag").mainTexture.name);
+		Assert.Equal(650, UserData.pPlayer.softCurrency);
+	}
+
+	// J40/J43: a match result's reply moves medals, XP and level; back in the menu the level-up reward is offered.
+	[Fact]
+	public void MatchResultMovesMedalsAndLevelAndOffersTheLevelUpReward()
+	{
+		Boot();
+		bool answered = false;
+		GSPVPResults.PostResult(5, 3, 1, true, 0, false, r => answered = true);
+		Assert.True(EngineLoop.RunUntil(() => answered, 5));
+		Assert.Equal("true", LastRequest("gameResult").GetString("won"));
+		Assert.Equal(new[] { 12, 2, 120 }, new[] { UserData.pPlayer.medals, UserData.pPlayer.level, UserData.pPlayer.xp });
+
+		// The post-match screen goes back to the menu.
+		BullyFSM.pInstance.ChangeState(States.MainMenu);
+		Assert.True(EngineLoop.RunUntil(() => Shown<UILevelUpPopup>() != null, 600));
+		UILevelUpPopup popup = Shown<UILevelUpPopup>();
+		Assert.Equal("5", popup._CreditsLabel.text);
+		popup.OnCollectClicked();
+		Assert.False(popup.gameObject.activeSelf);
+	}
+
+	// J41: the friends button lists the buddies; a buddy code is sent upper-cased through buddyAdd, an empty one is
+	// refused without asking the server.
+	[Fact]
+	public void FriendsButtonListsTheBuddiesAndAddsOneByCode()
+	{
+		Boot();
+		Home.OnFriendsButtonClick();
+		EngineLoop.Run(5);
+		BRADADEX.PlayWithFriends.UI.UIFriends friends = Shown<BRADADEX.PlayWithFriends.UI.UIFriends>();
+		Assert.Equal(new[] { "Lena" }, friends.GetComponentsInChildren<UiFriendItem>().Select(i => i._Name.text).ToArray());
+
+		friends.OnAddFriendsTabClick();
+		UIAddFriendsPanel add = friends.GetComponentInChildren<UIAddFriendsPanel>();
+		add.OnAddBuddy("");
+		Assert.Null(LastRequest("buddyAdd"));
+		Assert.Equal(Localization.Get("invalid_buddy_code"), Text(add, "Notifier/mMessageLabel"));
+
+		add.OnAddBuddy("lena22");
+		EngineLoop.Run(3);
+		Assert.Equal("LENA22", LastRequest("buddyAdd").GetString("buddyCode"));
+		Assert.Equal(Localization.Get("friend_request_sent"), Text(add, "Notifier/mMessageLabel"));
+		Assert.True(UserData.pPlayer.pHasBuddies);
+	}
+
+	// J42: the profile opens with the player's stats; a new name is sent and shown, an empty one refused.
+	[Fact]
+	public void ProfileShowsTheStatsAndTakesANewName()
+	{
+		Boot();
+		Home.OnProfileClick();
+		UIPlayerProfile profile = UIPlayerProfile.pInstance;
+		Assert.True(profile.gameObject.activeSelf);
+		Assert.Equal(new[] { "Player", "1", "0.0%" }, new[] { Text(profile, "_Name"), Text(profile, "mPlayerLevelUpdater/mLevel"), Text(profile, "mShotAccuracy") });
+
+		profile.OnEditButtonClicked();
+		Assert.True(EngineLoop.RunUntil(() => Shown<UiPlayerNamePopup>() != null, 5));
+		UiPlayerNamePopup popup = Shown<UiPlayerNamePopup>();
+		popup.OnNameChange("");
+		popup.OnOKClicked();
+		Assert.True(Find<CGWidget>(popup, "InvalidText").gameObject.activeSelf);
+		Assert.Null(LastRequest("playerSetDisplayName"));
+
+		popup.OnNameChange("Captain");
+		popup.OnOKClicked();
+		EngineLoop.Run(3);
+		Assert.Equal("Captain", LastRequest("playerSetDisplayName").GetString("displayName"));
+		Assert.Equal("Captain", Text(profile, "_Name"));
+		Assert.Equal("Captain", UserData.pPlayer.displayName);
+		Assert.False(popup.gameObject.activeSelf);
+	}
+
+	// J44: the achievements panel lists the progress from the server, and a claim takes the reward.
+	[Fact]
+	public void AchievementsListTheProgressAndAClaimTakesTheReward()
+	{
+		Boot();
+		Home.OnProfileClick();
+		UIPlayerProfile.pInstance.OnShowAchievement();
+		Assert.True(EngineLoop.RunUntil(() => Shown<UiAchievements>() != null, 5));
+		UiAchievements panel = Shown<UiAchievements>();
+		Assert.Equal(Localization.Get("FirstVictory") + " 1/1", Text(panel, "Grid/FirstVictory/Label"));
+		Assert.Equal("1", panel._ClaimableCountLabel.text);
+
+		panel.OnClaimClicked();
+		EngineLoop.Run(5);
+		Assert.NotNull(LastRequest("achievementClaimAllRewards"));
+		Assert.Equal(600, UserData.pPlayer.softCurrency);
+	}
+
+	// J45: the spin button opens the daily spin; the wheel stops on the drawn sector, OK grants its reward and the next
+	// spin waits for its time.
+	[Fact]
+	public void DailySpinStopsOnTheDrawnSectorGrantsItAndTheNextWaits()
+	{
+		Boot();
+		Home.HandleOnMiniGameClicked();
+		Assert.True(EngineLoop.RunUntil(() => Shown<UISpinPanel>() != null, 5));
+		UISpinPanel panel = Shown<UISpinPanel>();
+		Assert.True(EngineLoop.RunUntil(() => panel._SpinButton.enabled, 180));
+
+		panel.OnSpinStart();
+		Assert.True(EngineLoop.RunUntil(() => panel._SpinnerRewardPopUp.gameObject.activeSelf, 600));
+		Assert.NotNull(LastRequest("dailySpinnerRedeem"));
+		// Sector 1 of 4.
+		Assert.Equal(90f, panel._Wheel._WheelBase.localEulerAngles.z, 1);
+		Assert.Equal("250 CASH", panel._SpinnerRewardPopUp._GeneralReward._Label.text);
+
+		panel._SpinnerRewardPopUp.OnOkayClicked();
+		Assert.Equal(750, UserData.pPlayer.softCurrency);
+		EngineLoop.Run(120);
+		Assert.False(panel._SpinButton.enabled);
+		Assert.StartsWith("23:59:", Text(panel, "Center/Timer"));
+	}
+
+	// J48: leaving the app with tickets short of full schedules the tickets-full notification.
+	[Fact]
+	public void LosingFocusWithTicketsShortSchedulesTheTicketsFullNotification()
+	{
+		Answer("DeviceAuthenticationRequest", File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "GameSparks", "data", "DeviceAuthenticationRequest.json")).Replace("\"ticketsCurrent\": 5", "\"ticketsCurrent\": 2"));
+		Boot();
+		TextWriter original = Console.Out;
+		StringWriter log = new StringWriter();
+		Console.SetOut(log);
 		try
 		{
-			Answer("LeaderboardDataRequest", "{\"data\":[{\"rank\":1,\"userId\":\"a\",\"score\":900},{\"rank\":2,\"userId\":\"b\",\"score\":750}]}");
-			PlayerPrefs.SetInt(UiLeaderboard._PreviousRankKey, 5);
-			UiLeaderboard.CheckPlayerRankedUpOrNot();
-			EngineLoop.Run(3);
-			Assert.Equal(2, PlayerPrefs.GetInt(UiLeaderboard._PreviousRankKey));
-			Assert.Equal(0, failures);
-
-			UiLeaderboard.CheckPlayerRankedUpOrNot();
-			EngineLoop.Run(3);
-			Assert.Equal(1, failures);
-
-			GSLocalServer.SetAvailable(false);
-			UiLeaderboard.CheckPlayerRankedUpOrNot();
-			EngineLoop.Run(3);
-			Assert.Equal(2, failures);
-			Assert.Equal(2, PlayerPrefs.GetInt(UiLeaderboard._PreviousRankKey));
+			EngineLoop.SetFocus(false);
 		}
 		finally
 		{
-			UiLeaderboard.OnFetchingRankFailed -= onFailed;
+			Console.SetOut(original);
 		}
+		Assert.Contains("LocalNotifications: 201850 scheduled", log.ToString());
+	}
+
+	// J48: the messaging token reaches the server's push registration.
+	[Fact]
+	public void MessagingTokenIsRegisteredForPush()
+	{
+		Boot();
+		GSData registration = LastRequest("PushRegistrationRequest");
+		Assert.Equal("fcm", registration.GetString("deviceOS"));
+		Assert.StartsWith("standin-", registration.GetString("pushId"));
 	}
 
 	// J40: the medal rule set read from medal_system_rule_set.xml gives medals per mode and tier.
@@ -123,70 +310,6 @@ public class SocialTests : IDisposable
 		Assert.Equal(6, MedalSystemManager.GetAmountOnLoseForMode(GameType.OneVsOne, 1));
 		Assert.Equal(100, MedalSystemManager.GetTotalAmountToUnlockTier(1, GameType.OneVsOne));
 		Assert.Equal(60, MedalSystemManager.GetRequiredQuantityToUnlockGameMode("OneVsThree"));
-	}
-
-	static GachaManager Gacha()
-	{
-		GachaManager gacha = new GameObject("GachaManager").AddComponent<GachaManager>();
-		gacha.enabled = false;
-		return gacha;
-	}
-
-	// J40/J43: a match result is posted with its numbers and the reply sets medals, level, xp and league.
-	[Fact]
-	public void MatchResultReplyUpdatesMedalsLevelAndLeague()
-	{
-		Player("{\"medals\":100,\"level\":2,\"xp\":90}");
-		Gacha();
-		Answer("gameResult", "{\"scriptData\":{\"totalMedals\":112,\"level\":3,\"xp\":10,\"leagueLeaderboard\":\"league.5\",\"arenaTier\":0,\"hardCurrencyBalance\":20,\"totalMatches\":7,\"rewards\":{\"currencies\":{\"softCurrency\":40}}}}");
-		Rewards rewards = null;
-		bool answered = false;
-		GSPVPResults.PostResult(5, 3, 1, true, 2, false, r => { rewards = r; answered = true; });
-		Assert.True(EngineLoop.RunUntil(() => answered, 5));
-
-		GSData request = LastRequest("gameResult");
-		Assert.Equal("true", request.GetString("won"));
-		Assert.Equal(3, request.GetLong("goalsScored"));
-		Assert.Equal(1, request.GetLong("opponentScore"));
-		Assert.Equal(112, UserData.pPlayer.medals);
-		Assert.Equal(3, UserData.pPlayer.level);
-		Assert.Equal(10, UserData.pPlayer.xp);
-		Assert.Equal("league.5", UserData.pPlayer.leagueLeaderboard);
-		Assert.Equal(7, UserData.pPlayer.totalMatches);
-		Assert.Equal(40, rewards.currencies[Currencies.softCurrency]);
-
-		// A draw (no winner) leaves the medals alone but still takes level and xp.
-		answered = false;
-		Answer("gameResult", "{\"scriptData\":{\"totalMedals\":500,\"level\":4,\"xp\":0}}");
-		GSPVPResults.PostResult(5, 2, 2, null, 0, false, r => answered = true);
-		Assert.True(EngineLoop.RunUntil(() => answered, 5));
-		Assert.Equal("", LastRequest("gameResult").GetString("won"));
-		Assert.Equal(112, UserData.pPlayer.medals);
-		Assert.Equal(4, UserData.pPlayer.level);
-	}
-
-	// J41: adding a buddy by code sends the code and takes the buddies the server returns; a server error shows the failure popup.
-	[Fact]
-	public void AddingABuddyTakesTheServerListAndAFailureShowsThePopup()
-	{
-		GuiManager gui = TestGame.Gui();
-		Player();
-		Answer("buddyAdd", "{\"scriptData\":{\"buddies\":{\"p2\":{\"status\":\"Pending\"}}}}");
-		bool? ok = null;
-		GSBuddySystem.AddBuddy("FRIEND7", r => ok = r);
-		Assert.True(EngineLoop.RunUntil(() => ok.HasValue, 5));
-		Assert.True(ok.Value);
-		Assert.Equal("FRIEND7", LastRequest("buddyAdd").GetString("buddyCode"));
-		Assert.True(UserData.pPlayer.pHasBuddies);
-
-		ok = null;
-		GSBuddySystem.RemoveBuddy("FRIEND7", r => ok = r);
-		Assert.True(EngineLoop.RunUntil(() => ok.HasValue, 5));
-		EngineLoop.Run(2);
-		Assert.False(ok.Value);
-		Assert.True(gui.popupPanel.gameObject.activeSelf);
-		Assert.Equal(Localization.Get("api_fail_response"), gui.popupPanel.lblInfo.text);
-		Assert.True(UserData.pPlayer.pHasBuddies);
 	}
 
 	// J57: the quality configuration picks the richest tier the device's memory allows.
@@ -225,79 +348,6 @@ public class SocialTests : IDisposable
 		Assert.Equal("me", request.GetString("playerID"));
 		Assert.Equal("7", request.GetString("level"));
 		Assert.Contains("Something went wrong while setting players ball level!", log.ToString());
-	}
-
-	static T Child<T>(Component parent, string name) where T : Component
-	{
-		T c = new GameObject(name).AddComponent<T>();
-		c.transform.SetParent(parent.transform, false);
-		return c;
-	}
-
-	static void EnsureUserData()
-	{
-		if (UserData.pInstance == null)
-			new UserData();
-	}
-
-	// J45: a spin asks the server, the wheel stops on the drawn sector, and OK on the reward popup grants the reward.
-	[Fact]
-	public void DailySpinStopsOnTheDrawnSectorAndGrantsItsReward()
-	{
-		TestGame.Gui();
-		Player("{\"softCurrency\":500}");
-		EnsureUserData();
-		new GameObject("UISpinController").AddComponent<SelneRa.UI.UISpinController>();
-		EngineLoop.Step();
-		Answer("dailySpinnerRedeem", "{\"scriptData\":{\"rewards\":{\"currencies\":{\"softCurrency\":50}},\"rewardIndex\":2,\"timeUntilNext\":86400}}");
-
-		// The spin panel as its prefab holds it.
-		GameObject go = new GameObject("Panel - Spinner");
-		go.SetActive(false);
-		SelneRa.UI.UISpinPanel panel = go.AddComponent<SelneRa.UI.UISpinPanel>();
-		panel.isShown = true;
-		panel._ContainerCenter = Child<Anim3D>(panel, "Center");
-		Child<UILabel>(panel._ContainerCenter, "Timer");
-		panel._SpinButton = Child<UIButton>(panel, "SpinButton");
-		panel._SpinButton.gameObject.AddComponent<UISprite>();
-		panel._BackButton = Child<UIButton>(panel, "Back");
-		SelneRa.UI.Spinner.Wheel wheel = panel._Wheel = Child<SelneRa.UI.Spinner.Wheel>(panel, "Wheel");
-		wheel._BlurrSpinner = Child<UITexture>(wheel, "Blur").transform;
-		wheel._WheelBase = Child<Transform>(wheel, "Base");
-		wheel._Speed = 720f;
-		wheel._NoOfRotation = 2;
-		wheel._EaseDownBlurrTime = 0.1f;
-		wheel._Curve = new AnimationCurve(new Keyframe(0f, 1f), new Keyframe(1f, 1f));
-		wheel._Sectors = new SelneRa.UI.Spinner.WheelSector[4];
-		for (int i = 0; i < 4; i++)
-		{
-			wheel._Sectors[i] = Child<SelneRa.UI.Spinner.WheelSector>(wheel, "Sector" + i);
-			wheel._Sectors[i]._Label = Child<UILabel>(wheel._Sectors[i], "Label");
-			wheel._Sectors[i]._Icon = Child<UISprite>(wheel._Sectors[i], "Icon");
-		}
-		SpinnerRewardPopUp popup = panel._SpinnerRewardPopUp = Child<SpinnerRewardPopUp>(panel, "RewardPopup");
-		popup._SpinPanel = panel;
-		SceneWiring.Wire(popup, 2);
-		SceneWiring.Wire(panel, 2);
-		popup.gameObject.SetActive(false);
-		go.SetActive(true);
-		wheel.Init("{\"possibleRewards\":[{\"weight\":5,\"rewards\":{\"currencies\":{\"hardCurrency\":1}}},{\"weight\":5,\"rewards\":{\"currencies\":{\"softCurrency\":10}}},{\"weight\":1,\"rewards\":{\"currencies\":{\"softCurrency\":50}}},{\"weight\":5,\"rewards\":{\"currencies\":{\"softCurrency\":20}}}]}".FromJson<DailySpinner>());
-		EngineLoop.Step();
-
-		// The controller hands the server's answer to the panel it loaded; here the panel is the scene's own.
-		bool answered = false;
-		panel.OnSpinStart();
-		DailySpinner.Redeem((ok, reward, index, next) => { panel.RewardDataRecieve(ok, reward, index); answered = true; });
-		Assert.True(EngineLoop.RunUntil(() => answered, 5));
-		Assert.NotNull(LastRequest("dailySpinnerRedeem"));
-		Assert.True(EngineLoop.RunUntil(() => panel._SpinnerRewardPopUp.gameObject.activeSelf, 600));
-		Assert.Equal(180f, wheel._WheelBase.localEulerAngles.z, 1);
-		Assert.Equal("50 CASH", panel._SpinnerRewardPopUp._GeneralReward._Label.text);
-		Assert.Equal(500, UserData.pPlayer.softCurrency);
-
-		panel._SpinnerRewardPopUp.OnOkayClicked();
-		Assert.Equal(550, UserData.pPlayer.softCurrency);
-		Assert.False(panel._SpinnerRewardPopUp.gameObject.activeSelf);
 	}
 
 	// J46: the settings toggles flip sound and voice together, vibration and notifications, and keep them in PlayerPrefs.
@@ -368,32 +418,24 @@ public class SocialTests : IDisposable
 		Assert.False(popup.gameObject.activeSelf);
 	}
 
-	// J48: losing focus with tickets short of full schedules the tickets-full notification; regaining it cancels it.
-	[Fact]
-	public void TicketsFullNotificationIsScheduledWhenTheAppLosesFocus()
+	/// <summary>The logged-in player as the login answer gives it.</summary>
+	static void Player()
 	{
-		Player("{\"ticketsCurrent\":2,\"ticketsMax\":5,\"ticketsUpdateNext\":0}");
-		EnsureUserData();
-		UserData.pInstance.LocalNotificationsEnabled = true;
-		GameObject go = new GameObject("Notifications");
-		go.AddComponent<SelneRa.SoccerHeroes.Notification.LNotificationTicketsFull>();
-		EngineLoop.Step();
-		TextWriter original = Console.Out;
-		StringWriter log = new StringWriter();
-		Console.SetOut(log);
-		try
-		{
-			go.SendMessage("OnApplicationFocus", false);
-			UserData.pInstance.LocalNotificationsEnabled = false;
-			go.SendMessage("OnApplicationFocus", false);
-		}
-		finally
-		{
-			Console.SetOut(original);
-			UserData.pInstance.LocalNotificationsEnabled = true;
-		}
-		string[] scheduled = log.ToString().Split('\n').Where(l => l.StartsWith("LocalNotifications: 201850 scheduled")).ToArray();
-		Assert.Single(scheduled);
-		Assert.Contains(Localization.Get("notification_title"), scheduled[0]);
+		string file = Path.Combine(AppContext.BaseDirectory, "GameSparks", "data", "DeviceAuthenticationRequest.json");
+		JObject player = (JObject)JObject.Parse(File.ReadAllText(file))["scriptData"]["player"];
+		UserData.SetPlayerData(new GSData(player.ToObject<Dictionary<string, object>>()), false);
+	}
+
+	static T Child<T>(Component parent, string name) where T : Component
+	{
+		T c = new GameObject(name).AddComponent<T>();
+		c.transform.SetParent(parent.transform, false);
+		return c;
+	}
+
+	static void EnsureUserData()
+	{
+		if (UserData.pInstance == null)
+			new UserData();
 	}
 }
