@@ -9,7 +9,7 @@ namespace Host
 	/// <summary>
 	/// Stands in for what a Unity scene file holds: objects are made inactive, their components added, the serialized
 	/// fields filled as the editor would leave them (strings empty, arrays and lists empty, curves empty, [Serializable] classes,
-	/// structs and list entries filled in turn; a reference to one of the game's classes goes to the object of that type put in the scene,
+	/// structs and list entries filled in turn (no object made for a list entry); a reference to one of the game's classes goes to the object of that type put in the scene,
 	/// other references, within depth, to a child object of their own; a manager, a class that keeps its one instance in
 	/// a static, is never made for a field), and only then switched on, so Awake sees its fields set.
 	/// </summary>
@@ -100,7 +100,7 @@ namespace Host
 
 		/// <summary>Fills the unset serialized fields of target (a component, or a [Serializable] class or struct the
 		/// editor keeps inside one, whose own fields it fills too); returns target (a struct is a copy).</summary>
-		static object WireFields(object target, Type targetType, Transform at, int depth, int nesting)
+		static object WireFields(object target, Type targetType, Transform at, int depth, int nesting, bool entry = false)
 		{
 			for (Type type = targetType; type != null && type.Assembly != typeof(GameObject).Assembly; type = type.BaseType)
 			{
@@ -111,21 +111,22 @@ namespace Host
 					object value = field.GetValue(target);
 					if (value == null)
 					{
-						value = Default(field.FieldType, field.Name, at, depth);
+						value = Default(field.FieldType, field.Name, at, depth, entry);
 						if (value != null)
 							field.SetValue(target, value);
 					}
 					Type fieldType = field.FieldType;
-					// The entries of a list that the scene gives are filled in turn.
+					// The entries of a list that the scene gives are filled in turn; no object is made for an entry's
+					// references (the scene links those it needs).
 					if (value is IList && nesting < 3 && fieldType.IsGenericType && fieldType.GetGenericArguments()[0].IsSerializable && fieldType.GetGenericArguments()[0].IsClass
 						&& fieldType.GetGenericArguments()[0].Assembly != typeof(GameObject).Assembly && fieldType.GetGenericArguments()[0].Assembly != typeof(object).Assembly)
-						foreach (object entry in (IList)value)
-							if (entry != null)
-								WireFields(entry, entry.GetType(), at, depth, nesting + 1);
+						foreach (object item in (IList)value)
+							if (item != null)
+								WireFields(item, item.GetType(), at, depth, nesting + 1, true);
 					if (value != null && nesting < 3 && fieldType.IsSerializable && !fieldType.IsPrimitive && !fieldType.IsEnum
 						&& fieldType != typeof(string) && !typeof(IList).IsAssignableFrom(fieldType) && !typeof(UnityEngine.Object).IsAssignableFrom(fieldType)
 						&& fieldType.Assembly != typeof(GameObject).Assembly && fieldType.Assembly != typeof(object).Assembly)
-						field.SetValue(target, WireFields(value, fieldType, at, depth, nesting + 1));
+						field.SetValue(target, WireFields(value, fieldType, at, depth, nesting + 1, entry));
 				}
 			}
 			return target;
@@ -144,7 +145,7 @@ namespace Host
 			return false;
 		}
 
-		static object Default(Type type, string name, Transform parent, int depth)
+		static object Default(Type type, string name, Transform parent, int depth, bool entry)
 		{
 			if (type == typeof(string))
 				return string.Empty;
@@ -158,6 +159,8 @@ namespace Host
 			// The editor keeps a [Serializable] plain class as an object of its own.
 			if (type.IsClass && type.IsSerializable && !typeof(UnityEngine.Object).IsAssignableFrom(type) && type.GetConstructor(Type.EmptyTypes) != null && !type.IsAbstract)
 				return Activator.CreateInstance(type);
+			if (entry && (type == typeof(GameObject) || type == typeof(Transform)))
+				return null;
 			if (type == typeof(GameObject))
 			{
 				GameObject child = new GameObject(name);
@@ -181,7 +184,7 @@ namespace Host
 							return existing;
 				// Nor does a field get a manager of its own (a class that keeps its one instance in a static, other than a
 				// panel of the UI tree): that one is in the scene or absent.
-				if (depth <= 0 || (type.Assembly != typeof(GameObject).Assembly && IsManager(type) && !typeof(GuiPanel).IsAssignableFrom(type)))
+				if (depth <= 0 || entry || (type.Assembly != typeof(GameObject).Assembly && IsManager(type) && !typeof(GuiPanel).IsAssignableFrom(type)))
 					return null;
 				GameObject child = new GameObject(name);
 				child.SetActive(false);

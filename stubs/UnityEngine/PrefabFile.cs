@@ -132,7 +132,7 @@ namespace UnityEngine
                 }
                 return list;
             }
-            if (value is JObject && !type.IsPrimitive && type != typeof(string) && !type.Namespace.StartsWith("System", StringComparison.Ordinal))
+            if (value is JObject && !type.IsPrimitive && type != typeof(string) && (type.Namespace == null || !type.Namespace.StartsWith("System", StringComparison.Ordinal)))
             {
                 object made = current ?? Activator.CreateInstance(type, true);
                 foreach (JProperty member in ((JObject)value).Properties())
