@@ -23,7 +23,8 @@ namespace Host
 		/// <summary>What the start-up path reached; Failure is set when the game took its own failure path.</summary>
 		public static string Failure { get; private set; }
 
-		/// <summary>Runs the start until the FSM is in "MainMenu", a failure, or the frame limit; true when the menu is reached.</summary>
+		/// <summary>Runs the start until the FSM is in "MainMenu" with the home screen and both bars shown, a failure, or the
+		/// frame limit; true when the menu is shown.</summary>
 		public static bool Run(int maxFrames)
 		{
 			Failure = null;
@@ -40,7 +41,7 @@ namespace Host
 			QualityManager.Init();
 			MedalSystemManager.Init();
 			Login();
-			bool reached = EngineLoop.RunUntil(() => Failure != null || InMainMenu, maxFrames) && Failure == null;
+			bool reached = EngineLoop.RunUntil(() => Failure != null || MenuShown, maxFrames) && Failure == null;
 			if (Failure != null)
 				// The game's failure popup is queued; GuiManager shows it on the next frame.
 				EngineLoop.RunUntil(() => Popup != null, 10);
@@ -64,6 +65,22 @@ namespace Host
 		public static bool InMainMenu
 		{
 			get { return BullyFSM.pInstance != null && BullyFSM.pInstance.current != null && BullyFSM.pInstance.current.name == States.MainMenu; }
+		}
+
+		/// <summary>The FSM is in "MainMenu" with the home screen and both bars shown.</summary>
+		public static bool MenuShown
+		{
+			get
+			{
+				return InMainMenu && GuiSingleton<UiMainMenu>.HasInstance() && GuiSingleton<UiMainMenu>.Instance._MainMenu.gameObject.activeInHierarchy
+					&& Shown<UiTopBar>() && Shown<UiBottomBar>();
+			}
+		}
+
+		static bool Shown<T>() where T : GuiSingleton<T>
+		{
+			T bar = GuiSingleton<T>.Instance;
+			return bar != null && bar.gameObject.activeInHierarchy;
 		}
 
 		static void CreateStartupScene()
@@ -90,7 +107,8 @@ namespace Host
 			gui._TransitionPanel = scene.Add<UiTransitionPanel>("TransitionPanel", gui.transform);
 		}
 
-		/// <summary>The start-up controller: login, then configuration, then user data, then the level load.</summary>
+		/// <summary>The start-up controller: login (then the connectivity check), then configuration, then user data, then
+		/// the level load.</summary>
 		static void Login()
 		{
 			GSAuthentication.DeviceLogin(loggedIn =>
@@ -100,6 +118,8 @@ namespace Host
 					Failure = "authentication_failed";
 					return;
 				}
+				// Signed in: the periodic check that the server can still be reached.
+				ConnectivityMonitor.StartMonitor();
 				GSConfiguration.GetConfiguration(configured =>
 				{
 					if (!configured)

@@ -36,6 +36,7 @@ public class StartTests : IDisposable
 	[Fact]
 	public void StartReachesMainMenuThroughLoginConfigurationAndTheLevelLoad()
 	{
+		TestGame.FinishedTutorials("Congrats");
 		Assert.True(Host.Boot.Run(3000));
 
 		Assert.Null(Host.Boot.Failure);

@@ -49,6 +49,13 @@ internal static class TestGame
 		SetStatic(typeof(SelneRa.ConnectivityMonitor), "OnInternetStateChange", null);
 	}
 
+	/// <summary>The tutorials named count as finished on this device: the home screen shows once "Congrats" is.</summary>
+	internal static void FinishedTutorials(params string[] names)
+	{
+		PlayerPrefs.SetString(TutorialManager.COMPLETED_TUTORIALS_KEY, names.ToJson());
+		PlayerPrefs.Save();
+	}
+
 	/// <summary>A temp copy of the shipped server answers, which the GameSparks stand-in is pointed at.</summary>
 	internal static string CopyServerData(string prefix)
 	{

@@ -22,6 +22,7 @@ public class ViewTests : IDisposable
 	[Fact]
 	public void EnergyPanelOpensFromItsPrefabUnderTheStatePanelsWithThePlayersLives()
 	{
+		TestGame.FinishedTutorials("Congrats");
 		Assert.True(Host.Boot.Run(3000));
 		LivesRefillPanel.ShowEnergyPanel();
 		EngineLoop.Run(3);
