@@ -169,10 +169,12 @@ public class AvatarSelection : GuiPanel {
                 }
             }
         }
-        // Face, skin and ball are not part of the random set, so they come from catalogue
-        // defaults.
+        // Face, skin, hair, eyewear and ball are not part of the random set, so they come from
+        // catalogue defaults.
         mChosenOutfit.Face = CatalogueManager.GetDefaultArticleByType(ArticleType.Face) as Face;
         mChosenOutfit.skin = CatalogueManager.GetDefaultArticleByType(ArticleType.Skin) as Skin;
+        mChosenOutfit.hair = CatalogueManager.GetDefaultArticleByType(ArticleType.Hair) as Hair;
+        mChosenOutfit.eyewear = CatalogueManager.GetDefaultArticleByType(ArticleType.Eyewear) as Eyewear;
         mChosenOutfit.Ball = CatalogueManager.GetDefaultArticleByType(ArticleType.Ball) as BallData;
         mChosenOutfit._Gender = inGender;
         return mChosenOutfit;
@@ -258,8 +260,12 @@ public class AvatarSelection : GuiPanel {
             UserData.pInstance.SavePlayerCustomizationByType(ArticleType.Shoes, mChosenOutfit.shoes.ID, true);
             UserData.pInstance.AddToOwnedItems(mChosenOutfit.eyewear.ID, 1, true);
             UserData.pInstance.SavePlayerCustomizationByType(ArticleType.Eyewear, mChosenOutfit.eyewear.ID, true);
-            UserData.pInstance.AddToOwnedItems(mChosenOutfit.facialHair.ID, 1, true);
-            UserData.pInstance.SavePlayerCustomizationByType(ArticleType.FacialHair, mChosenOutfit.facialHair.ID, true);
+            // An outfit may have no facial hair (the random one of the other gender has none).
+            if (mChosenOutfit.facialHair != null)
+            {
+                UserData.pInstance.AddToOwnedItems(mChosenOutfit.facialHair.ID, 1, true);
+                UserData.pInstance.SavePlayerCustomizationByType(ArticleType.FacialHair, mChosenOutfit.facialHair.ID, true);
+            }
             // Face is granted only if not yet owned, unlike the other pieces, which are always
             // added.
             if (!UserData.pInstance.IsItemOwned(mChosenOutfit.Face.ID))
