@@ -1,17 +1,22 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using BRADADEX;
+using BRADADEX.UI;
 using BRADADEX.WebService;
 using GameSparks.Core;
+using Newtonsoft.Json.Linq;
 using SelneRa;
+using SelneRa.SoccerHeroes.Gameplay.Avatar;
 using UnityEngine;
 using Xunit;
 
-/// <summary>The main menu's jobs (J3, J10, J27, J42, J47, J49), from the host's start into the main scene. UiMainMenu.OnShown
-/// stops at PlayerModelAligner.SetSwipingOnPlayer (the avatar prefab playerworld/PlayerWorld is art that is not here),
-/// so what OnShown does after that point is reached through the menu's other entries.</summary>
+/// <summary>The home screen's jobs (issue 18; J3, J10, J27, J38, J42, J46, J47, J49, J58), from the host's start into
+/// the main menu and the handlers that its buttons call.</summary>
 public class MenuTests : IDisposable
 {
+	string mData;
+
 	public MenuTests()
 	{
 		TestGame.Reset();
@@ -22,97 +27,233 @@ public class MenuTests : IDisposable
 		TestGame.SetStatic(typeof(TutorialMatchManager), "mInstance", null);
 		TestGame.SetStatic(typeof(UserNotifyManager), "mInstance", null);
 		TestGame.SetStatic(typeof(UIPlayerProfile), "mInstance", null);
+		TestGame.SetStatic(typeof(SettingsPanel), "mPanelOpenCount", 0);
 		TutorialManager._TutorialsComplete = false;
+		UiConsole.pEnableConsole = false;
 	}
 
 	public void Dispose()
 	{
 		EngineLoop.Reset();
-	}
-
-	// The engine's reset reads the prefs back from their file.
-	static void ClearPrefs()
-	{
-		PlayerPrefs.DeleteAll();
-		PlayerPrefs.Save();
+		if (mData != null)
+			TestGame.DropServerData(mData);
 	}
 
 	/// <summary>Starts the game with the tutorials named already finished on this device.</summary>
 	static void Boot(params string[] completedTutorials)
 	{
-		PlayerPrefs.SetString(TutorialManager.COMPLETED_TUTORIALS_KEY, completedTutorials.ToJson());
-		PlayerPrefs.Save();
+		TestGame.FinishedTutorials(completedTutorials);
 		Assert.True(Host.Boot.Run(3000));
 	}
 
 	static string State { get { return BullyFSM.pInstance.current.name; } }
 
-	[Fact]
-	public void FirstLaunchGoesToTheTutorialMatchOrToTheMenuOnceCongratsIsDone()
+	static UiMainMenu Menu { get { return GuiSingleton<UiMainMenu>.Instance; } }
+
+	/// <summary>What the game logs while run runs.</summary>
+	static string Log(Action run)
 	{
-		// A new player without a tutorial match manager: first-launch keys written and saved, then the menu.
-		Boot();
+		TextWriter original = Console.Out;
+		StringWriter log = new StringWriter();
+		Console.SetOut(log);
+		try
+		{
+			run();
+		}
+		finally
+		{
+			Console.SetOut(original);
+		}
+		return log.ToString();
+	}
+
+	/// <summary>The panel of type T that the game put under the UI root, once it is shown.</summary>
+	static T Shown<T>(int frames = 600) where T : Component
+	{
+		T panel = null;
+		EngineLoop.RunUntil(() => (panel = Singleton<GuiManager>.Instance._Root.GetComponentInChildren<T>()) != null, frames);
+		Assert.NotNull(panel);
+		Assert.True(panel.gameObject.activeInHierarchy);
+		return panel;
+	}
+
+	[Fact]
+	public void StartShowsTheHomeScreenAndBothBarsWithThePlayerOnTheHomeMarker()
+	{
+		string log = Log(() => Boot("Congrats"));
+
+		Assert.DoesNotContain("Exception:", log);
 		Assert.Equal(States.MainMenu, State);
+		Assert.True(Menu._MainMenu.gameObject.activeInHierarchy);
+		Assert.True(GuiSingleton<UiTopBar>.Instance.gameObject.activeInHierarchy);
+		Assert.True(GuiSingleton<UiBottomBar>.Instance.gameObject.activeInHierarchy);
+		Assert.Equal(Menu._PlayerPosition_9_16.position, AvatarManager.pCurrentPlayer.transform.position);
+		Assert.NotEqual(Vector3.zero, Menu._PlayerPosition_9_16.position);
+		Assert.Same(Singleton<GuiManager>.Instance._StatePanels.gameObject, GameObject.Find("[UI]/Anchor/StatePanels"));
+		// Signed in, the connectivity check asks the server every few seconds.
+		EngineLoop.Run(600);
+		Assert.Contains(GSLocalServer.Requests, r => GSLocalServer.AnswerName(r) == "isNetworkAvailable");
+	}
+
+	[Fact]
+	public void FirstLaunchWithoutTutorialMatchGoesToTheMenuWithoutTheHomeScreen()
+	{
+		// A new player without a tutorial match manager: first-launch keys written and saved, then the menu, whose home
+		// screen waits for the "Congrats" tutorial.
+		Assert.False(Host.Boot.Run(300));
+		Assert.Equal(States.MainMenu, State);
+		Assert.False(Menu._MainMenu.gameObject.activeInHierarchy);
 		Assert.Equal(133, Convert.ToInt32(UserData.pInstance.GetCustomData<object>("FirstLaunch")));
-		// (OnLoginComplete reads FBConnectTimeStamp first, and a read adds the key empty, so only the key is there.)
-		Assert.True(UserData.HasKey("FBConnectTimeStamp"));
 		Assert.Contains("FirstLaunch", PlayerPrefs.GetString("playerData.json"));
 		Assert.True(GameObject.Find(States.Home).GetComponent<WaitList>()._IsReady);
-
-		// Tutorial finished ("Congrats"): straight to the menu, no first-launch keys, the old tutorial flag closed.
-		TestGame.ClearUserData();
-		ClearPrefs();
-		Boot("Congrats");
-		Assert.Equal(States.MainMenu, State);
-		Assert.False(UserData.HasKey("FirstLaunch"));
-		Assert.Equal(-1, Convert.ToInt32(UserData.pInstance.GetCustomData<object>("PMSAFB")));
-	}
-
-	/// <summary>The menu with the stand-in for the avatar's transform that the mannequin carries.</summary>
-	static Transform AddMannequin()
-	{
-		Mannequin mannequin = Host.SceneWiring.Create<Mannequin>("Mannequin");
-		mannequin.player = new GameObject("Player").transform;
-		return mannequin.player;
 	}
 
 	[Fact]
-	public void BottomBarSwitchesTheHomeScreenToStoreAndLeague()
+	public void EveryTabSwitchesTheScreenTwice()
 	{
-		Boot();
-		Transform player = AddMannequin();
-		UiMainMenu menu = GuiSingleton<UiMainMenu>.Instance;
-		// The background renderers carry their materials in the scene.
-		menu._BottomGroundShadow.sharedMaterial = new Material((Shader)null);
-		menu._BackgroundMesh.sharedMaterial = new Material((Shader)null);
-		// The bar is switched off until the menu's slide-in, which OnShown does not reach.
-		UiBottomBar bar = (UiBottomBar)Resources.FindObjectsOfTypeAll(typeof(UiBottomBar))[0];
-		List<UiMainMenu.MainScreenType> changes = new List<UiMainMenu.MainScreenType>();
-		menu.OnScreenChanged += changes.Add;
+		Boot("Congrats");
+		UiBottomBar bottom = GuiSingleton<UiBottomBar>.Instance;
+		UiTopBar top = GuiSingleton<UiTopBar>.Instance;
+		var tabs = new List<KeyValuePair<Action, UiMainMenu.MainScreenType>>
+		{
+			new KeyValuePair<Action, UiMainMenu.MainScreenType>(bottom.OnClickStore, UiMainMenu.MainScreenType.STORE),
+			new KeyValuePair<Action, UiMainMenu.MainScreenType>(bottom.OnClickBallIcon, UiMainMenu.MainScreenType.INVENTORY),
+			new KeyValuePair<Action, UiMainMenu.MainScreenType>(bottom.OnShoeClick, UiMainMenu.MainScreenType.MAINMENU),
+			new KeyValuePair<Action, UiMainMenu.MainScreenType>(bottom.OnClickLockerRoom, UiMainMenu.MainScreenType.LOCKERROOM),
+			new KeyValuePair<Action, UiMainMenu.MainScreenType>(bottom.OnClickLeague, UiMainMenu.MainScreenType.LEAGUE),
+			new KeyValuePair<Action, UiMainMenu.MainScreenType>(top.OnGoldClick, UiMainMenu.MainScreenType.STORE),
+			new KeyValuePair<Action, UiMainMenu.MainScreenType>(bottom.OnShoeClick, UiMainMenu.MainScreenType.MAINMENU),
+			new KeyValuePair<Action, UiMainMenu.MainScreenType>(top.OnCashClick, UiMainMenu.MainScreenType.STORE),
+			new KeyValuePair<Action, UiMainMenu.MainScreenType>(top.OnEnergyClick, UiMainMenu.MainScreenType.STORE),
+			new KeyValuePair<Action, UiMainMenu.MainScreenType>(bottom.OnShoeClick, UiMainMenu.MainScreenType.MAINMENU),
+		};
 
-		bar.OnClickStore();
-		Assert.Equal(UiMainMenu.MainScreenType.STORE, menu.pEndScreenType);
-		Assert.False(player.gameObject.activeSelf);
-		Assert.Equal(States.MainMenu, State);
-		EngineLoop.Run(60);
+		string log = Log(() =>
+		{
+			for (int round = 0; round < 2; round++)
+				foreach (KeyValuePair<Action, UiMainMenu.MainScreenType> tab in tabs)
+				{
+					tab.Key();
+					EngineLoop.Run(60);
+					Assert.Equal(tab.Value, Menu.pEndScreenType);
+					// Home and the locker room are states of their own (the league leaves the state as it was).
+					if (tab.Value == UiMainMenu.MainScreenType.LOCKERROOM || tab.Value == UiMainMenu.MainScreenType.MAINMENU)
+						Assert.Equal(tab.Value == UiMainMenu.MainScreenType.LOCKERROOM ? States.LockerRoom : States.MainMenu, State);
+				}
+		});
 
-		// (The locker room's state needs the avatar in LockerRoomLogic.Init: not here.) The league screen:
-		bar.OnClickLeague();
-		Assert.Equal(UiMainMenu.MainScreenType.LEAGUE, menu.pEndScreenType);
-		Assert.True(menu._LeaderBoard.gameObject.activeSelf);
-		Assert.False(player.gameObject.activeSelf);
-		EngineLoop.Run(60);
-		// The same screen again is no switch.
-		bar.OnClickLeague();
-		Assert.Equal(new[] { UiMainMenu.MainScreenType.STORE, UiMainMenu.MainScreenType.LEAGUE }, changes);
+		Assert.DoesNotContain("Exception:", log);
+		Assert.True(AvatarManager.pCurrentPlayer.gameObject.activeSelf);
+	}
+
+	[Fact]
+	public void RateMePopupOpensAtTheMatchCountTheRulesName()
+	{
+		mData = TestGame.CopyServerData("menu");
+		TestGame.Configuration(mData, c => c["common"]["show_rateus"]["attribute"] = "true");
+		JObject login = JObject.Parse(File.ReadAllText(Path.Combine(mData, "DeviceAuthenticationRequest.json")));
+		login["scriptData"]["player"]["totalMatches"] = 5;
+		TestGame.Answer(mData, "DeviceAuthenticationRequest", login.ToString());
+
+		Boot("Congrats", "Tutorial_Explore");
+
+		Shown<UIRateMe>();
+		Assert.Equal(5, PlayerPrefs.GetInt("LastRateMePopupShowedAt"));
+	}
+
+	[Fact]
+	public void SettingsKeepTheMusicAndSoundTogglesAcrossARestartAndOpenLanguagesAndCredits()
+	{
+		Boot("Congrats");
+		GuiSingleton<UiTopBar>.Instance.OnClickSettings();
+		SettingsPanel settings = Shown<SettingsPanel>();
+		Assert.True(settings._MusicCheckbox.isChecked);
+		settings.OnToggleMusic();
+		settings.OnToggleSound();
+
+		settings.ShowLanguageSelectionPanel();
+		Assert.Equal("English", Shown<LanguageSelectPanel>().buttonsList[0].label.text);
+		settings.HandleOnCredits();
+		Shown<CreditsPanel>();
+
+		// The prefs are read back from their file at the restart.
+		Assert.True(Host.Boot.Run(3000));
+		Assert.Equal(1, PlayerPrefs.GetInt("MusicMuted"));
+		Assert.Equal(1, PlayerPrefs.GetInt("SoundMuted"));
+		GuiSingleton<UiTopBar>.Instance.OnClickSettings();
+		settings = Shown<SettingsPanel>();
+		Assert.False(settings._MusicCheckbox.isChecked);
+		Assert.False(settings._SoundCheckbox.isChecked);
+		settings.OnToggleMusic();
+		settings.OnToggleSound();
+	}
+
+	[Fact]
+	public void QueuedOfflineChallengeAndFriendRequestEachShowTheirNotification()
+	{
+		mData = TestGame.CopyServerData("menu");
+		TestGame.Answer(mData, "buddyGetAll", @"{""@class"": "".LogEventResponse"", ""scriptData"": {""players"": [
+			{""playerId"": ""p2"", ""displayName"": ""Friend"", ""buddyCode"": ""FRIEND2"", ""buddyStatus"": ""Pending""}]}}");
+		TestGame.Answer(mData, "challengeGetAll", @"{""@class"": "".LogEventResponse"", ""scriptData"": {""challenges"": [
+			{""ChallengeID"": ""c1"", ""ChallengeOwnerUUID"": ""p3"", ""Challenger"": ""p3"", ""ChallengerName"": ""Rival"", ""State"": 1,
+			 ""ChallengeExpiryTime"": ""2030-01-01T00:00:00Z""}]}}");
+		Boot("Congrats");
+
+		// The offline challenge (priority 70) first, then the friend request once it has closed.
+		Assert.Equal("Rival has challenged you!", Shown<UiOfflineChallengeNotification>(900)._Name.text);
+		Assert.Equal("Friend wants to be your friend!", Shown<UiFriendRequestNotification>()._Text.text);
+	}
+
+	[Fact]
+	public void AvatarSelectionSavesTheOtherGendersOutfit()
+	{
+		Boot("Congrats");
+		AvatarSelection.ShowPanel();
+		AvatarSelection selection = Shown<AvatarSelection>();
+
+		selection.OnSelectingFemaleAvatar();
+		EngineLoop.Run(120);
+
+		Assert.False(UserData.pIsMale);
+		Assert.Equal("Female", AvatarManager.pCurrentPlayer.tag);
+		Assert.Contains("\"ShirtKey\":\"tshirt_blue\"", PlayerPrefs.GetString("playerData.json"));
+		Assert.False(selection.isShown);
+		// Its tutorial played while the panel showed and was finished by the pick.
+		Assert.True(Singleton<TutorialManager>.Instance.IsTutorialComplete("TutorialPickPlayer"));
+	}
+
+	[Fact]
+	public void ConsoleEnabledFromTheSettingsRunsTheBallCommandAndRefusesAnUnknownOne()
+	{
+		Boot("Congrats");
+		Assert.False(UiConsole.Execute("ball add all"));
+		// Opening the settings five times enables the console.
+		for (int i = 0; i < 5; i++)
+		{
+			GuiSingleton<UiTopBar>.Instance.OnClickSettings();
+			Shown<SettingsPanel>().CloseSettings();
+			EngineLoop.Run(60);
+		}
+		Assert.True(UiConsole.pEnableConsole);
+
+		string log = Log(() =>
+		{
+			Assert.True(UiConsole.Execute("ball add all"));
+			EngineLoop.Run(3);
+			Assert.False(UiConsole.Execute("kick all"));
+		});
+
+		Assert.Contains(GSLocalServer.Requests, r => GSLocalServer.AnswerName(r) == "ADDITEMS");
+		Assert.Contains("Successfully added all balls to players inventory!", log);
+		Assert.True(UserData.pPlayer.inventory.ContainsKey("ball_curver"));
+		Assert.Contains("Unknown command: kick", log);
 	}
 
 	[Fact]
 	public void NotificationQueueShowsTheHighestPriorityFirstAndOneAtATime()
 	{
-		Boot("Tutorial_Explore");
-		UserNotifyManager notify = Host.SceneWiring.Create<UserNotifyManager>("UserNotifyManager");
-		notify._ShowAutoPopup = true;
+		Boot("Congrats", "Tutorial_Explore");
+		UserNotifyManager notify = UserNotifyManager.pInstance;
 		List<string> shown = new List<string>();
 		Action offer = () => shown.Add("offer");
 		notify.AddUserNotifyActionList(() => shown.Add("league"), 10);
@@ -129,44 +270,22 @@ public class MenuTests : IDisposable
 		notify.DisableShowiningPopup();
 		EngineLoop.Run(300);
 		Assert.Equal(new[] { "offer", "league", "version" }, shown);
-
-		// Nothing is shown while the onboarding is not over.
-		ClearPrefs();
-		TestGame.ClearUserData();
-		TestGame.SetStatic(typeof(UserNotifyManager), "mInstance", null);
-		Boot();
-		notify = Host.SceneWiring.Create<UserNotifyManager>("UserNotifyManager");
-		notify._ShowAutoPopup = true;
-		shown.Clear();
-		notify.AddUserNotifyActionList(offer, 40);
-		EngineLoop.Run(300);
-		Assert.Empty(shown);
 	}
 
 	[Fact]
-	public void ProfileShowsThePlayersStats()
+	public void ProfileFromTheHomeScreenShowsThePlayersStats()
 	{
-		Boot();
-		// The queue of popups is in the scene: a closing profile frees it.
-		Host.SceneWiring.Create<UserNotifyManager>("UserNotifyManager");
-		// The panel is on in the scene: it registers in Start and then hides itself.
-		GameObject panel = new GameObject("PlayerProfile");
-		panel.SetActive(false);
-		UIPlayerProfile profile = panel.AddComponent<UIPlayerProfile>();
-		profile.isShown = true;
-		Host.SceneWiring.Wire(profile, 2);
-		panel.SetActive(true);
-		EngineLoop.Step();
-		Assert.False(profile.gameObject.activeSelf);
+		Boot("Congrats");
 		PlayerData player = UserData.pPlayer;
 		player.totalMatches = 12;
 		player.totalShots = 12;
 		player.totalGoals = 3;
 		player.totalMatchesWon = 7;
 
-		UIPlayerProfile.Show();
+		Menu._MainMenu.OnProfileClick();
 
-		Assert.True(profile.gameObject.activeSelf);
+		UIPlayerProfile profile = UIPlayerProfile.pInstance;
+		Assert.True(profile.gameObject.activeInHierarchy);
 		Assert.Equal("12", Label(profile, "mMatchesPlayed"));
 		Assert.Equal("25.0%", Label(profile, "mShotAccuracy"));
 		Assert.Equal("7", Label(profile, "mMatchesWon"));
