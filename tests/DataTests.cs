@@ -45,7 +45,9 @@ public class DataTests
 		Assert.Equal(30, ScenarioScoreRecord._OuterGoalScore);
 		Assert.Equal(5, ScoringSystem.GetMaxComboAllowed());
 
-		// A corner goal fills a whole step; the multiplier rises one goal later and stops at 5.
+		// A corner goal fills a whole step; the multiplier rises one goal later and stops at 5 (a goal counts towards
+		// the achievements of the configuration).
+		Assert.True(TestGame.Configure());
 		ScoringSystem scoring = new ScoringSystem();
 		scoring.Init();
 		scoring.OnGoal(3);

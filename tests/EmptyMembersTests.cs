@@ -35,6 +35,7 @@ public class EmptyMembersTests : IDisposable
 
 	static void Boot()
 	{
+		TestGame.FinishedTutorials("Congrats", "Tutorial_Explore");
 		Assert.True(Host.Boot.Run(3000));
 	}
 
@@ -169,6 +170,7 @@ public class EmptyMembersTests : IDisposable
 		UiBottomBar bar = (UiBottomBar)Resources.FindObjectsOfTypeAll(typeof(UiBottomBar))[0];
 		StringArrayPlayerPrefs.SetStringArray("new_item_key", new[] { "ball_speed", "hair_short" });
 
+		bar.Hide(false);
 		bar.Show();
 		Assert.True(bar._BallNotification.gameObject.activeSelf);
 		Assert.Equal("1", bar._BallNotification.GetComponentInChildren<UILabel>(true).text);

@@ -201,7 +201,9 @@ public class MenuTests : IDisposable
 
 		// The offline challenge (priority 70) first, then the friend request once it has closed.
 		Assert.Equal("Rival has challenged you!", Shown<UiOfflineChallengeNotification>(900)._Name.text);
-		Assert.Equal("Friend wants to be your friend!", Shown<UiFriendRequestNotification>()._Text.text);
+		// (The server lists the challenge no more, so the next poll does not queue it again ahead of the request.)
+		TestGame.Answer(mData, "challengeGetAll", @"{""@class"": "".LogEventResponse"", ""scriptData"": {""challenges"": []}}");
+		Assert.Equal("Friend wants to be your friend!", Shown<UiFriendRequestNotification>(1200)._Text.text);
 	}
 
 	[Fact]

@@ -553,9 +553,10 @@ namespace SelneRa
 			notification._Type = NotificationType.FRIEND_REQUEST;
 			foreach (var info in friendRequests)
 			{
-				// mFriendRequestsCG is never de-duplicated here, and the notification shares this
-				// same list, so the count grows with every poll that returns pending requests.
-				mFriendRequestsCG.Add(info);
+				// The notification shares this same list; a request already listed by an earlier poll is not
+				// added again.
+				if (!mFriendRequestsCG.Exists(e => e.playerId == info.playerId))
+					mFriendRequestsCG.Add(info);
 			}
 			notification._PlayersGS = mFriendRequestsCG;
 			notification._Priority = 60;
