@@ -5,7 +5,8 @@
 // A component type is named by its class name (or full name where two share it). A value given to a
 // reference (an Object field, or a list or array of them) is the path of an object of the same prefab,
 // relative to the component's object ("" is that object) or else to the root, taken as the field's type (GameObject, Transform or component);
-// a reference to art is the name of a blank placeholder; an Animation's "clips" lists its clips by name;
+// a reference to art is the name of a blank placeholder, one to a data asset (a ScriptableObject) its path in the
+// data folder; an Animation's "clips" lists its clips by name;
 // other values are JSON of the field's type. Resources.Load returns the tree as a GameObject asset: in no
 // scene, never switched on, never started; Instantiate clones it. The fields the file leaves unset are
 // filled by PrefabFile.fill, which the host sets to the same rules it uses for scene objects.
@@ -132,7 +133,7 @@ namespace UnityEngine
                 }
                 return list;
             }
-            if (value is JObject && !type.IsPrimitive && type != typeof(string) && !type.Namespace.StartsWith("System", StringComparison.Ordinal))
+            if (value is JObject && !type.IsPrimitive && type != typeof(string) && (type.Namespace == null || !type.Namespace.StartsWith("System", StringComparison.Ordinal)))
             {
                 object made = current ?? Activator.CreateInstance(type, true);
                 foreach (JProperty member in ((JObject)value).Properties())
@@ -147,6 +148,8 @@ namespace UnityEngine
         {
             // Art is named, and blank.
             if (Resources.IsArt(type)) return Blank(type, path);
+            // A data asset is a file of the data folder.
+            if (typeof(ScriptableObject).IsAssignableFrom(type)) return Resources.Load(path, type);
             Transform at = string.IsNullOrEmpty(path) ? from : from.Find(path) ?? root.transform.Find(path);
             if (at == null) throw new ArgumentException("prefab " + root.name + ": no object at \"" + path + "\"");
             if (type == typeof(GameObject) || type == typeof(Object)) return at.gameObject;
