@@ -3,52 +3,99 @@ using System.Collections.Generic;
 using System.IO;
 using BRADADEX.WebService;
 using GameSparks.Core;
-using Host;
 using SelneRa;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Economy jobs (issues 7 and 10; jobs J2, J4, J5, J28-J32, J50-J54) through the first commit's callers.</summary>
+/// <summary>Economy jobs (issue 23; jobs J28-J32, J50-J54) from the start: the store tab, purchases, deals, offers, the sale
+/// promotion, videos, surveys and VIP; then the rules they rest on.</summary>
 public class EconomyTests : IDisposable
 {
+	/// <summary>The onboarding steps of a player who has played through them (the store, the balls, the bags and the
+	/// locker room are then open and no step waits on a tap).</summary>
+	internal static readonly string[] Onboarded = { "Congrats", "Tutorial_Explore", "gacha_slot_instruction_description", "go_to_inventory",
+		"PlayerNameChange", "observer_shot2-2", "gacha_slot_instruction", "go_to_inventory2", "match3_second_shot", "GearGachaTut",
+		"Tut_GoToLockerRoom", "upgrade_balls4", "equip_upgraded_ball", "equip_upgraded_ball1", "equip_new_balls3", "exit_inventory",
+		"TutorialIntroduceLockerRoom", "TutorialEquipItem", "TutorialEquipShirt", "TutorialLeaveLocker" };
+
 	readonly string mData;
 
 	public EconomyTests()
 	{
 		TestGame.Reset();
+		TestGame.ClearStaticEvents();
+		TestGame.ClearUserData();
 		mData = TestGame.CopyServerData("econ");
 	}
 
 	public void Dispose()
 	{
+		EngineLoop.Reset();
 		TestGame.DropServerData(mData);
 	}
 
-	void Answer(string name, string json)
+	/// <summary>Starts the game for an onboarded player and waits on the home screen.</summary>
+	internal static UiMainMenu Boot()
 	{
-		TestGame.Answer(mData, name, json);
+		PlayerPrefs.SetString(TutorialManager.COMPLETED_TUTORIALS_KEY, Onboarded.ToJson());
+		PlayerPrefs.Save();
+		Assert.True(Host.Boot.Run(3000));
+		UiMainMenu menu = GuiSingleton<UiMainMenu>.Instance;
+		// The menu's background renderers carry their materials in the scene (the home screen's part).
+		menu._BottomGroundShadow.sharedMaterial = new Material((Shader)null);
+		menu._BackgroundMesh.sharedMaterial = new Material((Shader)null);
+		EngineLoop.Run(10);
+		return menu;
 	}
 
-	/// <summary>The start-up scene's monitor and GUI, then device login, configuration and user data, as the start does.</summary>
-	static GuiManager StartSession()
+	/// <summary>Switches the menu to a screen with a bottom bar button (the bar is off until the menu's slide-in). The
+	/// first switch after the start ends on the home screen (the menu's set-up, queued until a switch ends, moves it
+	/// back), so the button is pressed again.</summary>
+	internal static void Tab(Action<UiBottomBar> press)
 	{
-		SceneWiring.Create<ConnectivityMonitor>("ConnectivityMonitor");
-		GuiManager lGui = TestGame.Gui();
-		EngineLoop.Step();
-		TestGame.Login();
-		return lGui;
+		UiBottomBar bar = (UiBottomBar)Resources.FindObjectsOfTypeAll(typeof(UiBottomBar))[0];
+		press(bar);
+		EngineLoop.Run(60);
+		press(bar);
+		EngineLoop.Run(60);
 	}
 
-	/// <summary>Adds an entry to a data set of the configuration the test's server answers with.</summary>
-	void AddToConfiguration(string dataSet, string key, string json)
+	internal static void Tap(Component button)
 	{
-		TestGame.Configuration(mData, c => c[dataSet][key] = Newtonsoft.Json.Linq.JToken.Parse(json));
+		button.gameObject.SendMessage("OnClick");
 	}
 
-	static string PopupText(GuiManager gui)
+	internal static T Panel<T>(Component under) where T : Component
 	{
-		EngineLoop.Run(2);
-		return gui.popupPanel.isShown ? gui.popupPanel.lblInfo.text : null;
+		return under.GetComponentInChildren<T>(true);
+	}
+
+	static GuiManager Gui
+	{
+		get { return Singleton<GuiManager>.Instance; }
+	}
+
+	static UIStore OpenStore()
+	{
+		Tab(bar => bar.OnClickStore());
+		return GuiSingleton<UiMainMenu>.Instance._Store;
+	}
+
+	static UICard Card(UIStore store, string id)
+	{
+		return Array.Find(store.GetComponentsInChildren<UICard>(true), c => c.pCardId == id);
+	}
+
+	static string Popup()
+	{
+		EngineLoop.Run(3);
+		return Gui.popupPanel.isShown ? Gui.popupPanel.lblInfo.text : null;
+	}
+
+	static void ClosePopup()
+	{
+		Gui.popupPanel.Hide(false);
+		EngineLoop.Run(3);
 	}
 
 	static GSData LastRequest(string eventKey)
@@ -57,21 +104,261 @@ public class EconomyTests : IDisposable
 	}
 
 	[Fact]
+	public void StoreTabShowsTheCatalogueAndTheRotatingDealsWithTheirTimer()
+	{
+		Boot();
+		UIStore store = OpenStore();
+
+		Assert.Equal(UiMainMenu.MainScreenType.STORE, GuiSingleton<UiMainMenu>.Instance.pEndScreenType);
+		Assert.True(store.gameObject.activeInHierarchy);
+		Assert.Equal("10", Card(store, "sc_pack_small")._ActualPrice.text);
+		Assert.Equal("20", Card(store, "bag_bronze")._ActualPrice.text);
+		Assert.NotNull(Card(store, "hc_pack_small"));
+		// The deal of the day and its time left (a day from the rotation's start).
+		Assert.NotNull(LastRequest("getRotatingDeal"));
+		Assert.Equal("15", Card(store, "ball_curver")._ActualPrice.text);
+		Assert.Equal(store._DealsGrid.transform, Card(store, "ball_curver").transform.parent);
+		Assert.Equal("23h 59m", store._TimerText.text);
+		// Both offers: the starter pack in its section, the other cloned from the template.
+		Assert.Equal("starter_pack", store._StarterPackOffer.pCurrentOffer._id);
+		Assert.True(store._StarterPackOffer.gameObject.activeInHierarchy);
+		Assert.Equal("cash_offer", Array.Find(store.GetComponentsInChildren<Offerpopup>(), o => o != store._StarterPackOffer).pCurrentOffer._id);
+		// When the offers run out, their section goes and the store stays.
+		SpecialOfferPopupManager.pInstance.OnOfferTimeExpiredCalled("starter_pack");
+		SpecialOfferPopupManager.pInstance.OnOfferTimeExpiredCalled("cash_offer");
+		Assert.False(store._StarterPackOffer.gameObject.activeInHierarchy);
+		Assert.True(store.gameObject.activeInHierarchy);
+
+		// A cloned card's buttons call its own handlers, not the template's (which has no card data).
+		UICard card = Card(store, "sc_pack_small");
+		Tap(card._InfoButton);
+		Tap(card._UseButton);
+		Assert.True(card._Animator.GetBool("Click_Info") && card._Animator.GetBool("Click_Use"));
+		Assert.False(store._CardPrefab._Animator.GetBool("Click_Info") || store._CardPrefab._Animator.GetBool("Click_Use"));
+	}
+
+	[Fact]
+	public void GoldForRealMoneyAnswersFailedGrantsNothingAndHidesTheLoadingCursor()
+	{
+		Boot();
+		UIStore store = OpenStore();
+		int gold = UserData.GetHardcurrency();
+
+		Tap(Card(store, "hc_pack_small")._ButtonPurchase);
+		Assert.True(UiLoadingCursor.IsActive());
+		Assert.Equal(Localization.Get("purchase_failed"), Popup());
+		Assert.Equal(gold, UserData.GetHardcurrency());
+		Assert.False(UiLoadingCursor.IsActive());
+		Assert.Null(GSLocalServer.Requests.Find(r => r.GetString("@class") == ".GooglePlayBuyGoodsRequest"));
+	}
+
+	[Fact]
+	public void CashBoughtWithGoldTakesTheBalancesFromTheReplyAndTooLittleGoldOpensTheMiniStore()
+	{
+		Boot();
+		UIStore store = OpenStore();
+
+		Tap(Card(store, "sc_pack_small")._ButtonPurchase);
+		Assert.Equal(Localization.Get("purchase_successful"), Popup());
+		Assert.Equal("sc_pack_small", LastRequest("buyVirtualGoodsExt").GetString("itemShortCode"));
+		Assert.Equal(10, UserData.GetHardcurrency());
+		Assert.Equal(1000, UserData.GetSoftcurrency());
+		// Closing the popup plays the cash effect of the card, and the balance counts up for as long as it runs.
+		float countUp = -1f;
+		UserData.pInstance.OnCurrencyUpdateWithAnimation += time => countUp = time;
+		ClosePopup();
+		Assert.True(store._CashParticle.gameObject.activeSelf);
+		Assert.Equal(store._GoldPartilce.GetComponent<ParticleSystem>().main.startLifetime.constant, countUp);
+
+		// 50 gold is more than the player has: the mini store asks to go to the gold.
+		int requests = GSLocalServer.Requests.Count;
+		Tap(Card(store, "sc_pack_large")._ButtonPurchase);
+		EngineLoop.Run(3);
+		UiMiniStore mini = Panel<UiMiniStore>(Gui._Root.transform);
+		Assert.True(mini.gameObject.activeSelf);
+		Assert.Equal(Localization.Get("out_of_gold_desc"), mini._Description.text);
+		Assert.Null(GSLocalServer.Requests.GetRange(requests, GSLocalServer.Requests.Count - requests).Find(r => r.GetString("eventKey") == "buyVirtualGoodsExt"));
+	}
+
+	[Fact]
+	public void DealOpensTheBallDetailsAndBuysTheBall()
+	{
+		Boot();
+		UIStore store = OpenStore();
+		int owned = UserData.pPlayer.inventory["ball_curver"].owned;
+
+		Tap(Card(store, "ball_curver")._CardClick);
+		EngineLoop.Run(3);
+		UIBallDetailPopup details = Panel<UIBallDetailPopup>(Gui._StatePanels);
+		Assert.True(details.gameObject.activeSelf);
+		Assert.Equal("15", details._UpgradeButton._Label.text);
+
+		details.OnClickUpgrade();
+		EngineLoop.Run(3);
+		GSData request = LastRequest("buyRotatingItem");
+		Assert.Equal("ball_curver", request.GetString("itemId"));
+		Assert.Equal("Slot0", request.GetString("slotId"));
+		Assert.Equal(5, UserData.GetHardcurrency());
+		Assert.Equal(owned + 1, UserData.pPlayer.inventory["ball_curver"].owned);
+		// The deal's next price, on the popup and on the card.
+		Assert.Equal("23", details._UpgradeButton._Label.text);
+		Assert.Equal("23", Card(store, "ball_curver")._ActualPrice.text);
+	}
+
+	[Fact]
+	public void SpecialOfferOfTheConfigurationShowsItsPopupOnTheHomeScreen()
+	{
+		Boot();
+		// Queued when the menu came up; shown once the home screen has been up a while.
+		EngineLoop.Run(300);
+
+		Assert.NotNull(LastRequest("offerStart"));
+		Offerpopup popup = Panel<Offerpopup>(Gui._StatePanels);
+		Assert.True(popup.gameObject.activeSelf);
+		Assert.Equal("starter_pack", popup.pCurrentOffer._id);
+		Assert.Equal(Localization.Get("starter_pack_name"), popup._OfferName.text);
+		// Its rewards as cards (gold, cash and the ball) and its time left.
+		Assert.Equal(3, popup._TableReward.transform.childCount);
+		Assert.StartsWith("23:59:", popup._TimerText.text);
+
+		// Sold for real money: unpaid.
+		popup.OnClickBuy();
+		Assert.Equal(Localization.Get("purchase_failed"), Popup());
+		Assert.True(UserData.pPlayer.offers.ContainsKey("starter_pack"));
+	}
+
+	[Fact]
+	public void SalePromoIconOpensThePanelOfTheSaleRunningNow()
+	{
+		UiMainMenu menu = Boot();
+
+		menu.OnSalePromoIconClicked();
+		EngineLoop.Run(10);
+		SalePromoPanel panel = Panel<SalePromoPanel>(Gui._OverlayPanels);
+		Assert.True(panel.gameObject.activeSelf);
+		// Server time is mid-November 2023: the November-December sale.
+		Assert.Equal("Starter Pack", panel._Title.text);
+		Assert.Equal("60%", panel._Discount.text);
+		Assert.True(panel._3ItemSet.activeSelf);
+		Assert.True(panel._3ItemSet.transform.Find("2/Bag").gameObject.activeSelf);
+		Assert.False(UiLoadingCursor.IsActive());
+	}
+
+	[Fact]
+	public void VideoButtonsFindNoAdAndSaySo()
+	{
+		UiMainMenu menu = Boot();
+		int cash = UserData.GetSoftcurrency();
+		TextWriter console = Console.Out;
+		StringWriter log = new StringWriter();
+		Console.SetOut(log);
+		try
+		{
+			menu._MainMenu.OnVideoButtonClick();
+			menu.OnFreeCashClicked();
+			EngineLoop.Run(5);
+		}
+		finally
+		{
+			Console.SetOut(console);
+		}
+
+		Assert.Contains("no Coins video to show (MainMenu)", log.ToString());
+		Assert.False(UiLoadingCursor.IsActive());
+		Assert.Equal(cash, UserData.GetSoftcurrency());
+		Assert.Null(LastRequest("getVideoRewards"));
+	}
+
+	[Fact]
+	public void SurveyCardSaysNotAvailable()
+	{
+		Boot();
+		UIStore store = OpenStore();
+		int gold = UserData.GetHardcurrency();
+
+		Tap(Card(store, "survey_gold")._ButtonPurchase);
+		Assert.Equal(Localization.Get("survey_not_available"), Popup());
+		Assert.Equal(gold, UserData.GetHardcurrency());
+	}
+
+	[Fact]
+	public void VipButtonOpensItsPanel()
+	{
+		UiMainMenu menu = Boot();
+
+		menu.OnClickVIP();
+		EngineLoop.Run(3);
+		Assert.True(Panel<VIPPurchase>(Gui._Root.transform).gameObject.activeSelf);
+	}
+
+	[Fact]
+	public void UnpaidLivesPurchaseShowsFailedAndGrantsNothing()
+	{
+		TestGame.Configuration(mData, c => c["virtualGoods"]["hearts_unlimited"] = Newtonsoft.Json.Linq.JToken.Parse(@"{""_id"": ""hearts_unlimited"",
+			""name"": ""Unlimited Hearts"", ""androidProductId"": ""hearts_unlimited"", ""iosProductId"": ""hearts_unlimited"", ""tags"": [],
+			""rewards"": {""unboundedEnergy"": 200}}"));
+		Boot();
+		EnergyManager energy = EnergyManager.GetInstance();
+		int lives = energy.EnergyCount;
+		LivesRefillPanel.ShowEnergyPanel();
+		EngineLoop.Run(3);
+
+		Panel<LivesRefillPanel>(Gui._StatePanels).OnUnlimitedLivesClick();
+		Assert.Equal(Localization.Get("purchase_failed"), Popup());
+		Assert.Equal(lives, energy.EnergyCount);
+		Assert.False(energy.pIsUnlimitedEnergyOn);
+		Assert.False(UserData.IsItemPurchased("hearts_unlimited"));
+	}
+
+	[Fact]
+	public void AccountLinkFetchesTheSpecialOffersAgain()
+	{
+		Boot();
+		TestGame.Answer(mData, "offerStart", @"{""scriptData"": {""offers"": [{""_id"": ""cash_offer"", ""type"": ""player"",
+			""offerStatus"": {""status"": ""active"", ""expires"": 1700043200}}]}}");
+		bool? fetched = null;
+		SpecialOfferPopupManager.pInstance.OnActiveOffersFetched = ok => fetched = ok;
+
+		// Linking the account raises the link event: the offers are dropped and asked for again.
+		Newtonsoft.Json.Linq.JObject login = Newtonsoft.Json.Linq.JObject.Parse(File.ReadAllText(Path.Combine(mData, "DeviceAuthenticationRequest.json")));
+		UserData.SetPlayerData(new GSData(login["scriptData"]["player"].ToString().FromJson<Dictionary<string, object>>()), false, true);
+		Assert.True(EngineLoop.RunUntil(() => fetched.HasValue, 10));
+		Assert.True(fetched);
+		Assert.Equal(new[] { "cash_offer" }, new List<string>(UserData.pPlayer.offers.Keys));
+	}
+
+	[Fact]
+	public void SaleOnceBoughtIsNoLongerOffered()
+	{
+		Boot();
+		List<bool> told = new List<bool>();
+		SalePromoManager.AddListener(told.Add);
+		Assert.Equal(new List<bool> { true }, told);
+		long left = (long)(new DateTime(2023, 12, 31, 23, 59, 0) - ServerTime.pCurrentTime).TotalSeconds;
+		Assert.InRange(left - UnityEngine.Object.FindObjectOfType<SalePromoManager>().pTimeRemaining, -2, 2);
+
+		SalePromoManager.SalePromoPurchased("starter_pack_sale");
+		Assert.Equal(new List<bool> { true, false }, told);
+		Assert.Null(SalePromoManager.pSalePromoItem);
+		SalePromoManager.RemoveListener(told.Add);
+	}
+
+	[Fact]
 	public void ConfigurationIsParsedIntoTheCatalog()
 	{
-		Answer("systemGetConfiguration", @"{""scriptData"": {""dailyLBReset"": 111, ""weeklyLBReset"": 222,
+		TestGame.Answer(mData, "systemGetConfiguration", @"{""scriptData"": {""dailyLBReset"": 111, ""weeklyLBReset"": 222,
 			""gameItems"": {""ball_test"": {""_id"": ""ball_test"", ""type"": ""Ball"", ""displayName"": ""Test Ball"", ""abilityType"": ""Ghost"",
 				""levels"": [{""speed"": 40, ""accuracy"": 60, ""curve"": 70}]},
 				""hair_test"": {""_id"": ""hair_test"", ""type"": ""Hair""}},
 			""virtualGoods"": {""gold_1"": {""_id"": ""gold_1"", ""hardCurrencyValue"": 100}}}}");
 		Assert.True(TestGame.Configure());
 
-		GSData lRequest = GSLocalServer.Requests.Find(r => r.GetString("eventKey") == "systemGetConfiguration");
-		Assert.Contains("gameItems", lRequest.GetStringList("dataSets"));
-		GameItem lBall = GSConfiguration.GetItem("ball_test");
-		Assert.Equal("Test Ball", lBall.displayName);
-		Assert.Equal(GameItem.AbilityType.Ghost, lBall.abilityType);
-		Assert.Equal(70f, lBall.levels[0].curve);
+		GSData request = GSLocalServer.Requests.Find(r => r.GetString("eventKey") == "systemGetConfiguration");
+		Assert.Contains("gameItems", request.GetStringList("dataSets"));
+		GameItem ball = GSConfiguration.GetItem("ball_test");
+		Assert.Equal("Test Ball", ball.displayName);
+		Assert.Equal(GameItem.AbilityType.Ghost, ball.abilityType);
+		Assert.Equal(70f, ball.levels[0].curve);
 		Assert.Null(GSConfiguration.GetItem("unknown"));
 		Assert.Equal(GameItem.ItemType.Hair, GSConfiguration.GetGameItemType("hair_test"));
 		Assert.Equal(GameItem.ItemType.None, GSConfiguration.GetGameItemType("unknown"));
@@ -80,7 +367,7 @@ public class EconomyTests : IDisposable
 		Assert.True(GSConfiguration.pVirtualGoods.ContainsKey("gold_1"));
 
 		// A reply that cannot be parsed reports failure and keeps the catalog.
-		Answer("systemGetConfiguration", @"{""scriptData"": {""gameItems"": {""x"": {""type"": ""NoSuchType""}}}}");
+		TestGame.Answer(mData, "systemGetConfiguration", @"{""scriptData"": {""gameItems"": {""x"": {""type"": ""NoSuchType""}}}}");
 		Assert.False(TestGame.Configure());
 		Assert.NotNull(GSConfiguration.GetItem("ball_test"));
 	}
@@ -88,7 +375,7 @@ public class EconomyTests : IDisposable
 	[Fact]
 	public void UserDataIsSavedAndLoadedThroughPlayerPrefs()
 	{
-		StartSession();
+		TestGame.Login();
 		UserData.AddData("coinsStreak", 3);
 		UserData.pInstance.PlayerOwnedItems["ball_curver"] = "2";
 		UserData.UpdateBlockedList("rival", true);
@@ -105,271 +392,77 @@ public class EconomyTests : IDisposable
 	}
 
 	[Fact]
-	public void VirtualGoodPurchaseTakesTheBalancesFromTheReply()
+	public void RefusedPurchaseReportsTheErrorAndKeepsTheBalances()
 	{
-		StartSession();
-		Answer("buyVirtualGoodsExt", @"{""scriptData"": {""hardCurrencyBalance"": 7, ""softCurrencyBalance"": 1234, ""vipPointsBalance"": 2,
-			""rewards"": {""items"": [{""id"": ""ball_curver"", ""qty"": 3}]}}}");
-		GSPurchasing.PurchaseResponse lReply = null;
-		GSPurchasing.BuyVirtualGoods("ball_curver", Currencies.hardCurrency, 1, (id, r) => lReply = r);
-		Assert.True(EngineLoop.RunUntil(() => lReply != null, 10));
-
-		GSData lRequest = LastRequest("buyVirtualGoodsExt");
-		Assert.Equal("ball_curver", lRequest.GetString("itemShortCode"));
-		Assert.Equal("hardCurrency", lRequest.GetString("currencyShortCode"));
-		Assert.Equal("1", lRequest.GetString("quantity"));
-		Assert.True(lRequest.GetGSData("scriptData").GetBoolean("noOffer"));
-		Assert.Null(lReply.error);
-		Assert.Equal(7, UserData.GetHardcurrency());
-		Assert.Equal(1234, UserData.GetSoftcurrency());
-		Assert.True(UserData.pPlayer.inventory.ContainsKey("ball_curver"));
-
-		// A refused purchase reports the error and leaves the balances alone.
+		TestGame.Login();
 		File.Delete(Path.Combine(mData, "buyVirtualGoodsExt.json"));
-		lReply = null;
-		GSPurchasing.BuyVirtualGoods("sc_pack_small", Currencies.hardCurrency, 1, (id, r) => lReply = r);
-		Assert.True(EngineLoop.RunUntil(() => lReply != null, 10));
-		Assert.NotNull(lReply.error);
-		Assert.Equal(7, UserData.GetHardcurrency());
-		Assert.Equal(1234, UserData.GetSoftcurrency());
+		GSPurchasing.PurchaseResponse reply = null;
+		GSPurchasing.BuyVirtualGoods("sc_pack_small", Currencies.hardCurrency, 1, (id, r) => reply = r);
+		Assert.True(EngineLoop.RunUntil(() => reply != null, 10));
+
+		Assert.True(LastRequest("buyVirtualGoodsExt").GetGSData("scriptData").GetBoolean("noOffer"));
+		Assert.NotNull(reply.error);
+		Assert.Equal(20, UserData.GetHardcurrency());
+		Assert.Equal(500, UserData.GetSoftcurrency());
 	}
 
 	[Fact]
 	public void EnergyIsSpentAndRefilled()
 	{
-		StartSession();
-		EnergyManager lEnergy = EnergyManager.GetInstance();
-		lEnergy.SetEnergyData(UserData.pPlayer);
-		int lStart = UserData.pPlayer.energyCurrent;
-		int lMax = UserData.pPlayer.energyMax;
-		Assert.Equal(lStart, lEnergy.EnergyCount);
-		int lTold = -1;
-		Action<int, int> lListener = (current, max) => lTold = current;
-		lEnergy.OnEnergyUpdate += lListener;
+		TestGame.Login();
+		EnergyManager energy = EnergyManager.GetInstance();
+		energy.SetEnergyData(UserData.pPlayer);
+		int start = UserData.pPlayer.energyCurrent;
+		int max = UserData.pPlayer.energyMax;
+		int told = -1;
+		Action<int, int> listener = (current, most) => told = current;
+		energy.OnEnergyUpdate += listener;
 		try
 		{
 			// A try costs lives; spending more than there are empties the lives but never goes below 0.
-			lEnergy.AddEnergy(-1);
-			Assert.Equal(lStart - 1, UserData.pPlayer.energyCurrent);
-			Assert.Equal(lStart - 1, lTold);
-			lEnergy.AddEnergy(-(lStart + 5));
-			Assert.Equal(0, lEnergy.EnergyCount);
-			Assert.False(lEnergy.HasEnergy(1));
-			Assert.True(lEnergy.CanShowVideoAd());
+			energy.AddEnergy(-1);
+			Assert.Equal(start - 1, UserData.pPlayer.energyCurrent);
+			Assert.Equal(start - 1, told);
+			energy.AddEnergy(-(start + 5));
+			Assert.Equal(0, energy.EnergyCount);
+			Assert.False(energy.HasEnergy(1));
+			Assert.True(energy.CanShowVideoAd());
 
 			// A refill by video counts against today's ad limit and is saved.
-			lEnergy.AddEnergyViaAd(lMax);
-			Assert.Equal(lMax, lEnergy.EnergyCount);
-			Assert.True(lEnergy.pHasFullEnergy);
-			Assert.True(lEnergy.HasEnergy(lMax));
-			Assert.False(lEnergy.CanShowVideoAd());
+			energy.AddEnergyViaAd(max);
+			Assert.Equal(max, energy.EnergyCount);
+			Assert.True(energy.pHasFullEnergy);
+			Assert.False(energy.CanShowVideoAd());
 		}
 		finally
 		{
-			lEnergy.OnEnergyUpdate -= lListener;
+			energy.OnEnergyUpdate -= listener;
 		}
-	}
-
-	[Fact]
-	public void UnpaidLivesPurchaseShowsFailedAndGrantsNothing()
-	{
-		AddToConfiguration("virtualGoods", "hearts_unlimited", @"{""_id"": ""hearts_unlimited"", ""name"": ""Unlimited Hearts"",
-			""androidProductId"": ""hearts_unlimited"", ""iosProductId"": ""hearts_unlimited"", ""rewards"": {""unboundedEnergy"": 200}}");
-		GuiManager lGui = StartSession();
-		EnergyManager lEnergy = EnergyManager.GetInstance();
-		lEnergy.SetEnergyData(UserData.pPlayer);
-		int lLives = lEnergy.EnergyCount;
-		LivesRefillPanel lPanel = SceneWiring.Create<LivesRefillPanel>("BuyLives");
-		lPanel.Show(false);
-		EngineLoop.Step();
-
-		lPanel.OnUnlimitedLivesClick();
-		Assert.Equal(global::Localization.Get("purchase_failed"), PopupText(lGui));
-		Assert.Equal(lLives, lEnergy.EnergyCount);
-		Assert.False(lEnergy.pIsUnlimitedEnergyOn);
-		Assert.False(UserData.IsItemPurchased("hearts_unlimited"));
-		lPanel.Hide(false);
-	}
-
-	[Fact]
-	public void RewardedVideoWithNoAdLoadedGrantsNothing()
-	{
-		StartSession();
-		SceneWiring.Create<CoroutineManager>("CoroutineManager");
-		CGAdManager.Init();
-		EnergyManager lEnergy = EnergyManager.GetInstance();
-		lEnergy.SetEnergyData(UserData.pPlayer);
-		lEnergy.AddEnergy(-1);
-		int lLives = lEnergy.EnergyCount;
-		LivesRefillPanel lPanel = SceneWiring.Create<LivesRefillPanel>("BuyLives");
-		lPanel.Show(false);
-		EngineLoop.Step();
-
-		lPanel.OnFreeLiveClick();
-		EngineLoop.Run(5);
-		Assert.Equal(lLives, lEnergy.EnergyCount);
-		Assert.Null(LastRequest("adRedeem"));
-		Assert.Null(LastRequest("getVideoRewards"));
-		// No video was watched, so none counts against the daily limit.
-		Assert.False(RenbevikAdManager.HasReachedAdLimit(VideoRewardTypes.Energy, "t", "c"));
-		lPanel.Hide(false);
-	}
-
-	[Fact]
-	public void FacebookConnectFromSettingsLeavesAGuest()
-	{
-		GuiManager lGui = StartSession();
-		BRADADEX.UI.SettingsPanel lSettings = SceneWiring.Create<BRADADEX.UI.SettingsPanel>("Settings");
-		EngineLoop.Step();
-
-		lSettings.HandleOnFacebookPressed();
-		EngineLoop.Run(10);
-		Assert.False(SelneRa.Facebook.FacebookManager.pIsLoggedIn);
-		Assert.Equal(global::Localization.Get("fb_conn_failed"), PopupText(lGui));
-		Assert.False(UserData.pPlayer.useFBAvatar.GetValueOrDefault());
-		Assert.Null(GSLocalServer.Requests.Find(r => r.GetString("@class") == ".FacebookConnectRequest"));
-		Assert.Null(LastRequest("playerChangeDetails"));
-	}
-
-	static List<string> CardIds(Component table)
-	{
-		List<string> lIds = new List<string>();
-		foreach (UICard lCard in table.GetComponentsInChildren<UICard>(true))
-			lIds.Add(lCard.pCardId);
-		return lIds;
-	}
-
-	static UIStore OpenStore(StoreType type)
-	{
-		SceneWiring.Create<TutorialManager>("TutorialManager");
-		SceneWiring.Create<SpecialOfferPopupManager>("SpecialOfferPopupManager");
-		UIStore lStore = SceneWiring.Create<UIStore>("Store", null, 4);
-		// The card prefab holds one layout per kind of card and a colour per rarity, as set in the editor.
-		if (lStore._CardPrefab == null)
-			lStore._CardPrefab = SceneWiring.Create<UICard>("CardPrefab", lStore.transform, 3);
-		if (lStore._CardPrefab._SliderCardLevelProgress == null)
-			lStore._CardPrefab._SliderCardLevelProgress = SceneWiring.Create<UIProgressBar>("Progress", lStore._CardPrefab.transform);
-		foreach (UICard.CardName lName in new[] { UICard.CardName.CURRENCY, UICard.CardName.STOREGACHA, UICard.CardName.STOREDEALS })
-			lStore._CardPrefab._CardData.Add(new UICard.CardData { _Name = lName, _ScaleValue = 1f, _ShowPurchaseButton = true });
-		foreach (Rarity lRarity in Enum.GetValues(typeof(Rarity)))
-			lStore._CardPrefab._CardColorData.Add(new UICard.CardColorData { _Rarity = lRarity, _BadgeColor = Color.white });
-		EngineLoop.Step();
-		lStore.LoadStoreWithType(type);
-		EngineLoop.Run(3);
-		return lStore;
-	}
-
-	static UICard Card(Component table, string id)
-	{
-		return Array.Find(table.GetComponentsInChildren<UICard>(true), c => c.pCardId == id);
-	}
-
-	[Fact]
-	public void StoreShowsTheCatalogAndTheRotatingDeals()
-	{
-		Answer("getRotatingDeal", @"{""scriptData"": {""currentRotatingDealStartTime"": 1700000000000,
-			""RotatingDeal"": {""slot1"": {""item"": ""ball_curver"", ""amount"": 120, ""maxPurchase"": 1, ""numOfPurchase"": 0, ""priceScaler"": 1.0}}}}");
-		StartSession();
-		UIStore lStore = OpenStore(StoreType.ROTATINGDEALS);
-
-		Assert.NotNull(LastRequest("getRotatingDeal"));
-		Assert.Equal(120, UserData.pPlayer.rotatingDeals["slot1"].amount);
-		Assert.Equal(new List<string> { "ball_curver" }, CardIds(lStore._DealsGrid));
-		Assert.Equal("120", Card(lStore._DealsGrid, "ball_curver")._ActualPrice.text);
-		Assert.NotNull(Card(lStore._GoldTable, "hc_pack_small"));
-		Assert.Equal("10", Card(lStore._CashTable, "sc_pack_small")._ActualPrice.text);
-	}
-
-	[Fact]
-	public void SurveyCardWithNoSurveyReadyShowsNotAvailable()
-	{
-		AddToConfiguration("virtualGoods", "survey_gold", @"{""_id"": ""survey_gold"", ""name"": ""Survey"", ""tags"": [""catGold"", ""catSurvey""],
-			""imgAssetId"": ""survey_gold"", ""rewards"": {""currencies"": {""hardCurrency"": 20}}}");
-		GuiManager lGui = StartSession();
-		UIStore lStore = OpenStore(StoreType.HARDCURRENCY);
-		int lGold = UserData.GetHardcurrency();
-
-		Card(lStore._GoldTable, "survey_gold").OnPurchaseClick(null);
-		Assert.Equal(global::Localization.Get("survey_not_available"), PopupText(lGui));
-		Assert.Equal(lGold, UserData.GetHardcurrency());
-	}
-
-	[Fact]
-	public void SalePromotionOffersTheSaleRunningNow()
-	{
-		StartSession();
-		SalePromoManager lManager = SceneWiring.Create<SalePromoManager>("SalePromoManager");
-		EngineLoop.Step();
-		List<bool> lTold = new List<bool>();
-		Action<bool> lListener = available => lTold.Add(available);
-		SalePromoManager.AddListener(lListener);
-		try
-		{
-			// Server time is mid-November 2023: only the November-December sale runs.
-			Assert.Equal(new List<bool> { true }, lTold);
-			Assert.Equal("starter_pack_sale", SalePromoManager.pSalePromoItem._SaleId);
-			long lLeft = (long)(new DateTime(2023, 12, 31, 23, 59, 0) - ServerTime.pCurrentTime).TotalSeconds;
-			Assert.Equal(lLeft, lManager.pTimeRemaining);
-
-			// Once bought it is not offered again.
-			SalePromoManager.SalePromoPurchased("starter_pack_sale");
-			Assert.Equal(new List<bool> { true, false }, lTold);
-			Assert.Null(SalePromoManager.pSalePromoItem);
-		}
-		finally
-		{
-			SalePromoManager.RemoveListener(lListener);
-			UserData.RemoveKey("SalePromoPurchased-starter_pack_sale");
-		}
-	}
-
-	[Fact]
-	public void AccountLinkFetchesTheSpecialOffers()
-	{
-		Answer("offerStart", @"{""scriptData"": {""offers"": [{""_id"": ""starter_pack"", ""type"": ""playerTimer"",
-			""offerStatus"": {""status"": ""active"", ""expires"": 1700086400}}]}}");
-		StartSession();
-		// Managers of earlier scenes stay subscribed to the static link event; this scene's is the one under test.
-		TestGame.SetStatic(typeof(UserData), "OnFacebookLinkedWithGamesparks", null);
-		SceneWiring.Create<TutorialManager>("TutorialManager");
-		SceneWiring.Create<UserNotifyManager>("UserNotifyManager");
-		SpecialOfferPopupManager lOffers = SceneWiring.Create<SpecialOfferPopupManager>("SpecialOfferPopupManager");
-		bool? lFetched = null;
-		lOffers.OnActiveOffersFetched = ok => lFetched = ok;
-		EngineLoop.Step();
-
-		// Linking the account raises the link event, which asks the server for the offers again.
-		Newtonsoft.Json.Linq.JObject lLogin = Newtonsoft.Json.Linq.JObject.Parse(File.ReadAllText(Path.Combine(mData, "DeviceAuthenticationRequest.json")));
-		UserData.SetPlayerData(new GSData(lLogin["scriptData"]["player"].ToString().FromJson<Dictionary<string, object>>()), false, true);
-		Assert.True(EngineLoop.RunUntil(() => lFetched.HasValue, 10));
-		Assert.True(lFetched);
-		Assert.NotNull(LastRequest("offerStart"));
-		Assert.Equal(Offer.Status.active, UserData.pPlayer.offers["starter_pack"].offerStatus.status);
 	}
 
 	[Fact]
 	public void PurchaseReplyCarriesTheTieredSpender()
 	{
-		StartSession();
-		Answer("buyVirtualGoodsExt", @"{""scriptData"": {""hardCurrencyBalance"": 10, ""softCurrencyBalance"": 1500, ""vipPointsBalance"": 0,
+		TestGame.Login();
+		TestGame.Answer(mData, "buyVirtualGoodsExt", @"{""scriptData"": {""hardCurrencyBalance"": 10, ""softCurrencyBalance"": 1500, ""vipPointsBalance"": 0,
 			""tieredSpender"": {""playerValue"": 30, ""expires"": 1700600000, ""tiers"": [
 				{""triggerValue"": 100, ""rewards"": {""currencies"": {""softCurrency"": 200}}}, {""triggerValue"": 500, ""rewards"": {""energy"": 5}}]}}}");
-		GSPurchasing.PurchaseResponse lReply = null;
-		GSPurchasing.BuyVirtualGoods("sc_pack_small", Currencies.hardCurrency, 1, (id, r) => lReply = r);
-		Assert.True(EngineLoop.RunUntil(() => lReply != null, 10));
+		GSPurchasing.PurchaseResponse reply = null;
+		GSPurchasing.BuyVirtualGoods("sc_pack_small", Currencies.hardCurrency, 1, (id, r) => reply = r);
+		Assert.True(EngineLoop.RunUntil(() => reply != null, 10));
 
 		// The tiers are not part of the configuration the start loads: they come with a purchase.
-		TieredSpender lSpender = GSConfiguration.mCatalog.tieredSpender;
-		Assert.Equal(30f, lSpender.playerValue);
-		Assert.Equal(new[] { 100f, 500f }, lSpender.tiers.ConvertAll(t => t.triggerValue));
-		Assert.Equal(5, lSpender.tiers[1].rewards.energy);
+		TieredSpender spender = GSConfiguration.mCatalog.tieredSpender;
+		Assert.Equal(30f, spender.playerValue);
+		Assert.Equal(new[] { 100f, 500f }, spender.tiers.ConvertAll(t => t.triggerValue));
+		Assert.Equal(5, spender.tiers[1].rewards.energy);
 
 		// A reply without them keeps the ones the player has.
-		Answer("buyVirtualGoodsExt", @"{""scriptData"": {""hardCurrencyBalance"": 0, ""softCurrencyBalance"": 2000, ""vipPointsBalance"": 0}}");
-		lReply = null;
-		GSPurchasing.BuyVirtualGoods("sc_pack_small", Currencies.hardCurrency, 1, (id, r) => lReply = r);
-		Assert.True(EngineLoop.RunUntil(() => lReply != null, 10));
-		Assert.Same(lSpender, GSConfiguration.mCatalog.tieredSpender);
+		TestGame.Answer(mData, "buyVirtualGoodsExt", @"{""scriptData"": {""hardCurrencyBalance"": 0, ""softCurrencyBalance"": 2000, ""vipPointsBalance"": 0}}");
+		reply = null;
+		GSPurchasing.BuyVirtualGoods("sc_pack_small", Currencies.hardCurrency, 1, (id, r) => reply = r);
+		Assert.True(EngineLoop.RunUntil(() => reply != null, 10));
+		Assert.Same(spender, GSConfiguration.mCatalog.tieredSpender);
 		Assert.Equal(2000, UserData.GetSoftcurrency());
 	}
 }

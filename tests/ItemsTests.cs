@@ -4,15 +4,16 @@ using System.IO;
 using BRADADEX.WebService;
 using GameSparks.Core;
 using Newtonsoft.Json.Linq;
+using SelneRa;
 using SelneRa.SoccerHeroes.Gameplay.Bag;
-using SelneRa.SoccerHeroes.ItemsHistory;
 using SelneRa.SoccerHeroes.UI.Bag;
-using UnityEngine;
 using SelneRa.UI.Locker.Customisation;
+using UnityEngine;
 using Xunit;
 using Item = SelneRa.SoccerHeroes.XML.Bag.Rewards.Item;
 
-/// <summary>Bags, locker room, achievements, gacha, inventory, loadouts and avatar (issue 11; jobs J33-J38, J44).</summary>
+/// <summary>Bags, balls, loadouts and the locker room (issue 23; jobs J33-J37) from the start; then the rules they rest
+/// on.</summary>
 public class ItemsTests : IDisposable
 {
 	readonly string mData;
@@ -20,55 +21,180 @@ public class ItemsTests : IDisposable
 	public ItemsTests()
 	{
 		TestGame.Reset();
-		// A new player's default outfit is drawn at random: the same draw (a white shirt) every run.
-		UnityEngine.Random.InitState(4);
+		TestGame.ClearStaticEvents();
 		TestGame.ClearUserData();
 		mData = TestGame.CopyServerData("items");
-		TestGame.AddSkin(mData);
 	}
 
 	public void Dispose()
 	{
+		EngineLoop.Reset();
 		TestGame.DropServerData(mData);
 	}
 
-	void Answer(string name, string json)
+	static GuiManager Gui
 	{
-		TestGame.Answer(mData, name, json);
+		get { return Singleton<GuiManager>.Instance; }
 	}
 
-	void Config(Action<JObject> change)
+	static GSData LastRequest(string eventKey)
 	{
-		TestGame.Configuration(mData, change);
-	}
-
-	static void Tap(Component button)
-	{
-		UIEventListener.Get(button.gameObject).onClick(button.gameObject);
+		return GSLocalServer.Requests.FindLast(r => r.GetString("eventKey") == eventKey);
 	}
 
 	[Fact]
-	public void SagaBagIsDrawnByTheXmlRulesAndAwardedToThePlayer()
+	public void RewardSlotBagShowsItsDetailUnlocksOnItsTimerAndOpensThroughGachaPull()
+	{
+		EconomyTests.Boot();
+		GachaContent slot = GachaManager.pInstance.pGachaContentList[0];
+		Assert.Equal(BagSlotState.Filled, slot.bagSlotState);
+
+		// The slot's bag: its detail panel offers to start the unlock.
+		GachaManager.pInstance.HandleOnClickBag(slot);
+		EngineLoop.Run(60);
+		UiBagDetail detail = EconomyTests.Panel<UiBagDetail>(Gui._Root.transform);
+		Assert.True(detail.gameObject.activeSelf);
+		Assert.Equal(Localization.Get("unlock"), detail._LabelUnlock.text);
+		detail.OnClickPurchase();
+		EngineLoop.Run(3);
+		Assert.Equal("slot1", LastRequest("startGachaUnlock").GetString("slotId"));
+		Assert.Equal(BagSlotState.Unlocking, slot.bagSlotState);
+
+		// A minute later it is ready; a tap pulls it and the bag-open panel shows what it gave.
+		EngineLoop.Run(250, 0.25f);
+		Assert.Equal(BagSlotState.ReadyToOpen, slot.bagSlotState);
+		GachaManager.pInstance.HandleOnClickBag(slot);
+		EngineLoop.Run(60);
+		GSData pull = LastRequest("gachaPull");
+		Assert.Equal("bag_bronze", pull.GetString("gachaId"));
+		Assert.Equal("slot1", pull.GetString("slotId"));
+		Assert.Equal(575, UserData.GetSoftcurrency());
+		Assert.Equal(6, UserData.pPlayer.inventory["ball_curver"].owned);
+		UiBagOpen open = GachaManager.pInstance.pCurrentBagOpen;
+		Assert.True(open.gameObject.activeSelf);
+		Assert.Equal(Localization.Get("softcurrency"), open._CardName.text);
+		Assert.False(UiLoadingCursor.IsActive());
+	}
+
+	[Fact]
+	public void CareerRewardBagOpensThroughTheBagControllerWithRewardsDrawnByTheRules()
+	{
+		EconomyTests.Boot();
+		int cash = UserData.GetSoftcurrency();
+
+		// Level 3 of the career rewards a common bag.
+		UIBagController.ShowSagaBagForLeve(3);
+		EngineLoop.Run(5);
+		UiRewardsBagScreen screen = EconomyTests.Panel<UiRewardsBagScreen>(Gui._Root.transform);
+		Assert.True(screen.gameObject.activeSelf);
+		Assert.NotNull(UnityEngine.Object.FindObjectOfType<UiBagBehaviour>());
+		Assert.InRange(int.Parse(screen._RemainingRewardsCount.text), 3, 4);
+		// The rewards are the player's at once: the common bag always gives cash first.
+		Assert.True(UserData.GetSoftcurrency() > cash);
+		Assert.Equal(1, UIBagController.GetNumberOfBagsOpened());
+		Assert.False(UiLoadingCursor.IsActive());
+	}
+
+	[Fact]
+	public void BallsTabShowsTheOwnedBallsAndABallsDetailsUpgradeIt()
+	{
+		EconomyTests.Boot();
+		EconomyTests.Tab(bar => bar.OnClickBallIcon());
+		UIInventory inventory = GuiSingleton<UiMainMenu>.Instance._Inventory;
+
+		Assert.True(inventory.gameObject.activeInHierarchy);
+		Assert.Equal(new[] { "ball_classic", "ball_speed", "ball_knuckle" }, Array.ConvertAll(inventory._BagTable.GetComponentsInChildren<UICard>(), c => c.pCardId));
+		UICard curver = inventory._CollectionTable.GetComponentInChildren<UICard>();
+		Assert.Equal("ball_curver", curver.pCardId);
+		Assert.Equal("3/2", curver._LabelProgressValue.text);
+		// Every ball is owned: the section of locked balls is hidden.
+		Assert.False(inventory._LockedGrid.transform.parent.gameObject.activeSelf);
+
+		EconomyTests.Tap(curver._InfoButton);
+		EngineLoop.Run(3);
+		UIBallDetailPopup details = EconomyTests.Panel<UIBallDetailPopup>(Gui._StatePanels);
+		Assert.Equal("50", details._UpgradeButton._Label.text);
+		details.OnClickUpgrade();
+		EngineLoop.Run(90);
+		Assert.Equal("ball_curver", LastRequest("equipmentUpgrade").GetString("itemId"));
+		Assert.Equal(450, UserData.GetSoftcurrency());
+		Assert.Equal(2, UserData.pPlayer.inventory["ball_curver"].level);
+		Assert.Equal("2", details._ItemLevel.text);
+		Assert.Equal("2", curver._LabelCardLevel.text);
+	}
+
+	[Fact]
+	public void LoadoutChangeIsSavedAsTheServerAnswers()
+	{
+		EconomyTests.Boot();
+		EconomyTests.Tab(bar => bar.OnClickBallIcon());
+		UIInventory inventory = GuiSingleton<UiMainMenu>.Instance._Inventory;
+
+		// The collected ball takes the place of the first in the bag.
+		EconomyTests.Tap(inventory._CollectionTable.GetComponentInChildren<UICard>()._UseButton);
+		EngineLoop.Run(3);
+		EconomyTests.Tap(inventory._BagTable.GetComponentInChildren<UICard>()._CardClick);
+		EngineLoop.Run(60);
+
+		Assert.Equal(new List<string> { "ball_speed", "ball_knuckle", "ball_curver" }, LastRequest("equipmentSaveLoadout").GetStringList("loadout"));
+		Assert.Equal(new[] { "ball_speed", "ball_knuckle", "ball_curver" }, UserData.pPlayer.loadout);
+		Assert.Equal(new[] { "ball_speed", "ball_knuckle", "ball_curver" }, Array.ConvertAll(inventory._BagTable.GetComponentsInChildren<UICard>(), c => c.pCardId));
+		Assert.False(UICard._IsLoadoutMode);
+	}
+
+	[Fact]
+	public void LockerRoomArticleIsTriedOnBoughtAndKeptAfterARestart()
+	{
+		// The store's bag (bought with gold) gives the red shirt.
+		TestGame.Answer(mData, "buyVirtualGoodsExt", @"{""scriptData"": {""hardCurrencyBalance"": 0, ""softCurrencyBalance"": 500, ""vipPointsBalance"": 0,
+			""rewards"": {""currencies"": {""softCurrency"": 100}, ""items"": [{""id"": ""tshirt_red"", ""qty"": 1}]}}}");
+		EconomyTests.Boot();
+		EconomyTests.Tab(bar => bar.OnClickLockerRoom());
+		Assert.Equal(States.LockerRoom, BullyFSM.pInstance.current.name);
+		LockerRoomPanel panel = GuiSingleton<UiMainMenu>.Instance._LockerRoomPanel;
+
+		// Not owned: tried on, not kept.
+		panel.SelectArticleTab(ArticleType.Shirt, GameItem.Subcategory.None);
+		EngineLoop.Run(3);
+		ItemSlot red = panel.itemPanel.GetItemWithID("tshirt_red");
+		Assert.True(red.Locked);
+		EconomyTests.Tap(red);
+		Assert.True(Mannequin.Instance.pShirtDirty);
+		Assert.Equal("tshirt_white", UserData.pInstance.GetCustomizationName(UserData.SHIRT_KEY));
+
+		EconomyTests.Tab(bar => bar.OnClickStore());
+		EconomyTests.Tap(Array.Find(GuiSingleton<UiMainMenu>.Instance._Store.GetComponentsInChildren<UICard>(), c => c.pCardId == "bag_bronze")._CardClick);
+		EngineLoop.Run(60);
+		EconomyTests.Panel<UiBagDetail>(Gui._Root.transform).OnClickPurchase();
+		EngineLoop.Run(60);
+		Assert.True(UserData.pInstance.IsItemOwned("tshirt_red"));
+
+		// Owned now: worn and saved; leaving the locker room tells the server.
+		EconomyTests.Tab(bar => bar.OnClickLockerRoom());
+		panel.SelectArticleTab(ArticleType.Shirt, GameItem.Subcategory.None);
+		EngineLoop.Run(3);
+		EconomyTests.Tap(panel.itemPanel.GetItemWithID("tshirt_red"));
+		Assert.Equal("tshirt_red", Mannequin.Instance.shirt.ID);
+		panel.OnClickOk();
+		EngineLoop.Run(60);
+		Assert.Equal("tshirt_red", LastRequest("equipmentSaveEquipped").GetGSData("equippedItems").GetString("TShirt"));
+
+		// The next start reads what was saved.
+		TestGame.ClearUserData();
+		Assert.True(Host.Boot.Run(3000));
+		Assert.Equal("tshirt_red", UserData.pInstance.GetCustomizationName(UserData.SHIRT_KEY));
+	}
+
+	[Fact]
+	public void XmlBagsAreDrawnByTheirRules()
 	{
 		TestGame.Login();
-		new GameObject("TutorialManager").AddComponent<TutorialManager>();
-		new GameObject("ItemsHistory").AddComponent<CGItemsHistoryManager>();
-		UIBagController controller = Host.SceneWiring.Create<UIBagController>("BagController");
-		EngineLoop.Step();
-
 		// Levels 3 and 6 drop a bag, level 4 none.
 		Assert.Equal("Common", BagManager.GetSagaBagFor(3));
 		Assert.Equal("Rare", BagManager.GetSagaBagFor(6));
 		Assert.Null(BagManager.GetSagaBagFor(4));
 
-		// The career stage asks for the level's bag: the panel is requested once; its prefab is not there.
-		UIBagController.ShowSagaBagForLeve(3);
-		Assert.True(UIBagController.pIsBagShowing);
-		EngineLoop.Run(3);
-		UIBagController.ShowSagaBagForLeve(6);
-		Assert.Equal(1, UIBagController.GetNumberOfBagsOpened());
-
-		// The rolls the panel makes: a new player (no medals) gets no energy; seeded draws repeat.
+		// A new player (no medals) gets no energy; seeded draws repeat.
 		UnityEngine.Random.InitState(7);
 		List<BagManager.Reward> rewards = BagManager.GetRewardsFor("Normal", "Common", new string[] { "ENERGY" });
 		UnityEngine.Random.InitState(7);
@@ -77,84 +203,18 @@ public class ItemsTests : IDisposable
 		Assert.InRange(rewards.Count, 3, 4);
 		Assert.Equal(Item.Type.Cash, rewards[0].Type);
 		Assert.DoesNotContain(rewards, r => r.ID == "ENERGY");
-
-		int soft = UserData.pPlayer.softCurrency;
-		int hard = UserData.pPlayer.hardCurrency;
-		int cash = 0, gold = 0;
-		rewards.ForEach(r => { if (r.Type == Item.Type.Cash) cash += r.Quantity; if (r.Type == Item.Type.Gold) gold += r.Quantity; });
-
-		UiRewardsBagScreen screen = Host.SceneWiring.Create<UiRewardsBagScreen>("Panel - BagTap");
-		screen.UpdateRewardsListForBag(rewards, "Common");
-
-		Assert.Equal(soft + cash, UserData.pPlayer.softCurrency);
-		Assert.Equal(hard + gold, UserData.pPlayer.hardCurrency);
-		Assert.Equal(rewards.Count.ToString(), screen._RemainingRewardsCount.text);
-		Assert.Equal(cash, CGItemsHistoryManager.GetCountForType(CGItemsHistoryManager._CashID));
-		foreach (BagManager.Reward r in rewards)
-		{
-			if (r.Type == Item.Type.Booster)
-				Assert.True(UserData.GetInt(r.ID, 0) >= r.Quantity);
-			if (r.Type == Item.Type.BallCard)
-				Assert.True(SelneRa.SoccerHeroes.Gameplay.Cards.CardManager.GetOwnedForItem(r.ID) > 0);
-		}
-	}
-
-	[Fact]
-	public void ArticleBoughtAndEquippedInTheLockerRoomIsKeptInUserData()
-	{
-		Config(c =>
-		{
-			c["gameItems"]["tshirt_red"] = JObject.Parse(@"{""_id"": ""tshirt_red"", ""type"": ""TShirt"", ""previewImgId"": ""tshirt_red"", ""rarity"": ""Rare"", ""subcategory"": ""TShirt""}");
-			c["gameItems"]["tshirt_blue"] = JObject.Parse(@"{""_id"": ""tshirt_blue"", ""type"": ""TShirt"", ""previewImgId"": ""tshirt_blue"", ""rarity"": ""Rare"", ""subcategory"": ""TShirt""}");
-		});
-		TestGame.Login();
-		TestGame.Gui();
-		new GameObject("TutorialManager").AddComponent<TutorialManager>();
-		Host.SceneWiring.Create<SelneRa.Facebook.FacebookManager>("FacebookManager");
-		Host.SceneWiring.Create<JerseyManager>("JerseyManager");
-		Host.SceneWiring.Create<Mannequin>("Mannequin");
-		LockerRoomPanel panel = Host.SceneWiring.Create<LockerRoomPanel>("Panel - LockerRoom");
-		Host.SceneWiring.Create<UiMainMenu>("UiMainMenu");
-		GameObject fsmObject = new GameObject("FSM");
-		fsmObject.SetActive(false);
-		BullyFSM fsm = fsmObject.AddComponent<BullyFSM>();
-		fsm._InitialState = "";
-		GameObject state = new GameObject(States.LockerRoom);
-		state.transform.SetParent(fsmObject.transform, false);
-		Host.SceneWiring.Wire(state.AddComponent<LockerRoomLogic>(), 1);
-		fsmObject.SetActive(true);
-		EngineLoop.Step();
-
-		// The store's answer puts the bought shirt in the inventory.
-		UserData.pInstance.AddRewards(@"{""items"": [{""id"": ""tshirt_red"", ""qty"": 1}]}".FromJson<Rewards>());
-		panel.itemPanel.itemSlotPrefab.AddComponent<ItemSlot>();
-		fsm.ChangeState(States.LockerRoom);
-		EngineLoop.Step();
-		panel.SelectArticleTab(ArticleType.Shirt, GameItem.Subcategory.None);
-		EngineLoop.Step();
-
-		// A shirt not owned is only previewed; the bought one is equipped and saved.
-		Tap(panel.itemPanel.GetItemWithID("tshirt_blue"));
-		Assert.NotEqual("tshirt_blue", UserData.pInstance.GetCustomizationName(UserData.SHIRT_KEY));
-		Tap(panel.itemPanel.GetItemWithID("tshirt_red"));
-		Assert.Equal("tshirt_red", UserData.pInstance.GetCustomizationName(UserData.SHIRT_KEY));
-
-		// What was saved is what the next start reads.
-		TestGame.ClearUserData();
-		UserData.Load();
-		Assert.Equal("tshirt_red", UserData.pInstance.GetCustomizationName(UserData.SHIRT_KEY));
 	}
 
 	[Fact]
 	public void AchievementReachingItsTierThroughTheManagerBecomesClaimable()
 	{
-		Config(c =>
+		TestGame.Configuration(mData, c =>
 		{
 			c["achievements"]["SurpriseLoot"] = JObject.Parse(@"{""_id"": ""SurpriseLoot"", ""tiers"": [{""triggerValue"": 3, ""rewards"": {}}, {""triggerValue"": 10, ""rewards"": {}}]}");
 			c["achievements"]["CornerShots"] = JObject.Parse(@"{""_id"": ""CornerShots"", ""tiers"": [{""triggerValue"": 5, ""rewards"": {}}]}");
 		});
 		// The server adds the progress and answers with every achievement's value.
-		Answer("achievementUpdateProgress", @"{""scriptData"": {""achievementProgress"": {
+		TestGame.Answer(mData, "achievementUpdateProgress", @"{""scriptData"": {""achievementProgress"": {
 			""SurpriseLoot"": {""playerValue"": 3, ""tierIndexUnlocked"": -1}, ""CornerShots"": {""playerValue"": 1, ""tierIndexUnlocked"": -1}}}}");
 		TestGame.Login();
 		UiBagOpen.OnBagOpen = null;
@@ -167,7 +227,7 @@ public class ItemsTests : IDisposable
 		UiBagOpen.OnBagOpen();
 		EngineLoop.Run(3);
 
-		GSData request = GSLocalServer.Requests.Find(r => r.GetString("eventKey") == "achievementUpdateProgress");
+		GSData request = LastRequest("achievementUpdateProgress");
 		Assert.Equal(3, request.GetGSData("progress").GetInt("SurpriseLoot"));
 		Assert.Contains(GSLocalServer.Requests, r => r.GetString("eventKey") == "playerSaveData" && r.GetGSData("publicData") != null && r.GetGSData("publicData").GetInt("NumberOfBagsOpened") == 3);
 		Assert.Equal(new List<SelneRa.Gameplay.Achievements.AchievementType> { SelneRa.Gameplay.Achievements.AchievementType.SurpriseLoot }, UiAchievements.GetClaimableAchievements());
@@ -175,88 +235,22 @@ public class ItemsTests : IDisposable
 	}
 
 	[Fact]
-	public void PvpRewardSlotUnlocksOnItsTimerAndOpensThroughGachaPull()
+	public void UpgradesArePricedByTheirPath()
 	{
-		Answer("getRemainingUnlockTimeForAllGachas", @"{""scriptData"": {""rewardSlots"": {
-			""slot_0"": {""gachaId"": ""bag_bronze"", ""unlockStartTime"": 1700000000, ""timeRemainingToUnlock"": 0.02},
-			""slot_1"": {""gachaId"": ""bag_silver"", ""unlockStartTime"": 0, ""timeRemainingToUnlock"": 180},
-			""slot_2"": {""gachaId"": """", ""unlockStartTime"": 0, ""timeRemainingToUnlock"": 0}}}}");
-		Answer("gachaPull", @"{""scriptData"": {""softCurrencyBalance"": 575, ""hardCurrencyBalance"": 20, ""vipPointsBalance"": 0,
-			""rewards"": {""items"": [{""id"": ""ball_curver"", ""qty"": 3}]},
-			""rewardSlots"": {""slot_0"": {""gachaId"": """"}, ""slot_1"": {""gachaId"": ""bag_silver""}, ""slot_2"": {""gachaId"": """"}}}}");
 		TestGame.Login();
-		TestGame.Gui();
-		new GameObject("TutorialManager").AddComponent<TutorialManager>();
-		Host.SceneWiring.Create<SelneRa.UserNotifyManager>("UserNotifyManager");
-		GachaManager gacha = Host.SceneWiring.Create<GachaManager>("GachaManager");
-		EngineLoop.Run(3);
-
-		// The slots as the server keeps them: one unlocking, one locked, one empty.
-		List<GachaContent> slots = gacha.pGachaContentList;
-		Assert.Equal(3, slots.Count);
-		Assert.Equal(BagSlotState.Unlocking, slots[0].bagSlotState);
-		Assert.Equal(BagSlotState.Filled, slots[1].bagSlotState);
-		Assert.Equal(BagSlotState.Empty, slots[2].bagSlotState);
-
-		// The unlocking bag counts down each second and becomes ready to open.
-		EngineLoop.Run(180);
-		Assert.Equal(BagSlotState.ReadyToOpen, slots[0].bagSlotState);
-		Assert.Equal(BagSlotState.Filled, slots[1].bagSlotState);
-
-		gacha.HandleOnClickBag(slots[0]);
-		EngineLoop.Run(3);
-		GSData pull = GSLocalServer.Requests.Find(r => r.GetString("eventKey") == "gachaPull");
-		Assert.Equal("bag_bronze", pull.GetString("gachaId"));
-		Assert.Equal("slot_0", pull.GetString("slotId"));
-		Assert.Equal(575, UserData.pPlayer.softCurrency);
-		Assert.Equal(3, UserData.pPlayer.inventory["ball_curver"].owned);
-		Assert.Equal(BagSlotState.Empty, slots[0].bagSlotState);
-		Assert.Equal("ball_curver", slots[0].reward.items[0].id);
-	}
-
-	[Fact]
-	public void BallUpgradeIsPricedByItsPathAndTakesTheServersBalances()
-	{
-		Answer("equipmentUpgrade", @"{""scriptData"": {""softCurrencyBalance"": 480, ""hardCurrencyBalance"": 20, ""vipPointsBalance"": 0,
-			""inventory"": {""ball_classic"": {""_id"": ""ball_classic"", ""level"": 2, ""owned"": 0, ""itemType"": ""Ball""}}}}");
-		TestGame.Login();
-		TestGame.Gui();
 		// Level 1 to 2 of the common path takes 2 cards and 20 cash; past its end the last step holds.
 		Assert.Equal(2, GSEquipment.GetReqQuantityToUpgrade("ball_common", 1, GSConfiguration.mCatalog));
 		Assert.Equal(20, GSEquipment.GetSoftCurrencyCostRequiredToUpgrate("ball_common", 1, GSConfiguration.mCatalog));
 		Assert.Equal(50, GSEquipment.GetSoftCurrencyCostRequiredToUpgrate("ball_common", 5, GSConfiguration.mCatalog));
 		Assert.Equal(0, GSEquipment.GetReqQuantityToUpgrade("no_path", 1, GSConfiguration.mCatalog));
-
-		bool? upgraded = null;
-		GSEquipment.EquipmentUpgrade("ball_classic", ok => upgraded = ok);
-		EngineLoop.Run(2);
-		Assert.True(upgraded);
-		Assert.Equal("ball_classic", GSLocalServer.Requests.Find(r => r.GetString("eventKey") == "equipmentUpgrade").GetString("itemId"));
-		Assert.Equal(480, UserData.pPlayer.softCurrency);
-		Assert.Equal(2, UserData.pPlayer.inventory["ball_classic"].level);
-
-		// A refused upgrade changes nothing.
-		File.Delete(Path.Combine(mData, "equipmentUpgrade.json"));
-		GSEquipment.EquipmentUpgrade("ball_classic", ok => upgraded = ok);
-		EngineLoop.Run(2);
-		Assert.False(upgraded);
-		Assert.Equal(480, UserData.pPlayer.softCurrency);
-		Assert.Equal(2, UserData.pPlayer.inventory["ball_classic"].level);
 	}
 
 	[Fact]
-	public void LoadoutIsSavedAsTheServerKeepsIt()
+	public void RefusedLoadoutIsNotSaved()
 	{
-		Answer("equipmentSaveLoadout", @"{""scriptData"": {""loadout"": [""ball_curver"", ""ball_classic""]}}");
 		TestGame.Login();
-		List<string> saved = null;
-		GSEquipment.SaveLoadout(new List<string> { "ball_curver", "ball_classic", "ball_unknown" }, l => saved = l);
-		EngineLoop.Run(2);
-		Assert.Equal(new List<string> { "ball_curver", "ball_classic", "ball_unknown" }, GSLocalServer.Requests.Find(r => r.GetString("eventKey") == "equipmentSaveLoadout").GetStringList("loadout"));
-		Assert.Equal(new List<string> { "ball_curver", "ball_classic" }, saved);
-
 		File.Delete(Path.Combine(mData, "equipmentSaveLoadout.json"));
-		saved = new List<string>();
+		List<string> saved = new List<string>();
 		GSEquipment.SaveLoadout(new List<string> { "ball_classic" }, l => saved = l);
 		EngineLoop.Run(2);
 		Assert.Null(saved);
