@@ -14,9 +14,6 @@ namespace Host
 		/// and the server's pushed messages joined to the game's handlers.</summary>
 		static partial void AddVersus(SceneWiring.Scene scene)
 		{
-			// The bag textures of the stages' and the post-match's reward bags.
-			scene.Add<SelneRa.SoccerHeroes.UI.Bag.UIBagController>("UIBagController");
-
 			// Friends' matches.
 			scene.Add<HostSystem>("HostSystem");
 			// Its match logic is the match rig's (no other is made for it).

@@ -119,6 +119,12 @@ public class PvpModeTests : IDisposable
 	[Fact]
 	public void ChallengeFriendsListsTheServersChallengesAnswersOneAndSettlesTheOthersResult()
 	{
+		// Besides the shipped challenge (Ann's, waiting for an answer) the server has the player's finished one to Bob.
+		string shipped = File.ReadAllText(Path.Combine(mData, "challengeGetAll.json"));
+		TestGame.Answer(mData, "challengeGetAll", shipped.Replace("\"challenges\": [", @"""challenges"": [ {""ChallengeID"": ""challenge_bob_1"",
+			""ChallengeOwnerUUID"": ""5c0000000000000000000001"", ""Challenger"": ""5c0000000000000000000001"", ""ChallengerName"": ""Player"",
+			""OpponentName"": ""Bob"", ""Receivers"": [""5c0000000000000000000003""], ""State"": ""Completed"", ""ChallengerScore"": 5,
+			""OpponentScore"": 3, ""BetAmount"": 100, ""RewardAmount"": 200, ""ChallengeExpiryTime"": ""2023-11-15T09:00:00Z"", ""MatchData"": {""_Stage"": 1}},"));
 		int cash = UserData.pPlayer.softCurrency;
 		GuiSingleton<UiMainMenu>.Instance.OnModeSelect(States.ChallengeFriends);
 		EngineLoop.Run(30);
