@@ -41,6 +41,11 @@ public class CareerMap : MonoBehaviour
             _AudioManager = GetComponentInChildren<CareerMapAudioManager>(true);
         }
         mStages = new List<CareerStage>(GetComponentsInChildren<CareerStage>(true));
+        // Each stage's music is the track its part of the map fades in and out.
+        for (int i = 0; i < mStages.Count && _AudioManager != null; i++)
+        {
+            _AudioManager.AddMusic(mStages[i]._Music, i);
+        }
     }
 
     void OnDestroy()

@@ -251,7 +251,8 @@ public class CareerMapLogic : StateBase
         // Panels that are destroyed, inactive or already hidden are dropped, so Hide is called
         // only on panels that are visible.
         activeObject.RemoveAll(p => p == null || !p.gameObject.activeInHierarchy || !p.isShown);
-        activeObject.ForEach(p =>
+        // A copy is walked because Hide takes the panel out of activePanels.
+        new List<GuiPanel>(activeObject).ForEach(p =>
         {
             p.Hide(true);
         });

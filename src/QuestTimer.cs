@@ -17,7 +17,8 @@ public static class QuestTimer
     private static bool mFinished;
 
     /// <summary>
-    /// Set by the first kick of a match; OnTimerStarted is raised when it goes from off to on.
+    /// Set by the first kick of a match; OnTimerStarted is raised when it goes from off to on with
+    /// time on the clock (a timed round; a round of kicks has none).
     /// </summary>
     public static bool pStartTimer
     {
@@ -27,7 +28,7 @@ public static class QuestTimer
         }
         set
         {
-            bool started = value && !mStartTimer;
+            bool started = value && !mStartTimer && mTimeLeft > 0f;
             mStartTimer = value;
             if (started && OnTimerStarted != null)
             {

@@ -185,11 +185,13 @@ namespace SelneRa
             if (mRequests.Count == 0)
                 return;
 
-            // Loads asked for by a callback wait for the next frame.
-            Request[] requests = mRequests.ToArray();
+            // Loads asked for by a callback wait for the next frame. A file of the game's data is read
+            // before an asset bundle of the same frame is opened.
+            List<Request> requests = mRequests.FindAll(r => r._Type != ResourceType.AssetBundle);
+            requests.AddRange(mRequests.FindAll(r => r._Type == ResourceType.AssetBundle));
             mRequests.Clear();
 
-            for (int i = 0; i < requests.Length; i++)
+            for (int i = 0; i < requests.Count; i++)
             {
                 Request request = requests[i];
                 object asset = null;
