@@ -11,13 +11,16 @@ namespace Host
 	/// fields filled as the editor would leave them (strings empty, arrays and lists empty, curves empty, [Serializable] classes,
 	/// structs and list entries filled in turn; a reference to one of the game's classes goes to the object of that type put in the scene,
 	/// other references, within depth, to a child object of their own; a manager, a class that keeps its one instance in
-	/// a static, is never made for a field), and only then switched on, so Awake sees its fields set.
+	/// a static, is never made for a field; a field the scene leaves empty stays so), and only then switched on, so
+	/// Awake sees its fields set.
 	/// </summary>
 	public static class SceneWiring
 	{
 		static readonly HashSet<UnityEngine.Object> sMadeForFields = new HashSet<UnityEngine.Object>();
 		// While a prefab is filled, its own tree is what its fields link to (a prefab never links a scene's object).
 		static Transform sPrefab;
+		// The fields the opening scene leaves empty.
+		static HashSet<KeyValuePair<object, string>> sLeft = new HashSet<KeyValuePair<object, string>>();
 
 		/// <summary>Fills the fields that a prefab file leaves unset by the same rules, within the prefab's own tree.</summary>
 		public static void WirePrefab(GameObject prefab)
@@ -57,8 +60,16 @@ namespace Host
 		{
 			Scene scene = new Scene(sceneName);
 			build(scene);
-			foreach (KeyValuePair<Component, int> part in scene.mParts)
-				Wire(part.Key, part.Value);
+			sLeft = scene.mLeft;
+			try
+			{
+				foreach (KeyValuePair<Component, int> part in scene.mParts)
+					Wire(part.Key, part.Value);
+			}
+			finally
+			{
+				sLeft = new HashSet<KeyValuePair<object, string>>();
+			}
 			List<Transform> roots = new List<Transform>();
 			foreach (Transform child in scene.mHolder.GetComponentsInChildren<Transform>(true))
 				if (child.parent == scene.mHolder.transform)
@@ -73,6 +84,7 @@ namespace Host
 		{
 			internal readonly GameObject mHolder;
 			internal readonly List<KeyValuePair<Component, int>> mParts = new List<KeyValuePair<Component, int>>();
+			internal readonly HashSet<KeyValuePair<object, string>> mLeft = new HashSet<KeyValuePair<object, string>>();
 
 			internal Scene(string name)
 			{
@@ -90,6 +102,12 @@ namespace Host
 				mParts.Add(new KeyValuePair<Component, int>(component, depth));
 				return component;
 			}
+
+			/// <summary>Leaves a field of a scene object empty, as the editor left it (the code fills it itself).</summary>
+			public void Leave(Component component, string field)
+			{
+				mLeft.Add(new KeyValuePair<object, string>(component, field));
+			}
 		}
 
 		/// <summary>Fills the serialized fields of a component that are still unset.</summary>
@@ -106,7 +124,8 @@ namespace Host
 			{
 				foreach (FieldInfo field in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
 				{
-					if (field.IsInitOnly || field.IsNotSerialized || (!field.IsPublic && field.GetCustomAttribute<SerializeField>() == null))
+					if (field.IsInitOnly || field.IsNotSerialized || (!field.IsPublic && field.GetCustomAttribute<SerializeField>() == null)
+						|| sLeft.Contains(new KeyValuePair<object, string>(target, field.Name)))
 						continue;
 					object value = field.GetValue(target);
 					if (value == null)
@@ -174,8 +193,8 @@ namespace Host
 			{
 				// A scene links one of the game's objects (a manager, a panel) from many places: one of that type put in
 				// the scene (switched on or not, not one made for another field) is the one referred to. Engine and widget
-				// parts are each their own.
-				if (type.Assembly != typeof(GameObject).Assembly)
+				// parts (the game's CGWidget too) are each their own.
+				if (type.Assembly != typeof(GameObject).Assembly && !typeof(CGWidget).IsAssignableFrom(type))
 					foreach (UnityEngine.Object existing in sPrefab != null ? sPrefab.GetComponentsInChildren(type, true) : Resources.FindObjectsOfTypeAll(type))
 						if (!sMadeForFields.Contains(existing))
 							return existing;
