@@ -15,13 +15,20 @@ namespace Host
 			StatePanels(scene);
 			Shared<Data>(scene, "Data");
 			QuestManager quests = Shared<QuestManager>(scene, "QuestManager");
-			quests._QuestItemBundlePaths = new List<QuestItemBundlePath>();
+			Shared<FreeKickManager>(scene, "FreeKickManager");
+			// Every collectible is the same blank item (it is named after its type when placed); its icon is the sprite of its name.
+			quests._QuestItemBundlePaths = System.Enum.GetValues(typeof(CollectibleType)).Cast<CollectibleType>().Where(t => t != CollectibleType.NONE)
+				.Select(t => new QuestItemBundlePath { _Type = t, _BundlePath = "collectibles/Collectible", _IconPath = t.ToString() }).ToList();
 
 			CareerMapLogic mapLogic = Part<CareerMapLogic>(scene);
 			mapLogic._CareerMap = CareerMapWithStages(scene);
 			mapLogic.careerMapPanel = scene.Add<CareerMapPanel>("CareerMapPanel");
+			// The map's bar, shown and hidden with the map; inside it the map's buttons (lives, free rewards, modes), shown
+			// with it. They load the buy-lives panel when the lives button is first pressed.
 			mapLogic._CareerMapHud = scene.Add<UICareerHud>("UICareerHud");
-			scene.Add<CareerMapHUD>("CareerMapHUD");
+			CareerMapHUD buttons = scene.Add<CareerMapHUD>("CareerMapHUD", mapLogic._CareerMapHud.transform);
+			buttons.isShown = true;
+			scene.Leave(buttons, "_BuyLivesPanel");
 
 			AddMatchRig(scene);
 		}
@@ -55,6 +62,17 @@ namespace Host
 			Hud hud = scene.Add<Hud>("Hud", panels);
 			hud.gameObject.SetActive(false);
 			hud.lifeCountPanel = scene.Add<LifeCountPanel>("LifeCountPanel", hud.transform);
+			// The boosters the player can take into a match, one slot each, and the retake button.
+			hud.powerUpPanel = scene.Add<PowerUpPanel>("PowerUpPanel", hud.transform);
+			foreach (PowerupType booster in new[] { PowerupType.FireBall, PowerupType.FreezeBall, PowerupType.MultiBall })
+			{
+				PowerupSlot slot = scene.Add<PowerupSlot>(booster.ToString(), hud.powerUpPanel.transform);
+				slot._PowerupType = booster;
+				slot._Collider = slot.gameObject.AddComponent<BoxCollider>();
+				hud.powerUpPanel._PowerUpSlots.Add(slot);
+			}
+			hud.mulliganPanel = scene.Add<MulliganPanel>("MulliganPanel", hud.transform);
+			hud.mulliganPanel._Button = hud.mulliganPanel.gameObject.AddComponent<BoxCollider>();
 			// The round's objectives: three rows, each with its done mark.
 			UiTargetObjective objectives = scene.Add<UiTargetObjective>("TargetObjective", hud.transform);
 			hud._TargetObjective = objectives;
@@ -98,7 +116,11 @@ namespace Host
 			DefenderTemplate(scene, scenario.transform);
 			match.scenarioLogic = scenario;
 
-			scene.Add<PauseMenu>("PauseMenu", panels);
+			// The HUD's pause button opens the pause menu.
+			PauseMenu pause = scene.Add<PauseMenu>("PauseMenu", panels);
+			hud._PauseBtn = Node("PauseButton", hud.transform, Vector3.zero).gameObject;
+			hud._PauseBtn.AddComponent<BoxCollider>();
+			hud._PauseBtn.AddComponent<UIButton>().onClick.Add(new EventDelegate(() => pause.Show(true)));
 			scene.Add<PostMatchFailPanel>("PostMatchFailPanel", panels);
 			scene.Add<OutOfKicksPanel>("OutOfKicksPanel", panels);
 			scene.Add<UiRoundFail>("UiRoundFail", panels);
