@@ -101,7 +101,7 @@ namespace Host
 			scenario._MatchLogic = match;
 			scenario._ObjectivePanel = scene.Add<UiObjectivePanel>("ObjectivePanel", panels);
 			scenario._Countdown = scene.Add<CountDown>("CountDown", panels);
-			scenario.goalieController = scene.Add<GoalieController>("Goalie");
+			scenario.goalieController = Keeper(scene);
 			scenario.shotFeedbackPanel = scene.Add<ShotFeedbackPanel>("ShotFeedbackPanel", panels);
 			scenario._ObstaclesParent = scene.Add<ObstaclesParent>("Obstacles");
 			scenario._LifeCountPanel = hud.lifeCountPanel;
@@ -198,6 +198,20 @@ namespace Host
 				With<NetworkPowerHandler>(scene, component);
 				return effect;
 			}).ToArray();
+		}
+
+		/// <summary>The keeper: a 1.85 m body facing the kicker whose trunk and arms (spread at shoulder height, 0.9 m each
+		/// side) are the triggers that push the ball back; 0.6 m deep, as far as a ball flies in a fixed step.</summary>
+		static GoalieController Keeper(SceneWiring.Scene scene)
+		{
+			GoalieController keeper = scene.Add<GoalieController>("Goalie");
+			keeper.goalieBody = scene.Add<GoalieBody>("GoalieBody", keeper.transform);
+			keeper.goalieBody.colliders = new[]
+			{
+				Trigger(Node("Trunk", keeper.goalieBody.transform, Vector3.zero), new Vector3(0f, 0.95f, 0f), new Vector3(0.5f, 1.9f, 0.6f)),
+				Trigger(Node("Arms", keeper.goalieBody.transform, Vector3.zero), new Vector3(0f, 1.5f, 0f), new Vector3(1.8f, 0.3f, 0.6f)),
+			};
+			return keeper;
 		}
 
 		/// <summary>
