@@ -343,10 +343,10 @@ namespace Host
 		}
 
 		/// <summary>A manager more than one part of the game needs: the one in the scene, else added.</summary>
-		static T Shared<T>(SceneWiring.Scene scene, string name, Transform parent = null, int depth = 2) where T : Component
+		static T Shared<T>(SceneWiring.Scene scene, string name) where T : Component
 		{
 			T existing = Part<T>(scene);
-			return existing != null ? existing : scene.Add<T>(name, parent, depth);
+			return existing != null ? existing : scene.Add<T>(name);
 		}
 	}
 }
