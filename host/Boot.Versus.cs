@@ -1,9 +1,14 @@
 using System;
 using System.Collections.Generic;
+using System.Reflection;
 using BRADADEX.WebService;
+using Cinemachine;
 using GameSparks.Api.Messages;
 using SelneRa;
+using SelneRa.Gameplay.SpectatorCamera;
 using SelneRa.UI;
+using TalmeVia.GamePlay.RecapCapture;
+using TalmeVia.GamePlay.Transition;
 using UnityEngine;
 
 namespace Host
@@ -22,6 +27,7 @@ namespace Host
 			scene.Add<BannerEvents>("BannerEvents");
 			scene.Add<BuddyChallengePopup>("BuddyChallengePopup");
 			AddPlayWithFriends(scene);
+			AddTurnBasedRig(scene);
 
 			// Banners may show over the menus: the home screen and the bottom bar.
 			foreach (GuiPanel menu in Resources.FindObjectsOfTypeAll<GuiPanel>())
@@ -29,6 +35,106 @@ namespace Host
 					menu.bannerAffiliation = GuiPanel.BannerAffiliation.CanShow;
 
 			ScriptMessage.Listener = OnServerMessage;
+		}
+
+		/// <summary>
+		/// What a turn-based match adds to the match rig: the spectator camera beside the main camera, the camera that
+		/// follows the kicked ball (a Cinemachine brain and virtual camera), the approach and slow-motion cameras, the goal
+		/// recap, the match HUDs, the emoji panel and the tactic cards; and the references the turn-based states hand to
+		/// their match managers (the match logic is the rig's).
+		/// </summary>
+		static void AddTurnBasedRig(SceneWiring.Scene scene)
+		{
+			Transform cameras = scene.Add<Transform>("Cameras");
+			foreach (FieldCameraController fieldCamera in Resources.FindObjectsOfTypeAll<FieldCameraController>())
+				fieldCamera.transform.SetParent(cameras, false);
+			PlayerPerspectiveSpectatorCamera spectator = scene.Add<PlayerPerspectiveSpectatorCamera>("SpectatorCamera", cameras);
+			Set(spectator, "mOriginalParent", cameras);
+
+			CinemachineBrain brain = scene.Add<CinemachineBrain>("PlayerCamera", cameras);
+			brain.gameObject.SetActive(false);
+			CinemachineVirtualCamera followCamera = scene.Add<CinemachineVirtualCamera>("PlayerVirtualCamera", cameras);
+			scene.Add<CinemachineTransposer>("Transposer", followCamera.transform);
+
+			TurnbasedTransition transition = scene.Add<TurnbasedTransition>("TurnbasedTransition");
+			transition._ApproachTransitionParent = scene.Add<Transform>("Approach", transition.transform).gameObject;
+			transition._ApproachTransitionParent.SetActive(false);
+			transition._ApproachAnimator = scene.Add<Animator>("ApproachAnimator", transition._ApproachTransitionParent.transform);
+			// The approach camera's moves: one a kick, entered as its KickState is set.
+			RuntimeAnimatorController approach = transition._ApproachAnimator.runtimeAnimatorController = new RuntimeAnimatorController();
+			foreach (PlayerState kick in Enum.GetValues(typeof(PlayerState)))
+			{
+				approach.states.Add(new RuntimeAnimatorController.State { name = kick.ToString(), length = 1.5f });
+				approach.transitions.Add(new RuntimeAnimatorController.Transition { to = kick.ToString(), parameter = "KickState", threshold = (int)kick });
+			}
+			transition._ApproachTransitionCam = scene.Add<Camera>("ApproachCamera", transition._ApproachAnimator.transform);
+			transition._BallRenderer = scene.Add<MeshRenderer>("ApproachBall", transition._ApproachTransitionParent.transform);
+			transition._SlowMotionCamera = scene.Add<Camera>("SlowMotionCamera", transition.transform);
+			transition._SlowMotionTransitionCameras = new Transform[3];
+			for (int i = 0; i < 3; i++)
+			{
+				transition._SlowMotionTransitionCameras[i] = scene.Add<Transform>("SlowMotionRig" + i, transition.transform);
+				scene.Add<Transform>("Observer", transition._SlowMotionTransitionCameras[i]);
+			}
+
+			GoalRecap recap = scene.Add<GoalRecap>("GoalRecap");
+			recap._Ball = scene.Add<MeshRenderer>("RecapBall", recap.transform);
+			recap._Ball.gameObject.AddComponent<Rigidbody>().isKinematic = true;
+
+			// The UI's camera, which places the HUD's hand over the ball.
+			scene.Add<Camera>("UICamera").gameObject.AddComponent<UICamera>();
+			UITurnbased hud = scene.Add<UITurnbased>("UITurnbased");
+			hud.bannerAffiliation = GuiPanel.BannerAffiliation.DontShow;
+			// The turn transition slides in and stays until it slides out; the result shows at the end.
+			hud._Animator = scene.Add<Animator>("Animator", hud.transform);
+			RuntimeAnimatorController turns = hud._Animator.runtimeAnimatorController = new RuntimeAnimatorController();
+			turns.animationClips = new[] { new AnimationClip { name = "Transition_In", length = 0.5f }, new AnimationClip { name = "Transition_Out", length = 0.5f } };
+			foreach (string state in new[] { "Idle", "Transition_In", "Transition_Out", "YouWin", "YouLose" })
+				turns.states.Add(new RuntimeAnimatorController.State { name = state, length = 0.5f });
+			foreach (string[] move in new[] { new[] { "Trans_In", "Transition_In" }, new[] { "Trans_Out", "Transition_Out" }, new[] { "YouWin", "YouWin" }, new[] { "YouLose", "YouLose" } })
+				turns.transitions.Add(new RuntimeAnimatorController.Transition { to = move[1], parameter = move[0] });
+			turns.transitions.Add(new RuntimeAnimatorController.Transition { from = "Transition_Out", to = "Idle", atEnd = true });
+			// The emoji picker: the emojis and the quick messages, each cloned from its template.
+			UIEmojiPanel emojiPanel = scene.Add<UIEmojiPanel>("UIEmojiPanel");
+			UiEmoji emojis = hud._UIEmoji = scene.Add<UiEmoji>("Emojis", emojiPanel.transform);
+			emojis._EmojiGrid = scene.Add<UIGrid>("EmojiGrid", emojis.transform);
+			emojis._EmojiTemplate = WidgetTemplate(scene, "EmojiTemplate", emojis._EmojiGrid.transform);
+			emojis._ChatButtonGrid = scene.Add<UIGrid>("ChatGrid", emojis.transform);
+			emojis._ChatButtonTemplate = WidgetTemplate(scene, "ChatTemplate", emojis._ChatButtonGrid.transform);
+			Set(emojiPanel, "mEmojiRoot", emojis._EmojiGrid.transform);
+			Set(emojiPanel, "mChatMessageRoot", emojis._ChatButtonGrid.transform);
+			// The ball the menus show beside the avatar, which the pre-match screen puts away.
+			Transform ballStand = scene.Add<Transform>("MannequinBall");
+			foreach (Mannequin mannequin in Resources.FindObjectsOfTypeAll<Mannequin>())
+				mannequin._BallRenderer = scene.Add<MeshRenderer>("Ball", ballStand);
+			// The tactic cards.
+			scene.Add<AudibleManager>("AudibleManager", null, 3);
+
+			TurnBasedReferences references = new TurnBasedReferences();
+			references._Hud = hud;
+			references._TurnbasedTransition = transition;
+			references._GoalRecap = recap;
+			references._CinemachineCamSettings = new TurnbasedCinemachineCameraSettings();
+			Set(references, "mPlayerCineMachineBrain", brain);
+			Set(references, "mPlayerVirtualCamera", followCamera);
+			foreach (TurnBasedStateLogic state in Resources.FindObjectsOfTypeAll<TurnBasedStateLogic>())
+				state._References = references;
+		}
+
+		/// <summary>A row template that a grid clones: a widget with its label and sprite, kept off.</summary>
+		static GameObject WidgetTemplate(SceneWiring.Scene scene, string name, Transform parent)
+		{
+			CGWidget widget = scene.Add<CGWidget>(name, parent);
+			widget._Label = scene.Add<UILabel>("Label", widget.transform);
+			widget._Sprite = scene.Add<UISprite>("Sprite", widget.transform);
+			widget.gameObject.SetActive(false);
+			return widget.gameObject;
+		}
+
+		/// <summary>An inspector value of a field the class keeps to itself.</summary>
+		static void Set(object target, string field, object value)
+		{
+			target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).SetValue(target, value);
 		}
 
 		/// <summary>The play-with-friends screen: its challenges list (the inbox tab) with the row template that the list

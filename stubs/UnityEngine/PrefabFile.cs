@@ -4,7 +4,8 @@
 //     "components": { "TypeName": { "field or property": value, ... }, ... }, "children": [ { ... } ] }
 // A component type is named by its class name (or full name where two share it). A value given to a
 // reference (an Object field, or a list or array of them) is the path of an object of the same prefab,
-// relative to the component's object ("" is that object) or else to the root, taken as the field's type (GameObject, Transform or component);
+// relative to the component's object ("" is that object) or else to the root ("/" is the root, "/a/b" a path from it),
+// taken as the field's type (GameObject, Transform or component);
 // a reference to art is the name of a blank placeholder, one to a data asset (a ScriptableObject) its path in the
 // data folder; an Animation's "clips" lists its clips by name;
 // other values are JSON of the field's type. Resources.Load returns the tree as a GameObject asset: in no
@@ -150,7 +151,7 @@ namespace UnityEngine
             if (Resources.IsArt(type)) return Blank(type, path);
             // A data asset is a file of the data folder.
             if (typeof(ScriptableObject).IsAssignableFrom(type)) return Resources.Load(path, type);
-            Transform at = string.IsNullOrEmpty(path) ? from : from.Find(path) ?? root.transform.Find(path);
+            Transform at = string.IsNullOrEmpty(path) ? from : path.StartsWith("/", StringComparison.Ordinal) ? root.transform.Find(path) : from.Find(path) ?? root.transform.Find(path);
             if (at == null) throw new ArgumentException("prefab " + root.name + ": no object at \"" + path + "\"");
             if (type == typeof(GameObject) || type == typeof(Object)) return at.gameObject;
             Component c = at.GetComponent(type);

@@ -1,6 +1,9 @@
 // Stand-in for UnityEngine.Animator, AnimatorStateInfo, RuntimeAnimatorController and
 // StateMachineBehaviour (Unity engine): parameters set are read back and the state last played is
-// reported; no controller graph is run and time does not advance.
+// reported. A controller that holds a graph (what its asset would hold: states with their clip's length,
+// the first being the entry state, and transitions on a parameter's condition or at a state's end) is
+// run on the stepped clock: the current state's time advances and a transition whose condition holds
+// moves to its state, consuming the trigger it tested. Without a graph time does not advance.
 using System;
 using System.Collections.Generic;
 using System.Text;
@@ -43,6 +46,34 @@ namespace UnityEngine
 
 		/// <summary>The clips the controller uses (none unless given: there is no art).</summary>
 		public AnimationClip[] animationClips { get; set; } = new AnimationClip[0];
+
+		/// <summary>The graph (stand-in data, what the controller asset holds): its states, the first the entry
+		/// state; empty when the controller has none.</summary>
+		public List<State> states = new List<State>();
+
+		/// <summary>The graph's transitions, tried in order.</summary>
+		public List<Transition> transitions = new List<Transition>();
+
+		public class State
+		{
+			public string name;
+			/// <summary>Seconds of the state's clip.</summary>
+			public float length;
+			public bool loop;
+		}
+
+		public class Transition
+		{
+			/// <summary>The state it leaves; null from any state (not to the state it is in).</summary>
+			public string from;
+			public string to;
+			/// <summary>The parameter tested (none: only the exit time counts): a trigger or bool when threshold is
+			/// null, else an int or float compared equal to the threshold.</summary>
+			public string parameter;
+			public float? threshold;
+			/// <summary>Taken only once the state has played to its end.</summary>
+			public bool atEnd;
+		}
 	}
 
 	public abstract class StateMachineBehaviour : ScriptableObject
@@ -61,6 +92,7 @@ namespace UnityEngine
 		readonly Dictionary<int, float> m_Floats = new Dictionary<int, float>();
 		readonly Dictionary<int, int> m_Ints = new Dictionary<int, int>();
 		readonly Dictionary<int, bool> m_Bools = new Dictionary<int, bool>();
+		readonly HashSet<int> m_Triggers = new HashSet<int>();
 		readonly Dictionary<int, AnimatorStateInfo> m_States = new Dictionary<int, AnimatorStateInfo>();
 		readonly Dictionary<AvatarIKGoal, Vector3> m_IKPositions = new Dictionary<AvatarIKGoal, Vector3>();
 		readonly Dictionary<AvatarIKGoal, float> m_IKPositionWeights = new Dictionary<AvatarIKGoal, float>();
@@ -101,9 +133,9 @@ namespace UnityEngine
 		public bool GetBool(string name) { return GetBool(StringToHash(name)); }
 		public bool GetBool(int id) { bool v; return m_Bools.TryGetValue(id, out v) && v; }
 
-		/// <summary>Sets the trigger; with no controller graph nothing consumes it, so it stays set until reset.</summary>
+		/// <summary>Sets the trigger; it stays set until a transition of the graph consumes it or it is reset.</summary>
 		public void SetTrigger(string name) { SetTrigger(StringToHash(name)); }
-		public void SetTrigger(int id) { m_Bools[id] = true; }
+		public void SetTrigger(int id) { m_Bools[id] = true; m_Triggers.Add(id); }
 		public void ResetTrigger(string name) { ResetTrigger(StringToHash(name)); }
 		public void ResetTrigger(int id) { m_Bools[id] = false; }
 		#endregion
@@ -131,6 +163,8 @@ namespace UnityEngine
 		float ClipLength(string stateName)
 		{
 			if (runtimeAnimatorController == null) return 0f;
+			RuntimeAnimatorController.State state = GraphState(stateName);
+			if (state != null) return state.length;
 			foreach (AnimationClip clip in runtimeAnimatorController.animationClips)
 				if (clip != null && clip.name == stateName) return clip.length;
 			return 0f;
@@ -139,6 +173,7 @@ namespace UnityEngine
 		/// <summary>The state last played on the layer (an empty state when none was).</summary>
 		public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
 		{
+			Enter();
 			AnimatorStateInfo info;
 			if (m_States.TryGetValue(layerIndex, out info)) return info;
 			info = new AnimatorStateInfo();
@@ -153,9 +188,73 @@ namespace UnityEngine
 			m_Floats.Clear();
 			m_Ints.Clear();
 			m_Bools.Clear();
+			m_Triggers.Clear();
 			m_States.Clear();
 		}
 		public void StopPlayback() { }
+		#endregion
+
+		#region graph
+		RuntimeAnimatorController.State GraphState(string name)
+		{
+			RuntimeAnimatorController graph = runtimeAnimatorController;
+			return graph == null ? null : graph.states.Find(s => s.name == name);
+		}
+
+		// the entry state, when the graph has one and no state is current
+		void Enter()
+		{
+			if (runtimeAnimatorController != null && runtimeAnimatorController.states.Count > 0 && !m_States.ContainsKey(0))
+				ToState(runtimeAnimatorController.states[0]);
+		}
+
+		void ToState(RuntimeAnimatorController.State state)
+		{
+			AnimatorStateInfo info = new AnimatorStateInfo();
+			info.m_Name = state.name;
+			info.m_Length = state.length;
+			info.m_Loop = state.loop;
+			info.m_Speed = 1f;
+			info.m_SpeedMultiplier = 1f;
+			m_States[0] = info;
+		}
+
+		bool Holds(RuntimeAnimatorController.Transition t)
+		{
+			if (string.IsNullOrEmpty(t.parameter)) return true;
+			int id = StringToHash(t.parameter);
+			if (t.threshold == null) return GetBool(id);
+			float value = m_Ints.ContainsKey(id) ? GetInteger(id) : GetFloat(id);
+			return Mathf.Approximately(value, t.threshold.Value);
+		}
+
+		// one frame of the graph: the current state's time, then the first transition that holds
+		void Step(float dt)
+		{
+			Enter();
+			AnimatorStateInfo info = m_States[0];
+			info.m_NormalizedTime += info.m_Length > 0f ? dt * speed / info.m_Length : 1f;
+			m_States[0] = info;
+			foreach (RuntimeAnimatorController.Transition t in runtimeAnimatorController.transitions)
+			{
+				bool fromHere = t.from == null ? t.to != info.m_Name : t.from == info.m_Name;
+				if (!fromHere || (t.atEnd && info.m_NormalizedTime < 1f) || !Holds(t)) continue;
+				RuntimeAnimatorController.State to = GraphState(t.to);
+				if (to == null) continue;
+				if (!string.IsNullOrEmpty(t.parameter) && m_Triggers.Remove(StringToHash(t.parameter)))
+					m_Bools[StringToHash(t.parameter)] = false;
+				ToState(to);
+				return;
+			}
+		}
+
+		/// <summary>Runs the graph of every active, enabled Animator for dt seconds (EngineLoop).</summary>
+		internal static void Advance(float dt)
+		{
+			foreach (Animator a in FindObjectsOfType<Animator>())
+				if (a.isActiveAndEnabled && a.runtimeAnimatorController != null && a.runtimeAnimatorController.states.Count > 0)
+					a.Step(dt);
+		}
 		#endregion
 
 		#region IK

@@ -1,6 +1,6 @@
 // Part of the Unity engine stand-in: the player loop that the host and the tests drive. Not a Unity API.
 // One Step is one frame: clock, pending scene loads and async operations, Start, FixedUpdate and physics,
-// Update, Invoke and coroutines, animations, LateUpdate, end-of-frame coroutines, deferred Destroy. Every
+// Update, Invoke and coroutines, animations and animator graphs, LateUpdate, end-of-frame coroutines, deferred Destroy. Every
 // script message is called through Messages.Call, which logs an exception and lets the frame go on.
 using System;
 using System.Collections.Generic;
@@ -53,6 +53,7 @@ namespace UnityEngine
             Invokes.Run();
             Coroutines.Resume(Coroutines.Wait.Frame);
             Animation.Advance(Time.deltaTime);
+            Animator.Advance(Time.deltaTime);
             RunStarts();
             Broadcast("LateUpdate");
             Coroutines.Resume(Coroutines.Wait.EndOfFrame);
