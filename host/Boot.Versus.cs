@@ -57,9 +57,10 @@ namespace Host
 			scene.Add<CinemachineTransposer>("Transposer", followCamera.transform);
 
 			TurnbasedTransition transition = scene.Add<TurnbasedTransition>("TurnbasedTransition");
-			transition._ApproachTransitionParent = scene.Add<Transform>("Approach", transition.transform).gameObject;
+			// The approach camera under its animated rig, which is put away with the camera after the approach.
+			transition._ApproachAnimator = scene.Add<Animator>("Approach", transition.transform);
+			transition._ApproachTransitionParent = transition._ApproachAnimator.gameObject;
 			transition._ApproachTransitionParent.SetActive(false);
-			transition._ApproachAnimator = scene.Add<Animator>("ApproachAnimator", transition._ApproachTransitionParent.transform);
 			// The approach camera's moves: one a kick, entered as its KickState is set.
 			RuntimeAnimatorController approach = transition._ApproachAnimator.runtimeAnimatorController = new RuntimeAnimatorController();
 			foreach (PlayerState kick in Enum.GetValues(typeof(PlayerState)))
@@ -67,7 +68,7 @@ namespace Host
 				approach.states.Add(new RuntimeAnimatorController.State { name = kick.ToString(), length = 1.5f });
 				approach.transitions.Add(new RuntimeAnimatorController.Transition { to = kick.ToString(), parameter = "KickState", threshold = (int)kick });
 			}
-			transition._ApproachTransitionCam = scene.Add<Camera>("ApproachCamera", transition._ApproachAnimator.transform);
+			transition._ApproachTransitionCam = scene.Add<Camera>("ApproachCamera", transition._ApproachTransitionParent.transform);
 			transition._BallRenderer = scene.Add<MeshRenderer>("ApproachBall", transition._ApproachTransitionParent.transform);
 			transition._SlowMotionCamera = scene.Add<Camera>("SlowMotionCamera", transition.transform);
 			transition._SlowMotionTransitionCameras = new Transform[3];
@@ -76,6 +77,12 @@ namespace Host
 				transition._SlowMotionTransitionCameras[i] = scene.Add<Transform>("SlowMotionRig" + i, transition.transform);
 				scene.Add<Transform>("Observer", transition._SlowMotionTransitionCameras[i]);
 			}
+
+			// The keeper's body and the defenders (cloned from their templates) are seen by both players.
+			foreach (GoalieBody keeper in Resources.FindObjectsOfTypeAll<GoalieBody>())
+				keeper.gameObject.AddComponent<CGPhotonView>();
+			foreach (Defender defender in Resources.FindObjectsOfTypeAll<Defender>())
+				defender._PlayerModel.gameObject.AddComponent<CGPhotonView>();
 
 			GoalRecap recap = scene.Add<GoalRecap>("GoalRecap");
 			recap._Ball = scene.Add<MeshRenderer>("RecapBall", recap.transform);
@@ -94,6 +101,23 @@ namespace Host
 			foreach (string[] move in new[] { new[] { "Trans_In", "Transition_In" }, new[] { "Trans_Out", "Transition_Out" }, new[] { "YouWin", "YouWin" }, new[] { "YouLose", "YouLose" } })
 				turns.transitions.Add(new RuntimeAnimatorController.Transition { to = move[1], parameter = move[0] });
 			turns.transitions.Add(new RuntimeAnimatorController.Transition { from = "Transition_Out", to = "Idle", atEnd = true });
+			// What a shot's end says (keys of the texts, one picked at random).
+			hud._GoalAlternateStrs = new[] { "turn_goal" };
+			hud._MissAlternateStrs = new[] { "turn_missed" };
+			hud._MissAlternateStrsForDefender = new[] { "turn_saved" };
+			// What the players say (an emoji or a quick message) shows over each one's picture.
+			hud._PlayerEmoji = Widget(scene, "PlayerEmoji", hud.transform);
+			hud._PlayerChatMessage = Widget(scene, "PlayerChatMessage", hud.transform);
+			hud._OpponentEmoji = Widget(scene, "OpponentEmoji", hud.transform);
+			hud._OpponentChatMessage = Widget(scene, "OpponentChatMessage", hud.transform);
+			// The players' connection marks, each its own.
+			hud._NoInternetConnectionIndicator = scene.Add<UIHUDPlayerReachabilityIndicator>("NoInternet", hud.transform);
+			hud._WaitingForOpponentIndicator = scene.Add<UIHUDPlayerReachabilityIndicator>("WaitingForOpponent", hud.transform);
+			hud._PlayerInfo = new UITurnbased.UITurnbasedPlayerInfo();
+			hud._PlayerInfo._PlayerReachability = scene.Add<UIHUDPlayerReachabilityIndicator>("PlayerReachability", hud.transform);
+			hud._OpponentInfo = new UITurnbased.UITurnbasedPlayerInfo();
+			hud._OpponentInfo._PlayerReachability = scene.Add<UIHUDPlayerReachabilityIndicator>("OpponentReachability", hud.transform);
+			hud._LoadOutsUI = LoadOuts(scene, hud.transform);
 			// The emoji picker: the emojis and the quick messages, each cloned from its template.
 			UIEmojiPanel emojiPanel = scene.Add<UIEmojiPanel>("UIEmojiPanel");
 			UiEmoji emojis = hud._UIEmoji = scene.Add<UiEmoji>("Emojis", emojiPanel.transform);
@@ -107,8 +131,18 @@ namespace Host
 			Transform ballStand = scene.Add<Transform>("MannequinBall");
 			foreach (Mannequin mannequin in Resources.FindObjectsOfTypeAll<Mannequin>())
 				mannequin._BallRenderer = scene.Add<MeshRenderer>("Ball", ballStand);
-			// The tactic cards.
+			// The home screen's bag slot strip, which learns of the bag a match result brings (its slots are the home
+			// screen's to show).
+			foreach (MainScreen home in Resources.FindObjectsOfTypeAll<MainScreen>())
+				scene.Add<UIBagSlotContainer>("BagSlots", home.transform)._BagSlots = new UIBagSlot[0];
+			// The bag tutorial beside the gacha manager, which the post-match screen tells the match's outcome.
+			foreach (GachaManager gacha in Resources.FindObjectsOfTypeAll<GachaManager>())
+				gacha.gameObject.AddComponent<GachaTutorial>();
+			// The tactic cards: the manager, and the panel of the three cards the server draws for the player watching.
 			scene.Add<AudibleManager>("AudibleManager", null, 3);
+			TalmeVia.UI.Audibles.UIAudible cards = scene.Add<TalmeVia.UI.Audibles.UIAudible>("UIAudible");
+			cards.bannerAffiliation = GuiPanel.BannerAffiliation.DontShow;
+			Set(cards, "mAudibles", new[] { Card(scene, cards.transform, 1), Card(scene, cards.transform, 2), Card(scene, cards.transform, 3) });
 
 			TurnBasedReferences references = new TurnBasedReferences();
 			references._Hud = hud;
@@ -121,14 +155,64 @@ namespace Host
 				state._References = references;
 		}
 
-		/// <summary>A row template that a grid clones: a widget with its label and sprite, kept off.</summary>
-		static GameObject WidgetTemplate(SceneWiring.Scene scene, string name, Transform parent)
+		/// <summary>The loadout strip before a kick: a ball a loadout slot (with its rarity badge), the ability's mana bars
+		/// with their multiplier labels, and the ball's stats.</summary>
+		static TalmeVia.UI.BallLoadOuts.UIBallLoadOuts LoadOuts(SceneWiring.Scene scene, Transform hud)
+		{
+			TalmeVia.UI.BallLoadOuts.UIBallLoadOuts loadOuts = scene.Add<TalmeVia.UI.BallLoadOuts.UIBallLoadOuts>("LoadOuts", hud);
+			UIGrid grid = scene.Add<UIGrid>("Balls", loadOuts.transform);
+			Set(loadOuts, "mBallGrid", grid);
+			LoudOutBallBadge badges = scene.Add<LoudOutBallBadge>("Badges", loadOuts.transform);
+			Set(loadOuts, "mLoudOutBallBadge", badges);
+			TalmeVia.UI.BallLoadOuts.BallTemplate[] balls = new TalmeVia.UI.BallLoadOuts.BallTemplate[5];
+			badges._LoudOuts = new TalmeVia.UI.BallLoadOuts.LoudOut[balls.Length];
+			for (int i = 0; i < balls.Length; i++)
+			{
+				balls[i] = scene.Add<TalmeVia.UI.BallLoadOuts.BallTemplate>("Ball" + i, grid.transform);
+				balls[i]._Id = i;
+				scene.Add<BoxCollider>("Touch", balls[i].transform);
+				badges._LoudOuts[i]._BallTemplate = balls[i];
+				badges._LoudOuts[i]._BadgeBkg = scene.Add<UISprite>("Badge", balls[i].transform);
+				badges._LoudOuts[i]._BadgeLevel = scene.Add<UILabel>("Level", badges._LoudOuts[i]._BadgeBkg.transform);
+			}
+			Set(loadOuts, "mLoadOuts", balls);
+			Anim3D slide = scene.Add<Anim3D>("Slide", loadOuts.transform);
+			slide._Anims = new List<AnimBase> { new AnimBase { _Name = "In" }, new AnimBase { _Name = "Out" } };
+			Set(loadOuts, "mAnim", slide);
+			foreach (string stat in new[] { "mLblBallSpeed", "mLblBallCurve", "mLblBallAccuracy" })
+			{
+				CGWidget label = scene.Add<CGWidget>(stat, loadOuts.transform);
+				label._Label = scene.Add<UILabel>("Label", label.transform);
+				Set(loadOuts, stat, label);
+			}
+			UIAbilityProgressTracker mana = scene.Add<UIAbilityProgressTracker>("Mana", loadOuts.transform);
+			Set(mana, "mAbiltyProgressBar", new[] { scene.Add<UIProgressBar>("Bar1", mana.transform), scene.Add<UIProgressBar>("Bar2", mana.transform), scene.Add<UIProgressBar>("Bar3", mana.transform) });
+			Set(loadOuts, "mUIAbilityProgressTracker", mana);
+			return loadOuts;
+		}
+
+		static TalmeVia.UI.Audibles.Audible Card(SceneWiring.Scene scene, Transform panel, int number)
+		{
+			TalmeVia.UI.Audibles.Audible card = scene.Add<TalmeVia.UI.Audibles.Audible>("Card" + number, panel);
+			card.gameObject.AddComponent<BoxCollider>();
+			return card;
+		}
+
+		/// <summary>A widget with its label and sprite.</summary>
+		static CGWidget Widget(SceneWiring.Scene scene, string name, Transform parent)
 		{
 			CGWidget widget = scene.Add<CGWidget>(name, parent);
 			widget._Label = scene.Add<UILabel>("Label", widget.transform);
 			widget._Sprite = scene.Add<UISprite>("Sprite", widget.transform);
-			widget.gameObject.SetActive(false);
-			return widget.gameObject;
+			return widget;
+		}
+
+		/// <summary>A row template that a grid clones: a widget with its label and sprite, kept off.</summary>
+		static GameObject WidgetTemplate(SceneWiring.Scene scene, string name, Transform parent)
+		{
+			GameObject template = Widget(scene, name, parent).gameObject;
+			template.SetActive(false);
+			return template;
 		}
 
 		/// <summary>An inspector value of a field the class keeps to itself.</summary>

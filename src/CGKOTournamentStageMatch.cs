@@ -52,8 +52,9 @@ public class CGKOTournamentStageMatch : CGMatch
 
 	/// <summary>
 	/// The player with the highest score wins (of the tied players in a tie replay; when the match
-	/// was aborted, of those still in it). Players level on the highest score are the match's tied
-	/// players and there is no winner; KOTournamentStageMatch settles ties between them.
+	/// was aborted, of those still in it); a turn-based match is won on goals, as its turns are counted.
+	/// Players level at the top are the match's tied players and there is no winner; KOTournamentStageMatch
+	/// settles ties between them.
 	/// </summary>
 	protected override void IdentifyWinner(bool isMatchAborted)
 	{
@@ -65,11 +66,12 @@ public class CGKOTournamentStageMatch : CGMatch
 		if (players.Count == 0)
 			return;
 
-		int best = players[0].Score;
+		System.Func<Player, int> points = p => pGameMode == GameMode.TurnBased && p is KOTournamentPlayer ? ((KOTournamentPlayer)p).GoalsScored : p.Score;
+		int best = points(players[0]);
 		foreach (Player player in players)
-			if (player.Score > best)
-				best = player.Score;
-		List<Player> top = players.FindAll(p => p.Score == best);
+			if (points(player) > best)
+				best = points(player);
+		List<Player> top = players.FindAll(p => points(p) == best);
 		if (top.Count == 1)
 		{
 			SetWinner(top[0]);

@@ -980,8 +980,8 @@ public class KOTournamentManager : CGGameManagerBase
             timeOut -= Time.deltaTime;
             yield return null;
         }
-        // Post-match UI is shown only when the match status is past Ended.
-        if (CGMatch.pCurrentMatch != null && CGMatch.pCurrentMatch.GetStatus() > CGMatch.Status.Ended)
+        // Post-match UI is shown only once the match has ended (or was tied or lost to a disconnection).
+        if (CGMatch.pCurrentMatch != null && CGMatch.pCurrentMatch.GetStatus() >= CGMatch.Status.Ended)
         {
             UiOneVsOnePreMatch.HidePreMatch();
             mStageMatch = mPreviousMatchEnded;

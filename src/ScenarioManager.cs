@@ -11,6 +11,8 @@ public class ScenarioManager
 {
     private static ScenarioManager mInstance;
 
+    private Dictionary<int, MatchData[]> mPacks;
+
     /// <summary>
     /// Scenarios drawn for a match.
     /// </summary>
@@ -66,19 +68,43 @@ public class ScenarioManager
     MatchData[] GetPack(Stage inStage)
     {
         StageManager stageManager = StageManager.Instance;
-        if (stageManager == null || stageManager.mMatches == null || stageManager.mMatches.Count == 0)
+        if (stageManager == null)
             return null;
+        Dictionary<int, MatchData[]> packs = stageManager.mMatches != null && stageManager.mMatches.Count > 0 ? stageManager.mMatches : LoadPacks(stageManager);
 
         MatchData[] pack;
-        if (stageManager.mMatches.TryGetValue((int)inStage, out pack) && pack != null)
+        if (packs.TryGetValue((int)inStage, out pack) && pack != null)
             return pack;
 
         for (int stage = 0; stage < stageManager._NumStages; stage++)
         {
-            if (stageManager.mMatches.TryGetValue(stage, out pack) && pack != null)
+            if (packs.TryGetValue(stage, out pack) && pack != null)
                 return pack;
         }
         return null;
+    }
+
+    /// <summary>
+    /// Before the career map has loaded the stage packs (a match started from the menu) they are read from the stage
+    /// bundles here, each in id order as the stage manager keeps them.
+    /// </summary>
+    Dictionary<int, MatchData[]> LoadPacks(StageManager inStageManager)
+    {
+        if (mPacks == null)
+        {
+            mPacks = new Dictionary<int, MatchData[]>();
+            for (int stage = 0; stage < inStageManager._NumStages; stage++)
+            {
+                AssetBundle bundle = SelneRa.ResourceManager.LoadFromResources<AssetBundle>(StageManager.StageAssetBundles.Replace("#", (stage + 1).ToString()));
+                MatchData[] matches = bundle != null ? bundle.LoadAllAssets<MatchData>() : null;
+                if (matches != null && matches.Length > 0)
+                {
+                    System.Array.Sort(matches, (a, b) => a.id.CompareTo(b.id));
+                    mPacks[stage] = matches;
+                }
+            }
+        }
+        return mPacks;
     }
 
     List<MatchScenarioData> GetPool(Stage inStage)

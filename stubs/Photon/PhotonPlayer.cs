@@ -64,7 +64,7 @@ public class PhotonPlayer
         }
         Hashtable changed = propertiesToSet.StringKeysOnly();
         CustomProperties.MergeDeletingNulls(changed);
-        PhotonNetwork.SendMonoMessage("OnPhotonPlayerPropertiesChanged", (object)new object[] { this, changed });
+        PhotonNetwork.AnnounceChange("OnPhotonPlayerPropertiesChanged", (object)new object[] { this, changed });
         return true;
     }
 

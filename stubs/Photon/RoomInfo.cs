@@ -88,7 +88,7 @@ public class Room : RoomInfo
         }
         Hashtable changed = propertiesToSet.StringKeysOnly();
         CustomProperties.MergeDeletingNulls(changed);
-        PhotonNetwork.SendMonoMessage("OnPhotonCustomRoomPropertiesChanged", changed);
+        PhotonNetwork.AnnounceChange("OnPhotonCustomRoomPropertiesChanged", changed);
         return true;
     }
 }
