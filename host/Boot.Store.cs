@@ -15,7 +15,7 @@ namespace Host
 		/// inventory switch off as a whole, the store's offers and currency effects, and the card templates' settings.</summary>
 		static partial void AddStore(SceneWiring.Scene scene)
 		{
-			UiMainMenu menu = StorePart<UiMainMenu>(scene);
+			UiMainMenu menu = Added<UiMainMenu>(scene);
 			UIStore store = menu._Store;
 			// The store's sections are laid out in its table: first the starter pack's, which the store hides when
 			// there is no offer, then the special offers it clones from its template.
@@ -27,7 +27,7 @@ namespace Host
 			store._GoldPartilce = StoreParticles(scene, "GoldParticle", store.transform);
 			store._CashParticle = StoreParticles(scene, "CashParticle", store.transform);
 			// The top bar's own coin and cash effects (a field of the type would link the store's).
-			UiTopBar topBar = StorePart<UiTopBar>(scene);
+			UiTopBar topBar = Added<UiTopBar>(scene);
 			topBar._CoinParticle = StoreParticles(scene, "CoinParticle", topBar.transform);
 			topBar._CashParticle = StoreParticles(scene, "CashParticle", topBar.transform);
 			StoreCardSettings(store._CardPrefab);
@@ -48,8 +48,6 @@ namespace Host
 			scene.Add<CGItemsHistoryManager>("CGItemsHistoryManager");
 			// The purchase panel's loader: it loads the panel on the first request (its field stays empty).
 			scene.Add<PurchaseManager>("PurchaseManager", null, 0);
-			// Offers and other popups queued for the main menu are shown as it comes up.
-			StorePart<UserNotifyManager>(scene)._ShowAutoPopup = true;
 			// Ads: the providers are set up with the main scene; a rewarded video's wait runs on the coroutine manager.
 			scene.Add<CoroutineManager>("CoroutineManager");
 			CGAdManager.Init();
@@ -108,15 +106,6 @@ namespace Host
 						break;
 				}
 			}
-		}
-
-		/// <summary>The scene's object of type T added so far.</summary>
-		static T StorePart<T>(SceneWiring.Scene scene) where T : Component
-		{
-			foreach (KeyValuePair<Component, int> part in scene.mParts)
-				if (part.Key is T)
-					return (T)part.Key;
-			return null;
 		}
 	}
 }
