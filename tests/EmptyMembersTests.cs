@@ -173,7 +173,8 @@ public class EmptyMembersTests : IDisposable
 		bar.Hide(false);
 		bar.Show();
 		Assert.True(bar._BallNotification.gameObject.activeSelf);
-		Assert.Equal("1", bar._BallNotification.GetComponentInChildren<UILabel>(true).text);
+		// The new ball, and the shipped curver ball that has the copies for its upgrade.
+		Assert.Equal("2", bar._BallNotification.GetComponentInChildren<UILabel>(true).text);
 		Assert.Equal("1", bar._LockeroomNotification.GetComponentInChildren<UILabel>(true).text);
 	}
 }

@@ -158,9 +158,12 @@ public class ItemsTests : IDisposable
 		EngineLoop.Run(3);
 		ItemSlot red = panel.itemPanel.GetItemWithID("tshirt_red");
 		Assert.True(red.Locked);
+		// (A new device saves a default outfit drawn from the catalogue's shirts; the server's is worn.)
+		object saved = UserData.pInstance.GetCustomizationName(UserData.SHIRT_KEY);
 		EconomyTests.Tap(red);
 		Assert.True(Mannequin.Instance.pShirtDirty);
-		Assert.Equal("tshirt_white", UserData.pInstance.GetCustomizationName(UserData.SHIRT_KEY));
+		Assert.Equal(saved, UserData.pInstance.GetCustomizationName(UserData.SHIRT_KEY));
+		Assert.Equal("tshirt_white", UserData.pPlayer.equippedItems[GameItem.ItemType.HalfSleeve]);
 
 		EconomyTests.Tab(bar => bar.OnClickStore());
 		EconomyTests.Tap(Array.Find(GuiSingleton<UiMainMenu>.Instance._Store.GetComponentsInChildren<UICard>(), c => c.pCardId == "bag_bronze")._CardClick);
@@ -177,7 +180,7 @@ public class ItemsTests : IDisposable
 		Assert.Equal("tshirt_red", Mannequin.Instance.shirt.ID);
 		panel.OnClickOk();
 		EngineLoop.Run(60);
-		Assert.Equal("tshirt_red", LastRequest("equipmentSaveEquipped").GetGSData("equippedItems").GetString("TShirt"));
+		Assert.Equal("tshirt_red", LastRequest("equipmentSaveEquipped").GetGSData("equippedItems").GetString("HalfSleeve"));
 
 		// The next start reads what was saved.
 		TestGame.ClearUserData();

@@ -46,6 +46,9 @@ public class MenuTests : IDisposable
 		Assert.True(Host.Boot.Run(3000));
 	}
 
+	/// <summary>The server's answer when no special offer runs for the player.</summary>
+	const string NoOffers = @"{""@class"": "".LogEventResponse"", ""scriptData"": {""offers"": []}}";
+
 	static string State { get { return BullyFSM.pInstance.current.name; } }
 
 	static UiMainMenu Menu { get { return GuiSingleton<UiMainMenu>.Instance; } }
@@ -154,6 +157,8 @@ public class MenuTests : IDisposable
 		JObject login = JObject.Parse(File.ReadAllText(Path.Combine(mData, "DeviceAuthenticationRequest.json")));
 		login["scriptData"]["player"]["totalMatches"] = 5;
 		TestGame.Answer(mData, "DeviceAuthenticationRequest", login.ToString());
+		// No special offer runs: its popup would show first.
+		TestGame.Answer(mData, "offerStart", NoOffers);
 
 		Boot("Congrats", "Tutorial_Explore");
 
@@ -197,6 +202,8 @@ public class MenuTests : IDisposable
 		TestGame.Answer(mData, "challengeGetAll", @"{""@class"": "".LogEventResponse"", ""scriptData"": {""challenges"": [
 			{""ChallengeID"": ""c1"", ""ChallengeOwnerUUID"": ""p3"", ""Challenger"": ""p3"", ""ChallengerName"": ""Rival"", ""State"": 1,
 			 ""ChallengeExpiryTime"": ""2030-01-01T00:00:00Z""}]}}");
+		// No achievement waits for its claim: its notification (which shows no panel) would queue ahead of the request.
+		TestGame.Answer(mData, "achievementGetProgress", @"{""@class"": "".LogEventResponse"", ""scriptData"": {""achievementProgress"": {}}}");
 		Boot("Congrats");
 
 		// The offline challenge (priority 70) first, then the friend request once it has closed.
@@ -212,13 +219,16 @@ public class MenuTests : IDisposable
 		Boot("Congrats");
 		AvatarSelection.ShowPanel();
 		AvatarSelection selection = Shown<AvatarSelection>();
+		// The other gender wears a shirt drawn from the catalogue's, other than the player's.
+		string shirt = Singleton<ChallengerMannequin>.Instance.GetChallenger("Female")._OutfitData.shirt.ID;
+		Assert.NotEqual("tshirt_white", shirt);
 
 		selection.OnSelectingFemaleAvatar();
 		EngineLoop.Run(120);
 
 		Assert.False(UserData.pIsMale);
 		Assert.Equal("Female", AvatarManager.pCurrentPlayer.tag);
-		Assert.Contains("\"ShirtKey\":\"tshirt_blue\"", PlayerPrefs.GetString("playerData.json"));
+		Assert.Contains("\"ShirtKey\":\"" + shirt + "\"", PlayerPrefs.GetString("playerData.json"));
 		Assert.False(selection.isShown);
 		// Its tutorial played while the panel showed and was finished by the pick.
 		Assert.True(Singleton<TutorialManager>.Instance.IsTutorialComplete("TutorialPickPlayer"));
@@ -254,6 +264,8 @@ public class MenuTests : IDisposable
 	[Fact]
 	public void NotificationQueueShowsTheHighestPriorityFirstAndOneAtATime()
 	{
+		mData = TestGame.CopyServerData("menu");
+		TestGame.Answer(mData, "offerStart", NoOffers);
 		Boot("Congrats", "Tutorial_Explore");
 		UserNotifyManager notify = UserNotifyManager.pInstance;
 		List<string> shown = new List<string>();

@@ -140,6 +140,8 @@ public class SocialTests : IDisposable
 	public void PendingLeagueRewardShowsItsPopupWithTheBag()
 	{
 		Answer("getPendingLeagueRewards", "{\"scriptData\":{\"leagueReward\":[\"bag_silver\"]}}");
+		// No special offer runs: its popup would show first.
+		Answer("offerStart", "{\"scriptData\":{\"offers\":[]}}");
 		Boot();
 		UiMainMenu menu = GuiSingleton<UiMainMenu>.Instance;
 		// The menu's background materials, as MenuTests gives them, for the screen switch.

@@ -18,6 +18,8 @@ internal static class TestGame
 		EngineLoop.Reset();
 		GSLocalServer.Reset();
 		PlayerPrefs.DeleteAll();
+		// The audio settings are read from the prefs once and kept: the next read takes them from the cleared prefs.
+		SetStatic(typeof(SelneRa.AudioController), "mIsLoaded", false);
 		foreach (Type t in typeof(GuiManager).Assembly.GetTypes())
 			foreach (FieldInfo f in t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
 				if (typeof(Delegate).IsAssignableFrom(f.FieldType) && !t.ContainsGenericParameters && f.GetValue(null) is Delegate d)
