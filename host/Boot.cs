@@ -217,6 +217,7 @@ namespace Host
 			AddVersus(scene);
 			AddStore(scene);
 			AddSocial(scene);
+			AddSingle(scene);
 		}
 
 		static partial void AddHome(SceneWiring.Scene scene);
@@ -224,6 +225,7 @@ namespace Host
 		static partial void AddVersus(SceneWiring.Scene scene);
 		static partial void AddStore(SceneWiring.Scene scene);
 		static partial void AddSocial(SceneWiring.Scene scene);
+		static partial void AddSingle(SceneWiring.Scene scene);
 
 		/// <summary>A card template as the store and the inventory carry it: one settings entry per kind of card (every
 		/// option off) and one colour entry per rarity.</summary>

@@ -41,6 +41,23 @@ public class PowerupSlot : MonoBehaviour
     }
 
     /// <summary>
+    /// The slot's button (NGUI sends OnClick to the collider's object): the power-up is activated for
+    /// the shot being lined up, free while the player holds charges of it, else at its current price.
+    /// </summary>
+    void OnClick()
+    {
+        if (mDisabled)
+            return;
+
+        int free = 0;
+        int price = 0;
+        PowerupManager.Instance.freePowerUps.TryGetValue(_PowerupType, out free);
+        if (PowerupManager.Instance.powerupPrice != null)
+            PowerupManager.Instance.powerupPrice.TryGetValue(_PowerupType, out price);
+        PowerupManager.ActivatePowerup(_PowerupType, price, free > 0);
+    }
+
+    /// <summary>
     /// The slot takes no more presses (the ball is kicked, the match is over).
     /// </summary>
     public void DisablePowerUpSlot()

@@ -27,14 +27,14 @@ public class CareerTests : IDisposable
 		EngineLoop.Reset();
 	}
 
-	static string State { get { return BullyFSM.pInstance.current.name; } }
+	internal static string State { get { return BullyFSM.pInstance.current.name; } }
 
-	static T Find<T>() where T : UnityEngine.Object
+	internal static T Find<T>() where T : UnityEngine.Object
 	{
 		return (T)Resources.FindObjectsOfTypeAll(typeof(T))[0];
 	}
 
-	static void Click(GameObject button)
+	internal static void Click(GameObject button)
 	{
 		UIEventListener listener = UIEventListener.Get(button);
 		if (listener.onClickBegin != null)
@@ -45,7 +45,7 @@ public class CareerTests : IDisposable
 
 	/// <summary>Career Map from the menu, the first level's slot, Play on its pre-level panel: the match is ready for a
 	/// swipe.</summary>
-	static ScenarioLogic PlayFirstMatch()
+	internal static ScenarioLogic PlayFirstMatch()
 	{
 		GuiSingleton<UiMainMenu>.Instance.OnModeSelect("Career Map");
 		Assert.True(EngineLoop.RunUntil(() => State == States.CareerMap, 60));
@@ -62,7 +62,7 @@ public class CareerTests : IDisposable
 
 	/// <summary>A swipe as a finger makes it: pressed on the ball's screen point, dragged up to the point of the goal
 	/// line aimed at, released; then the ball's flight until the goal or the miss.</summary>
-	static void Swipe(ScenarioLogic scenario, Vector3 aim)
+	internal static void Swipe(ScenarioLogic scenario, Vector3 aim)
 	{
 		Camera camera = Camera.main;
 		Vector3 from = camera.WorldToScreenPoint(scenario.ball.position), to = camera.WorldToScreenPoint(aim);
@@ -80,9 +80,9 @@ public class CareerTests : IDisposable
 		Assert.True(EngineLoop.RunUntil(() => Goal.goal || Goal.miss, 300));
 	}
 
-	static readonly Vector3 TopCorner = new Vector3(2.6f, 1.9f, 0f), Wide = new Vector3(6f, 1f, 0f);
+	internal static readonly Vector3 TopCorner = new Vector3(2.6f, 1.9f, 0f), Wide = new Vector3(6f, 1f, 0f);
 
-	static bool NextShotOr(ScenarioLogic scenario, Func<bool> other)
+	internal static bool NextShotOr(ScenarioLogic scenario, Func<bool> other)
 	{
 		return EngineLoop.RunUntil(() => scenario.AcceptingSwipes || other(), 4000);
 	}
