@@ -23,8 +23,8 @@ namespace Host
 		/// <summary>What the start-up path reached; Failure is set when the game took its own failure path.</summary>
 		public static string Failure { get; private set; }
 
-		/// <summary>Runs the start until the FSM is in "MainMenu" with the home screen and both bars shown, a failure, or the
-		/// frame limit; true when the menu is shown.</summary>
+		/// <summary>Runs the start until the FSM is in "MainMenu" with the home screen and both bars shown (a new player: the
+		/// first-time tutorial match is under way), a failure, or the frame limit; true when either is reached.</summary>
 		public static bool Run(int maxFrames)
 		{
 			Failure = null;
@@ -41,7 +41,7 @@ namespace Host
 			QualityManager.Init();
 			MedalSystemManager.Init();
 			Login();
-			bool reached = EngineLoop.RunUntil(() => Failure != null || MenuShown, maxFrames) && Failure == null;
+			bool reached = EngineLoop.RunUntil(() => Failure != null || MenuShown || InTutorialMatch, maxFrames) && Failure == null;
 			if (Failure != null)
 				// The game's failure popup is queued; GuiManager shows it on the next frame.
 				EngineLoop.RunUntil(() => Popup != null, 10);
@@ -65,6 +65,17 @@ namespace Host
 		public static bool InMainMenu
 		{
 			get { return BullyFSM.pInstance != null && BullyFSM.pInstance.current != null && BullyFSM.pInstance.current.name == States.MainMenu; }
+		}
+
+		/// <summary>A new player's first launch: the FSM stays in "Home" while the first-time tutorial match plays, its stage
+		/// loaded and the loading screen gone.</summary>
+		public static bool InTutorialMatch
+		{
+			get
+			{
+				return BullyFSM.pInstance != null && BullyFSM.pInstance.current != null && BullyFSM.pInstance.current.name == States.Home
+					&& StageManager.CurrentMatchType == MatchData.Type.FTUE && MatchLogic.pIsMatchOngoing && ResourceManager.pUiLoadingScreen == null;
+			}
 		}
 
 		/// <summary>The FSM is in "MainMenu" with the home screen and both bars shown.</summary>

@@ -7,7 +7,8 @@ namespace Host
 {
 	public static class Program
 	{
-		/// <summary>dotnet run --project host [maxFrames]: runs the start and prints where it got; once the menu is reached,
+		/// <summary>dotnet run --project host [maxFrames]: runs the start and prints where it got; once the menu (or a new
+		/// player's tutorial match) is reached,
 		/// each line of the standard input is typed into the debug console, until the input ends.</summary>
 		public static int Main(string[] args)
 		{
@@ -15,7 +16,7 @@ namespace Host
 			bool reached = Boot.Run(maxFrames);
 			BullyFSM fsm = BullyFSM.pInstance;
 			Console.WriteLine("state reached: " + (fsm != null && fsm.current != null ? fsm.current.name : "(none)")
-				+ (Boot.InMainMenu && !reached ? " (home screen not shown)" : ""));
+				+ (Boot.InMainMenu && !reached ? " (home screen not shown)" : "") + (Boot.InTutorialMatch ? " (first-time tutorial match)" : ""));
 			if (Boot.Failure != null)
 				Console.WriteLine("failed: " + Boot.Failure + (Boot.Popup != null ? " (popup: " + Boot.Popup + ")" : ""));
 			if (UserData.pPlayer != null)

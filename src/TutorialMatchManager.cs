@@ -158,9 +158,7 @@ public class TutorialMatchManager : UnityEngine.MonoBehaviour
 			ResourceManager.pUiLoadingScreen._OnLoadingComplete += OnLoadingComplete;
 		}
 
-		// The scenario-complete hook is added only when "congrats" is already complete, and the
-		// handler checks "Congrats". These keys are compared as written.
-		if (Singleton<TutorialManager>.Instance.IsTutorialComplete("congrats"))
+		if (!Singleton<TutorialManager>.Instance.IsTutorialComplete("congrats"))
 		{
 			_MatchLogic.scenarioLogic.OnScenarioComplete += OnScenarioComplete;
 		}

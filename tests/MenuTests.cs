@@ -96,13 +96,11 @@ public class MenuTests : IDisposable
 	}
 
 	[Fact]
-	public void FirstLaunchWithoutTutorialMatchGoesToTheMenuWithoutTheHomeScreen()
+	public void FirstLaunchWritesItsKeysAndGoesIntoTheTutorialMatch()
 	{
-		// A new player without a tutorial match manager: first-launch keys written and saved, then the menu, whose home
-		// screen waits for the "Congrats" tutorial.
-		Assert.False(Host.Boot.Run(300));
-		Assert.Equal(States.MainMenu, State);
-		Assert.False(Menu._MainMenu.gameObject.activeInHierarchy);
+		// A new player: first-launch keys written and saved, then the tutorial match, whose stage the home state waits for.
+		Assert.True(Host.Boot.Run(300));
+		Assert.True(Host.Boot.InTutorialMatch);
 		Assert.Equal(133, Convert.ToInt32(UserData.pInstance.GetCustomData<object>("FirstLaunch")));
 		Assert.Contains("FirstLaunch", PlayerPrefs.GetString("playerData.json"));
 		Assert.True(GameObject.Find(States.Home).GetComponent<WaitList>()._IsReady);

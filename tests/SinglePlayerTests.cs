@@ -10,10 +10,14 @@ public class SinglePlayerTests : IDisposable
 	public SinglePlayerTests()
 	{
 		TestGame.Reset();
+		// A new device: its prefs file is emptied too (the start reads it anew).
+		PlayerPrefs.Save();
 		TestGame.ClearStaticEvents();
 		TestGame.ClearUserData();
 		CareerMapAudioManager._FadeBGStarted = false;
 		BRADADEX.UI.SettingsPanel.isBlockingInput = false;
+		// The tutorials finished on an earlier run of the game are kept with its player data.
+		TestGame.SetStatic(typeof(Data), "mPersistent", null);
 	}
 
 	public void Dispose()
@@ -46,5 +50,58 @@ public class SinglePlayerTests : IDisposable
 		Assert.True(PowerupManager.PowerupIsActive(PowerupType.FireBall));
 		Swipe(scenario, new Vector3(0f, 1f, 0f));
 		Assert.True(Goal.goal);
+	}
+
+	/// <summary>A new device's first launch: the start ends in the tutorial match, whose welcome leads to the first
+	/// shot's lesson.</summary>
+	static ScenarioLogic StartTutorialMatch()
+	{
+		Assert.True(Host.Boot.Run(3000));
+		Assert.True(Host.Boot.InTutorialMatch);
+		Assert.Equal("welcome_msg", TutorialManager.Instance.pActiveTutorialName);
+		ScenarioLogic scenario = Find<ScenarioLogic>();
+		Assert.True(EngineLoop.RunUntil(() => scenario.AcceptingSwipes, 3000));
+		return scenario;
+	}
+
+	[Fact]
+	public void FirstLaunchPlaysTheTutorialMatchAndItsCongratulationsLeadToTheMenu()
+	{
+		ScenarioLogic scenario = StartTutorialMatch();
+		Assert.Equal("shoot_first_shot-2", TutorialManager.Instance.pActiveTutorialName);
+		Assert.False(TutorialManager.Instance.IsTutorialComplete("Congrats"));
+
+		// A miss takes the same shot again; each of the three shots scored leads to the next lesson.
+		Swipe(scenario, Wide);
+		Assert.True(EngineLoop.RunUntil(() => scenario.AcceptingSwipes, 3000));
+		Assert.Equal(0, StageManager.matchStateData.currentScenario);
+		foreach (string lesson in new[] { "shoot_second_shot", "curve_intruction-2" })
+		{
+			Swipe(scenario, TopCorner);
+			Assert.True(EngineLoop.RunUntil(() => scenario.AcceptingSwipes, 3000));
+			Assert.Equal(lesson, TutorialManager.Instance.pActiveTutorialName);
+		}
+		Swipe(scenario, TopCorner);
+		Assert.True(EngineLoop.RunUntil(() => Host.Boot.MenuShown, 3000));
+		Assert.True(TutorialManager.Instance.IsTutorialComplete("Congrats"));
+	}
+
+	[Fact]
+	public void AGoalInTheCornerIsReplayedInSlowMotion()
+	{
+		ScenarioLogic scenario = StartTutorialMatch();
+		Swipe(scenario, TopCorner);
+		TalmeVia.GamePlay.RecapCapture.GoalRecap recap = Find<TalmeVia.GamePlay.RecapCapture.GoalRecap>();
+		Assert.True(EngineLoop.RunUntil(() => recap._Ball.gameObject.activeSelf, 60));
+		// The replay starts where the ball came within reach of the goal line, the slow-motion camera circling it from
+		// the rig nearest to where it went in; a second later the ball has flown on 25 m, the replay not one.
+		TalmeVia.GamePlay.Transition.TurnbasedTransition transition = Find<TalmeVia.GamePlay.Transition.TurnbasedTransition>();
+		Assert.True(transition._SlowMotionCamera.gameObject.activeInHierarchy);
+		Vector3 start = recap._Ball.transform.position;
+		Assert.InRange(start.z, -0.5f, 0.5f);
+		EngineLoop.Run(60);
+		Assert.True(recap._Ball.gameObject.activeSelf);
+		Assert.InRange(Vector3.Distance(start, recap._Ball.transform.position), 0f, 1f);
+		Assert.True(scenario.player.ballRigidbody.position.z > 20f);
 	}
 }
