@@ -46,6 +46,9 @@ public class MenuTests : IDisposable
 		Assert.True(Host.Boot.Run(3000));
 	}
 
+	/// <summary>The server's answer when no special offer runs for the player.</summary>
+	const string NoOffers = @"{""@class"": "".LogEventResponse"", ""scriptData"": {""offers"": []}}";
+
 	static string State { get { return BullyFSM.pInstance.current.name; } }
 
 	static UiMainMenu Menu { get { return GuiSingleton<UiMainMenu>.Instance; } }
@@ -96,13 +99,11 @@ public class MenuTests : IDisposable
 	}
 
 	[Fact]
-	public void FirstLaunchWithoutTutorialMatchGoesToTheMenuWithoutTheHomeScreen()
+	public void FirstLaunchWritesItsKeysAndGoesIntoTheTutorialMatch()
 	{
-		// A new player without a tutorial match manager: first-launch keys written and saved, then the menu, whose home
-		// screen waits for the "Congrats" tutorial.
-		Assert.False(Host.Boot.Run(300));
-		Assert.Equal(States.MainMenu, State);
-		Assert.False(Menu._MainMenu.gameObject.activeInHierarchy);
+		// A new player: first-launch keys written and saved, then the tutorial match, whose stage the home state waits for.
+		Assert.True(Host.Boot.Run(300));
+		Assert.True(Host.Boot.InTutorialMatch);
 		Assert.Equal(133, Convert.ToInt32(UserData.pInstance.GetCustomData<object>("FirstLaunch")));
 		Assert.Contains("FirstLaunch", PlayerPrefs.GetString("playerData.json"));
 		Assert.True(GameObject.Find(States.Home).GetComponent<WaitList>()._IsReady);
@@ -154,6 +155,8 @@ public class MenuTests : IDisposable
 		JObject login = JObject.Parse(File.ReadAllText(Path.Combine(mData, "DeviceAuthenticationRequest.json")));
 		login["scriptData"]["player"]["totalMatches"] = 5;
 		TestGame.Answer(mData, "DeviceAuthenticationRequest", login.ToString());
+		// No special offer runs: its popup would show first.
+		TestGame.Answer(mData, "offerStart", NoOffers);
 
 		Boot("Congrats", "Tutorial_Explore");
 
@@ -197,6 +200,8 @@ public class MenuTests : IDisposable
 		TestGame.Answer(mData, "challengeGetAll", @"{""@class"": "".LogEventResponse"", ""scriptData"": {""challenges"": [
 			{""ChallengeID"": ""c1"", ""ChallengeOwnerUUID"": ""p3"", ""Challenger"": ""p3"", ""ChallengerName"": ""Rival"", ""State"": 1,
 			 ""ChallengeExpiryTime"": ""2030-01-01T00:00:00Z""}]}}");
+		// No achievement waits for its claim: its notification (which shows no panel) would queue ahead of the request.
+		TestGame.Answer(mData, "achievementGetProgress", @"{""@class"": "".LogEventResponse"", ""scriptData"": {""achievementProgress"": {}}}");
 		Boot("Congrats");
 
 		// The offline challenge (priority 70) first, then the friend request once it has closed.
@@ -212,13 +217,16 @@ public class MenuTests : IDisposable
 		Boot("Congrats");
 		AvatarSelection.ShowPanel();
 		AvatarSelection selection = Shown<AvatarSelection>();
+		// The other gender wears a shirt drawn from the catalogue's, other than the player's.
+		string shirt = Singleton<ChallengerMannequin>.Instance.GetChallenger("Female")._OutfitData.shirt.ID;
+		Assert.NotEqual("tshirt_white", shirt);
 
 		selection.OnSelectingFemaleAvatar();
 		EngineLoop.Run(120);
 
 		Assert.False(UserData.pIsMale);
 		Assert.Equal("Female", AvatarManager.pCurrentPlayer.tag);
-		Assert.Contains("\"ShirtKey\":\"tshirt_blue\"", PlayerPrefs.GetString("playerData.json"));
+		Assert.Contains("\"ShirtKey\":\"" + shirt + "\"", PlayerPrefs.GetString("playerData.json"));
 		Assert.False(selection.isShown);
 		// Its tutorial played while the panel showed and was finished by the pick.
 		Assert.True(Singleton<TutorialManager>.Instance.IsTutorialComplete("TutorialPickPlayer"));
@@ -254,6 +262,8 @@ public class MenuTests : IDisposable
 	[Fact]
 	public void NotificationQueueShowsTheHighestPriorityFirstAndOneAtATime()
 	{
+		mData = TestGame.CopyServerData("menu");
+		TestGame.Answer(mData, "offerStart", NoOffers);
 		Boot("Congrats", "Tutorial_Explore");
 		UserNotifyManager notify = UserNotifyManager.pInstance;
 		List<string> shown = new List<string>();
