@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Reflection;
 using BRADADEX.WebService;
 using Cinemachine;
@@ -138,6 +139,11 @@ namespace Host
 			// The bag tutorial beside the gacha manager, which the post-match screen tells the match's outcome.
 			foreach (GachaManager gacha in Resources.FindObjectsOfTypeAll<GachaManager>())
 				gacha.gameObject.AddComponent<GachaTutorial>();
+			// A real-time match's HUD: the clock, the two players by score, the power-ups and "time's up".
+			UiHudOneVsOne realTime = scene.Add<UiHudOneVsOne>("UiHudOneVsOne");
+			realTime.bannerAffiliation = GuiPanel.BannerAffiliation.DontShow;
+			realTime._PlayerNames = new[] { scene.Add<UILabel>("Name1", realTime.transform), scene.Add<UILabel>("Name2", realTime.transform) };
+			realTime._PlayerScores = new[] { scene.Add<UILabel>("Score1", realTime.transform), scene.Add<UILabel>("Score2", realTime.transform) };
 			// The tactic cards: the manager, and the panel of the three cards the server draws for the player watching.
 			scene.Add<AudibleManager>("AudibleManager", null, 3);
 			TalmeVia.UI.Audibles.UIAudible cards = scene.Add<TalmeVia.UI.Audibles.UIAudible>("UIAudible");
@@ -153,6 +159,15 @@ namespace Host
 			Set(references, "mPlayerVirtualCamera", followCamera);
 			foreach (TurnBasedStateLogic state in Resources.FindObjectsOfTypeAll<TurnBasedStateLogic>())
 				state._References = references;
+			// Target shooting plays its own match: free kicks at floating targets on the national stage.
+			references._TempMatch = Resources.Load<MatchData>("targetshooting/TargetShooting");
+			references._TempMatch.scenarios = Resources.LoadAll<ScenarioData>("targetshooting/scenarios").ToList();
+			foreach (TurnbasedTargetShootingLogic state in Resources.FindObjectsOfTypeAll<TurnbasedTargetShootingLogic>())
+			{
+				state._References = references;
+				Set(state, "mPlayerCineMachineBrain", brain);
+				Set(state, "mPlayerVirtualCamera", followCamera);
+			}
 		}
 
 		/// <summary>The loadout strip before a kick: a ball a loadout slot (with its rarity badge), the ability's mana bars

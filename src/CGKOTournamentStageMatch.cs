@@ -18,15 +18,27 @@ public class CGKOTournamentStageMatch : CGMatch
 
 	/// <summary>
 	/// The player's stage becomes this match's stage; written by the master (for everyone, bots
-	/// included) or by the player's own client.
+	/// included) or by the player's own client. A player moving on from an earlier stage waits
+	/// for this match's setup again: the local player before its pairing is complete (which
+	/// readies it), a bot once in the match (where the master readies it).
 	/// </summary>
 	public override void AddPlayersToMatch<T>(T inPlayer)
 	{
+		CGKOTournamentPlayer koPlayer = inPlayer as CGKOTournamentPlayer;
+		bool movingOn = koPlayer != null && koPlayer.pCurrentStage != TournamentStages.None && koPlayer.pCurrentStage != pStage;
+		if (movingOn && koPlayer.IsLocal)
+		{
+			koPlayer.pStatus = Player.Status.WaitingGamePlaySetup;
+		}
+
 		base.AddPlayersToMatch<T>(inPlayer);
 
-		CGKOTournamentPlayer koPlayer = inPlayer as CGKOTournamentPlayer;
 		if (koPlayer != null && (CGMultiplayerManager.pIsMaster || koPlayer.IsLocal) && koPlayer.pCurrentStage != pStage)
 		{
+			if (movingOn && koPlayer.IsBot)
+			{
+				koPlayer.pStatus = Player.Status.WaitingGamePlaySetup;
+			}
 			koPlayer.pCurrentStage = pStage;
 		}
 	}

@@ -342,6 +342,7 @@ public class KOTournamentBotPlayer : KOTournamentPlayer
             if (!mIsScoringSequenceReady && pStatus >= Player.Status.GamePlaySetupDone && pStatus < Player.Status.StartedPlaying && mBotConfig != null)
             {
                 mBotProfileData = MultiplayerBotManager.pInstance.GetBotConfigForMode(StageManager.pCurrentMode, pCurrentStage, mBotConfig);
+                PrepareScoreSequence();
             }
             if (pStatus == Player.Status.Ended)
             {

@@ -205,6 +205,7 @@ public class KOTournamentStageMatch : CGKOTournamentStageMatch
 
         // Bots reuse the arena countdown so they finish it alongside humans.
         mBotFinalCountdown      = mArena._CountDownTime;
+        mBotPowerupSelectionCountdown = mArena._CountDownTime;
         mRemainingTime          = mMatchDuration;
         
         int botPlayerIndex = 0;

@@ -12,6 +12,7 @@ public class ScenarioManager
     private static ScenarioManager mInstance;
 
     private Dictionary<int, MatchData[]> mPacks;
+    private StageManager mPacksStageManager;
 
     /// <summary>
     /// Scenarios drawn for a match.
@@ -86,12 +87,13 @@ public class ScenarioManager
 
     /// <summary>
     /// Before the career map has loaded the stage packs (a match started from the menu) they are read from the stage
-    /// bundles here, each in id order as the stage manager keeps them.
+    /// bundles here, each in id order as the stage manager keeps them (once for a stage manager).
     /// </summary>
     Dictionary<int, MatchData[]> LoadPacks(StageManager inStageManager)
     {
-        if (mPacks == null)
+        if (mPacks == null || mPacksStageManager != inStageManager)
         {
+            mPacksStageManager = inStageManager;
             mPacks = new Dictionary<int, MatchData[]>();
             for (int stage = 0; stage < inStageManager._NumStages; stage++)
             {

@@ -10,8 +10,9 @@ using SelneRa.Networking;
 using UnityEngine;
 using Xunit;
 
-/// <summary>The versus modes from the start (issue 22; jobs J19-J23): the stage selection, the knock-out tournament's
-/// list and bracket, a friend's challenge pushed by the server, and the challenges inbox, on the shipped data.</summary>
+/// <summary>The versus modes from the start (issue 22; jobs J17-J26): quick play against a bot, target shooting, the stage
+/// selection, the knock-out tournament from its list to its winner, a friend's challenge pushed by the server, and the
+/// challenges inbox, on the shipped data.</summary>
 public class PvpModeTests : IDisposable
 {
 	readonly string mData;
@@ -24,7 +25,8 @@ public class PvpModeTests : IDisposable
 		TestGame.ClearUserData();
 		((List<Player>)typeof(PlayerManager).GetField("mPlayers", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null)).Clear();
 		mData = TestGame.CopyServerData("pvp");
-		PlayerPrefs.SetString(TutorialManager.COMPLETED_TUTORIALS_KEY, new[] { "Congrats", "Tutorial_Explore" }.ToJson());
+		// A player past the first-time tutorials, the first match against a bot among them.
+		PlayerPrefs.SetString(TutorialManager.COMPLETED_TUTORIALS_KEY, new[] { "Congrats", "Tutorial_Explore", "observer_shot2-2", "TutorialvsBot" }.ToJson());
 		PlayerPrefs.Save();
 		Assert.True(Host.Boot.Run(3000));
 	}
@@ -49,6 +51,102 @@ public class PvpModeTests : IDisposable
 		return GSLocalServer.Requests.FindLast(r => r.GetString("eventKey") == eventKey);
 	}
 
+	static List<KOTournamentPlayer> Players()
+	{
+		return PlayerManager.Players.ConvertAll(p => (KOTournamentPlayer)p);
+	}
+
+	/// <summary>A swipe from the ball up to the goal (as CareerTests.Swipe), then the ball's flight; a real-time match's clock
+	/// may end the match before the ball arrives.</summary>
+	static void Kick(ScenarioLogic scenario)
+	{
+		Vector3 from = Camera.main.WorldToScreenPoint(scenario.ball.position), to = Camera.main.WorldToScreenPoint(new Vector3(0.5f, 1.2f, 0f));
+		Input.mousePosition = from;
+		Input.SetMouseButton(0, true);
+		Input.SetTouches(new Touch { position = from, phase = TouchPhase.Began });
+		EngineLoop.Step();
+		for (int i = 1; i <= 10; i++)
+		{
+			Input.SetTouches(new Touch { position = Vector3.Lerp(from, to, i / 10f), phase = TouchPhase.Moved });
+			EngineLoop.Step();
+		}
+		Input.SetTouches();
+		Input.SetMouseButton(0, false);
+		Assert.True(EngineLoop.RunUntil(() => Goal.goal || Goal.miss || CGMatch.pCurrentMatch.GetStatus() != CGMatch.Status.Started, 300));
+	}
+
+	/// <summary>The player kicks whenever the ball is theirs to kick (in a turn-based match, on their turn), until done.</summary>
+	static bool PlayUntil(Func<bool> done, int frames)
+	{
+		ScenarioLogic scenario = UnityEngine.Object.FindObjectOfType<ScenarioLogic>();
+		return EngineLoop.RunUntil(() =>
+		{
+			if (!done() && scenario.AcceptingSwipes && CGMatch.pCurrentMatch.GetStatus() == CGMatch.Status.Started && (CGMatch.pCurrentMatch.pGameMode != CGMatch.GameMode.TurnBased || PlayerManager.GetLocalPlayer<Player>().pIsCurrentTurn))
+				Kick(scenario);
+			return done();
+		}, frames);
+	}
+
+	[Fact]
+	public void QuickPlayAgainstABotTakesTurnsWithEmojisAndCardsToTheResultAndANewMatch()
+	{
+		GuiSingleton<MainScreen>.Instance.OnClickPlay();
+		Assert.True(EngineLoop.RunUntil(() => GuiSingleton<UiOneVsOnePreMatch>.Instance != null && GuiSingleton<UiOneVsOnePreMatch>.Instance.isShown, 120));
+		// After the bot-join wait a bot from the bots' data joins, and the turns begin.
+		Assert.True(EngineLoop.RunUntil(() => CGMatch.pCurrentMatch != null && CGMatch.pCurrentMatch.GetStatus() == CGMatch.Status.Started, 60 * 30));
+		KOTournamentPlayer bot = Players().Find(p => p.IsBot);
+		Assert.True(MultiplayerBotManager.pInstance.GetBotUUIDPrefix().Length > 0 && bot.UserID.StartsWith(MultiplayerBotManager.pInstance.GetBotUUIDPrefix()));
+
+		// An emoji picked in the HUD's panel shows over the player's picture.
+		UITurnbased hud = UnityEngine.Object.FindObjectOfType<UITurnbased>();
+		hud._UIEmoji.OnEmojiOrMessageClick("emoji_laugh");
+		EngineLoop.Step();
+		Assert.True(hud._PlayerEmoji.gameObject.activeSelf);
+		Assert.Equal("emoji_laugh", hud._PlayerEmoji._Sprite.spriteName);
+
+		// On the bot's turn the tactic cards show; the rain card cuts the bot's accuracy (its aim's reticle grows).
+		TalmeVia.UI.Audibles.UIAudible cards = Resources.FindObjectsOfTypeAll<TalmeVia.UI.Audibles.UIAudible>()[0];
+		Assert.True(PlayUntil(() => cards.isShown, 60 * 60));
+		Transform reticle = UnityEngine.Object.FindObjectOfType<TalmeVia.GamePlay.AimControlSystem.AimControlManager>()._Reticle3d;
+		float before = reticle.localScale.x;
+		TalmeVia.UI.Audibles.Audible rain = cards.GetComponentsInChildren<TalmeVia.UI.Audibles.Audible>(true)[0];
+		Assert.Equal(AudibleManager.AudibleType.Rain, rain.pType);
+		UIEventListener.Get(rain.gameObject).onClick(rain.gameObject);
+		EngineLoop.Step();
+		Assert.Equal(40f, CGMultiplayerManager.GetRoomProperty("Accuracy_Changed", 0f));
+		Assert.True(reticle.localScale.x > before);
+
+		// The turns go on to the result, sent to the server; the post-match shows its medals, XP and bag.
+		Assert.True(PlayUntil(() => CGMatch.pCurrentMatch.GetStatus() >= CGMatch.Status.Ended, 60 * 300));
+		GSData result = Sent("gameResult");
+		Assert.Equal(Players().Find(p => p.IsLocal).GoalsScored, result.GetInt("goalsScored"));
+		UiOneVsOnePostMatch post = null;
+		Assert.True(EngineLoop.RunUntil(() => (post = GuiSingleton<UiOneVsOnePostMatch>.Instance) != null && post.isShown, 60 * 30));
+		// The server's medal count is taken for a decided match only (a draw keeps the player's).
+		Assert.Equal((result.GetString("won") == string.Empty ? 0 : 12, 120, 2), (UserData.pPlayer.medals, UserData.pPlayer.xp, UserData.pPlayer.level));
+		Assert.True(EngineLoop.RunUntil(() => post._BagContainer.activeSelf, 60 * 30));
+		Assert.Equal("Bronze Bag", post._LblBagName.text);
+
+		// A new match: another bot comes and it starts.
+		post.OnNewMatchClicked();
+		Assert.True(EngineLoop.RunUntil(() => PlayerManager.Players.Count == 2 && CGMatch.pCurrentMatch.GetStatus() == CGMatch.Status.Started, 60 * 40));
+		Assert.NotEqual(bot.UserID, Players().Find(p => p.IsBot).UserID);
+	}
+
+	[Fact]
+	public void TargetShootingPlaysItsTurnsAtTheFloatingTargetsToTheResult()
+	{
+		// No button leads to the state: it is entered as the state machine enters it.
+		BullyFSM.pInstance.ChangeState("TurnbasedTargetShooting");
+		Assert.True(EngineLoop.RunUntil(() => CGMatch.pCurrentMatch != null && CGMatch.pCurrentMatch.GetStatus() == CGMatch.Status.Started, 60 * 40));
+		Assert.Equal(Stage.National, StageManager.currentStage);
+		Assert.True(PlayUntil(() => CGMatch.pCurrentMatch.GetStatus() >= CGMatch.Status.Ended, 60 * 300));
+		// A hit is worth 10 points, more once the shot has gone through the round's targets.
+		KOTournamentPlayer local = Players().Find(p => p.IsLocal);
+		Assert.True(local.Score > 10 * local.GoalsScored);
+		Assert.True(EngineLoop.RunUntil(() => GuiSingleton<UiOneVsOnePostMatch>.Instance != null && GuiSingleton<UiOneVsOnePostMatch>.Instance.isShown, 60 * 30));
+	}
+
 	[Fact]
 	public void OneVsOneShowsEveryArenaWithItsFeeMedalStakesAndLock()
 	{
@@ -64,12 +162,13 @@ public class PvpModeTests : IDisposable
 		// A new player (no medals) plays the first arena only; the next one asks for its medals.
 		Assert.False(street._LockedState.activeSelf);
 		Assert.True(city._LockedState.activeSelf);
-		Assert.Equal("win 100", city._MedalsRequired.text);
+		Assert.Equal("Win 100", city._MedalsRequired.text);
 	}
 
 	[Fact]
-	public void KOTournamentListsTheTournamentsAndTheOneChosenOpensItsBracketInARoom()
+	public void KOTournamentFromItsListToTheBracketAndItsMatchesToAWinner()
 	{
+		UserData.pInstance.CurrentMedals = 10;
 		GuiSingleton<UiMainMenu>.Instance.OnModeSelect(States.KOTournament);
 		Assert.True(EngineLoop.RunUntil(() => UiTournamentSelection.Instance != null && UiTournamentSelection.Instance.isShown, 60));
 		EngineLoop.Run(5);
@@ -78,6 +177,10 @@ public class PvpModeTests : IDisposable
 		Assert.Equal(("250", "6", false), (list[0]._Fee.text, list[0]._WinMedalCount.text, list[0]._LockedTier.activeSelf));
 
 		list[0].OnClicked();
+		// Its matches are played on the match clock (the wall clock, which the stepped engine outruns): their minute, and
+		// the extra time of a tie, are cut short here.
+		RealTimeTournamentManager._Tournament._PlayDuration = 3;
+		RealTimeTournamentManager._Tournament._ExtraTimeOnMatchTie = 3;
 		Assert.True(EngineLoop.RunUntil(() => CGMultiplayerManager.pIsInRoom, 60));
 		EngineLoop.Run(10);
 		Assert.Equal("Tournament_Street", RealTimeTournamentManager._Tournament._TournamentID);
@@ -89,6 +192,21 @@ public class PvpModeTests : IDisposable
 		// Two rounds: no quarter-finals; the player waits in the first semi-final.
 		Assert.False(tree._QuarterFinalSet.gameObject.activeSelf);
 		Assert.Equal(UserData.pPlayer.displayName, tree._KOTournamentStageInfo.Find(m => m.Stage == TournamentStages.SemiFinal && m._Group == 1)._Player1._ParentWidget._Label.text);
+
+		// Bots fill the room; the semi-finals are played at once, then the final.
+		Assert.True(EngineLoop.RunUntil(() => PlayerManager.Players.Count == 4 && PlayerManager.Players.TrueForAll(p => p.pStatus == Player.Status.StartedPlaying), 60 * 40));
+		// The entry's medals are paid once the player's match has its players.
+		Assert.Equal(10 - RealTimeTournamentManager._Tournament.pLoseMedals, UserData.pInstance.CurrentMedals);
+		Assert.True(PlayUntil(() => Players().FindAll(p => p.pCurrentStage == TournamentStages.Final).Count == 2, 60 * 120));
+		List<KOTournamentPlayer> finalists = Players().FindAll(p => p.pCurrentStage == TournamentStages.Final);
+		Assert.True(PlayUntil(() => finalists.TrueForAll(p => p.pStatus == Player.Status.Ended), 60 * 120));
+		EngineLoop.Run(10);
+		KOTournamentPlayer winner = Assert.Single(Players(), p => p.pTournamentsWonInSession == 1);
+		Assert.Contains(winner, finalists);
+		Assert.Equal(finalists.Max(p => p.Score), winner.Score);
+		// The player's own record of the tournament: won, or lost on the way.
+		Dictionary<string, int> record = winner.IsLocal ? UserData.pInstance.TournamentsWon : UserData.pInstance.TournamentsLost;
+		Assert.Equal(1, record["Tournament_Street"]);
 	}
 
 	[Fact]
@@ -108,7 +226,10 @@ public class PvpModeTests : IDisposable
 		// The server then tells the challenger the room of the match: it makes the private room and waits for the buddy.
 		Push("BuddyChallengeAccepted", @"{""arenaTier"": 2, ""roomName"": ""room-player1-ann1"", ""challengerBuddyCode"": """ + UserData.pPlayer.buddyCode + @"""}");
 		Assert.True(EngineLoop.RunUntil(() => BullyFSM.pInstance.current.name == States.PlayWithFriends, 30));
-		// (the room: waits on the match rig)
+		Assert.True(EngineLoop.RunUntil(() => CGMultiplayerManager.pIsInRoom, 60));
+		Assert.Equal("room-player1-ann1", PhotonNetwork.room.Name);
+		Assert.Equal(Stage.CityPlayground, StageManager.currentStage);
+		Assert.Equal("Waiting for your buddy...", Host.Boot.Popup);
 	}
 
 	static Dictionary<string, UiChallengeItem> Rows(UiPlayWithFriends screen)

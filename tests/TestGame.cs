@@ -20,6 +20,10 @@ internal static class TestGame
 		PlayerPrefs.DeleteAll();
 		// The audio settings are read from the prefs once and kept: the next read takes them from the cleared prefs.
 		SetStatic(typeof(SelneRa.AudioController), "mIsLoaded", false);
+		// The match clock of an earlier scene's match, and the input its open settings panel held, which leaving them
+		// would have released.
+		QuestTimer.Reset(0f);
+		BRADADEX.UI.SettingsPanel.isBlockingInput = false;
 		foreach (Type t in typeof(GuiManager).Assembly.GetTypes())
 			foreach (FieldInfo f in t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
 				if (typeof(Delegate).IsAssignableFrom(f.FieldType) && !t.ContainsGenericParameters && f.GetValue(null) is Delegate d)
@@ -30,6 +34,10 @@ internal static class TestGame
 							kept = Delegate.Combine(kept, h);
 					f.SetValue(null, kept);
 				}
+				else if (!t.ContainsGenericParameters && f.GetValue(null) is System.Collections.IList list && f.FieldType.IsGenericType && typeof(Delegate).IsAssignableFrom(f.FieldType.GetGenericArguments()[0]))
+					for (int i = list.Count - 1; i >= 0; i--)
+						if (((Delegate)list[i]).Target is UnityEngine.Object o && o == null)
+							list.RemoveAt(i);
 	}
 
 	internal static void SetStatic(Type type, string name, object value)

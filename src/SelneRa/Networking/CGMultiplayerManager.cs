@@ -235,13 +235,14 @@ namespace SelneRa.Networking
 
         /// <summary>
         /// A named room for the invited players; it stays listed in the lobby so they can find it.
-        /// Ttl is how long (ms) a player who left may come back, -1 for ever.
+        /// Ttl is how long (ms) a player who left may come back, -1 for ever. With no list of the
+        /// invited players (a friend's match) the room takes any number (0).
         /// </summary>
         public static void CreatePrivateRoom(string roomName, Dictionary<string, object> inCustomProperties, string[] expectedUserIds, int Ttl)
         {
             EnsureCallbacks();
             RoomOptions options = new RoomOptions();
-            options.MaxPlayers = (byte)Mathf.Clamp((expectedUserIds != null ? expectedUserIds.Length : 0) + 1, 0, byte.MaxValue);
+            options.MaxPlayers = (byte)(expectedUserIds != null ? Mathf.Clamp(expectedUserIds.Length + 1, 0, byte.MaxValue) : 0);
             options.IsOpen = true;
             options.IsVisible = true;
             options.PlayerTtl = Ttl;
