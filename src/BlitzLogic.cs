@@ -51,6 +51,7 @@ public class BlitzLogic : StateBase
     base.Init();
     
     MatchLogic.StageLoaded += HandleStageLoaded;
+    MatchLogic.OnMatchEnded += HandleOnMatchEnded;
     MatchData matchData = ScriptableObject.CreateInstance<MatchData>();
     matchData.stage = (Stage) blitzData.randomBlitz.stage;
     // E.g. a stage named Park gives "park/Park".
@@ -146,6 +147,7 @@ public class BlitzLogic : StateBase
     match.scenarioLogic._Countdown.OnCountDownStart -= OnCountDownStart;
     
     MatchLogic.StageLoaded -= HandleStageLoaded;
+    MatchLogic.OnMatchEnded -= HandleOnMatchEnded;
     match.DeInitialize();
     
     if (mShotFeedBackPanel != null)
@@ -158,6 +160,7 @@ public class BlitzLogic : StateBase
 
   public void HandleOnMatchEnded()
   {
+    HandleExitGame();
   }
 
   public void ConnectionLost()

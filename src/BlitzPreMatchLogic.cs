@@ -238,6 +238,7 @@ public class BlitzPreMatchLogic : StateBase
         // nextPlayTime stays DateTime.MinValue when no key is stored, so play is allowed at once;
         // the stored string is parsed with DateTime.Parse under the current culture.
         mCanPlay = nextPlayTime < ServerTime.pCurrentTime;
+        Refresh();
     }
 
     void SwitchAccount()
@@ -271,5 +272,24 @@ public class BlitzPreMatchLogic : StateBase
     public void ReplayRound()
     {
         mIsReplaying = true;
+    }
+
+    /// <summary>
+    /// Play, once the blitz data is in: a locked blitz (before its replay time) starts only as a replay. The
+    /// blitz starts when the player has the lives it costs (a replay's or the tournament's); else the lives panel opens.
+    /// </summary>
+    public void OnClickPlay()
+    {
+        if (refreshingData || (!mCanPlay && !mIsReplaying))
+            return;
+        int energyCost = mIsReplaying ? GameDataConfig.GetInt("TournamentReplayCost", 2) : GameDataConfig.GetInt("TournamentCost", 5);
+        if (!PlayerIOManager.Energy.HasEnergy(energyCost))
+        {
+            ResourceManager.Load("buylives/Panel - BuyLives", LiveBundleLoadEvent);
+            return;
+        }
+        if (OnMatchStarted != null)
+            OnMatchStarted();
+        fsm.ChangeState(States.Blitz);
     }
 }

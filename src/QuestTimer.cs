@@ -18,7 +18,8 @@ public static class QuestTimer
 
     /// <summary>
     /// Set by the first kick of a match; OnTimerStarted is raised when it goes from off to on with
-    /// time on the clock (a timed round; a round of kicks has none).
+    /// time on the clock (a timed round; a round of kicks has none) or in a blitz, whose clock the
+    /// match keeps.
     /// </summary>
     public static bool pStartTimer
     {
@@ -28,7 +29,7 @@ public static class QuestTimer
         }
         set
         {
-            bool started = value && !mStartTimer && mTimeLeft > 0f;
+            bool started = value && !mStartTimer && (mTimeLeft > 0f || StageManager.CurrentMatchType == MatchData.Type.Blitz);
             mStartTimer = value;
             if (started && OnTimerStarted != null)
             {

@@ -104,4 +104,70 @@ public class SinglePlayerTests : IDisposable
 		Assert.InRange(Vector3.Distance(start, recap._Ball.transform.position), 0f, 1f);
 		Assert.True(scenario.player.ballRigidbody.position.z > 20f);
 	}
+
+	/// <summary>The map's tournament button: the pre-match fetches a blitz, ten scenarios of a stage pack.</summary>
+	static BlitzPreMatchLogic EnterBlitz()
+	{
+		GuiSingleton<UiMainMenu>.Instance.OnModeSelect("Career Map");
+		Assert.True(EngineLoop.RunUntil(() => State == States.CareerMap, 60));
+		Click(Find<CareerMapHUD>()._ClashBtn.gameObject);
+		Assert.True(EngineLoop.RunUntil(() => State == States.BlitzPreMatch, 300));
+		Assert.Equal(10, StageManager.Instance.blitzData.randomBlitz.randomScenarios.Count);
+		return Find<BlitzPreMatchLogic>();
+	}
+
+	[Fact]
+	public void ABlitzIsPlayedUntilItsTimeIsUpScoredAndLockedUntilItsReplayTime()
+	{
+		Start();
+		BlitzPreMatchLogic preMatch = EnterBlitz();
+		preMatch.OnClickPlay();
+		ScenarioLogic scenario = Find<ScenarioLogic>();
+		Assert.True(EngineLoop.RunUntil(() => scenario.AcceptingSwipes, 3000));
+		Assert.Equal(States.Blitz, State);
+		Assert.NotNull(Singleton<GuiManager>.Instance._StatePanels.GetComponentInChildren<ShotFeedbackPanel>());
+
+		// Its 120 seconds run from the first kick; the scenarios start again after the tenth.
+		int kicks = 0;
+		while (State == States.Blitz)
+		{
+			Swipe(scenario, TopCorner);
+			kicks++;
+			Assert.True(NextShotOr(scenario, () => State != States.Blitz));
+		}
+		Assert.InRange(kicks, 11, 25);
+		Assert.Equal(States.BlitzPreMatch, State);
+		// The score submitted: its goals' points.
+		Assert.True(StageManager.Instance.postBlitzUserData[0].score > 0);
+
+		// The next blitz is four hours after the first kick: until then Play starts none.
+		DateTime next = DateTime.Parse((string)UserData.GetData(BlitzPreMatchLogic.mNextPlayTimeKey));
+		Assert.InRange((next - SelneRa.ServerTime.pCurrentTime).TotalMinutes, 230, 240);
+		Assert.False(preMatch.pCanPlay);
+		preMatch.OnClickPlay();
+		EngineLoop.Run(3);
+		Assert.Equal(States.BlitzPreMatch, State);
+	}
+
+	[Fact]
+	public void ABlitzWithoutTheLivesItCostsOpensTheLivesPanel()
+	{
+		string data = TestGame.CopyServerData("blitz");
+		try
+		{
+			string file = System.IO.Path.Combine(data, "DeviceAuthenticationRequest.json");
+			System.IO.File.WriteAllText(file, System.IO.File.ReadAllText(file).Replace("\"energyCurrent\": 5", "\"energyCurrent\": 4"));
+			Start();
+			EnterBlitz().OnClickPlay();
+			EngineLoop.Run(3);
+			Assert.Equal(States.BlitzPreMatch, State);
+			LivesRefillPanel lives = Singleton<GuiManager>.Instance._StatePanels.GetComponentInChildren<LivesRefillPanel>();
+			Assert.True(lives.isShown);
+			Assert.Equal("4", lives._CurrentLivesLabel.text);
+		}
+		finally
+		{
+			TestGame.DropServerData(data);
+		}
+	}
 }

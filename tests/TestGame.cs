@@ -20,6 +20,8 @@ internal static class TestGame
 		PlayerPrefs.DeleteAll();
 		// The audio settings are read from the prefs once and kept: the next read takes them from the cleared prefs.
 		SetStatic(typeof(SelneRa.AudioController), "mIsLoaded", false);
+		// A match left under way keeps the match clock started: the next run of the game starts with it stopped.
+		QuestTimer.Reset(0f);
 		foreach (Type t in typeof(GuiManager).Assembly.GetTypes())
 			foreach (FieldInfo f in t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
 				if (typeof(Delegate).IsAssignableFrom(f.FieldType) && !t.ContainsGenericParameters && f.GetValue(null) is Delegate d)
