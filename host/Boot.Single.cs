@@ -7,7 +7,7 @@ namespace Host
 {
 	/// <summary>
 	/// The single-player modes' part of the main scene beside the career's rig: the boosters' effects that need more than
-	/// their class, the first-time tutorial match, blitz, the free-kick mini game and the goal's replay.
+	/// their class, the first-time tutorial match, the free-kick mini game and the goal's replay.
 	/// </summary>
 	public static partial class Boot
 	{
@@ -15,6 +15,19 @@ namespace Host
 		{
 			MultiBallExtras(Part<PowerupManager>(scene).powerupPrefabs[(int)PowerupType.MultiBall].GetComponent<MultiBall>());
 			AddTutorialMatch(scene);
+			AddFreeKick(scene);
+		}
+
+		/// <summary>
+		/// The free-kick mini game: its scenarios, and the currency items its scenarios place, whose pick-up is a child
+		/// of the item (as the free kick looks for it).
+		/// </summary>
+		static void AddFreeKick(SceneWiring.Scene scene)
+		{
+			Part<FreeKickManager>(scene)._Scenarios = Resources.LoadAll<ScenarioData>("freekick").ToList();
+			foreach (QuestItemBundlePath item in Part<QuestManager>(scene)._QuestItemBundlePaths)
+				if (item._Type == CollectibleType.GAME_CURRENCY || item._Type == CollectibleType.CASH_CURRENCY)
+					item._BundlePath = "collectibles/CurrencyCollectible";
 		}
 
 		/// <summary>

@@ -4,9 +4,12 @@ using UnityEngine;
 using SelneRa;
 
 /// <summary>
-/// The free-kick mini game: a short match of random scenarios with collectibles whose rewards
-/// are kept, free once per cooldown and for the retry cost in between. While the cooldown runs
-/// the listeners get the seconds left every frame and the game is reported active (on cooldown).
+/// The free-kick mini game: a short match of its scenarios with collectibles whose rewards are
+/// kept, free once per cooldown and for the retry cost in between (paid in the mini game pop-up).
+/// While the cooldown runs the listeners get the seconds left every frame and the mini game is
+/// reported active (on cooldown) every frame. The match leaves its start and its end to this manager: the first
+/// scenario starts once the stage is loaded, each scenario places its collectibles, and at the
+/// end the rewards collected are paid and the map shown again.
 /// </summary>
 public class FreeKickManager : Singleton<FreeKickManager>
 {
@@ -25,6 +28,16 @@ public class FreeKickManager : Singleton<FreeKickManager>
     public float _CooldownMinutes = 240f;
 
     /// <summary>
+    /// The match the free kick is played on.
+    /// </summary>
+    public MatchLogic _MatchLogic;
+
+    /// <summary>
+    /// The free kick's scenarios, each with the collectibles it places.
+    /// </summary>
+    public List<ScenarioData> _Scenarios = new List<ScenarioData>();
+
+    /// <summary>
     /// The run was not paid for (off cooldown, or paid with a video).
     /// </summary>
     [NonSerialized]
@@ -36,6 +49,14 @@ public class FreeKickManager : Singleton<FreeKickManager>
     void Awake()
     {
         RegisterSingleton(this);
+        ScenarioLogic.OnScenarioStart += HandleOnScenarioStart;
+        MatchLogic.OnMatchEnded += HandleOnMatchEnded;
+    }
+
+    void OnDestroy()
+    {
+        ScenarioLogic.OnScenarioStart -= HandleOnScenarioStart;
+        MatchLogic.OnMatchEnded -= HandleOnMatchEnded;
     }
 
     public int GetRetryCost()
@@ -64,20 +85,55 @@ public class FreeKickManager : Singleton<FreeKickManager>
         matchData.stageModel = matchData.stage.ToString().ToLower() + "/" + matchData.stage.ToString();
         matchData.type = MatchData.Type.FREEKICK;
         matchData.id = -1;
-        matchData.scenarios = new List<ScenarioData>();
-        foreach (MatchScenarioData scenario in ScenarioManager.pInstance.GetRandomScenarios(matchData.stage))
-        {
-            ScenarioData data = ScenarioManager.pInstance.GetScenarioData(scenario, matchData.stage);
-            if (data != null)
-                matchData.scenarios.Add(data);
-        }
+        matchData.scenarios = new List<ScenarioData>(_Scenarios);
         StageManager.SetCustomMatchData(matchData);
 
         if (!mOnCooldown || pPlayingForFree)
             StartCooldown();
 
+        MatchLogic.StageLoaded -= HandleStageLoaded;
+        MatchLogic.StageLoaded += HandleStageLoaded;
         if (BullyFSM.pInstance != null)
             BullyFSM.pInstance.ChangeState(States.SinglePlayer);
+    }
+
+    /// <summary>
+    /// MatchLogic starts no first scenario for a free kick: it starts here, as after a cutscene.
+    /// </summary>
+    void HandleStageLoaded()
+    {
+        MatchLogic.StageLoaded -= HandleStageLoaded;
+        if (StageManager.CurrentMatchType == MatchData.Type.FREEKICK)
+            _MatchLogic.OnCutsceneFinished();
+    }
+
+    void HandleOnScenarioStart(string inName, bool inClimaxShot)
+    {
+        if (StageManager.CurrentMatchType == MatchData.Type.FREEKICK)
+            _MatchLogic.scenarioLogic.SetCollectiblesForFreeKick();
+    }
+
+    /// <summary>
+    /// The run is over: the rewards collected are paid as the results panel pays its rewards (cash
+    /// as hard currency, the others as soft currency), and the map is shown again.
+    /// </summary>
+    void HandleOnMatchEnded()
+    {
+        if (StageManager.CurrentMatchType != MatchData.Type.FREEKICK)
+            return;
+
+        foreach (ItemListData item in StageManager.matchStateData.itemsReceived)
+        {
+            if (item.itemType == ItemListType.CASH)
+                UserData.pInstance.AddHardCurrency(item.quantity);
+            else
+                UserData.pInstance.AddSoftCurrency(item.quantity);
+        }
+        StageManager.matchStateData.itemsReceived.Clear();
+        pIsMiniGame = false;
+
+        if (BullyFSM.pInstance != null)
+            BullyFSM.pInstance.ChangeState(States.CareerMap);
     }
 
     /// <summary>
@@ -134,6 +190,11 @@ public class FreeKickManager : Singleton<FreeKickManager>
         {
             SetCooldown(false);
             secondsLeft = 0;
+        }
+        else if (OnActivateMiniGame != null)
+        {
+            // A mini game pop-up made during the cooldown starts as if off it: each frame tells it.
+            OnActivateMiniGame(true);
         }
 
         if (onFreeKickTimerUpdate != null)

@@ -174,8 +174,8 @@ public class SinglePlayerLogic : StateBase
 	void HandleOnMatchEnded()
 	{
         // Static MatchLogic events reach this object even when the state is inactive, so isRunning
-        // filters them.
-        if (isRunning)
+        // filters them. A free kick's end is its manager's.
+        if (isRunning && StageManager.CurrentMatchType != MatchData.Type.FREEKICK)
         {
             bool didFail = DidFail();
 

@@ -170,4 +170,42 @@ public class SinglePlayerTests : IDisposable
 			TestGame.DropServerData(data);
 		}
 	}
+
+	[Fact]
+	public void AFreeKickRunPaysItsTargetsAndStartsItsCooldownAfterWhichARunCostsTheRetryCost()
+	{
+		Start();
+		GuiSingleton<UiMainMenu>.Instance.OnModeSelect("Career Map");
+		Assert.True(EngineLoop.RunUntil(() => State == States.CareerMap, 60));
+		int crowns = UserData.pPlayer.softCurrency, cash = UserData.pPlayer.hardCurrency;
+		Click(Find<CareerMapHUD>()._FreekKickBtn.gameObject);
+		ScenarioLogic scenario = Find<ScenarioLogic>();
+		Assert.True(EngineLoop.RunUntil(() => scenario.AcceptingSwipes, 3000));
+		Assert.Equal(MatchData.Type.FREEKICK, StageManager.CurrentMatchType);
+
+		// Each of its three kicks has two targets, crowns and cash: the kicks go through the crowns.
+		for (int kick = 0; kick < 3; kick++)
+		{
+			Collectibles target = Array.Find(UnityEngine.Object.FindObjectsOfType<Collectibles>(), c => c.pCollectibleType == CollectibleType.GAME_CURRENCY);
+			Swipe(scenario, target.transform.position);
+			Assert.True(target.pIsCollected);
+			Assert.True(NextShotOr(scenario, () => State != States.SinglePlayer));
+		}
+		// The run over, its rewards are paid and the map shows the cooldown's time left.
+		Assert.Equal(States.CareerMap, State);
+		Assert.Equal(crowns + 300, UserData.pPlayer.softCurrency);
+		Assert.Equal(cash, UserData.pPlayer.hardCurrency);
+		EngineLoop.Step();
+		Assert.StartsWith("03:59:", Find<CareerMapHUD>()._FreeKickTimer._Label.text);
+
+		// On cooldown the mini game pop-up's Play costs the retry cost.
+		MiniGamePopup.ShowMiniGamesPopUp();
+		EngineLoop.Run(2);
+		MiniGamePopup popup = GuiSingleton<MiniGamePopup>.Instance;
+		Assert.True(popup.isShown);
+		Assert.Equal("10", popup._FreeKickCostWidget._Label.text);
+		popup.HandleOnFreeKickPlayClicked();
+		Assert.True(EngineLoop.RunUntil(() => State == States.SinglePlayer, 120));
+		Assert.Equal(cash - 10, UserData.pPlayer.hardCurrency);
+	}
 }
