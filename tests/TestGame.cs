@@ -20,9 +20,9 @@ internal static class TestGame
 		PlayerPrefs.DeleteAll();
 		// The audio settings are read from the prefs once and kept: the next read takes them from the cleared prefs.
 		SetStatic(typeof(SelneRa.AudioController), "mIsLoaded", false);
-		// The match clock of an earlier scene's match, and the input its open settings panel held, which leaving them
-		// would have released.
+		// A match left under way keeps the match clock started: the next run of the game starts with it stopped.
 		QuestTimer.Reset(0f);
+		// So does a settings panel left open keep the input it holds.
 		BRADADEX.UI.SettingsPanel.isBlockingInput = false;
 		foreach (Type t in typeof(GuiManager).Assembly.GetTypes())
 			foreach (FieldInfo f in t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
