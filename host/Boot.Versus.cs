@@ -57,7 +57,8 @@ namespace Host
 			CinemachineVirtualCamera followCamera = scene.Add<CinemachineVirtualCamera>("PlayerVirtualCamera", cameras);
 			scene.Add<CinemachineTransposer>("Transposer", followCamera.transform);
 
-			TurnbasedTransition transition = scene.Add<TurnbasedTransition>("TurnbasedTransition");
+			// The transitions' object with the slow-motion rigs round the goal, shared with the goal's replay.
+			TurnbasedTransition transition = SlowMotionCameras(scene);
 			// The approach camera under its animated rig, which is put away with the camera after the approach.
 			transition._ApproachAnimator = scene.Add<Animator>("Approach", transition.transform);
 			transition._ApproachTransitionParent = transition._ApproachAnimator.gameObject;
@@ -72,12 +73,6 @@ namespace Host
 			transition._ApproachTransitionCam = scene.Add<Camera>("ApproachCamera", transition._ApproachTransitionParent.transform);
 			transition._BallRenderer = scene.Add<MeshRenderer>("ApproachBall", transition._ApproachTransitionParent.transform);
 			transition._SlowMotionCamera = scene.Add<Camera>("SlowMotionCamera", transition.transform);
-			transition._SlowMotionTransitionCameras = new Transform[3];
-			for (int i = 0; i < 3; i++)
-			{
-				transition._SlowMotionTransitionCameras[i] = scene.Add<Transform>("SlowMotionRig" + i, transition.transform);
-				scene.Add<Transform>("Observer", transition._SlowMotionTransitionCameras[i]);
-			}
 
 			// The keeper's body and the defenders (cloned from their templates) are seen by both players.
 			foreach (GoalieBody keeper in Resources.FindObjectsOfTypeAll<GoalieBody>())
@@ -85,9 +80,7 @@ namespace Host
 			foreach (Defender defender in Resources.FindObjectsOfTypeAll<Defender>())
 				defender._PlayerModel.gameObject.AddComponent<CGPhotonView>();
 
-			GoalRecap recap = scene.Add<GoalRecap>("GoalRecap");
-			recap._Ball = scene.Add<MeshRenderer>("RecapBall", recap.transform);
-			recap._Ball.gameObject.AddComponent<Rigidbody>().isKinematic = true;
+			GoalRecap recap = GoalReplay(scene);
 
 			// The UI's camera, which places the HUD's hand over the ball.
 			scene.Add<Camera>("UICamera").gameObject.AddComponent<UICamera>();

@@ -127,10 +127,12 @@ public class PvpModeTests : IDisposable
 		Assert.True(EngineLoop.RunUntil(() => post._BagContainer.activeSelf, 60 * 30));
 		Assert.Equal("Bronze Bag", post._LblBagName.text);
 
-		// A new match: another bot comes and it starts.
+		// A new match: the pre-match again, another bot, and the turns again.
 		post.OnNewMatchClicked();
+		Assert.True(EngineLoop.RunUntil(() => GuiSingleton<UiOneVsOnePreMatch>.Instance.isShown, 60));
 		Assert.True(EngineLoop.RunUntil(() => PlayerManager.Players.Count == 2 && CGMatch.pCurrentMatch.GetStatus() == CGMatch.Status.Started, 60 * 40));
 		Assert.NotEqual(bot.UserID, Players().Find(p => p.IsBot).UserID);
+		Assert.True(PlayUntil(() => Players().Find(p => p.IsLocal).TotalShots > 0, 60 * 60));
 	}
 
 	[Fact]

@@ -22,8 +22,9 @@ internal static class TestGame
 		SetStatic(typeof(SelneRa.AudioController), "mIsLoaded", false);
 		// A match left under way keeps the match clock started: the next run of the game starts with it stopped.
 		QuestTimer.Reset(0f);
-		// So does a settings panel left open keep the input it holds.
+		// So does a settings panel left open keep the input it holds, and a match left under way count as running.
 		BRADADEX.UI.SettingsPanel.isBlockingInput = false;
+		SetStatic(typeof(MatchLogic), "initialized", false);
 		foreach (Type t in typeof(GuiManager).Assembly.GetTypes())
 			foreach (FieldInfo f in t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
 				if (typeof(Delegate).IsAssignableFrom(f.FieldType) && !t.ContainsGenericParameters && f.GetValue(null) is Delegate d)

@@ -333,6 +333,11 @@ public class TurnbasedMatchManager : KOTournamentManager {
     }
 
     public override void JoinTournament (CGMatchArenaSettings.CGMatchAreana arena) {
+        // A join after a finished match (its result posted), a new match from the post-match,
+        // starts afresh: a new turn listener and the pre-match.
+        if (mPostedResultsToGameSparks) {
+            InitTournament (arena);
+        }
         // Until the explore tutorial is done, a private tutorial match is started instead of
         // normal matchmaking, and the join flags are set as if joined.
         if (TutorialMatchManager.Instance != null &&
