@@ -22,6 +22,9 @@ internal static class TestGame
 		SetStatic(typeof(SelneRa.AudioController), "mIsLoaded", false);
 		// A match left under way keeps the match clock started: the next run of the game starts with it stopped.
 		QuestTimer.Reset(0f);
+		// A match left running by an earlier test, and the friends' notification switch, start as a new process has them.
+		SetStatic(typeof(MatchLogic), "initialized", false);
+		SetStatic(typeof(SelneRa.FriendManager), "mCanShowNotification", false);
 		// So does a settings panel left open keep the input it holds.
 		BRADADEX.UI.SettingsPanel.isBlockingInput = false;
 		foreach (Type t in typeof(GuiManager).Assembly.GetTypes())
