@@ -64,8 +64,15 @@ public class CareerTests : IDisposable
 	/// line aimed at, released; then the ball's flight until the goal or the miss.</summary>
 	internal static void Swipe(ScenarioLogic scenario, Vector3 aim)
 	{
+		Drag(scenario.ball.position, aim);
+		Assert.True(EngineLoop.RunUntil(() => Goal.goal || Goal.miss, 300));
+	}
+
+	/// <summary>A finger pressed on the screen point of one world point, dragged to another's and released.</summary>
+	internal static void Drag(Vector3 fromWorld, Vector3 toWorld)
+	{
 		Camera camera = Camera.main;
-		Vector3 from = camera.WorldToScreenPoint(scenario.ball.position), to = camera.WorldToScreenPoint(aim);
+		Vector3 from = camera.WorldToScreenPoint(fromWorld), to = camera.WorldToScreenPoint(toWorld);
 		Input.mousePosition = from;
 		Input.SetMouseButton(0, true);
 		Input.SetTouches(new Touch { position = from, phase = TouchPhase.Began });
@@ -77,7 +84,6 @@ public class CareerTests : IDisposable
 		}
 		Input.SetTouches();
 		Input.SetMouseButton(0, false);
-		Assert.True(EngineLoop.RunUntil(() => Goal.goal || Goal.miss, 300));
 	}
 
 	internal static readonly Vector3 TopCorner = new Vector3(2.6f, 1.9f, 0f), Wide = new Vector3(6f, 1f, 0f);

@@ -60,18 +60,7 @@ public class PvpModeTests : IDisposable
 	/// may end the match before the ball arrives.</summary>
 	static void Kick(ScenarioLogic scenario)
 	{
-		Vector3 from = Camera.main.WorldToScreenPoint(scenario.ball.position), to = Camera.main.WorldToScreenPoint(new Vector3(0.5f, 1.2f, 0f));
-		Input.mousePosition = from;
-		Input.SetMouseButton(0, true);
-		Input.SetTouches(new Touch { position = from, phase = TouchPhase.Began });
-		EngineLoop.Step();
-		for (int i = 1; i <= 10; i++)
-		{
-			Input.SetTouches(new Touch { position = Vector3.Lerp(from, to, i / 10f), phase = TouchPhase.Moved });
-			EngineLoop.Step();
-		}
-		Input.SetTouches();
-		Input.SetMouseButton(0, false);
+		CareerTests.Drag(scenario.ball.position, new Vector3(0.5f, 1.2f, 0f));
 		Assert.True(EngineLoop.RunUntil(() => Goal.goal || Goal.miss || CGMatch.pCurrentMatch.GetStatus() != CGMatch.Status.Started, 300));
 	}
 
