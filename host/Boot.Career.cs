@@ -62,6 +62,19 @@ namespace Host
 			Hud hud = scene.Add<Hud>("Hud", panels);
 			hud.gameObject.SetActive(false);
 			hud.lifeCountPanel = scene.Add<LifeCountPanel>("LifeCountPanel", hud.transform);
+			// The lives panel slides in after a miss, and each life's icon fades out once that life is lost.
+			TweenPosition slide = hud.lifeCountPanel.gameObject.AddComponent<TweenPosition>();
+			slide.from = new Vector3(-200f, 0f, 0f);
+			slide.enabled = false;
+			hud.lifeCountPanel.slidePanelAnimation = new UITweener[] { slide };
+			hud.lifeCountPanel.lifeAnimations = new UITweener[3];
+			for (int i = 0; i < 3; i++)
+			{
+				TweenAlpha lost = scene.Add<UISprite>("Life" + (i + 1), hud.lifeCountPanel.transform).gameObject.AddComponent<TweenAlpha>();
+				lost.to = 0f;
+				lost.enabled = false;
+				hud.lifeCountPanel.lifeAnimations[i] = lost;
+			}
 			// The boosters the player can take into a match, one slot each, and the retake button.
 			hud.powerUpPanel = scene.Add<PowerUpPanel>("PowerUpPanel", hud.transform);
 			foreach (PowerupType booster in new[] { PowerupType.FireBall, PowerupType.FreezeBall, PowerupType.MultiBall })

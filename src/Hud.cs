@@ -15,13 +15,16 @@ public class Hud : MonoBehaviour
     public UILabel _MultiplierLabel;
 
     /// <summary>
-    /// Shows the HUD; in a career match the objectives of the round being played are set.
+    /// Shows the HUD with its lives panel; in a career match the objectives of the round being played are set.
     /// </summary>
     public void Show(bool inShow)
     {
         gameObject.SetActive(inShow);
         if (!inShow)
             return;
+
+        if (lifeCountPanel != null)
+            lifeCountPanel.gameObject.SetActive(true);
 
         if (_TargetObjective != null && QuestManager.Instance != null)
         {

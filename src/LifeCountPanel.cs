@@ -95,8 +95,6 @@ public class LifeCountPanel : MonoBehaviour
 
         MatchLogic.OnDeinit += HandleOnMatchEnded;
 
-        StageManager.matchStateData.OnChange += HandleShotTaken;
-
         QuestManager.OnLifeStatus += HandleLifeStatus;
         QuestTimer.OnTimerUpdate += OnTimerUpdate;
 
@@ -166,6 +164,9 @@ public class LifeCountPanel : MonoBehaviour
             HandleLifeStatus(false);
         }
 
+        // Each match has its own state, so the panel listens to the one being played.
+        StageManager.matchStateData.OnChange -= HandleShotTaken;
+        StageManager.matchStateData.OnChange += HandleShotTaken;
         previousMisses = 0;
         ResetLives();
         mIsInWarning = true;

@@ -154,10 +154,13 @@ public class CareerTests : IDisposable
 	{
 		ScenarioLogic scenario = PlayFirstMatch();
 		PostMatchFailPanel fail = Find<PostMatchFailPanel>();
+		LifeCountPanel lives = Find<Hud>().lifeCountPanel;
 		for (int kick = 0; kick < 5; kick++)
 		{
 			Swipe(scenario, Wide);
 			Assert.True(NextShotOr(scenario, () => fail.isShown));
+			if (kick == 0)
+				AssertLifeLost(lives, 1);
 		}
 		Assert.True(fail.isShown);
 		Assert.Equal(0, StageManager.matchStateData.goals);
@@ -195,5 +198,20 @@ public class CareerTests : IDisposable
 		Assert.Equal(States.SinglePlayer, State);
 		Assert.Equal(0, StageManager.pCurrentRound);
 		Assert.Equal(0, StageManager.matchStateData.currentScenario);
+		// The match tried again keeps its own misses on the lives panel.
+		Assert.False(hud.lifeCountPanel._isOpen);
+		Swipe(scenario, Wide);
+		Assert.True(NextShotOr(scenario, () => fail.isShown));
+		AssertLifeLost(hud.lifeCountPanel, 1);
+	}
+
+	/// <summary>The lives panel is on screen, slid in, with the icon of life 'lost' fading out and the next one whole.</summary>
+	static void AssertLifeLost(LifeCountPanel lives, int lost)
+	{
+		Assert.True(lives.gameObject.activeInHierarchy);
+		Assert.True(lives._isOpen);
+		EngineLoop.RunUntil(() => lives.lifeAnimations[lost - 1].tweenFactor == 1f, 120);
+		Assert.Equal(1f, lives.lifeAnimations[lost - 1].tweenFactor);
+		Assert.Equal(0f, lives.lifeAnimations[lost].tweenFactor);
 	}
 }
