@@ -198,6 +198,10 @@ public class PvpModeTests : IDisposable
 		// The player's own record of the tournament: won, or lost on the way.
 		Dictionary<string, int> record = winner.IsLocal ? UserData.pInstance.TournamentsWon : UserData.pInstance.TournamentsLost;
 		Assert.Equal(1, record["Tournament_Street"]);
+		// The server counts every live match started, and a tournament won.
+		List<GSData> progress = GSLocalServer.Requests.FindAll(r => r.GetString("eventKey") == "achievementUpdateProgress").ConvertAll(r => r.GetGSData("progress"));
+		Assert.Contains(progress, p => p.GetInt("PlayLiveMatch") == 1);
+		Assert.Equal(winner.IsLocal, progress.Exists(p => p.GetInt("WinTournaments") == 1));
 	}
 
 	[Fact]
