@@ -118,6 +118,9 @@ namespace Host
 			scenario.shotFeedbackPanel = scene.Add<ShotFeedbackPanel>("ShotFeedbackPanel", panels);
 			scenario._ObstaclesParent = scene.Add<ObstaclesParent>("Obstacles");
 			scenario._LifeCountPanel = hud.lifeCountPanel;
+			// A bullet-time approach slows from full speed to a fifth (easy) or to three fifths (hard) as it nears the ball.
+			scenario.btAnimRate_Easy = AnimationCurve.Linear(0f, 1f, 1f, 0.2f);
+			scenario.btAnimRate_Hard = AnimationCurve.Linear(0f, 1f, 1f, 0.6f);
 			// The bonus shot's effect, which the scenario clones from a template kept off.
 			Transform templates = scene.Add<Transform>("MatchTemplates");
 			templates.gameObject.SetActive(false);

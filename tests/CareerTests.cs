@@ -146,7 +146,20 @@ public class CareerTests : IDisposable
 		EngineLoop.Run(3);
 		CareerMap.MapSlots[1].SendMessage("OnClick");
 		EngineLoop.Run(3);
-		Assert.Contains(Singleton<GuiManager>.Instance._StatePanels.GetComponentsInChildren<PreLevelPanel>(), p => p.isShown && p._LevelLabel.text == "2");
+		PreLevelPanel next = Assert.Single(Singleton<GuiManager>.Instance._StatePanels.GetComponentsInChildren<PreLevelPanel>(), p => p.isShown);
+		Assert.Equal("2", next._LevelLabel.text);
+
+		// The second match's first kick has a bullet-time approach: the run-up slows down as it nears the ball (half way
+		// between the easy and the hard rate), and the ball is the player's once the approach is over.
+		next.OnClickPlay();
+		float slowest = 1f;
+		Assert.True(EngineLoop.RunUntil(() =>
+		{
+			if (scenario.player.AnimSpeed > 0f)
+				slowest = Mathf.Min(slowest, scenario.player.AnimSpeed);
+			return scenario.AcceptingSwipes;
+		}, 1200));
+		Assert.InRange(slowest, 0.4f, 0.6f);
 	}
 
 	[Fact]
