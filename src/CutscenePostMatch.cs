@@ -187,13 +187,20 @@ public class CutscenePostMatch : CutSceneBase
     {
         yield return new WaitForSeconds(waitDuration);
 
-        // Models are restored in the order recorded: platform first, then local player, then
-        // opponents.
+        CutsceneManager.StopMovie();
+    }
+
+    /// <summary>
+    /// However the cutscene is stopped, its models are put back before it is destroyed, in the order
+    /// recorded: platform first, then local player, then opponents.
+    /// </summary>
+    public override void Delete()
+    {
         foreach (var item in mPlayerOldParentInfo)
         {
             item._Player.parent = item._ParentBeforePlayingCutscene;
         }
-        CutsceneManager.StopMovie();
+        base.Delete();
     }
 
     private void OnDestroy()

@@ -650,7 +650,12 @@ public class KOTournamentManager : CGGameManagerBase
         else
         {
             if (match.GetWinner() != null)
+            {
+                // The end cutscene that the match-end stats wait for.
+                CutsceneManager.OnMovieStart += OnPostMatchCutSceneStarted;
+                CutsceneManager.StartMovie("cutscenes/PfCutScenePostMatch", gameObject, StageManager.currentStage, AvatarManager.pCurrentPlayer, null, match.GetWinner());
                 StartCoroutine(WaitAndUpdateMatchEndStats(match));
+            }
             UiHudOneVsOne.HideHud();
             UiHudOneVsOne.OnExitGameButtonCallback -= OnQuitGame;
             if (mArena._PlayersPerMatch > 1)

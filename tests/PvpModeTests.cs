@@ -132,9 +132,9 @@ public class PvpModeTests : IDisposable
 		Assert.True(EngineLoop.RunUntil(() => CGMatch.pCurrentMatch != null && CGMatch.pCurrentMatch.GetStatus() == CGMatch.Status.Started, 60 * 40));
 		Assert.Equal(Stage.National, StageManager.currentStage);
 		Assert.True(PlayUntil(() => CGMatch.pCurrentMatch.GetStatus() >= CGMatch.Status.Ended, 60 * 300));
-		// A hit is worth 10 points, more once the shot has gone through the round's targets.
+		// A hit is worth 10 points, more where the shot has gone through the round's floating targets.
 		KOTournamentPlayer local = Players().Find(p => p.IsLocal);
-		Assert.True(local.Score > 10 * local.GoalsScored);
+		Assert.True(local.GoalsScored > 0 && local.Score >= 10 * local.GoalsScored);
 		Assert.True(EngineLoop.RunUntil(() => GuiSingleton<UiOneVsOnePostMatch>.Instance != null && GuiSingleton<UiOneVsOnePostMatch>.Instance.isShown, 60 * 30));
 	}
 
@@ -190,6 +190,7 @@ public class PvpModeTests : IDisposable
 		Assert.Equal(10 - RealTimeTournamentManager._Tournament.pLoseMedals, UserData.pInstance.CurrentMedals);
 		Assert.True(PlayUntil(() => Players().FindAll(p => p.pCurrentStage == TournamentStages.Final).Count == 2, 60 * 120));
 		List<KOTournamentPlayer> finalists = Players().FindAll(p => p.pCurrentStage == TournamentStages.Final);
+		int coins = UserData.pPlayer.softCurrency;
 		Assert.True(PlayUntil(() => finalists.TrueForAll(p => p.pStatus == Player.Status.Ended), 60 * 120));
 		EngineLoop.Run(10);
 		KOTournamentPlayer winner = Assert.Single(Players(), p => p.pTournamentsWonInSession == 1);
@@ -202,6 +203,11 @@ public class PvpModeTests : IDisposable
 		List<GSData> progress = GSLocalServer.Requests.FindAll(r => r.GetString("eventKey") == "achievementUpdateProgress").ConvertAll(r => r.GetGSData("progress"));
 		Assert.Contains(progress, p => p.GetInt("PlayLiveMatch") == 1);
 		Assert.Equal(winner.IsLocal, progress.Exists(p => p.GetInt("WinTournaments") == 1));
+		// Once the final's end cutscene plays, the player is paid as its winner or its runner-up, and a win is counted.
+		EngineLoop.Run(60);
+		int paid = winner.IsLocal ? RealTimeTournamentManager._Tournament._WinnerAmount : finalists.Exists(p => p.IsLocal) ? RealTimeTournamentManager._Tournament._RunnerUpAmount : 0;
+		Assert.Equal(coins + paid, UserData.pPlayer.softCurrency);
+		Assert.Equal(winner.IsLocal, GSLocalServer.Requests.Exists(r => r.GetString("eventKey") == "achievementUpdateProgress" && r.GetGSData("progress").GetInt("FirstWin") == 1));
 	}
 
 	[Fact]
