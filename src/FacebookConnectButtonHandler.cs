@@ -25,7 +25,7 @@ public class FacebookConnectButtonHandler : MonoBehaviour
         if (ConnectivityMonitor.pIsInternetAvailable)
         {
             UiLoadingCursor.Show(true);
-            FacebookManager.Instance.Login();
+            FacebookManager.Instance.Login(LoginResult);
         }
         else
         {
@@ -36,13 +36,6 @@ public class FacebookConnectButtonHandler : MonoBehaviour
     private void OnEnable()
     {
         UpdateFacebookButtonState();
-    }
-
-    private void Start()
-    {
-        // The handler removes itself after the first login result, so a later login does not reach
-        // it.
-        FacebookManager.Instance.OnLogin += LoginResult;
     }
 
     private void LoginResult(bool result)
