@@ -31,4 +31,10 @@ public class UILevelUpPopup : GuiPanel
 		}
 		Hide(true);
 	}
+
+	protected override void OnHidden()
+	{
+		base.OnHidden();
+		SelneRa.UserNotifyManager.pInstance.DisableShowiningPopup();
+	}
 }

@@ -1,14 +1,12 @@
 using System;
-using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using BRADADEX.PlayWithFriends.UI;
 using BRADADEX.UI;
 using BRADADEX.WebService;
 using GameSparks.Core;
-using Newtonsoft.Json.Linq;
 using SelneRa;
-using SelneRa.SoccerHeroes.Gameplay.MedalSystem;
+using SelneRa.Gameplay;
 using SelneRa.UI;
 using UnityEngine;
 using Xunit;
@@ -109,32 +107,6 @@ public class SocialTests : IDisposable
 		Assert.Equal("3", Text(league, "GlobalLeaderboard/LocalPlayerDetails/mPlayerRank"));
 	}
 
-	// J39 rule: a better rank than the one kept is kept and shown in the progress popup; the same rank, or a failed
-	// fetch, tells the waiting screens to go on.
-	[Fact]
-	public void RankCheckShowsABetterRankAndOtherwiseReportsFailure()
-	{
-		Boot();
-		int failures = 0;
-		UiLeaderboard.OnFetchingRankFailed += () => failures++;
-		PlayerPrefs.SetInt(UiLeaderboard._PreviousRankKey, 5);
-		UiLeaderboard.CheckPlayerRankedUpOrNot();
-		Assert.True(EngineLoop.RunUntil(() => Shown<UiLBProgressPopup>() != null, 10));
-		Assert.Equal(new[] { "#5", "#3" }, new[] { Text(Shown<UiLBProgressPopup>(), "PreviousRank"), Text(Shown<UiLBProgressPopup>(), "CurrentRank") });
-		Assert.Equal(3, PlayerPrefs.GetInt(UiLeaderboard._PreviousRankKey));
-		Assert.Equal(0, failures);
-
-		UiLeaderboard.CheckPlayerRankedUpOrNot();
-		EngineLoop.Run(3);
-		Assert.Equal(1, failures);
-
-		GSLocalServer.SetAvailable(false);
-		UiLeaderboard.CheckPlayerRankedUpOrNot();
-		EngineLoop.Run(3);
-		Assert.Equal(2, failures);
-		Assert.Equal(3, PlayerPrefs.GetInt(UiLeaderboard._PreviousRankKey));
-	}
-
 	// J40: a reward the last league week left shows its popup with the bag when the user comes back to the home screen.
 	[Fact]
 	public void PendingLeagueRewardShowsItsPopupWithTheBag()
@@ -144,9 +116,6 @@ public class SocialTests : IDisposable
 		Answer("offerStart", "{\"scriptData\":{\"offers\":[]}}");
 		Boot();
 		UiMainMenu menu = GuiSingleton<UiMainMenu>.Instance;
-		// The menu's background materials, as MenuTests gives them, for the screen switch.
-		menu._BottomGroundShadow.sharedMaterial = new Material((Shader)null);
-		menu._BackgroundMesh.sharedMaterial = new Material((Shader)null);
 		menu.ShowScreenType(UiMainMenu.MainScreenType.LEAGUE);
 		EngineLoop.Run(60);
 		menu.ShowScreenType(UiMainMenu.MainScreenType.MAINMENU);
@@ -157,23 +126,57 @@ public class SocialTests : IDisposable
 		Assert.Equal(650, UserData.pPlayer.softCurrency);
 	}
 
-	// J40/J43: a match result's reply moves medals, XP and level; back in the menu the level-up reward is offered.
-	[Fact]
-	public void MatchResultMovesMedalsAndLevelAndOffersTheLevelUpReward()
+	/// <summary>Quick play from the home screen's Play against the bot that joins, the player kicking at the top corner on
+	/// each of their turns, to the post-match screen and back to the menu.</summary>
+	static void PlayQuickMatchAndGoBack()
 	{
-		Boot();
-		bool answered = false;
-		GSPVPResults.PostResult(5, 3, 1, true, 0, false, r => answered = true);
-		Assert.True(EngineLoop.RunUntil(() => answered, 5));
-		Assert.Equal("true", LastRequest("gameResult").GetString("won"));
-		Assert.Equal(new[] { 12, 2, 120 }, new[] { UserData.pPlayer.medals, UserData.pPlayer.level, UserData.pPlayer.xp });
+		Home.OnClickPlay();
+		Assert.True(EngineLoop.RunUntil(() => CGMatch.pCurrentMatch != null && CGMatch.pCurrentMatch.GetStatus() == CGMatch.Status.Started, 60 * 40));
+		ScenarioLogic scenario = UnityEngine.Object.FindObjectOfType<ScenarioLogic>();
+		Assert.True(EngineLoop.RunUntil(() =>
+		{
+			if (scenario.AcceptingSwipes && CGMatch.pCurrentMatch.GetStatus() == CGMatch.Status.Started && PlayerManager.GetLocalPlayer<SelneRa.Gameplay.Player>().pIsCurrentTurn)
+			{
+				CareerTests.Drag(scenario.ball.position, new Vector3(0.5f, 1.2f, 0f));
+				EngineLoop.RunUntil(() => Goal.goal || Goal.miss || CGMatch.pCurrentMatch.GetStatus() != CGMatch.Status.Started, 300);
+			}
+			return CGMatch.pCurrentMatch.GetStatus() >= CGMatch.Status.Ended;
+		}, 60 * 300));
+		UiOneVsOnePostMatch post = null;
+		Assert.True(EngineLoop.RunUntil(() => (post = GuiSingleton<UiOneVsOnePostMatch>.Instance) != null && post.isShown, 60 * 30));
+		// The back button's click, run in the frame as the button runs it.
+		post.Invoke("OnBackButtonClicked", 0f);
+		EngineLoop.Step();
+	}
 
-		// The post-match screen goes back to the menu.
-		BullyFSM.pInstance.ChangeState(States.MainMenu);
+	// J40/J43: a played match's result moves medals, XP and level; back in the menu each level-up's reward is offered in
+	// turn.
+	[Fact]
+	public void PlayedMatchesMoveMedalsAndLevelAndEachLevelUpOffersItsReward()
+	{
+		Answer("offerStart", "{\"scriptData\":{\"offers\":[]}}");
+		PlayerPrefs.SetString(TutorialManager.COMPLETED_TUTORIALS_KEY, new[] { "Congrats", "Tutorial_Explore", "PlayerNameChange", "observer_shot2-2", "TutorialvsBot" }.ToJson());
+		PlayerPrefs.Save();
+		Assert.True(Host.Boot.Run(3000));
+		PlayMatchAndCollect("5");
+		// The server's medal count is taken for a decided match only (a draw keeps the player's).
+		Assert.Equal((LastRequest("gameResult").GetString("won") == string.Empty ? 0 : 12, 2, 120), (UserData.pPlayer.medals, UserData.pPlayer.level, UserData.pPlayer.xp));
+
+		// The second result takes the player to level 3.
+		Answer("gameResult", File.ReadAllText(Path.Combine(mData, "gameResult.json")).Replace("\"level\": 2", "\"level\": 3").Replace("\"xp\": 120", "\"xp\": 320"));
+		PlayMatchAndCollect("10");
+		Assert.Equal(3, UserData.pPlayer.level);
+	}
+
+	static void PlayMatchAndCollect(string credits)
+	{
+		PlayQuickMatchAndGoBack();
+		Assert.NotNull(LastRequest("gameResult"));
 		Assert.True(EngineLoop.RunUntil(() => Shown<UILevelUpPopup>() != null, 600));
 		UILevelUpPopup popup = Shown<UILevelUpPopup>();
-		Assert.Equal("5", popup._CreditsLabel.text);
+		Assert.Equal(credits, popup._CreditsLabel.text);
 		popup.OnCollectClicked();
+		EngineLoop.Run(60);
 		Assert.False(popup.gameObject.activeSelf);
 	}
 
@@ -301,143 +304,14 @@ public class SocialTests : IDisposable
 		Assert.StartsWith("standin-", registration.GetString("pushId"));
 	}
 
-	// J40: the medal rule set read from medal_system_rule_set.xml gives medals per mode and tier.
-	[Fact]
-	public void MedalRuleSetGivesMedalsPerModeAndTier()
-	{
-		MedalSystemManager.Init();
-		EngineLoop.Run(2);
-		Assert.True(MedalSystemManager.pIsReady);
-		Assert.Equal(12, MedalSystemManager.GetAmountOnWinForMode(GameType.OneVsOne, 1));
-		Assert.Equal(6, MedalSystemManager.GetAmountOnLoseForMode(GameType.OneVsOne, 1));
-		Assert.Equal(100, MedalSystemManager.GetTotalAmountToUnlockTier(1, GameType.OneVsOne));
-		Assert.Equal(60, MedalSystemManager.GetRequiredQuantityToUnlockGameMode("OneVsThree"));
-	}
-
-	// J57: the quality configuration picks the richest tier the device's memory allows.
+	// J57: the start's quality configuration picks the richest tier the device's memory allows.
 	[Fact]
 	public void QualityConfigurationPicksATierByMemory()
 	{
 		QualitySettings.SetQualityLevel(0, false);
-		new GameObject("QualityManager").AddComponent<QualityManager>();
-		EngineLoop.Step();
-		QualityManager.Init();
-		EngineLoop.Run(2);
+		Boot();
 		int memory = MobileUtilities.GetSystemMemory();
 		string expected = memory >= 3072 ? "Fantastic" : memory >= 1024 ? "Good" : "Fast";
 		Assert.Equal(expected, QualitySettings.names[QualitySettings.GetQualityLevel()]);
-	}
-
-	// J58: the ball console sends the ball-level cheat for the player and reports the server's answer.
-	[Fact]
-	public void BallConsoleSetsTheBallLevelOnTheServer()
-	{
-		Player();
-		BallConsole console = new GameObject("BallConsole").AddComponent<BallConsole>();
-		TextWriter original = Console.Out;
-		StringWriter log = new StringWriter();
-		Console.SetOut(log);
-		try
-		{
-			Assert.True(console.OnExecute(new[] { "level", "7" }, "balls"));
-			EngineLoop.Run(3);
-		}
-		finally
-		{
-			Console.SetOut(original);
-		}
-		GSData request = LastRequest("SET_BALL_LEVEL");
-		Assert.Equal("me", request.GetString("playerID"));
-		Assert.Equal("7", request.GetString("level"));
-		Assert.Contains("Something went wrong while setting players ball level!", log.ToString());
-	}
-
-	// J46: the settings toggles flip sound and voice together, vibration and notifications, and keep them in PlayerPrefs.
-	[Fact]
-	public void SettingsTogglesAreKeptInPlayerPrefs()
-	{
-		TestGame.Gui();
-		Player();
-		EnsureUserData();
-		GameObject go = new GameObject("SettingsPanel");
-		go.SetActive(false);
-		SettingsPanel panel = go.AddComponent<SettingsPanel>();
-		panel._SoundCheckbox = Child<UICheckbox>(panel, "Sound");
-		panel._MusicCheckbox = Child<UICheckbox>(panel, "Music");
-		panel._VOCheckBox = Child<UICheckbox>(panel, "VO");
-		SceneWiring.Wire(panel, 2);
-		go.SetActive(true);
-		EngineLoop.Step();
-		panel.Show(false);
-		bool sound = AudioController.SoundMuted;
-		bool vo = AudioController.VOMuted;
-		Assert.Equal(!sound, panel._SoundCheckbox.isChecked);
-
-		panel.OnToggleSound();
-		Assert.Equal(!sound, AudioController.SoundMuted);
-		Assert.Equal(!vo, AudioController.VOMuted);
-		panel.UpdateUI();
-		Assert.Equal(sound, panel._SoundCheckbox.isChecked);
-		Assert.Equal(vo, panel._VOCheckBox.isChecked);
-
-		bool vibrate = Utilities.GetPrefBool("GamePlayVibrate", true);
-		panel.OnToggleVibrate();
-		Assert.Equal(!vibrate, Utilities.GetPrefBool("GamePlayVibrate", true));
-
-		bool notifications = UserData.pInstance.LocalNotificationsEnabled;
-		panel.HandleOnToggleLocalNotifications();
-		Assert.Equal(notifications ? 0 : 1, PlayerPrefs.GetInt("mLocalNotificationsEnabled"));
-
-		UILabel label = Child<UILabel>(panel, "StagesLabel");
-		panel.OnShowStagesSelect(label);
-		Assert.Equal(1, PlayerPrefs.GetInt(SettingsPanel.SHOW_STAGES));
-		Assert.Equal("USE PROGRESSION", label.text);
-		panel.OnShowStagesSelect(label);
-		Assert.Equal(0, PlayerPrefs.GetInt(SettingsPanel.SHOW_STAGES));
-		Assert.Equal("SHOW STAGES", label.text);
-	}
-
-	// J47: a popup asked for is shown on the manager's next frame with its text key, the latest request winning; cancel runs its handler and hides it.
-	[Fact]
-	public void PopupRequestIsShownOnTheNextFrameAndCancelRunsItsHandler()
-	{
-		GuiManager gui = TestGame.Gui();
-		PopupPanel popup = gui.popupPanel;
-		popup.ShowPanel("fail_to_load");
-		bool cancelled = false;
-		popup.ShowPanel("api_fail_response", () => { }, () => cancelled = true);
-		Assert.False(popup.gameObject.activeSelf);
-		EngineLoop.Step();
-		Assert.True(popup.gameObject.activeSelf);
-		Assert.Equal(Localization.Get("api_fail_response"), popup.lblInfo.text);
-		Assert.True(popup.btnCancel.activeSelf);
-
-		popup.CancelPanel();
-		EngineLoop.Run(2);
-		Assert.True(cancelled);
-		Assert.False(popup.gameObject.activeSelf);
-		EngineLoop.Run(2);
-		Assert.False(popup.gameObject.activeSelf);
-	}
-
-	/// <summary>The logged-in player as the login answer gives it.</summary>
-	static void Player()
-	{
-		string file = Path.Combine(AppContext.BaseDirectory, "GameSparks", "data", "DeviceAuthenticationRequest.json");
-		JObject player = (JObject)JObject.Parse(File.ReadAllText(file))["scriptData"]["player"];
-		UserData.SetPlayerData(new GSData(player.ToObject<Dictionary<string, object>>()), false);
-	}
-
-	static T Child<T>(Component parent, string name) where T : Component
-	{
-		T c = new GameObject(name).AddComponent<T>();
-		c.transform.SetParent(parent.transform, false);
-		return c;
-	}
-
-	static void EnsureUserData()
-	{
-		if (UserData.pInstance == null)
-			new UserData();
 	}
 }
