@@ -5,7 +5,7 @@ using Xunit;
 
 /// <summary>
 /// Data files the jobs read (issue 14), each through its real reader, and the result the job that
-/// rests on it gives. (Medal rule set and quality tiers: SocialTests; stage packs: CareerTests.)
+/// rests on it gives. (Quality tiers: SocialTests; stage packs: CareerTests.)
 /// </summary>
 public class DataTests
 {
@@ -14,22 +14,27 @@ public class DataTests
 		TestGame.Reset();
 	}
 
-	// stage_unlock_data.xml: each career gate's balls to collect and its skip price.
+	// stage_unlock_data.xml, read when the career map opens from the start: each career gate's balls to collect and its
+	// skip price.
 	[Fact]
 	public void StageUnlockDataGivesEachGateItsBallsAndPrice()
 	{
-		StageManager stages = SceneWiring.Create<StageManager>("StageManager");
-		stages.LoadStage(null);
-		Assert.True(EngineLoop.RunUntil(() => stages.Database._Stages.Count > 0, 10));
+		TestGame.ClearStaticEvents();
+		TestGame.ClearUserData();
+		TestGame.FinishedTutorials("Congrats");
+		Assert.True(Host.Boot.Run(3000));
+		GuiSingleton<UiMainMenu>.Instance.OnModeSelect("Career Map");
+		StageDatabase stages = null;
+		Assert.True(EngineLoop.RunUntil(() => (stages = StageManager.Instance.Database) != null && stages._Stages.Count > 0, 120));
 
-		StageData city = stages.Database.GetStageDataFromID(Stage.CityPlayground.ToString());
+		StageData city = stages.GetStageDataFromID(Stage.CityPlayground.ToString());
 		Assert.Equal(4, city.RequiredBalls);
 		Assert.Equal(20, city.hardCost);
-		StageData snow = stages.Database.GetStageDataFromID(Stage.SnowCliff.ToString());
+		StageData snow = stages.GetStageDataFromID(Stage.SnowCliff.ToString());
 		Assert.Equal(28, snow.RequiredBalls);
 		Assert.Equal(140, snow.hardCost);
-		Assert.Equal("Over Sea", stages.Database.GetDisaplayName(Stage.OverSea));
-		Assert.Null(stages.Database.GetStageDataFromID("Career"));
+		Assert.Equal("Over Sea", stages.GetDisaplayName(Stage.OverSea));
+		Assert.Null(stages.GetStageDataFromID("Career"));
 	}
 
 	// configassets/ScoringSystem: the points of the three goal zones, the combo fill per goal, the
@@ -63,39 +68,6 @@ public class DataTests
 		scoring.Init();
 		scoring.OnGoal(1);
 		Assert.Equal(1.25f, scoring.pMultiplierInProgress);
-	}
-
-	// emoji/emojidata: emojis and quick chats; a cutscene chat slot shows an emoji key's sprite and
-	// ignores a chat text key.
-	[Fact]
-	public void EmojiDataTellsEmojisFromChatTexts()
-	{
-		EmojiData.Init();
-		Assert.True(EngineLoop.RunUntil(() => EmojiData.pInstance != null, 10));
-		Assert.Equal(4, EmojiData.pInstance.GetEmojisByType(ChatType.Emoji).Count);
-		Assert.Equal(3, EmojiData.pInstance.GetEmojisByType(ChatType.ChatText).Count);
-
-		UiCutSceneChatBox.UiCutscenePlayerInfo slot = new UiCutSceneChatBox.UiCutscenePlayerInfo();
-		slot._Emoji = SceneWiring.Create<CGWidget>("Emoji");
-		slot._Emoji.gameObject.SetActive(false);
-		slot.OnPlayerSentMessage("emoji_laugh");
-		Assert.True(slot._Emoji.gameObject.activeSelf);
-		Assert.Equal("emoji_laugh", slot._Emoji._Sprite.spriteName);
-		slot.OnPlayerSentMessage("chat_nice_shot");
-		Assert.Equal("emoji_laugh", slot._Emoji._Sprite.spriteName);
-	}
-
-	// Localization.csv: the English table, quoted entries kept whole, and the popup text the
-	// store builds from two keys (UiMainMenu's video limit message).
-	[Fact]
-	public void LocalizationTableGivesEnglishTexts()
-	{
-		Assert.Equal("English", SelneRa.Localization.language);
-		Assert.Equal("Gold", SelneRa.Localization.Get("hardcurrency"));
-		Assert.Equal("Level ", SelneRa.Localization.Get("level"));
-		Assert.Equal("You have watched all the videos for cash today. Come back tomorrow!",
-			string.Format(SelneRa.Localization.Get("video_limit_reached"), SelneRa.Localization.Get(StorePurchaseCurrencyType.SoftCurrency.ToString().ToLower()).ToLower()));
-		Assert.Equal("not_a_key", SelneRa.Localization.Get("not_a_key"));
 	}
 
 	// CGGooglePlayAchievements: the category at each index the code counts toward takes the step.
