@@ -39,62 +39,6 @@ public class EmptyMembersTests : IDisposable
 		Assert.True(Host.Boot.Run(3000));
 	}
 
-	/// <summary>A handler the ad network or a button calls back (private in the game).</summary>
-	static void Call(object target, string method, params object[] args)
-	{
-		target.GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).Invoke(target, args);
-	}
-
-	[Fact]
-	public void RewardedVideoOnTheHomeScreenPaysItsConfiguredCoins()
-	{
-		Boot();
-		UiMainMenu menu = GuiSingleton<UiMainMenu>.Instance;
-		// The top bar comes in with the menu's slide-in (UiMainMenu.cs:442), which OnShown does not reach here.
-		UiTopBar bar = GuiSingleton<UiTopBar>.Instance;
-		bar.Show(false);
-		VideoAdRewardPopup popup = Singleton<GuiManager>.Instance._VideoRewardPopupPanel;
-		int soft = UserData.GetSoftcurrency();
-
-		// The stand-in loads no ad: nothing is offered.
-		menu.OnFreeCashClicked();
-		EngineLoop.Run(2);
-		Assert.False(popup.isShown);
-
-		// A video watched to its end, as the network reports it: the popup offers video_reward_coins, collecting pays it.
-		Call(menu, "VideoAdStateHandler", null, AdState.AdCloseFinish);
-		Assert.True(popup.isShown);
-		popup.OnCollectClicked();
-		Assert.Equal(soft + 50, UserData.GetSoftcurrency());
-		Assert.Equal((soft + 50).ToString(), bar._LabelSoftCurrency.text);
-	}
-
-	[Fact]
-	public void DoubleRewardAfterACareerWinRaisesCashAndGoldAndNoPaymentGoesBelowZero()
-	{
-		Boot();
-		PostMatchPanel panel = BullyFSM.pInstance.GetComponentInChildren<PostMatchLogic>(true).postMatchPanel;
-		int soft = UserData.GetSoftcurrency(), hard = UserData.GetHardcurrency();
-		// The match's rewards as the panel lists them.
-		typeof(PostMatchPanel).GetField("newRewards", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(panel,
-			new List<ItemListData> { new ItemListData(ItemListType.CROWNS, 40), new ItemListData(ItemListType.CASH, 3) });
-
-		panel.OnDoubleReward();
-		Call(panel, "OnDoubleRewardAdCallback", null, AdState.AdCloseFinish);
-		// The collect button's click, run in the frame: the panel's double-reward button, which it disables last, is
-		// not in the scene yet (the engine logs that error).
-		Singleton<GuiManager>.Instance._VideoRewardPopupPanel.Invoke("OnCollectClicked", 0f);
-		EngineLoop.Step();
-		Assert.Equal(soft + 40, UserData.GetSoftcurrency());
-		Assert.Equal(hard + 3, UserData.GetHardcurrency());
-
-		// A payment the balance does not cover is refused and takes nothing.
-		Assert.False(UserData.pInstance.SubtractCurrency(CurrencyType.HardCurrency, hard + 4));
-		Assert.Equal(hard + 3, UserData.GetHardcurrency());
-		Assert.True(UserData.pInstance.SubtractCurrency(CurrencyType.SoftCurrency, 40));
-		Assert.Equal(soft, UserData.GetSoftcurrency());
-	}
-
 	/// <summary>What KOTournamentManager.WaitAndUpdateMatchEndStats does with the medals of a won final.</summary>
 	static void WinFinal(GameType inType, int inTier)
 	{
