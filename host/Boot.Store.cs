@@ -53,12 +53,15 @@ namespace Host
 			CGAdManager.Init();
 		}
 
-		/// <summary>An offer panel in the store: its rewards are cards like the store's, and its panel animation has
-		/// the default clip the offer aims at its marker.</summary>
+		/// <summary>An offer panel in the store: its rewards are cards like the store's, its buy button sits in a
+		/// container, and its panel animation has the default clip the offer aims at its marker.</summary>
 		static Offerpopup StoreOffer(SceneWiring.Scene scene, string name, Transform parent, UICard card)
 		{
 			Offerpopup offer = scene.Add<Offerpopup>(name, parent);
 			offer._CardPrefab = card;
+			// Its buy button, which a bought offer switches off.
+			offer._ContainerPurchaseButtonWidget = scene.Add<UIWidget>("Buy", offer.transform);
+			scene.Add<UIButton>("Button", offer._ContainerPurchaseButtonWidget.transform);
 			UiAnim anim = scene.Add<UiAnim>("Anim", offer.transform);
 			anim._DefaultAnim = "Out";
 			anim._Anims = new List<AnimBase> { new AnimBase { _Name = "Out" } };

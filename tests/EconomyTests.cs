@@ -228,6 +228,22 @@ public class EconomyTests : IDisposable
 	}
 
 	[Fact]
+	public void StoreOfferBoughtWithGoldClosesItsPopupAndDisablesItsButton()
+	{
+		Boot();
+		UIStore store = OpenStore();
+		Offerpopup offer = Array.Find(store.GetComponentsInChildren<Offerpopup>(), o => o.pCurrentOffer._id == "cash_offer");
+
+		offer.OnClickBuy();
+		Assert.Equal("Purchase Successful", Popup());
+		Assert.False(UserData.pPlayer.offers.ContainsKey("cash_offer"));
+		ClosePopup();
+		Assert.False(offer._ContainerPurchaseButtonWidget.GetComponentInChildren<UIButton>().enabled);
+		// Once the cash effect has run, the store drops the offer.
+		Assert.True(EngineLoop.RunUntil(() => !offer.gameObject.activeSelf, 300));
+	}
+
+	[Fact]
 	public void SalePromoIconOpensThePanelOfTheSaleRunningNow()
 	{
 		UiMainMenu menu = Boot();
