@@ -244,6 +244,24 @@ public class EconomyTests : IDisposable
 	}
 
 	[Fact]
+	public void StoreBagCardsShowTheBagsContents()
+	{
+		Boot();
+		UIStore store = OpenStore();
+
+		foreach (string bag in new[] { "bag_bronze", "bag_silver" })
+		{
+			Tap(Card(store, bag)._CardClick);
+			UiBagDetail detail = null;
+			Assert.True(EngineLoop.RunUntil(() => (detail = Array.Find(Gui._Root.GetComponentsInChildren<UiBagDetail>(), d => d._LabelBagName.text == Localization.Get(bag))) != null, 300));
+			Gacha gacha = GSConfiguration.mCatalog.gacha[bag];
+			Assert.Equal(gacha.totalCards.ToString(), detail._LabelCards.text);
+			Assert.Equal(gacha.softCurrency[0] + " - " + gacha.softCurrency[1], detail._labelCash.text);
+			Assert.Equal(gacha.guarantees.Count, detail._GridGurantee.transform.childCount);
+		}
+	}
+
+	[Fact]
 	public void SalePromoIconOpensThePanelOfTheSaleRunningNow()
 	{
 		UiMainMenu menu = Boot();
