@@ -214,6 +214,8 @@ public class LockerRoomLogic : StateBase
         // Coroutines are stopped before the panel events are unhooked, so a running gender change
         // or tutorial start cannot call back into a torn-down panel.
         StopAllCoroutines();
+        // Going home changes the state before the menu reports the new screen, so the change is sent here.
+        HandleScreenChange(UiMainMenu.Instance.pEndScreenType);
         UnsubscribeEvents();
 		if (Data.HasInstance()) {
 			Data.Instance.Save ();

@@ -4,6 +4,7 @@ using System.IO;
 using BRADADEX.WebService;
 using GameSparks.Core;
 using SelneRa;
+using SelneRa.UI.Locker.Customisation;
 using UnityEngine;
 using Xunit;
 
@@ -258,6 +259,33 @@ public class EconomyTests : IDisposable
 			Assert.Equal(gacha.totalCards.ToString(), detail._LabelCards.text);
 			Assert.Equal(gacha.softCurrency[0] + " - " + gacha.softCurrency[1], detail._labelCash.text);
 			Assert.Equal(gacha.guarantees.Count, detail._GridGurantee.transform.childCount);
+		}
+	}
+
+	[Fact]
+	public void OutfitChangedInTheLockerRoomAndLeftByHomeReachesTheServer()
+	{
+		// The player owns a second shirt.
+		string login = Path.Combine(mData, "DeviceAuthenticationRequest.json");
+		Newtonsoft.Json.Linq.JObject answer = Newtonsoft.Json.Linq.JObject.Parse(File.ReadAllText(login));
+		answer["scriptData"]["player"]["inventory"]["tshirt_blue"] = Newtonsoft.Json.Linq.JObject.Parse(@"{""_id"": ""tshirt_blue"", ""level"": 1, ""owned"": 1, ""itemType"": ""HalfSleeve""}");
+		File.WriteAllText(login, answer.ToString());
+		Boot();
+		LockerRoomPanel panel = GuiSingleton<UiMainMenu>.Instance._LockerRoomPanel;
+		// A new device wears one of the owned shirts; each visit changes to the other.
+		string worn = Mannequin.Instance.shirt.ID;
+		for (int visit = 0; visit < 2; visit++)
+		{
+			string shirt = worn == "tshirt_white" ? "tshirt_blue" : "tshirt_white";
+			int sent = GSLocalServer.Requests.FindAll(r => r.GetString("eventKey") == "equipmentSaveEquipped").Count;
+			Tab(bar => bar.OnClickLockerRoom());
+			panel.SelectArticleTab(ArticleType.Shirt, GameItem.Subcategory.None);
+			EngineLoop.Run(3);
+			Tap(panel.itemPanel.GetItemWithID(shirt));
+			Tab(bar => bar.OnShoeClick());
+			Assert.Equal(sent + 1, GSLocalServer.Requests.FindAll(r => r.GetString("eventKey") == "equipmentSaveEquipped").Count);
+			Assert.Equal(shirt, LastRequest("equipmentSaveEquipped").GetGSData("equippedItems").GetString("HalfSleeve"));
+			worn = shirt;
 		}
 	}
 
