@@ -307,28 +307,24 @@ public class EconomyTests : IDisposable
 	}
 
 	[Fact]
-	public void VideoButtonsFindNoAdAndSaySo()
+	public void FreeCashVideoPaysItsCoinsUntilTheDailyLimit()
 	{
+		TestGame.Configuration(mData, c => c["common"]["video_reward_hc_per_day"] = Newtonsoft.Json.Linq.JObject.Parse(@"{""_id"": ""video_reward_hc_per_day"", ""attribute"": ""2""}"));
 		UiMainMenu menu = Boot();
-		int cash = UserData.GetSoftcurrency();
-		TextWriter console = Console.Out;
-		StringWriter log = new StringWriter();
-		Console.SetOut(log);
-		try
-		{
-			menu._MainMenu.OnVideoButtonClick();
-			menu.OnFreeCashClicked();
-			EngineLoop.Run(5);
-		}
-		finally
-		{
-			Console.SetOut(console);
-		}
+		VideoAdRewardPopup reward = Gui._VideoRewardPopupPanel;
 
-		Assert.Contains("no Coins video to show (MainMenu)", log.ToString());
-		Assert.False(UiLoadingCursor.IsActive());
-		Assert.Equal(cash, UserData.GetSoftcurrency());
-		Assert.Null(LastRequest("getVideoRewards"));
+		for (int watched = 0; watched < 2; watched++)
+		{
+			int cash = UserData.GetSoftcurrency();
+			menu.OnFreeCashClicked();
+			Assert.True(EngineLoop.RunUntil(() => reward.isShown, 10));
+			reward.OnCollectClicked();
+			Assert.Equal(cash + 50, UserData.GetSoftcurrency());
+			EngineLoop.Run(3);
+		}
+		menu.OnFreeCashClicked();
+		Assert.Equal(string.Format(Localization.Get("video_limit_reached"), Localization.Get("softcurrency").ToLower()), Popup());
+		Assert.False(reward.isShown);
 	}
 
 	[Fact]

@@ -56,14 +56,9 @@ public class EmptyMembersTests : IDisposable
 		VideoAdRewardPopup popup = Singleton<GuiManager>.Instance._VideoRewardPopupPanel;
 		int soft = UserData.GetSoftcurrency();
 
-		// The stand-in loads no ad: nothing is offered.
+		// A video watched to its end: the popup offers video_reward_coins, collecting pays it.
 		menu.OnFreeCashClicked();
-		EngineLoop.Run(2);
-		Assert.False(popup.isShown);
-
-		// A video watched to its end, as the network reports it: the popup offers video_reward_coins, collecting pays it.
-		Call(menu, "VideoAdStateHandler", null, AdState.AdCloseFinish);
-		Assert.True(popup.isShown);
+		Assert.True(EngineLoop.RunUntil(() => popup.isShown, 10));
 		popup.OnCollectClicked();
 		Assert.Equal(soft + 50, UserData.GetSoftcurrency());
 		Assert.Equal((soft + 50).ToString(), bar._LabelSoftCurrency.text);

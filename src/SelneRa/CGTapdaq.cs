@@ -1,11 +1,15 @@
+using System;
+using Tapdaq;
 using UnityEngine;
 
 namespace SelneRa
 {
 /// <summary>
-/// The Tapdaq ad provider. The ad network is not part of this build, so no ad is ever fetched or
-/// loaded: every show request answers AdFailedToLoad to its handler at once, and no reward is
-/// ever handed out.
+/// The Tapdaq ad provider: asks the ad network for each kind of ad at Init and again after each
+/// one it shows, and tells a show request's handler how the ad went: AdFailedToLoad when none is
+/// loaded, AdLoaded when a banner is up, AdCloseFinish when a video, interstitial or offerwall is
+/// closed (a rewarded video only when watched to its end, else AdCloseAborted). The network's
+/// own rewards are not used: the game grants its rewards on AdCloseFinish.
 /// </summary>
 public class CGTapdaq : iAds
 {
@@ -21,12 +25,14 @@ public class CGTapdaq : iAds
     {
         mAppId = inAppId;
         mClientKey = inKey;
+        TDAdManager.Init(mAppId, mClientKey);
         mIsInitialized = true;
+        FetchAds();
     }
 
     public bool IsAdLoaded(AdType inType)
     {
-        return false;
+        return mIsInitialized && TDAdManager.IsReady(ToTapdaq(inType));
     }
 
     public bool IsAdAvailable(AdType inType)
@@ -41,37 +47,43 @@ public class CGTapdaq : iAds
             Debug.Log("CGTapdaq::FetchAds not initialized");
             return;
         }
-        Debug.Log("CGTapdaq::FetchAds no ad network for app " + mAppId + ", nothing loaded");
+        foreach (AdType type in Enum.GetValues(typeof(AdType)))
+        {
+            if (!IsAdLoaded(type))
+            {
+                TDAdManager.LoadAd(ToTapdaq(type));
+            }
+        }
     }
 
     public void ShowBannerAd(object inObject, AdStateHandler inBannerStateHandler)
     {
-        NotLoaded(AdType.Banner, inBannerStateHandler);
+        Show(AdType.Banner, "banner", inBannerStateHandler);
     }
 
     public void ShowVideoAd(AdStateHandler inVideoAdStateHandler)
     {
-        NotLoaded(AdType.Video, inVideoAdStateHandler);
+        Show(AdType.Video, "video", inVideoAdStateHandler);
     }
 
     public void ShowInterstitialAd(object inObject, AdStateHandler inInsterstatialStateHandler)
     {
-        NotLoaded(AdType.Interstitial, inInsterstatialStateHandler);
+        Show(AdType.Interstitial, "interstitial", inInsterstatialStateHandler);
     }
 
     public void ShowPlacementAd(string placementId, AdStateHandler inBannerStateHandler)
     {
-        NotLoaded(AdType.Interstitial, inBannerStateHandler);
+        Show(AdType.Interstitial, placementId, inBannerStateHandler);
     }
 
     public void ShowRewardVideo(string inCurrencyName, AdStateHandler inRewardAdStateHandler, RewardHanlder inRewardHandler, bool inShowNativeRewardMsg)
     {
-        NotLoaded(AdType.RewardVideo, inRewardAdStateHandler);
+        Show(AdType.RewardVideo, "reward", inRewardAdStateHandler);
     }
 
     public void ShowOfferwall(string inCurrencyName, AdStateHandler inOfferwallStateHandler, RewardHanlder inRewardHandler)
     {
-        NotLoaded(AdType.Offerwall, inOfferwallStateHandler);
+        Show(AdType.Offerwall, "offerwall", inOfferwallStateHandler);
     }
 
     public void HideBannerAd()
@@ -87,14 +99,50 @@ public class CGTapdaq : iAds
     }
 
     /// <summary>
-    /// Answers a show request for an ad that is not loaded.
+    /// Shows the loaded ad of the type and reports its outcome to the handler; once it has closed
+    /// the next one is asked for.
     /// </summary>
-    void NotLoaded(AdType inType, AdStateHandler inHandler)
+    void Show(AdType inType, string inPlacement, AdStateHandler inHandler)
     {
-        Debug.Log("CGTapdaq: no " + inType + " ad loaded");
-        if (inHandler != null)
+        bool watched = false;
+        TDAdManager.ShowAd(ToTapdaq(inType), inPlacement, (TDAdType type, TDAdEvent adEvent) =>
         {
-            inHandler(this, AdState.AdFailedToLoad);
+            AdState? state = null;
+            if (adEvent == TDAdEvent.FailedToShow)
+            {
+                Debug.Log("CGTapdaq: no " + inType + " ad loaded");
+                state = AdState.AdFailedToLoad;
+            }
+            else if (adEvent == TDAdEvent.Shown && inType == AdType.Banner)
+            {
+                state = AdState.AdLoaded;
+            }
+            else if (adEvent == TDAdEvent.Rewarded)
+            {
+                watched = true;
+            }
+            else if (adEvent == TDAdEvent.Closed)
+            {
+                state = inType != AdType.RewardVideo || watched ? AdState.AdCloseFinish : AdState.AdCloseAborted;
+                TDAdManager.LoadAd(type);
+            }
+
+            if (state.HasValue && inHandler != null)
+            {
+                inHandler(this, state.Value);
+            }
+        });
+    }
+
+    static TDAdType ToTapdaq(AdType inType)
+    {
+        switch (inType)
+        {
+            case AdType.Banner: return TDAdType.Banner;
+            case AdType.Video: return TDAdType.Video;
+            case AdType.RewardVideo: return TDAdType.RewardedVideo;
+            case AdType.Offerwall: return TDAdType.Offerwall;
+            default: return TDAdType.Interstitial;
         }
     }
 }
