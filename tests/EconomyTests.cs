@@ -42,9 +42,6 @@ public class EconomyTests : IDisposable
 		PlayerPrefs.Save();
 		Assert.True(Host.Boot.Run(3000));
 		UiMainMenu menu = GuiSingleton<UiMainMenu>.Instance;
-		// The menu's background renderers carry their materials in the scene (the home screen's part).
-		menu._BottomGroundShadow.sharedMaterial = new Material((Shader)null);
-		menu._BackgroundMesh.sharedMaterial = new Material((Shader)null);
 		EngineLoop.Run(10);
 		return menu;
 	}
@@ -293,8 +290,13 @@ public class EconomyTests : IDisposable
 	public void SalePromoIconOpensThePanelOfTheSaleRunningNow()
 	{
 		UiMainMenu menu = Boot();
+		// The sale's icon is on the career map's bar while a sale runs.
+		menu.OnModeSelect("Career Map");
+		Assert.True(EngineLoop.RunUntil(() => CareerTests.State == States.CareerMap, 60));
+		UIButton icon = CareerTests.Find<CareerMapHUD>()._SalePromoButton;
+		Assert.True(icon.gameObject.activeInHierarchy);
 
-		menu.OnSalePromoIconClicked();
+		CareerTests.Click(icon.gameObject);
 		EngineLoop.Run(10);
 		SalePromoPanel panel = Panel<SalePromoPanel>(Gui._OverlayPanels);
 		Assert.True(panel.gameObject.activeSelf);
