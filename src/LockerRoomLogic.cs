@@ -123,9 +123,8 @@ public class LockerRoomLogic : StateBase
 
         AudioController.OnAudioClipSoundEvent += OnAudioClipSoundEvent;
 
-        // Plain assignment, so this replaces any handler already stored in OnOpenBagPanelClosed
-        // instead of adding to it.
-        UiRewardsBagScreen.OnOpenBagPanelClosed = HandleBagClosed;
+        UiRewardsBagScreen.OnOpenBagPanelClosed -= HandleBagClosed;
+        UiRewardsBagScreen.OnOpenBagPanelClosed += HandleBagClosed;
 
 
     }

@@ -878,9 +878,8 @@ public class UiBagDetail : GuiPanel
     public void OnVideoButtonClicked()
     {
         mAdButton.SetDisabled(true, true);
-        // This allows an ad when currentAdsCount equals maxAds, whereas SetData hides the button
-        // at that count. slotContentInfo is assumed to be non-null here.
-        if (mCurrentGachaContent.slotContentInfo.currentAdsCount <= mCurrentGacha.maxAds)
+        // slotContentInfo is assumed to be non-null here.
+        if (mCurrentGachaContent.slotContentInfo.currentAdsCount < mCurrentGacha.maxAds)
         {
             RenbevikAdManager.ShowRewardAds(VideoRewardTypes.TimerSpeedup, AdStateHandler,"Gacha");
         }

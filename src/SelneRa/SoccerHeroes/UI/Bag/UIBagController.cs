@@ -219,11 +219,9 @@ namespace SelneRa.SoccerHeroes.UI.Bag
 
         static void ShowOpenBagPanel(string inKey)
         {
-            UiLoadingCursor.Show(true);
-            // The loading cursor is shown even when the request is rejected because a bag is
-            // already showing.
             if (mInstance.mOpenBag == null && !mInstance.mIsBagShowing)
             {
+                UiLoadingCursor.Show(true);
                 mInstance.mIsBagShowing = true;
                 ResourceManager.Load("uiopenbag/Panel - BagTap", OnOpenBagPanelLoaded, ResourceManager.ResourceType.Object, inKey);
 
@@ -235,9 +233,9 @@ namespace SelneRa.SoccerHeroes.UI.Bag
 
         static void ShowOpenBagPanel(BagRewardsInfo inRewardInfo)
         {
-            UiLoadingCursor.Show(true);
             if (mInstance.mOpenBag == null && !mInstance.mIsBagShowing)
             {
+                UiLoadingCursor.Show(true);
                 mInstance.mIsBagShowing = true;
                 ResourceManager.Load("uiopenbag/Panel - BagTap", OnOpenBagPanelLoaded, ResourceManager.ResourceType.Object, inRewardInfo);
             }
@@ -285,9 +283,8 @@ namespace SelneRa.SoccerHeroes.UI.Bag
             }
             else if (inEvent == ResourceEvent.ERROR)
             {
-                // On error the cursor is hidden but mIsBagShowing stays true, so no further bag
-                // panel can be requested.
                 UiLoadingCursor.Show(false);
+                mInstance.mIsBagShowing = false;
             }
         }
 
