@@ -330,6 +330,19 @@ public class EconomyTests : IDisposable
 	}
 
 	[Fact]
+	public void StoreVideoCardPaysTheGoldTheServerGrantsForAWatchedVideo()
+	{
+		Boot();
+		UIStore store = OpenStore();
+		int gold = UserData.GetHardcurrency();
+
+		Tap(Card(store, "video_gold")._ButtonPurchase);
+		Assert.True(EngineLoop.RunUntil(() => LastRequest("getVideoRewards") != null, 10));
+		Assert.Equal(string.Format(Localization.Get("video_ads_message_gold"), 25 - gold), Popup());
+		Assert.Equal(25, UserData.GetHardcurrency());
+	}
+
+	[Fact]
 	public void SurveyCardSaysNotAvailable()
 	{
 		Boot();
