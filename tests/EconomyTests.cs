@@ -343,6 +343,25 @@ public class EconomyTests : IDisposable
 	}
 
 	[Fact]
+	public void InterstitialOnReturningHomeIsShownToItsEndAndCounted()
+	{
+		TestGame.Configuration(mData, c =>
+		{
+			c["common"]["interstitial_status"] = Newtonsoft.Json.Linq.JObject.Parse(@"{""_id"": ""interstitial_status"", ""attribute"": ""true""}");
+			c["common"]["max_interstitials_per_session"] = Newtonsoft.Json.Linq.JObject.Parse(@"{""_id"": ""max_interstitials_per_session"", ""attribute"": ""3""}");
+			c["common"]["max_interstitials_per_day"] = Newtonsoft.Json.Linq.JObject.Parse(@"{""_id"": ""max_interstitials_per_day"", ""attribute"": ""3""}");
+			c["adPlacements"] = Newtonsoft.Json.Linq.JObject.Parse(@"{""MainMenu"": {""_id"": ""MainMenu"", ""isEnabled"": true}}");
+		});
+		Boot();
+		OpenStore();
+		int watched = CGAdManager.pAdsWatchedInSession;
+
+		Tab(bar => bar.OnShoeClick());
+		Assert.Equal(watched + 1, CGAdManager.pAdsWatchedInSession);
+		Assert.Equal(watched + 1, PlayerPrefs.GetInt(CGAdManager.AdsCountInSessionKey, 0));
+	}
+
+	[Fact]
 	public void SurveyCardSaysNotAvailable()
 	{
 		Boot();
