@@ -287,6 +287,20 @@ public class EconomyTests : IDisposable
 	}
 
 	[Fact]
+	public void BagClosedAfterALockerRoomVisitStillRefreshesTheNotifications()
+	{
+		Boot();
+		Tab(bar => bar.OnClickLockerRoom());
+		Tab(bar => bar.OnShoeClick());
+		int asked = GSLocalServer.Requests.FindAll(r => r.GetString("eventKey") == "buddyGetAll").Count;
+
+		// As a bag screen raises it when it closes.
+		SelneRa.SoccerHeroes.UI.Bag.UiRewardsBagScreen.OnOpenBagPanelClosed("Common");
+		EngineLoop.Run(3);
+		Assert.Equal(asked + 1, GSLocalServer.Requests.FindAll(r => r.GetString("eventKey") == "buddyGetAll").Count);
+	}
+
+	[Fact]
 	public void SalePromoIconOpensThePanelOfTheSaleRunningNow()
 	{
 		UiMainMenu menu = Boot();
