@@ -325,10 +325,10 @@ public class EconomyTests : IDisposable
 	[Fact]
 	public void FreeCashVideoPaysItsCoinsUntilTheDailyLimit()
 	{
-		TestGame.Configuration(mData, c => c["common"]["video_reward_hc_per_day"] = Newtonsoft.Json.Linq.JObject.Parse(@"{""_id"": ""video_reward_hc_per_day"", ""attribute"": ""2""}"));
 		UiMainMenu menu = Boot();
 		VideoAdRewardPopup reward = Gui._VideoRewardPopupPanel;
 
+		// Two a day (video_reward_hc_per_day).
 		for (int watched = 0; watched < 2; watched++)
 		{
 			int cash = UserData.GetSoftcurrency();
