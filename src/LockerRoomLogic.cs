@@ -123,9 +123,8 @@ public class LockerRoomLogic : StateBase
 
         AudioController.OnAudioClipSoundEvent += OnAudioClipSoundEvent;
 
-        // Plain assignment, so this replaces any handler already stored in OnOpenBagPanelClosed
-        // instead of adding to it.
-        UiRewardsBagScreen.OnOpenBagPanelClosed = HandleBagClosed;
+        UiRewardsBagScreen.OnOpenBagPanelClosed -= HandleBagClosed;
+        UiRewardsBagScreen.OnOpenBagPanelClosed += HandleBagClosed;
 
 
     }
@@ -214,6 +213,8 @@ public class LockerRoomLogic : StateBase
         // Coroutines are stopped before the panel events are unhooked, so a running gender change
         // or tutorial start cannot call back into a torn-down panel.
         StopAllCoroutines();
+        // Going home changes the state before the menu reports the new screen, so the change is sent here.
+        HandleScreenChange(UiMainMenu.Instance.pEndScreenType);
         UnsubscribeEvents();
 		if (Data.HasInstance()) {
 			Data.Instance.Save ();

@@ -4,6 +4,7 @@ using System.IO;
 using BRADADEX.WebService;
 using GameSparks.Core;
 using SelneRa;
+using SelneRa.UI.Locker.Customisation;
 using UnityEngine;
 using Xunit;
 
@@ -41,9 +42,6 @@ public class EconomyTests : IDisposable
 		PlayerPrefs.Save();
 		Assert.True(Host.Boot.Run(3000));
 		UiMainMenu menu = GuiSingleton<UiMainMenu>.Instance;
-		// The menu's background renderers carry their materials in the scene (the home screen's part).
-		menu._BottomGroundShadow.sharedMaterial = new Material((Shader)null);
-		menu._BackgroundMesh.sharedMaterial = new Material((Shader)null);
 		EngineLoop.Run(10);
 		return menu;
 	}
@@ -228,11 +226,91 @@ public class EconomyTests : IDisposable
 	}
 
 	[Fact]
+	public void StoreOfferBoughtWithGoldClosesItsPopupAndDisablesItsButton()
+	{
+		Boot();
+		UIStore store = OpenStore();
+		Offerpopup offer = Array.Find(store.GetComponentsInChildren<Offerpopup>(), o => o.pCurrentOffer._id == "cash_offer");
+
+		offer.OnClickBuy();
+		Assert.Equal("Purchase Successful", Popup());
+		Assert.False(UserData.pPlayer.offers.ContainsKey("cash_offer"));
+		ClosePopup();
+		Assert.False(offer._ContainerPurchaseButtonWidget.GetComponentInChildren<UIButton>().enabled);
+		// Once the cash effect has run, the store drops the offer.
+		Assert.True(EngineLoop.RunUntil(() => !offer.gameObject.activeSelf, 300));
+	}
+
+	[Fact]
+	public void StoreBagCardsShowTheBagsContents()
+	{
+		Boot();
+		UIStore store = OpenStore();
+
+		foreach (string bag in new[] { "bag_bronze", "bag_silver" })
+		{
+			Tap(Card(store, bag)._CardClick);
+			UiBagDetail detail = null;
+			Assert.True(EngineLoop.RunUntil(() => (detail = Array.Find(Gui._Root.GetComponentsInChildren<UiBagDetail>(), d => d._LabelBagName.text == Localization.Get(bag))) != null, 300));
+			Gacha gacha = GSConfiguration.mCatalog.gacha[bag];
+			Assert.Equal(gacha.totalCards.ToString(), detail._LabelCards.text);
+			Assert.Equal(gacha.softCurrency[0] + " - " + gacha.softCurrency[1], detail._labelCash.text);
+			Assert.Equal(gacha.guarantees.Count, detail._GridGurantee.transform.childCount);
+		}
+	}
+
+	[Fact]
+	public void OutfitChangedInTheLockerRoomAndLeftByHomeReachesTheServer()
+	{
+		// The player owns a second shirt.
+		string login = Path.Combine(mData, "DeviceAuthenticationRequest.json");
+		Newtonsoft.Json.Linq.JObject answer = Newtonsoft.Json.Linq.JObject.Parse(File.ReadAllText(login));
+		answer["scriptData"]["player"]["inventory"]["tshirt_blue"] = Newtonsoft.Json.Linq.JObject.Parse(@"{""_id"": ""tshirt_blue"", ""level"": 1, ""owned"": 1, ""itemType"": ""HalfSleeve""}");
+		File.WriteAllText(login, answer.ToString());
+		Boot();
+		LockerRoomPanel panel = GuiSingleton<UiMainMenu>.Instance._LockerRoomPanel;
+		// A new device wears one of the owned shirts; each visit changes to the other.
+		string worn = Mannequin.Instance.shirt.ID;
+		for (int visit = 0; visit < 2; visit++)
+		{
+			string shirt = worn == "tshirt_white" ? "tshirt_blue" : "tshirt_white";
+			int sent = GSLocalServer.Requests.FindAll(r => r.GetString("eventKey") == "equipmentSaveEquipped").Count;
+			Tab(bar => bar.OnClickLockerRoom());
+			panel.SelectArticleTab(ArticleType.Shirt, GameItem.Subcategory.None);
+			EngineLoop.Run(3);
+			Tap(panel.itemPanel.GetItemWithID(shirt));
+			Tab(bar => bar.OnShoeClick());
+			Assert.Equal(sent + 1, GSLocalServer.Requests.FindAll(r => r.GetString("eventKey") == "equipmentSaveEquipped").Count);
+			Assert.Equal(shirt, LastRequest("equipmentSaveEquipped").GetGSData("equippedItems").GetString("HalfSleeve"));
+			worn = shirt;
+		}
+	}
+
+	[Fact]
+	public void BagClosedAfterALockerRoomVisitStillRefreshesTheNotifications()
+	{
+		Boot();
+		Tab(bar => bar.OnClickLockerRoom());
+		Tab(bar => bar.OnShoeClick());
+		int asked = GSLocalServer.Requests.FindAll(r => r.GetString("eventKey") == "buddyGetAll").Count;
+
+		// As a bag screen raises it when it closes.
+		SelneRa.SoccerHeroes.UI.Bag.UiRewardsBagScreen.OnOpenBagPanelClosed("Common");
+		EngineLoop.Run(3);
+		Assert.Equal(asked + 1, GSLocalServer.Requests.FindAll(r => r.GetString("eventKey") == "buddyGetAll").Count);
+	}
+
+	[Fact]
 	public void SalePromoIconOpensThePanelOfTheSaleRunningNow()
 	{
 		UiMainMenu menu = Boot();
+		// The sale's icon is on the career map's bar while a sale runs.
+		menu.OnModeSelect("Career Map");
+		Assert.True(EngineLoop.RunUntil(() => CareerTests.State == States.CareerMap, 60));
+		UIButton icon = CareerTests.Find<CareerMapHUD>()._SalePromoButton;
+		Assert.True(icon.gameObject.activeInHierarchy);
 
-		menu.OnSalePromoIconClicked();
+		CareerTests.Click(icon.gameObject);
 		EngineLoop.Run(10);
 		SalePromoPanel panel = Panel<SalePromoPanel>(Gui._OverlayPanels);
 		Assert.True(panel.gameObject.activeSelf);
@@ -245,28 +323,56 @@ public class EconomyTests : IDisposable
 	}
 
 	[Fact]
-	public void VideoButtonsFindNoAdAndSaySo()
+	public void FreeCashVideoPaysItsCoinsUntilTheDailyLimit()
 	{
 		UiMainMenu menu = Boot();
-		int cash = UserData.GetSoftcurrency();
-		TextWriter console = Console.Out;
-		StringWriter log = new StringWriter();
-		Console.SetOut(log);
-		try
-		{
-			menu._MainMenu.OnVideoButtonClick();
-			menu.OnFreeCashClicked();
-			EngineLoop.Run(5);
-		}
-		finally
-		{
-			Console.SetOut(console);
-		}
+		VideoAdRewardPopup reward = Gui._VideoRewardPopupPanel;
 
-		Assert.Contains("no Coins video to show (MainMenu)", log.ToString());
-		Assert.False(UiLoadingCursor.IsActive());
-		Assert.Equal(cash, UserData.GetSoftcurrency());
-		Assert.Null(LastRequest("getVideoRewards"));
+		// Two a day (video_reward_hc_per_day).
+		for (int watched = 0; watched < 2; watched++)
+		{
+			int cash = UserData.GetSoftcurrency();
+			menu.OnFreeCashClicked();
+			Assert.True(EngineLoop.RunUntil(() => reward.isShown, 10));
+			reward.OnCollectClicked();
+			Assert.Equal(cash + 50, UserData.GetSoftcurrency());
+			EngineLoop.Run(3);
+		}
+		menu.OnFreeCashClicked();
+		Assert.Equal(string.Format(Localization.Get("video_limit_reached"), Localization.Get("softcurrency").ToLower()), Popup());
+		Assert.False(reward.isShown);
+	}
+
+	[Fact]
+	public void StoreVideoCardPaysTheGoldTheServerGrantsForAWatchedVideo()
+	{
+		Boot();
+		UIStore store = OpenStore();
+		int gold = UserData.GetHardcurrency();
+
+		Tap(Card(store, "video_gold")._ButtonPurchase);
+		Assert.True(EngineLoop.RunUntil(() => LastRequest("getVideoRewards") != null, 10));
+		Assert.Equal(string.Format(Localization.Get("video_ads_message_gold"), 25 - gold), Popup());
+		Assert.Equal(25, UserData.GetHardcurrency());
+	}
+
+	[Fact]
+	public void InterstitialOnReturningHomeIsShownToItsEndAndCounted()
+	{
+		TestGame.Configuration(mData, c =>
+		{
+			c["common"]["interstitial_status"] = Newtonsoft.Json.Linq.JObject.Parse(@"{""_id"": ""interstitial_status"", ""attribute"": ""true""}");
+			c["common"]["max_interstitials_per_session"] = Newtonsoft.Json.Linq.JObject.Parse(@"{""_id"": ""max_interstitials_per_session"", ""attribute"": ""3""}");
+			c["common"]["max_interstitials_per_day"] = Newtonsoft.Json.Linq.JObject.Parse(@"{""_id"": ""max_interstitials_per_day"", ""attribute"": ""3""}");
+			c["adPlacements"] = Newtonsoft.Json.Linq.JObject.Parse(@"{""MainMenu"": {""_id"": ""MainMenu"", ""isEnabled"": true}}");
+		});
+		Boot();
+		OpenStore();
+		int watched = CGAdManager.pAdsWatchedInSession;
+
+		Tab(bar => bar.OnShoeClick());
+		Assert.Equal(watched + 1, CGAdManager.pAdsWatchedInSession);
+		Assert.Equal(watched + 1, PlayerPrefs.GetInt(CGAdManager.AdsCountInSessionKey, 0));
 	}
 
 	[Fact]
