@@ -116,6 +116,7 @@ public class TutorialMatchManager : UnityEngine.MonoBehaviour
 
 		_MatchLogic.DeInitialize();
 		_MatchLogic.scenarioLogic.player.Reset(false);
+		StageManager.currentStage = Stage.Street;
 
 		GuiSingleton<UiMainMenu>.Instance.Show(true);
 		GuiSingleton<UiMainMenu>.Instance._MainMenu.gameObject.SetActive(true);

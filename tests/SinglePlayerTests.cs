@@ -1,4 +1,5 @@
 using System;
+using GameSparks.Core;
 using UnityEngine;
 using Xunit;
 using static CareerTests;
@@ -84,6 +85,16 @@ public class SinglePlayerTests : IDisposable
 		Swipe(scenario, TopCorner);
 		Assert.True(EngineLoop.RunUntil(() => Host.Boot.MenuShown, 3000));
 		Assert.True(TutorialManager.Instance.IsTutorialComplete("Congrats"));
+
+		// The new player's first career match, from the map's first level to its results.
+		scenario = PlayFirstMatch();
+		Swipe(scenario, TopCorner);
+		Assert.True(NextShotOr(scenario, () => false));
+		Swipe(scenario, TopCorner);
+		Assert.True(NextShotOr(scenario, () => false));
+		Swipe(scenario, Wide);
+		Assert.True(EngineLoop.RunUntil(() => State == States.PostMatch, 600));
+		Assert.Equal(90, (int)GSLocalServer.Requests.FindLast(r => r.GetString("eventKey") == "singlePlayerMatchResults").GetInt("score"));
 	}
 
 	[Fact]
