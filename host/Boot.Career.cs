@@ -145,6 +145,13 @@ namespace Host
 			Deepen(scene, results, 2);
 			results.nextMatchButton = scene.Add<UIButton>("NextMatch", results.transform);
 			scene.Add<UILabel>("Label", results.nextMatchButton.transform);
+			// The rewards list's line, copied per reward: the quantity's label.
+			results.rewardsList = Node("RewardsList", results.transform, Vector3.zero).gameObject.AddComponent<ItemListPanel>();
+			Transform rewardLine = Node("RewardLine", results.rewardsList.transform, Vector3.zero);
+			rewardLine.gameObject.SetActive(false);
+			results.rewardsList._SlotTemplate = rewardLine.gameObject.AddComponent<ItemListSlot>();
+			rewardLine.gameObject.AddComponent<UILabel>();
+			results.rewardsList._SlotTemplate._Widget = rewardLine.gameObject.AddComponent<CGWidget>();
 			scene.Add<ConfirmSharePanel>("ConfirmSharePanel", panels);
 			scene.Add<LevelCompletePanel>("LevelCompletePanel", panels);
 

@@ -429,6 +429,25 @@ public class PostMatchPanel : GuiPanel
 		CareerMapPanel.pAwardedClothes = false;
 				
 		bool[] matchCompleted = StageManager.Instance.oldMatchBalls;
+		BRADADEX.WebService.CampaignLevel level = QuestManager.Instance.GetXMLQuestData(StageManager.currentMatch + 1);
+		if (level != null && level.rewards != null && level.rewards.currencies != null && matchCompleted != null && !matchCompleted[0])
+		{
+			foreach (KeyValuePair<BRADADEX.WebService.Currencies, int> currency in level.rewards.currencies)
+			{
+				bool cash = currency.Key == BRADADEX.WebService.Currencies.hardCurrency;
+				newRewards.Add(new ItemListData(cash ? ItemListType.CASH : ItemListType.CROWNS, currency.Value));
+				CareerMapPanel.pAwardedCash |= cash;
+				CareerMapPanel.pAwardedCoins |= !cash;
+				// "Post Match" is reached twice for one match: its rewards are paid once.
+				if (mRewardsPaidFor == StageManager.matchStateData.matchScoreRecord)
+					continue;
+				if (cash)
+					UserData.pInstance.AddHardCurrency(currency.Value);
+				else
+					UserData.pInstance.AddSoftCurrency(currency.Value);
+			}
+			mRewardsPaidFor = StageManager.matchStateData.matchScoreRecord;
+		}
 		if (_matchBalls != null)
 		{
 			for (int i = 0; i < _matchBalls.Length; ++i)
@@ -487,6 +506,7 @@ public class PostMatchPanel : GuiPanel
 	
 	List<ItemListData>	newRewards = new List<ItemListData>();
 	List<ItemListData>  mDoubleRewardsData = new List<ItemListData>();
+	MatchScoreRecord	mRewardsPaidFor;
 
 	protected override void OnHidden ()
 	{

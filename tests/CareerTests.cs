@@ -116,6 +116,7 @@ public class CareerTests : IDisposable
 	[Fact]
 	public void CareerMatchWonWithSwipesGoesToTheResultsAndOnToTheNextMatch()
 	{
+		int crowns = UserData.pPlayer.softCurrency, cash = UserData.pPlayer.hardCurrency;
 		ScenarioLogic scenario = PlayFirstMatch();
 		// The match start spends the energy the server's reply leaves.
 		Assert.Equal(4, EnergyManager.GetInstance().EnergyCount);
@@ -140,6 +141,11 @@ public class CareerTests : IDisposable
 		// Won (first ball) and 90 reaches the stage's share of the top score (second ball), not all of it.
 		MatchInfo record = UserData.pInstance.pCareerProgress.Find(m => m.index == 0);
 		Assert.Equal(new[] { true, true, false }, record.matchBalls);
+		// The level's first win pays its rewards, listed on the results.
+		Assert.True(results.rewardsList.gameObject.activeSelf);
+		Assert.Equal(new[] { "100", "2" }, Array.ConvertAll(results.rewardsList.GetComponentsInChildren<ItemListSlot>(), s => s._Widget._Label.text));
+		Assert.Equal(crowns + 100, UserData.pPlayer.softCurrency);
+		Assert.Equal(cash + 2, UserData.pPlayer.hardCurrency);
 
 		Click(results.nextMatchButton.gameObject);
 		Assert.Equal(States.CareerMap, State);

@@ -23,6 +23,12 @@ namespace BRADADEX.WebService
 		public string leaderboard;
 
 		/// <summary>
+		/// What the level pays the first time it is won.
+		/// </summary>
+		[JsonProperty]
+		public Rewards rewards;
+
+		/// <summary>
 		/// Reads the top entryCount scores of the level's leaderboard, only friends' when
 		/// socialOnly; onFailure runs on a server error.
 		/// </summary>
