@@ -75,6 +75,9 @@ namespace Host
 				lost.enabled = false;
 				hud.lifeCountPanel.lifeAnimations[i] = lost;
 			}
+			// A timed round's clock: the bar that its time left fills and colours.
+			hud.lifeCountPanel._TimerBar = scene.Add<UIProgressBar>("TimerBar", hud.lifeCountPanel.transform);
+			hud.lifeCountPanel._TimerBar.foregroundWidget = scene.Add<UISprite>("Foreground", hud.lifeCountPanel._TimerBar.transform);
 			// The boosters the player can take into a match, one slot each, and the retake button.
 			hud.powerUpPanel = scene.Add<PowerUpPanel>("PowerUpPanel", hud.transform);
 			foreach (PowerupType booster in new[] { PowerupType.FireBall, PowerupType.FreezeBall, PowerupType.MultiBall })

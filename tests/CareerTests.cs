@@ -166,6 +166,18 @@ public class CareerTests : IDisposable
 			return scenario.AcceptingSwipes;
 		}, 1200));
 		Assert.InRange(slowest, 0.4f, 0.6f);
+
+		// Its one round is against a 45 s clock that the first kick starts: missed kicks until the time is up fail it.
+		PostMatchFailPanel fail = Find<PostMatchFailPanel>();
+		int kicks = 0;
+		for (; kicks < 40 && !fail.isShown; kicks++)
+		{
+			Swipe(scenario, Wide);
+			Assert.True(NextShotOr(scenario, () => fail.isShown));
+		}
+		Assert.True(fail.isShown);
+		Assert.True(QuestTimer.pIsFinished);
+		Assert.InRange(kicks, 5, 39);
 	}
 
 	[Fact]
