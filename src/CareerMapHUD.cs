@@ -119,6 +119,7 @@ public class CareerMapHUD : GuiPanel
 	void Start () 
 	{
 		mEnergyManager = EnergyManager.GetInstance();
+		mEnergyManager.OnEnergyUpdate += OnEnergyUpdate;
 
 		SalePromoManager.AddListener(OnPromoSaleEvent);
 

@@ -63,7 +63,7 @@ public class LivesRefillPanel : GuiSingleton<LivesRefillPanel>
         CGPurchaseManager.OnItemPurchaseCancel += OnItemPurchaseCancel;
         CGPurchaseManager.OnUnexpectedError += OnPurchaseFailed;
 
-        // mFullRefillCost is never assigned in this class, so it keeps its default of 0.
+        mFullRefillCost = BRADADEX.WebService.GSConfiguration.mCatalog.virtualGoods["energy_refill"].currencyCosts[BRADADEX.WebService.Currencies.hardCurrency];
         _FullLivesCostLabel.text = mFullRefillCost.ToString();
         _FullLivesLabel.text = mEnergyManager.MaxEnergy.ToString() + "/" + mEnergyManager.MaxEnergy.ToString();
 
@@ -348,6 +348,7 @@ public class LivesRefillPanel : GuiSingleton<LivesRefillPanel>
         if (UserData.GetHardcurrency() >= mFullRefillCost)
         {
             PlayerIOManager.UserData.SubtractCurrency(CurrencyType.HardCurrency, mFullRefillCost);
+            mEnergyManager.AddEnergy(mEnergyManager.MaxEnergy - mEnergyManager.EnergyCount, false, true);
         }
         else
         {

@@ -611,6 +611,7 @@ public class PostMatchFailPanel : GuiPanel
             else
             {
                 UiPurchase._SubTab = CurrencyType.Energy;
+                ShowOutOfEnergyPopUp();
             }
         }
 
@@ -630,6 +631,7 @@ public class PostMatchFailPanel : GuiPanel
 
     private void ShowOutOfEnergyPopUp()
     {
+        LivesRefillPanel.ShowEnergyPanel();
     }
 
     /// <summary>

@@ -273,6 +273,11 @@ public class UiTopBar : GuiSingleton<UiTopBar>
             UserData.pInstance.OnCurrencyUpdate += OnCurrencyUpdateUI;
             UserData.pInstance.OnCurrencyUpdateWithAnimation += OnCurrencyUpdateWithAnimationUI;
         }
+
+        mEnergyManager = EnergyManager.GetInstance();
+        mEnergyManager.OnEnergyUpdate -= OnEnergyUpdated;
+        mEnergyManager.OnEnergyUpdate += OnEnergyUpdated;
+        OnEnergyUpdated(mEnergyManager.EnergyCount, mEnergyManager.MaxEnergy);
     }
 
     private void OnDisable()
@@ -284,8 +289,6 @@ public class UiTopBar : GuiSingleton<UiTopBar>
             UserData.pInstance.OnCurrencyUpdateWithAnimation -= OnCurrencyUpdateWithAnimationUI;
         }
 
-        // Energy unsubscribes here but subscribes only in Start or on carrier map change, so
-        // re-enabling does not restore energy updates.
         if (EnergyManager.GetInstance() != null)
             EnergyManager.GetInstance().OnEnergyUpdate -= OnEnergyUpdated;
     }

@@ -236,6 +236,55 @@ public class CareerTests : IDisposable
 		AssertLifeLost(hud.lifeCountPanel, 1);
 	}
 
+	[Fact]
+	public void AtNoLivesTheLabelsReadZeroTryAgainOpensTheLivesPanelAndTheFullRefillFillsThemForItsCost()
+	{
+		// The server's match start leaves no lives.
+		string data = TestGame.CopyServerData("lives");
+		try
+		{
+			TestGame.Answer(data, "singlePlayerMatchStart", "{\"@class\": \".LogEventResponse\", \"scriptData\": { \"matchId\": \"sp-match-1\", \"energyCurrent\": 0, \"energyMax\": 5 }}");
+			ScenarioLogic scenario = PlayFirstMatch();
+			PostMatchFailPanel fail = Find<PostMatchFailPanel>();
+			for (int kick = 0; kick < 5; kick++)
+			{
+				Swipe(scenario, Wide);
+				Assert.True(NextShotOr(scenario, () => fail.isShown));
+			}
+			Click(fail.mTryAgainBtn.gameObject);
+			EngineLoop.Run(3);
+			LivesRefillPanel lives = Singleton<GuiManager>.Instance._StatePanels.GetComponentInChildren<LivesRefillPanel>();
+			Assert.True(lives.isShown);
+			Assert.Equal("0", lives._CurrentLivesLabel.text);
+			lives.OnCloseButtonClick();
+			Click(fail.mCloseBtn.gameObject);
+			Assert.Equal(States.CareerMap, State);
+			CareerMapHUD map = Find<CareerMapHUD>();
+			Assert.Equal("0/5", map._LivesText.text);
+			// The menu's top bar, hidden during the match, reads them too.
+			Find<UICareerHud>().OnClickBack();
+			Assert.True(EngineLoop.RunUntil(() => Host.Boot.MenuShown, 300));
+			Assert.Equal("0/5", GuiSingleton<UiTopBar>.Instance._LabelEnergy.text);
+			GuiSingleton<UiMainMenu>.Instance.OnModeSelect("Career Map");
+			Assert.True(EngineLoop.RunUntil(() => State == States.CareerMap, 60));
+
+			// The full refill costs the catalogue's refill and fills the lives.
+			map.OnClickLives();
+			EngineLoop.Run(3);
+			lives = Singleton<GuiManager>.Instance._StatePanels.GetComponentInChildren<LivesRefillPanel>();
+			Assert.Equal("5", lives._FullLivesCostLabel.text);
+			int cash = UserData.pPlayer.hardCurrency;
+			lives.OnRefillFullLiveClick();
+			Assert.Equal(cash - 5, UserData.pPlayer.hardCurrency);
+			Assert.Equal(5, EnergyManager.GetInstance().EnergyCount);
+			Assert.Equal("5/5", map._LivesText.text);
+		}
+		finally
+		{
+			TestGame.DropServerData(data);
+		}
+	}
+
 	/// <summary>The lives panel is on screen, slid in, with the icon of life 'lost' fading out and the next one whole.</summary>
 	static void AssertLifeLost(LifeCountPanel lives, int lost)
 	{

@@ -46,6 +46,8 @@ namespace BRADADEX.WebService
 						if (energyCurrent.HasValue)
 						{
 							EnergyManager energy = EnergyManager.GetInstance();
+							// The player record keeps the same count, which lives added later add to.
+							energy.AddEnergy(energyCurrent.Value - energy.EnergyCount);
 							energy.EnergyUpdate(energyCurrent.Value, data.GetInt("energyMax") ?? energy.MaxEnergy);
 						}
 						success = true;
