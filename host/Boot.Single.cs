@@ -90,6 +90,8 @@ namespace Host
 				ball.AddComponent<SphereCollider>().radius = 0.11f;
 				ball.AddComponent<Rigidbody>().isKinematic = true;
 				recap._Ball = ball.AddComponent<MeshRenderer>();
+				// The replay's pace in recorded steps (one a frame, 60 a second) a second: the flight at 0.3 of its speed.
+				Inspector(recap, "mSlowMoSpeed", 18f);
 			}
 			return recap;
 		}

@@ -101,19 +101,23 @@ public class SinglePlayerTests : IDisposable
 	public void AGoalInTheCornerIsReplayedInSlowMotion()
 	{
 		ScenarioLogic scenario = StartTutorialMatch();
-		Swipe(scenario, TopCorner);
 		TalmeVia.GamePlay.RecapCapture.GoalRecap recap = Find<TalmeVia.GamePlay.RecapCapture.GoalRecap>();
-		Assert.True(EngineLoop.RunUntil(() => recap._Ball.gameObject.activeSelf, 60));
+		System.Collections.Generic.List<Vector3> flight = new System.Collections.Generic.List<Vector3>(), replay = new System.Collections.Generic.List<Vector3>();
+		Drag(scenario.ball.position, TopCorner);
+		Assert.True(EngineLoop.RunUntil(() => { flight.Add(scenario.player.ballRigidbody.position); return recap._Ball.gameObject.activeSelf; }, 400));
+		Assert.True(Goal.goal);
 		// The replay starts where the ball came within reach of the goal line, the slow-motion camera circling it from
-		// the rig nearest to where it went in; a second later the ball has flown on 25 m, the replay not one.
+		// the rig nearest to where it went in; it then goes through each point of the flight on from there, slower.
 		TalmeVia.GamePlay.Transition.TurnbasedTransition transition = Find<TalmeVia.GamePlay.Transition.TurnbasedTransition>();
 		Assert.True(transition._SlowMotionCamera.gameObject.activeInHierarchy);
 		Vector3 start = recap._Ball.transform.position;
 		Assert.InRange(start.z, -0.5f, 0.5f);
-		EngineLoop.Run(60);
+		EngineLoop.RunUntil(() => { replay.Add(recap._Ball.transform.position); return false; }, 30);
 		Assert.True(recap._Ball.gameObject.activeSelf);
-		Assert.InRange(Vector3.Distance(start, recap._Ball.transform.position), 0f, 1f);
-		Assert.True(scenario.player.ballRigidbody.position.z > 20f);
+		Vector3 end = recap._Ball.transform.position;
+		Assert.True(end.z > start.z + 1f);
+		foreach (Vector3 point in flight.FindAll(p => p.z >= start.z && p.z <= end.z))
+			Assert.Contains(replay, r => Vector3.Distance(r, point) < 0.05f);
 	}
 
 	/// <summary>The map's tournament button: the pre-match fetches a blitz, ten scenarios of a stage pack.</summary>
