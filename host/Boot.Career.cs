@@ -141,6 +141,8 @@ namespace Host
 			hud._PauseBtn.AddComponent<BoxCollider>();
 			hud._PauseBtn.AddComponent<UIButton>().onClick.Add(new EventDelegate(() => pause.Show(true)));
 			scene.Add<PostMatchFailPanel>("PostMatchFailPanel", panels);
+			// A booster not held free is bought on this panel.
+			scene.Add<PurchaseBooster>("PurchaseBooster", panels);
 			scene.Add<OutOfKicksPanel>("OutOfKicksPanel", panels);
 			scene.Add<UiRoundFail>("UiRoundFail", panels);
 			// After a won match: the results panel's buttons, labels and lists, and the share and level-complete panels.

@@ -451,8 +451,20 @@ public class PowerupManager : MonoBehaviour
             powerupAudio.Init();
         }
 
-        // The purchase step is passed a fixed success, so every activation that clears the checks
-        // above is applied as if bought, without charging.
+        // A free charge held is used up; else a booster with a price is bought through the purchase
+        // panel, whose answer comes back to HandleOnBoosterPurchased.
+        int free = 0;
+        freePowerUps.TryGetValue(pType, out free);
+        if (free > 0)
+        {
+            freePowerUps[pType] = free - 1;
+        }
+        else if (!forceFree && price > 0 && _PurchaseBooster != null)
+        {
+            mCurrencyType = mPowerUpUsageDetails.Find(d => d._Type == pType)._CostDetail[0]._CurrencyType;
+            _PurchaseBooster.BuyBooster(mCurrencyType, price, GetDescriptionText(pType));
+            return;
+        }
         HandleOnBoosterPurchased(true, true);
     }
 

@@ -46,8 +46,15 @@ public class SinglePlayerTests : IDisposable
 		Assert.Equal(0, StageManager.matchStateData.currentScenario);
 		Assert.True(EngineLoop.RunUntil(() => scenario.AcceptingSwipes, 1200));
 
+		// A booster not held free is bought at its price on the purchase panel.
 		PowerupSlot fire = hud.powerUpPanel._PowerUpSlots.Find(s => s._PowerupType == PowerupType.FireBall);
+		int cash = UserData.pPlayer.hardCurrency;
 		fire.SendMessage("OnClick");
+		PurchaseBooster buy = Find<PurchaseBooster>();
+		Assert.True(buy.isShown);
+		Assert.False(PowerupManager.PowerupIsActive(PowerupType.FireBall));
+		Click(buy._BuyBtn.gameObject);
+		Assert.Equal(cash - 5, UserData.pPlayer.hardCurrency);
 		Assert.True(PowerupManager.PowerupIsActive(PowerupType.FireBall));
 		Swipe(scenario, new Vector3(0f, 1f, 0f));
 		Assert.True(Goal.goal);
