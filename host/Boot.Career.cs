@@ -28,6 +28,8 @@ namespace Host
 			mapLogic._CareerMapHud = scene.Add<UICareerHud>("UICareerHud");
 			CareerMapHUD buttons = scene.Add<CareerMapHUD>("CareerMapHUD", mapLogic._CareerMapHud.transform);
 			buttons.isShown = true;
+			// The free kick button's "ready" highlight, on the bar.
+			buttons._FreeKickHighlight = Node("FreeKickHighlight", buttons.transform, Vector3.zero).gameObject.AddComponent<Anim3D>();
 			scene.Leave(buttons, "_BuyLivesPanel");
 
 			AddMatchRig(scene);

@@ -338,8 +338,6 @@ public class CareerMapHUD : GuiPanel
 	{
 		if(_FreeKickTimer!=null)
 		{
-			// mSetKickState is never cleared in this class, so the lock-out switch happens only on
-			// the first positive update.
 			if(!mSetKickState && obj > 0)
 			{
 				HandleOnActivateFreeKick(true);
@@ -350,6 +348,7 @@ public class CareerMapHUD : GuiPanel
 			}
 			else if(obj <=0)
 			{
+				mSetKickState = false;
 				if(_FreeKickTimer!=null)
 				_FreeKickTimer.gameObject.SetActive(false);
 				PlayFreeKickHighlightsOnReady(true);

@@ -742,14 +742,11 @@ public class PostMatchFailPanel : GuiPanel
             {
                 for (int count = 0; count < inCount; ++count)
                 {
-                    if (failedScenario.Count > count && temp.Count < inCount)
+                    if (failedScenario.Count > 0 && temp.Count < inCount)
                     {
-                        temp.Add(failedScenario[count]);
-                        // The item is removed at the same index it was read from, so each removal
-                        // shifts the rest left while count keeps rising. Only every other original
-                        // entry is taken, and the loop ends early once count reaches the shrunken
-                        // Count. The scenarios taken are removed from the round's failed pool.
-                        failedScenario.RemoveAt(count);
+                        temp.Add(failedScenario[0]);
+                        // The scenarios taken are removed from the round's failed pool.
+                        failedScenario.RemoveAt(0);
                     }
                     else
                     {
@@ -767,13 +764,11 @@ public class PostMatchFailPanel : GuiPanel
             {
                 for (int count = 0; count < inCount; ++count)
                 {
-                    if (successScenarios.Count > count && temp.Count < inCount)
+                    if (successScenarios.Count > 0 && temp.Count < inCount)
                     {
-                        temp.Add(successScenarios[count]);
-                        // This uses the same read-then-RemoveAt pattern as the failed pool, so it
-                        // also skips every other entry and takes the used scenarios out of the
-                        // round's successful pool.
-                        successScenarios.RemoveAt(count);
+                        temp.Add(successScenarios[0]);
+                        // The used scenarios are taken out of the round's successful pool.
+                        successScenarios.RemoveAt(0);
                     }
                     else
                     {

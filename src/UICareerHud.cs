@@ -13,6 +13,18 @@ public class UICareerHud : GuiSingleton<UICareerHud>
         CareerMap.HideMap();
     }
 
+    /// <summary>
+    /// The map's buttons inside the bar hide themselves when one of them leaves the map: they come
+    /// back with the bar.
+    /// </summary>
+    protected override void OnShown()
+    {
+        base.OnShown();
+        CareerMapHUD buttons = GetComponentInChildren<CareerMapHUD>(true);
+        if (buttons != null && !buttons.isShown)
+            buttons.Show(true);
+    }
+
     /// <summary>Back button.</summary>
     public void OnClickBack()
     {

@@ -194,13 +194,14 @@ public class SinglePlayerTests : IDisposable
 	}
 
 	[Fact]
-	public void AFreeKickRunPaysItsTargetsAndStartsItsCooldownAfterWhichARunCostsTheRetryCost()
+	public void AFreeKickRunPaysItsTargetsAndStartsItsCooldownAfterWhichTheMapsButtonPlaysAgain()
 	{
 		Start();
 		GuiSingleton<UiMainMenu>.Instance.OnModeSelect("Career Map");
 		Assert.True(EngineLoop.RunUntil(() => State == States.CareerMap, 60));
 		int crowns = UserData.pPlayer.softCurrency, cash = UserData.pPlayer.hardCurrency;
-		Click(Find<CareerMapHUD>()._FreekKickBtn.gameObject);
+		CareerMapHUD map = Find<CareerMapHUD>();
+		Click(map._FreekKickBtn.gameObject);
 		ScenarioLogic scenario = Find<ScenarioLogic>();
 		Assert.True(EngineLoop.RunUntil(() => scenario.AcceptingSwipes, 3000));
 		Assert.Equal(MatchData.Type.FREEKICK, StageManager.CurrentMatchType);
@@ -218,16 +219,24 @@ public class SinglePlayerTests : IDisposable
 		Assert.Equal(crowns + 300, UserData.pPlayer.softCurrency);
 		Assert.Equal(cash, UserData.pPlayer.hardCurrency);
 		EngineLoop.Step();
-		Assert.StartsWith("03:59:", Find<CareerMapHUD>()._FreeKickTimer._Label.text);
+		Assert.StartsWith("03:59:", map._FreeKickTimer._Label.text);
+		Assert.True(map._FreeKickTimer.gameObject.activeSelf);
 
-		// On cooldown the mini game pop-up's Play costs the retry cost.
-		MiniGamePopup.ShowMiniGamesPopUp();
-		EngineLoop.Run(2);
-		MiniGamePopup popup = GuiSingleton<MiniGamePopup>.Instance;
-		Assert.True(popup.isShown);
-		Assert.Equal("10", popup._FreeKickCostWidget._Label.text);
-		popup.HandleOnFreeKickPlayClicked();
-		Assert.True(EngineLoop.RunUntil(() => State == States.SinglePlayer, 120));
-		Assert.Equal(cash - 10, UserData.pPlayer.hardCurrency);
+		// Four hours on, the cooldown is over and the map's button plays a run again, which starts the next cooldown.
+		TestGame.SetStatic(typeof(SelneRa.ServerTime), "mServerTime", SelneRa.ServerTime.pCurrentTime.AddHours(4).AddSeconds(-Time.realtimeSinceStartup));
+		EngineLoop.Step();
+		Assert.False(map._FreeKickTimer.gameObject.activeSelf);
+		Click(map._FreekKickBtn.gameObject);
+		Assert.True(EngineLoop.RunUntil(() => scenario.AcceptingSwipes, 3000));
+		for (int kick = 0; kick < 3; kick++)
+		{
+			Swipe(scenario, Wide);
+			Assert.True(NextShotOr(scenario, () => State != States.SinglePlayer));
+		}
+		Assert.Equal(States.CareerMap, State);
+		EngineLoop.Step();
+		Assert.True(map._FreeKickTimer.gameObject.activeSelf);
+		Assert.StartsWith("03:59:", map._FreeKickTimer._Label.text);
+		Assert.False(map._FreeKickHighlight.gameObject.activeSelf);
 	}
 }
