@@ -15,7 +15,8 @@ public class Hud : MonoBehaviour
     public UILabel _MultiplierLabel;
 
     /// <summary>
-    /// Shows the HUD with its lives panel; in a career match the objectives of the round being played are set.
+    /// Shows the HUD with its lives panel and the match's score; in a career match the objectives of the round
+    /// being played are set.
     /// </summary>
     public void Show(bool inShow)
     {
@@ -34,6 +35,9 @@ public class Hud : MonoBehaviour
                 _TargetObjective.SetObjectives(round._Goals, round._Score, round._CollectStarsCount, round._CollectData);
             }
         }
+
+        // A match started anew shows its own score.
+        OnPlayerShotCompleted(null, true);
     }
 
     public void Hide(bool inHide)

@@ -216,6 +216,9 @@ public class CareerTests : IDisposable
 		Click(pause._ContinueBtn.gameObject);
 		Assert.Equal(1f, Time.timeScale);
 		Assert.True(scenario.AcceptingSwipes);
+		Swipe(scenario, TopCorner);
+		Assert.Equal("0030", hud._ScoreLabel.text);
+		Assert.True(NextShotOr(scenario, () => false));
 
 		pauseButton.OnClick();
 		EngineLoop.Step();
@@ -229,6 +232,7 @@ public class CareerTests : IDisposable
 		Assert.Equal(States.SinglePlayer, State);
 		Assert.Equal(0, StageManager.pCurrentRound);
 		Assert.Equal(0, StageManager.matchStateData.currentScenario);
+		Assert.Equal("0000", hud._ScoreLabel.text);
 		// The match tried again keeps its own misses on the lives panel.
 		Assert.False(hud.lifeCountPanel._isOpen);
 		Swipe(scenario, Wide);
