@@ -28,6 +28,8 @@ namespace Host
 			mapLogic._CareerMapHud = scene.Add<UICareerHud>("UICareerHud");
 			CareerMapHUD buttons = scene.Add<CareerMapHUD>("CareerMapHUD", mapLogic._CareerMapHud.transform);
 			buttons.isShown = true;
+			// The free kick button's "ready" highlight, on the bar.
+			buttons._FreeKickHighlight = Node("FreeKickHighlight", buttons.transform, Vector3.zero).gameObject.AddComponent<Anim3D>();
 			scene.Leave(buttons, "_BuyLivesPanel");
 
 			AddMatchRig(scene);
@@ -75,6 +77,9 @@ namespace Host
 				lost.enabled = false;
 				hud.lifeCountPanel.lifeAnimations[i] = lost;
 			}
+			// A timed round's clock: the bar that its time left fills and colours.
+			hud.lifeCountPanel._TimerBar = scene.Add<UIProgressBar>("TimerBar", hud.lifeCountPanel.transform);
+			hud.lifeCountPanel._TimerBar.foregroundWidget = scene.Add<UISprite>("Foreground", hud.lifeCountPanel._TimerBar.transform);
 			// The boosters the player can take into a match, one slot each, and the retake button.
 			hud.powerUpPanel = scene.Add<PowerUpPanel>("PowerUpPanel", hud.transform);
 			foreach (PowerupType booster in new[] { PowerupType.FireBall, PowerupType.FreezeBall, PowerupType.MultiBall })
@@ -138,6 +143,8 @@ namespace Host
 			hud._PauseBtn.AddComponent<BoxCollider>();
 			hud._PauseBtn.AddComponent<UIButton>().onClick.Add(new EventDelegate(() => pause.Show(true)));
 			scene.Add<PostMatchFailPanel>("PostMatchFailPanel", panels);
+			// A booster not held free is bought on this panel.
+			scene.Add<PurchaseBooster>("PurchaseBooster", panels);
 			scene.Add<OutOfKicksPanel>("OutOfKicksPanel", panels);
 			scene.Add<UiRoundFail>("UiRoundFail", panels);
 			// After a won match: the results panel's buttons, labels and lists, and the share and level-complete panels.
@@ -145,6 +152,13 @@ namespace Host
 			Deepen(scene, results, 2);
 			results.nextMatchButton = scene.Add<UIButton>("NextMatch", results.transform);
 			scene.Add<UILabel>("Label", results.nextMatchButton.transform);
+			// The rewards list's line, copied per reward: the quantity's label.
+			results.rewardsList = Node("RewardsList", results.transform, Vector3.zero).gameObject.AddComponent<ItemListPanel>();
+			Transform rewardLine = Node("RewardLine", results.rewardsList.transform, Vector3.zero);
+			rewardLine.gameObject.SetActive(false);
+			results.rewardsList._SlotTemplate = rewardLine.gameObject.AddComponent<ItemListSlot>();
+			rewardLine.gameObject.AddComponent<UILabel>();
+			results.rewardsList._SlotTemplate._Widget = rewardLine.gameObject.AddComponent<CGWidget>();
 			scene.Add<ConfirmSharePanel>("ConfirmSharePanel", panels);
 			scene.Add<LevelCompletePanel>("LevelCompletePanel", panels);
 

@@ -116,6 +116,7 @@ public class CareerTests : IDisposable
 	[Fact]
 	public void CareerMatchWonWithSwipesGoesToTheResultsAndOnToTheNextMatch()
 	{
+		int crowns = UserData.pPlayer.softCurrency, cash = UserData.pPlayer.hardCurrency;
 		ScenarioLogic scenario = PlayFirstMatch();
 		// The match start spends the energy the server's reply leaves.
 		Assert.Equal(4, EnergyManager.GetInstance().EnergyCount);
@@ -140,6 +141,11 @@ public class CareerTests : IDisposable
 		// Won (first ball) and 90 reaches the stage's share of the top score (second ball), not all of it.
 		MatchInfo record = UserData.pInstance.pCareerProgress.Find(m => m.index == 0);
 		Assert.Equal(new[] { true, true, false }, record.matchBalls);
+		// The level's first win pays its rewards, listed on the results.
+		Assert.True(results.rewardsList.gameObject.activeSelf);
+		Assert.Equal(new[] { "100", "2" }, Array.ConvertAll(results.rewardsList.GetComponentsInChildren<ItemListSlot>(), s => s._Widget._Label.text));
+		Assert.Equal(crowns + 100, UserData.pPlayer.softCurrency);
+		Assert.Equal(cash + 2, UserData.pPlayer.hardCurrency);
 
 		Click(results.nextMatchButton.gameObject);
 		Assert.Equal(States.CareerMap, State);
@@ -160,6 +166,18 @@ public class CareerTests : IDisposable
 			return scenario.AcceptingSwipes;
 		}, 1200));
 		Assert.InRange(slowest, 0.4f, 0.6f);
+
+		// Its one round is against a 45 s clock that the first kick starts: missed kicks until the time is up fail it.
+		PostMatchFailPanel fail = Find<PostMatchFailPanel>();
+		int kicks = 0;
+		for (; kicks < 40 && !fail.isShown; kicks++)
+		{
+			Swipe(scenario, Wide);
+			Assert.True(NextShotOr(scenario, () => fail.isShown));
+		}
+		Assert.True(fail.isShown);
+		Assert.True(QuestTimer.pIsFinished);
+		Assert.InRange(kicks, 5, 39);
 	}
 
 	[Fact]
@@ -198,6 +216,9 @@ public class CareerTests : IDisposable
 		Click(pause._ContinueBtn.gameObject);
 		Assert.Equal(1f, Time.timeScale);
 		Assert.True(scenario.AcceptingSwipes);
+		Swipe(scenario, TopCorner);
+		Assert.Equal("0030", hud._ScoreLabel.text);
+		Assert.True(NextShotOr(scenario, () => false));
 
 		pauseButton.OnClick();
 		EngineLoop.Step();
@@ -211,11 +232,61 @@ public class CareerTests : IDisposable
 		Assert.Equal(States.SinglePlayer, State);
 		Assert.Equal(0, StageManager.pCurrentRound);
 		Assert.Equal(0, StageManager.matchStateData.currentScenario);
+		Assert.Equal("0000", hud._ScoreLabel.text);
 		// The match tried again keeps its own misses on the lives panel.
 		Assert.False(hud.lifeCountPanel._isOpen);
 		Swipe(scenario, Wide);
 		Assert.True(NextShotOr(scenario, () => fail.isShown));
 		AssertLifeLost(hud.lifeCountPanel, 1);
+	}
+
+	[Fact]
+	public void AtNoLivesTheLabelsReadZeroTryAgainOpensTheLivesPanelAndTheFullRefillFillsThemForItsCost()
+	{
+		// The server's match start leaves no lives.
+		string data = TestGame.CopyServerData("lives");
+		try
+		{
+			TestGame.Answer(data, "singlePlayerMatchStart", "{\"@class\": \".LogEventResponse\", \"scriptData\": { \"matchId\": \"sp-match-1\", \"energyCurrent\": 0, \"energyMax\": 5 }}");
+			ScenarioLogic scenario = PlayFirstMatch();
+			PostMatchFailPanel fail = Find<PostMatchFailPanel>();
+			for (int kick = 0; kick < 5; kick++)
+			{
+				Swipe(scenario, Wide);
+				Assert.True(NextShotOr(scenario, () => fail.isShown));
+			}
+			Click(fail.mTryAgainBtn.gameObject);
+			EngineLoop.Run(3);
+			LivesRefillPanel lives = Singleton<GuiManager>.Instance._StatePanels.GetComponentInChildren<LivesRefillPanel>();
+			Assert.True(lives.isShown);
+			Assert.Equal("0", lives._CurrentLivesLabel.text);
+			lives.OnCloseButtonClick();
+			Click(fail.mCloseBtn.gameObject);
+			Assert.Equal(States.CareerMap, State);
+			CareerMapHUD map = Find<CareerMapHUD>();
+			Assert.Equal("0/5", map._LivesText.text);
+			// The menu's top bar, hidden during the match, reads them too.
+			Find<UICareerHud>().OnClickBack();
+			Assert.True(EngineLoop.RunUntil(() => Host.Boot.MenuShown, 300));
+			Assert.Equal("0/5", GuiSingleton<UiTopBar>.Instance._LabelEnergy.text);
+			GuiSingleton<UiMainMenu>.Instance.OnModeSelect("Career Map");
+			Assert.True(EngineLoop.RunUntil(() => State == States.CareerMap, 60));
+
+			// The full refill costs the catalogue's refill and fills the lives.
+			map.OnClickLives();
+			EngineLoop.Run(3);
+			lives = Singleton<GuiManager>.Instance._StatePanels.GetComponentInChildren<LivesRefillPanel>();
+			Assert.Equal("5", lives._FullLivesCostLabel.text);
+			int cash = UserData.pPlayer.hardCurrency;
+			lives.OnRefillFullLiveClick();
+			Assert.Equal(cash - 5, UserData.pPlayer.hardCurrency);
+			Assert.Equal(5, EnergyManager.GetInstance().EnergyCount);
+			Assert.Equal("5/5", map._LivesText.text);
+		}
+		finally
+		{
+			TestGame.DropServerData(data);
+		}
 	}
 
 	/// <summary>The lives panel is on screen, slid in, with the icon of life 'lost' fading out and the next one whole.</summary>

@@ -1,4 +1,5 @@
 using System;
+using GameSparks.Core;
 using UnityEngine;
 using Xunit;
 using static CareerTests;
@@ -45,8 +46,15 @@ public class SinglePlayerTests : IDisposable
 		Assert.Equal(0, StageManager.matchStateData.currentScenario);
 		Assert.True(EngineLoop.RunUntil(() => scenario.AcceptingSwipes, 1200));
 
+		// A booster not held free is bought at its price on the purchase panel.
 		PowerupSlot fire = hud.powerUpPanel._PowerUpSlots.Find(s => s._PowerupType == PowerupType.FireBall);
+		int cash = UserData.pPlayer.hardCurrency;
 		fire.SendMessage("OnClick");
+		PurchaseBooster buy = Find<PurchaseBooster>();
+		Assert.True(buy.isShown);
+		Assert.False(PowerupManager.PowerupIsActive(PowerupType.FireBall));
+		Click(buy._BuyBtn.gameObject);
+		Assert.Equal(cash - 5, UserData.pPlayer.hardCurrency);
 		Assert.True(PowerupManager.PowerupIsActive(PowerupType.FireBall));
 		Swipe(scenario, new Vector3(0f, 1f, 0f));
 		Assert.True(Goal.goal);
@@ -84,25 +92,39 @@ public class SinglePlayerTests : IDisposable
 		Swipe(scenario, TopCorner);
 		Assert.True(EngineLoop.RunUntil(() => Host.Boot.MenuShown, 3000));
 		Assert.True(TutorialManager.Instance.IsTutorialComplete("Congrats"));
+
+		// The new player's first career match, from the map's first level to its results.
+		scenario = PlayFirstMatch();
+		Swipe(scenario, TopCorner);
+		Assert.True(NextShotOr(scenario, () => false));
+		Swipe(scenario, TopCorner);
+		Assert.True(NextShotOr(scenario, () => false));
+		Swipe(scenario, Wide);
+		Assert.True(EngineLoop.RunUntil(() => State == States.PostMatch, 600));
+		Assert.Equal(90, (int)GSLocalServer.Requests.FindLast(r => r.GetString("eventKey") == "singlePlayerMatchResults").GetInt("score"));
 	}
 
 	[Fact]
 	public void AGoalInTheCornerIsReplayedInSlowMotion()
 	{
 		ScenarioLogic scenario = StartTutorialMatch();
-		Swipe(scenario, TopCorner);
 		TalmeVia.GamePlay.RecapCapture.GoalRecap recap = Find<TalmeVia.GamePlay.RecapCapture.GoalRecap>();
-		Assert.True(EngineLoop.RunUntil(() => recap._Ball.gameObject.activeSelf, 60));
+		System.Collections.Generic.List<Vector3> flight = new System.Collections.Generic.List<Vector3>(), replay = new System.Collections.Generic.List<Vector3>();
+		Drag(scenario.ball.position, TopCorner);
+		Assert.True(EngineLoop.RunUntil(() => { flight.Add(scenario.player.ballRigidbody.position); return recap._Ball.gameObject.activeSelf; }, 400));
+		Assert.True(Goal.goal);
 		// The replay starts where the ball came within reach of the goal line, the slow-motion camera circling it from
-		// the rig nearest to where it went in; a second later the ball has flown on 25 m, the replay not one.
+		// the rig nearest to where it went in; it then goes through each point of the flight on from there, slower.
 		TalmeVia.GamePlay.Transition.TurnbasedTransition transition = Find<TalmeVia.GamePlay.Transition.TurnbasedTransition>();
 		Assert.True(transition._SlowMotionCamera.gameObject.activeInHierarchy);
 		Vector3 start = recap._Ball.transform.position;
 		Assert.InRange(start.z, -0.5f, 0.5f);
-		EngineLoop.Run(60);
+		EngineLoop.RunUntil(() => { replay.Add(recap._Ball.transform.position); return false; }, 30);
 		Assert.True(recap._Ball.gameObject.activeSelf);
-		Assert.InRange(Vector3.Distance(start, recap._Ball.transform.position), 0f, 1f);
-		Assert.True(scenario.player.ballRigidbody.position.z > 20f);
+		Vector3 end = recap._Ball.transform.position;
+		Assert.True(end.z > start.z + 1f);
+		foreach (Vector3 point in flight.FindAll(p => p.z >= start.z && p.z <= end.z))
+			Assert.Contains(replay, r => Vector3.Distance(r, point) < 0.05f);
 	}
 
 	/// <summary>The map's tournament button: the pre-match fetches a blitz, ten scenarios of a stage pack.</summary>
@@ -172,13 +194,14 @@ public class SinglePlayerTests : IDisposable
 	}
 
 	[Fact]
-	public void AFreeKickRunPaysItsTargetsAndStartsItsCooldownAfterWhichARunCostsTheRetryCost()
+	public void AFreeKickRunPaysItsTargetsAndStartsItsCooldownAfterWhichTheMapsButtonPlaysAgain()
 	{
 		Start();
 		GuiSingleton<UiMainMenu>.Instance.OnModeSelect("Career Map");
 		Assert.True(EngineLoop.RunUntil(() => State == States.CareerMap, 60));
 		int crowns = UserData.pPlayer.softCurrency, cash = UserData.pPlayer.hardCurrency;
-		Click(Find<CareerMapHUD>()._FreekKickBtn.gameObject);
+		CareerMapHUD map = Find<CareerMapHUD>();
+		Click(map._FreekKickBtn.gameObject);
 		ScenarioLogic scenario = Find<ScenarioLogic>();
 		Assert.True(EngineLoop.RunUntil(() => scenario.AcceptingSwipes, 3000));
 		Assert.Equal(MatchData.Type.FREEKICK, StageManager.CurrentMatchType);
@@ -196,16 +219,24 @@ public class SinglePlayerTests : IDisposable
 		Assert.Equal(crowns + 300, UserData.pPlayer.softCurrency);
 		Assert.Equal(cash, UserData.pPlayer.hardCurrency);
 		EngineLoop.Step();
-		Assert.StartsWith("03:59:", Find<CareerMapHUD>()._FreeKickTimer._Label.text);
+		Assert.StartsWith("03:59:", map._FreeKickTimer._Label.text);
+		Assert.True(map._FreeKickTimer.gameObject.activeSelf);
 
-		// On cooldown the mini game pop-up's Play costs the retry cost.
-		MiniGamePopup.ShowMiniGamesPopUp();
-		EngineLoop.Run(2);
-		MiniGamePopup popup = GuiSingleton<MiniGamePopup>.Instance;
-		Assert.True(popup.isShown);
-		Assert.Equal("10", popup._FreeKickCostWidget._Label.text);
-		popup.HandleOnFreeKickPlayClicked();
-		Assert.True(EngineLoop.RunUntil(() => State == States.SinglePlayer, 120));
-		Assert.Equal(cash - 10, UserData.pPlayer.hardCurrency);
+		// Four hours on, the cooldown is over and the map's button plays a run again, which starts the next cooldown.
+		TestGame.SetStatic(typeof(SelneRa.ServerTime), "mServerTime", SelneRa.ServerTime.pCurrentTime.AddHours(4).AddSeconds(-Time.realtimeSinceStartup));
+		EngineLoop.Step();
+		Assert.False(map._FreeKickTimer.gameObject.activeSelf);
+		Click(map._FreekKickBtn.gameObject);
+		Assert.True(EngineLoop.RunUntil(() => scenario.AcceptingSwipes, 3000));
+		for (int kick = 0; kick < 3; kick++)
+		{
+			Swipe(scenario, Wide);
+			Assert.True(NextShotOr(scenario, () => State != States.SinglePlayer));
+		}
+		Assert.Equal(States.CareerMap, State);
+		EngineLoop.Step();
+		Assert.True(map._FreeKickTimer.gameObject.activeSelf);
+		Assert.StartsWith("03:59:", map._FreeKickTimer._Label.text);
+		Assert.False(map._FreeKickHighlight.gameObject.activeSelf);
 	}
 }
