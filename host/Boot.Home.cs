@@ -55,9 +55,9 @@ namespace Host
 			scene.Add<WindConsole>("WindConsole", consoles);
 			scene.Add<TutorialConsole>("TutorialConsole", consoles);
 
-			// The states that the menu changes to and whose code holds no class of their own.
+			// The states that the menu changes to: the arenas (their logic added) and one whose code holds no class of its own.
 			BullyFSM fsm = Added<BullyFSM>(scene);
-			State<MatchSelectLogic>(scene, fsm, States.OneVsOne);
+			State<OneVsOneLogic>(scene, fsm, States.OneVsOne);
 			State<MatchSelectLogic>(scene, fsm, States.ChallengeFriends);
 		}
 

@@ -24,6 +24,8 @@ public class PvpModeTests : IDisposable
 		TestGame.ClearStaticEvents();
 		TestGame.ClearUserData();
 		((List<Player>)typeof(PlayerManager).GetField("mPlayers", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null)).Clear();
+		// The stage selection keeps the arena last chosen in a static: a new process starts with none.
+		TestGame.SetStatic(typeof(UiStageSelection), "mSelectedTier", -1);
 		mData = TestGame.CopyServerData("pvp");
 		// A player past the first-time tutorials, the first match against a bot among them.
 		PlayerPrefs.SetString(TutorialManager.COMPLETED_TUTORIALS_KEY, new[] { "Congrats", "Tutorial_Explore", "observer_shot2-2", "TutorialvsBot" }.ToJson());
@@ -154,6 +156,39 @@ public class PvpModeTests : IDisposable
 		Assert.False(street._LockedState.activeSelf);
 		Assert.True(city._LockedState.activeSelf);
 		Assert.Equal("Win 100", city._MedalsRequired.text);
+	}
+
+	[Fact]
+	public void OneVsOneArenaChosenIsPlayedAgainstABotToItsPostMatchWithItsFeeAndMedalsSettled()
+	{
+		GuiSingleton<UiMainMenu>.Instance.OnModeSelect(States.OneVsOne);
+		Assert.True(EngineLoop.RunUntil(() => UiStageSelection.Instance != null && UiStageSelection.Instance.isShown, 60));
+		EngineLoop.Run(10);
+		List<UiStageInfo> stages = UiStageSelection.Instance._Grid.GetComponentsInChildren<UiStageInfo>(true).Where(s => s._Id >= 0).ToList();
+		// The arena locked by medals is refused: nothing starts.
+		UiStageSelection.Instance.OnSelectingMode(stages[1].gameObject);
+		EngineLoop.Run(30);
+		Assert.False(CGMultiplayerManager.pIsInRoom);
+
+		// The street arena: its match is played on the match clock (the wall clock), cut short here.
+		CGMatchArenaSettings.CGMatchAreana street = ((CGMatchArenaSettings)typeof(UiStageSelection).GetField("mSelectedSettings", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(UiStageSelection.Instance))._Arena[0];
+		street._PlayDuration = 4;
+		street._ExtraTimeOnMatchTie = 3;
+		int coins = UserData.pPlayer.softCurrency;
+		UiStageSelection.Instance.OnSelectingMode(stages[0].gameObject);
+		Assert.True(EngineLoop.RunUntil(() => CGMultiplayerManager.pIsInRoom, 60));
+		Assert.Equal(GameType.OneVsOne, KOTournamentManager.CurrentGameType);
+		Assert.True(EngineLoop.RunUntil(() => PlayerManager.Players.Count == 2 && CGMatch.pCurrentMatch != null && CGMatch.pCurrentMatch.GetStatus() == CGMatch.Status.Started, 60 * 40));
+		Assert.True(Players().Find(p => p.IsBot) != null);
+		// The fee is taken once the match has its players.
+		Assert.Equal(coins - street._BetAmount, UserData.pPlayer.softCurrency);
+		Assert.True(PlayUntil(() => CGMatch.pCurrentMatch.GetStatus() >= CGMatch.Status.Ended && CGMatch.pCurrentMatch.GetWinner() != null, 60 * 300));
+		UiOneVsOnePostMatch post = null;
+		Assert.True(EngineLoop.RunUntil(() => (post = GuiSingleton<UiOneVsOnePostMatch>.Instance) != null && post.isShown, 60 * 30));
+		bool won = CGMatch.pCurrentMatch.GetWinner().IsLocal;
+		Assert.Equal(coins - street._BetAmount + (won ? street._WinnerAmount : 0), UserData.pPlayer.softCurrency);
+		// The medal stake: won, or lost (no more than the player holds).
+		Assert.True(EngineLoop.RunUntil(() => SelneRa.SoccerHeroes.Gameplay.MedalSystem.MedalSystemManager.GetCurrentMedalCount() == (won ? 10 : 0), 60 * 5));
 	}
 
 	[Fact]
