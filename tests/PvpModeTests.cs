@@ -127,6 +127,31 @@ public class PvpModeTests : IDisposable
 	}
 
 	[Fact]
+	public void ABotInATurnBasedMatchMissesItsPlannedMisses()
+	{
+		GuiSingleton<MainScreen>.Instance.OnClickPlay();
+		Assert.True(EngineLoop.RunUntil(() => CGMatch.pCurrentMatch != null && CGMatch.pCurrentMatch.GetStatus() == CGMatch.Status.Started && PlayerManager.Players.Count == 2, 60 * 40));
+		KOTournamentBotPlayer bot = (KOTournamentBotPlayer)Players().Find(p => p.IsBot);
+		// Each of the bot's kicks, as it ends: goal or not, against its plan for the scenario.
+		List<(int planned, bool goal)> kicks = new List<(int, bool)>();
+		int shots = 0, goals = 0, planned = -1;
+		Assert.True(PlayUntil(() =>
+		{
+			if (!PlayerManager.GetLocalPlayer<Player>().pIsCurrentTurn && StageManager.matchStateData.currentScenario >= 0 && StageManager.matchStateData.currentScenario < bot.pBotKickStatus.Length)
+				planned = bot.pBotKickStatus[StageManager.matchStateData.currentScenario].shot;
+			if (bot.TotalShots > shots)
+			{
+				kicks.Add((planned, bot.GoalsScored > goals));
+				(shots, goals) = (bot.TotalShots, bot.GoalsScored);
+			}
+			return CGMatch.pCurrentMatch.GetStatus() >= CGMatch.Status.Ended;
+		}, 60 * 300));
+		// A planned miss misses (a planned goal may still be saved or blown off target by the bot's ball's accuracy).
+		Assert.True(kicks.Count >= 3);
+		Assert.All(kicks, k => Assert.True(k.planned == 1 || !k.goal));
+	}
+
+	[Fact]
 	public void TargetShootingPlaysItsTurnsAtTheFloatingTargetsToTheResult()
 	{
 		// No button leads to the state: it is entered as the state machine enters it.

@@ -2665,6 +2665,7 @@ namespace TalmeVia.GamePlay.TurnBased
         IEnumerator SetupAimForBot()
         {
             var botStatuses = this.GetPlayerAs<KOTournamentBotPlayer>(this.pOpponentPlayer).pBotKickStatus;
+            this.shotData = null;
             if (this.mScenarioLogic.pScenarioData._BotKickData != null && StageManager.matchStateData.currentScenario < botStatuses.Length && StageManager.matchStateData.currentScenario >= 0)
             {
                 // chances of success shot
@@ -2725,8 +2726,8 @@ namespace TalmeVia.GamePlay.TurnBased
 
             this.mSetDurtaion = false;
             this.mHud.ResetDurationLabelAnimation();
-            AimControlManager.UpdateKickImpulseWrtAccuracyForTarget(idlePosition);
             this.mPlayer.FlickKickTakeover(false, string.Empty);
+            AimControlManager.UpdateKickImpulseWrtAccuracyForTarget(idlePosition);
             this.mScenarioLogic.pKickHandler.SetInitalizedState(true);
             this.mScenarioLogic.goalieController.PlayerKicked();
         }
