@@ -25,6 +25,8 @@ namespace Host
 			// Its match logic is the match rig's (no other is made for it).
 			scene.Add<PWFModeManager>("PWFModeManager", null, 0);
 			BannerNotificationManager banners = scene.Add<BannerNotificationManager>("BannerNotificationManager");
+			// The banner leaves the banners' permission as it is when it shows itself.
+			scene.Add<UiBannerNotification>("UiBannerNotification", banners.transform).bannerAffiliation = GuiPanel.BannerAffiliation.DoNothing;
 			scene.Add<BannerEvents>("BannerEvents");
 			scene.Add<BuddyChallengePopup>("BuddyChallengePopup");
 			AddPlayWithFriends(scene);

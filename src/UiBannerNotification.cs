@@ -51,9 +51,7 @@ public class UiBannerNotification : GuiPanel
 
         if(bannerData.OnClickOk != null)
         { 
-            // Handlers add up until a button click clears them, so showing twice before a click
-            // runs both actions.
-            OnClick += bannerData.OnClickOk;
+            OnClick = bannerData.OnClickOk;
         }
         Show();
     }

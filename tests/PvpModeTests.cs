@@ -273,13 +273,23 @@ public class PvpModeTests : IDisposable
 	[Fact]
 	public void FriendsChallengeFromTheServerShowsItsBannerWhoseButtonAcceptsIt()
 	{
-		Push("BuddyChallengeMessage", @"{""Message"": ""Ann challenges you!"", ""BuddyCode"": ""ANN1"", ""Priority"": ""1"", ""Duration"": ""10""}");
+		// Kofi's challenge: its banner stays up for its duration, then goes untapped.
+		Push("BuddyChallengeMessage", @"{""Message"": ""Kofi challenges you!"", ""BuddyCode"": ""KOFI7"", ""Priority"": ""1"", ""Duration"": ""2""}");
 		UiBannerNotification banner = Resources.FindObjectsOfTypeAll<UiBannerNotification>()[0];
 		Assert.True(EngineLoop.RunUntil(() => banner.isShown, 600));
-		Assert.Contains(banner.GetComponentsInChildren<UILabel>(true), l => l.text == "Ann challenges you!" && l.gameObject.activeInHierarchy);
+		EngineLoop.Run(60);
+		Assert.True(banner.isShown);
+		Assert.True(EngineLoop.RunUntil(() => !banner.isShown, 60 * 5));
 
+		// Ann's challenge shows next; tapped once it has been up, it answers hers alone.
+		Push("BuddyChallengeMessage", @"{""Message"": ""Ann challenges you!"", ""BuddyCode"": ""ANN1"", ""Priority"": ""1"", ""Duration"": ""10""}");
+		Assert.True(EngineLoop.RunUntil(() => banner.isShown, 600));
+		Assert.Contains(banner.GetComponentsInChildren<UILabel>(true), l => l.text == "Ann challenges you!" && l.gameObject.activeInHierarchy);
+		EngineLoop.Run(60);
+		Assert.True(banner.isShown);
 		banner.OnButtonClick();
 		EngineLoop.Run(3);
+		Assert.DoesNotContain(GSLocalServer.Requests, r => r.GetString("eventKey") == "respondBuddyChallenge" && r.GetString("buddyCode") == "KOFI7");
 		GSData answer = Sent("respondBuddyChallenge");
 		Assert.Equal(("Approved", "ANN1"), (answer.GetString("response"), answer.GetString("buddyCode")));
 		Assert.Null(Host.Boot.Popup);
