@@ -1249,13 +1249,14 @@ public class KOTournamentManager : CGGameManagerBase
     private void HandleOnBoosterSelectionSkipped()
     {
         QuestManager.Instance.pCurrentQuest = null;
-        SetStatusReadyToPlay(pLocalPlayer);
         AvatarManager.pCurrentPlayer.gameObject.SetActive(false);
-        PrototypeChallenger challenger = ChallengerMannequin.Instance.GetChallenger(mLocalMatch.GetPlayersInMatch<Player>().Find(p => !p.IsLocal).UserID);
+        PrototypeChallenger challenger = ChallengerMannequin.Instance.GetChallenger(mLocalMatch.GetPlayersInMatch<Player>().Find(p => !p.IsLocal)?.UserID);
         if (challenger != null)
         {
             challenger.gameObject.SetActive(false);
         }
+        // Last: a match of one player (an accepted challenge) starts its kicks at once.
+        SetStatusReadyToPlay(pLocalPlayer);
     }
 
     private void DecideSkipStatusOfBots()

@@ -352,4 +352,33 @@ public class PvpModeTests : IDisposable
 		Assert.Equal(new List<string> { "5c0000000000000000000002" }, sent.GetStringList("Receivers"));
 		Assert.True(screen._ChallengesUI._NoChallenges.activeSelf);
 	}
+
+	[Fact]
+	public void AnAcceptedChallengeIsPlayedWithKicksAndItsScoreAndStakeSettle()
+	{
+		int cash = UserData.pPlayer.softCurrency;
+		GuiSingleton<UiMainMenu>.Instance.OnModeSelect(States.ChallengeFriends);
+		EngineLoop.Run(30);
+		Rows(GuiSingleton<UiPlayWithFriends>.Instance)["challenge_ann_1"].OnClickReply();
+		EngineLoop.Run(3);
+		// The match is played on the match clock (the wall clock): its minute is cut short here.
+		CGMatchArenaSettings.CGMatchAreana street = PWFModeManager.pInstance.pArenaInfo._Arena[0];
+		(street._PlayDuration, street._ExtraTimeOnMatchTie) = (4, 3);
+		UnityEngine.Object.FindObjectOfType<UiChallengeResult>().OnClickAccept();
+		EngineLoop.Run(3);
+		// The stake is taken and the challenge goes back to Ann as accepted; the player plays it alone, with kicks.
+		Assert.Equal((int)CGChallengeData.ChallengeState.Accepted, (int)Sent("challengeSend").GetGSData("challenge").GetInt("State"));
+		Assert.True(EngineLoop.RunUntil(() => CGMatch.pCurrentMatch != null && CGMatch.pCurrentMatch.GetStatus() == CGMatch.Status.Started, 60 * 40));
+		Assert.Equal(cash - 100, UserData.pPlayer.softCurrency);
+		Assert.True(PlayUntil(() => CGMatch.pCurrentMatch.GetStatus() >= CGMatch.Status.Ended, 60 * 300));
+		KOTournamentPlayer local = Players().Find(p => p.IsLocal);
+		Assert.True(local.TotalShots > 0);
+
+		// After the end cutscene the score goes back to Ann, and the result settles the stake (Ann scored 4).
+		UiChallengeResult result = null;
+		Assert.True(EngineLoop.RunUntil(() => (result = UnityEngine.Object.FindObjectOfType<UiChallengeResult>()) != null && result.isShown, 60 * 30));
+		GSData sent = Sent("challengeSend").GetGSData("challenge");
+		Assert.Equal(((int)CGChallengeData.ChallengeState.Completed, local.Score), ((int)sent.GetInt("State"), (int)sent.GetInt("OpponentScore")));
+		Assert.Equal(cash - 100 + (local.Score > 4 ? 200 : local.Score == 4 ? 100 : 0), UserData.pPlayer.softCurrency);
+	}
 }
