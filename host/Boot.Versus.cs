@@ -32,6 +32,13 @@ namespace Host
 			AddPlayWithFriends(scene);
 			AddTurnBasedRig(scene);
 
+			// The mode picker (Play with the debug "SHOW STAGES" setting): a button for each versus state that starts its
+			// own match, and Back.
+			UIModeSelect picker = scene.Add<UIModeSelect>("UIModeSelect");
+			foreach (string mode in new[] { States.TurnBased, "TurnbasedTargetShooting" })
+				scene.Add<UIButton>(mode, picker.transform).onClick.Add(new EventDelegate(() => picker.OnModeSelect(mode)));
+			scene.Add<UIButton>("Back", picker.transform).onClick.Add(new EventDelegate(picker.OnClickBack));
+
 			// Banners may show over the menus: the home screen and the bottom bar.
 			foreach (GuiPanel menu in Resources.FindObjectsOfTypeAll<GuiPanel>())
 				if (menu is MainScreen || menu is UiBottomBar)

@@ -154,8 +154,12 @@ public class PvpModeTests : IDisposable
 	[Fact]
 	public void TargetShootingPlaysItsTurnsAtTheFloatingTargetsToTheResult()
 	{
-		// No button leads to the state: it is entered as the state machine enters it.
-		BullyFSM.pInstance.ChangeState("TurnbasedTargetShooting");
+		// Play, with the debug "SHOW STAGES" setting, shows the mode picker; its target shooting button enters the mode.
+		PlayerPrefs.SetInt("Show_Stages", 1);
+		GuiSingleton<MainScreen>.Instance.OnClickPlay();
+		UIModeSelect picker = GuiSingleton<UiMainMenu>.Instance._ModeSelect;
+		Assert.True(EngineLoop.RunUntil(() => picker.isShown, 30));
+		picker.transform.Find("TurnbasedTargetShooting").GetComponent<UIButton>().OnClick();
 		Assert.True(EngineLoop.RunUntil(() => CGMatch.pCurrentMatch != null && CGMatch.pCurrentMatch.GetStatus() == CGMatch.Status.Started, 60 * 40));
 		Assert.Equal(Stage.National, StageManager.currentStage);
 		Assert.True(PlayUntil(() => CGMatch.pCurrentMatch.GetStatus() >= CGMatch.Status.Ended, 60 * 300));
