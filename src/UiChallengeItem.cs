@@ -316,10 +316,10 @@ public partial class UiChallengeItem : MonoBehaviour
 
     public void NudgeFriend()
     {
-        // This shows the loading cursor but sends no request and does not hide the cursor.
         if (mChallengeData != null && mChallengeData.Receivers != null && mChallengeData.Receivers.Length > 0)
         {
             UiLoadingCursor.Show(true);
+            WSChallengeSystem.SendChallenge(OnNudgedFriend, mChallengeData.ToJson());
         }
     }
 

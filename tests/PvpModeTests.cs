@@ -385,4 +385,25 @@ public class PvpModeTests : IDisposable
 		Assert.Equal(((int)CGChallengeData.ChallengeState.Completed, local.Score), ((int)sent.GetInt("State"), (int)sent.GetInt("OpponentScore")));
 		Assert.Equal(cash - 100 + (local.Score > 4 ? 200 : local.Score == 4 ? 100 : 0), UserData.pPlayer.softCurrency);
 	}
+
+	[Fact]
+	public void ARemindedSentChallengeIsSentToItsReceiverAndTheLoadingCursorGoes()
+	{
+		// The server lists the player's challenge to Bob, still waiting for his answer.
+		string shipped = File.ReadAllText(Path.Combine(mData, "challengeGetAll.json"));
+		TestGame.Answer(mData, "challengeGetAll", shipped.Replace("\"challenges\": [", @"""challenges"": [ {""ChallengeID"": ""challenge_bob_2"",
+			""ChallengeOwnerUUID"": ""5c0000000000000000000001"", ""Challenger"": ""5c0000000000000000000001"", ""ChallengerName"": ""Player"",
+			""OpponentName"": ""Bob"", ""Receivers"": [""5c0000000000000000000003""], ""State"": ""Waiting"", ""ChallengerScore"": 5, ""BetAmount"": 100,
+			""RewardAmount"": 200, ""ChallengeExpiryTime"": ""2099-11-15T09:00:00Z"", ""BuzzExpireTime"": ""2020-01-01T00:00:00Z"", ""MatchData"": {""_Stage"": 0}},"));
+		GuiSingleton<UiMainMenu>.Instance.OnModeSelect(States.ChallengeFriends);
+		EngineLoop.Run(30);
+		UiChallengeItem bob = Rows(GuiSingleton<UiPlayWithFriends>.Instance)["challenge_bob_2"];
+		Assert.True(bob._NudgeBtn.gameObject.activeInHierarchy && bob._NudgeBtn.isEnabled);
+		// Remind: the loading cursor shows until the server has the challenge again.
+		bob.NudgeFriend();
+		Assert.True(EngineLoop.RunUntil(() => !UiLoadingCursor.IsActive(), 30));
+		GSData sent = Sent("challengeSend").GetGSData("challenge");
+		Assert.Equal("challenge_bob_2", sent.GetString("ChallengeID"));
+		Assert.Equal(new List<string> { "5c0000000000000000000003" }, sent.GetStringList("Receivers"));
+	}
 }
