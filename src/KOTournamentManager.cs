@@ -654,6 +654,7 @@ public class KOTournamentManager : CGGameManagerBase
                 // The end cutscene that the match-end stats wait for.
                 CutsceneManager.OnMovieStart += OnPostMatchCutSceneStarted;
                 CutsceneManager.StartMovie("cutscenes/PfCutScenePostMatch", gameObject, StageManager.currentStage, AvatarManager.pCurrentPlayer, null, match.GetWinner());
+                CutsceneManager.OnMovieFinished += OnPostMatchCutSceneEnd;
                 StartCoroutine(WaitAndUpdateMatchEndStats(match));
             }
             UiHudOneVsOne.HideHud();

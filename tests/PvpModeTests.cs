@@ -272,6 +272,8 @@ public class PvpModeTests : IDisposable
 		int paid = winner.IsLocal ? RealTimeTournamentManager._Tournament._WinnerAmount : finalists.Exists(p => p.IsLocal) ? RealTimeTournamentManager._Tournament._RunnerUpAmount : 0;
 		Assert.Equal(coins + paid, UserData.pPlayer.softCurrency);
 		Assert.Equal(winner.IsLocal, GSLocalServer.Requests.Exists(r => r.GetString("eventKey") == "achievementUpdateProgress" && r.GetGSData("progress").GetInt("FirstWin") == 1));
+		// After the player's final the bracket is its post-match: the post-match kitty in place of the pre-match one.
+		Assert.True(!finalists.Exists(p => p.IsLocal) || (tree.isShown && tree._PostMatchKitty.gameObject.activeSelf && !tree._PreMatchKitty.gameObject.activeSelf));
 	}
 
 	[Fact]
