@@ -86,8 +86,12 @@ namespace Host
 			// The keeper's body and the defenders (cloned from their templates) are seen by both players.
 			foreach (GoalieBody keeper in Resources.FindObjectsOfTypeAll<GoalieBody>())
 				keeper.gameObject.AddComponent<CGPhotonView>();
+			// A defender picked by an opponent's card reacts through its observer.
 			foreach (Defender defender in Resources.FindObjectsOfTypeAll<Defender>())
+			{
 				defender._PlayerModel.gameObject.AddComponent<CGPhotonView>();
+				defender.gameObject.AddComponent<TalmeVia.GamePlay.ViewObserver.BradadexDefenderObserver>();
+			}
 
 			GoalRecap recap = GoalReplay(scene);
 

@@ -408,4 +408,31 @@ public class PvpModeTests : IDisposable
 		Assert.Equal("challenge_bob_2", sent.GetString("ChallengeID"));
 		Assert.Equal(new List<string> { "5c0000000000000000000003" }, sent.GetStringList("Receivers"));
 	}
+
+	[Fact]
+	public void TheWallCardPlayedOnTheBotsTurnMakesItsWallDefendersJump()
+	{
+		GuiSingleton<MainScreen>.Instance.OnClickPlay();
+		Assert.True(EngineLoop.RunUntil(() => CGMatch.pCurrentMatch != null && CGMatch.pCurrentMatch.GetStatus() == CGMatch.Status.Started && PlayerManager.Players.Count == 2, 60 * 40));
+		TalmeVia.UI.Audibles.UIAudible cards = Resources.FindObjectsOfTypeAll<TalmeVia.UI.Audibles.UIAudible>()[0];
+		// The bot's turn in a scenario with a wall: the cards show.
+		Assert.True(PlayUntil(() => cards.isShown && StageManager.Instance.GetScenarioData() != null && StageManager.Instance.GetScenarioData().obstacles.Exists(o => o.type == ObstacleType.WallDefender), 60 * 120));
+		int walls = StageManager.Instance.GetScenarioData().obstacles.Count(o => o.type == ObstacleType.WallDefender);
+		// The cards were drawn from those the scenario allows, the wall's among them.
+		Assert.Equal(10L, Sent("equipmentGetObserverModeCards").GetGSData("currentAudibleStates").GetNumber("Wall"));
+		List<Defender> reacting = new List<Defender>();
+		Action<Defender> react = d => reacting.Add(d);
+		Defender.OnDefenderReactingToBall += react;
+		try
+		{
+			TalmeVia.UI.Audibles.Audible wall = cards.GetComponentsInChildren<TalmeVia.UI.Audibles.Audible>(true).First(c => c.pType == AudibleManager.AudibleType.Wall);
+			UIEventListener.Get(wall.gameObject).onClick(wall.gameObject);
+			EngineLoop.Run(20);
+		}
+		finally
+		{
+			Defender.OnDefenderReactingToBall -= react;
+		}
+		Assert.Equal(walls, reacting.Distinct().Count(d => d.pType == ObstacleType.WallDefender));
+	}
 }
