@@ -25,10 +25,19 @@ namespace Host
 			// Its match logic is the match rig's (no other is made for it).
 			scene.Add<PWFModeManager>("PWFModeManager", null, 0);
 			BannerNotificationManager banners = scene.Add<BannerNotificationManager>("BannerNotificationManager");
+			// The banner leaves the banners' permission as it is when it shows itself.
+			scene.Add<UiBannerNotification>("UiBannerNotification", banners.transform).bannerAffiliation = GuiPanel.BannerAffiliation.DoNothing;
 			scene.Add<BannerEvents>("BannerEvents");
 			scene.Add<BuddyChallengePopup>("BuddyChallengePopup");
 			AddPlayWithFriends(scene);
 			AddTurnBasedRig(scene);
+
+			// The mode picker (Play with the debug "SHOW STAGES" setting): a button for each versus state that starts its
+			// own match, and Back.
+			UIModeSelect picker = scene.Add<UIModeSelect>("UIModeSelect");
+			foreach (string mode in new[] { States.TurnBased, "TurnbasedTargetShooting" })
+				scene.Add<UIButton>(mode, picker.transform).onClick.Add(new EventDelegate(() => picker.OnModeSelect(mode)));
+			scene.Add<UIButton>("Back", picker.transform).onClick.Add(new EventDelegate(picker.OnClickBack));
 
 			// Banners may show over the menus: the home screen and the bottom bar.
 			foreach (GuiPanel menu in Resources.FindObjectsOfTypeAll<GuiPanel>())
@@ -77,8 +86,12 @@ namespace Host
 			// The keeper's body and the defenders (cloned from their templates) are seen by both players.
 			foreach (GoalieBody keeper in Resources.FindObjectsOfTypeAll<GoalieBody>())
 				keeper.gameObject.AddComponent<CGPhotonView>();
+			// A defender picked by an opponent's card reacts through its observer.
 			foreach (Defender defender in Resources.FindObjectsOfTypeAll<Defender>())
+			{
 				defender._PlayerModel.gameObject.AddComponent<CGPhotonView>();
+				defender.gameObject.AddComponent<TalmeVia.GamePlay.ViewObserver.BradadexDefenderObserver>();
+			}
 
 			GoalRecap recap = GoalReplay(scene);
 

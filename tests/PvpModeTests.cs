@@ -24,6 +24,8 @@ public class PvpModeTests : IDisposable
 		TestGame.ClearStaticEvents();
 		TestGame.ClearUserData();
 		((List<Player>)typeof(PlayerManager).GetField("mPlayers", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null)).Clear();
+		// The stage selection keeps the arena last chosen in a static: a new process starts with none.
+		TestGame.SetStatic(typeof(UiStageSelection), "mSelectedTier", -1);
 		mData = TestGame.CopyServerData("pvp");
 		// A player past the first-time tutorials, the first match against a bot among them.
 		PlayerPrefs.SetString(TutorialManager.COMPLETED_TUTORIALS_KEY, new[] { "Congrats", "Tutorial_Explore", "observer_shot2-2", "TutorialvsBot" }.ToJson());
@@ -125,10 +127,39 @@ public class PvpModeTests : IDisposable
 	}
 
 	[Fact]
+	public void ABotInATurnBasedMatchMissesItsPlannedMisses()
+	{
+		GuiSingleton<MainScreen>.Instance.OnClickPlay();
+		Assert.True(EngineLoop.RunUntil(() => CGMatch.pCurrentMatch != null && CGMatch.pCurrentMatch.GetStatus() == CGMatch.Status.Started && PlayerManager.Players.Count == 2, 60 * 40));
+		KOTournamentBotPlayer bot = (KOTournamentBotPlayer)Players().Find(p => p.IsBot);
+		// Each of the bot's kicks, as it ends: goal or not, against its plan for the scenario.
+		List<(int planned, bool goal)> kicks = new List<(int, bool)>();
+		int shots = 0, goals = 0, planned = -1;
+		Assert.True(PlayUntil(() =>
+		{
+			if (!PlayerManager.GetLocalPlayer<Player>().pIsCurrentTurn && StageManager.matchStateData.currentScenario >= 0 && StageManager.matchStateData.currentScenario < bot.pBotKickStatus.Length)
+				planned = bot.pBotKickStatus[StageManager.matchStateData.currentScenario].shot;
+			if (bot.TotalShots > shots)
+			{
+				kicks.Add((planned, bot.GoalsScored > goals));
+				(shots, goals) = (bot.TotalShots, bot.GoalsScored);
+			}
+			return CGMatch.pCurrentMatch.GetStatus() >= CGMatch.Status.Ended;
+		}, 60 * 300));
+		// A planned miss misses (a planned goal may still be saved or blown off target by the bot's ball's accuracy).
+		Assert.True(kicks.Count >= 3);
+		Assert.All(kicks, k => Assert.True(k.planned == 1 || !k.goal));
+	}
+
+	[Fact]
 	public void TargetShootingPlaysItsTurnsAtTheFloatingTargetsToTheResult()
 	{
-		// No button leads to the state: it is entered as the state machine enters it.
-		BullyFSM.pInstance.ChangeState("TurnbasedTargetShooting");
+		// Play, with the debug "SHOW STAGES" setting, shows the mode picker; its target shooting button enters the mode.
+		PlayerPrefs.SetInt("Show_Stages", 1);
+		GuiSingleton<MainScreen>.Instance.OnClickPlay();
+		UIModeSelect picker = GuiSingleton<UiMainMenu>.Instance._ModeSelect;
+		Assert.True(EngineLoop.RunUntil(() => picker.isShown, 30));
+		picker.transform.Find("TurnbasedTargetShooting").GetComponent<UIButton>().OnClick();
 		Assert.True(EngineLoop.RunUntil(() => CGMatch.pCurrentMatch != null && CGMatch.pCurrentMatch.GetStatus() == CGMatch.Status.Started, 60 * 40));
 		Assert.Equal(Stage.National, StageManager.currentStage);
 		Assert.True(PlayUntil(() => CGMatch.pCurrentMatch.GetStatus() >= CGMatch.Status.Ended, 60 * 300));
@@ -154,6 +185,39 @@ public class PvpModeTests : IDisposable
 		Assert.False(street._LockedState.activeSelf);
 		Assert.True(city._LockedState.activeSelf);
 		Assert.Equal("Win 100", city._MedalsRequired.text);
+	}
+
+	[Fact]
+	public void OneVsOneArenaChosenIsPlayedAgainstABotToItsPostMatchWithItsFeeAndMedalsSettled()
+	{
+		GuiSingleton<UiMainMenu>.Instance.OnModeSelect(States.OneVsOne);
+		Assert.True(EngineLoop.RunUntil(() => UiStageSelection.Instance != null && UiStageSelection.Instance.isShown, 60));
+		EngineLoop.Run(10);
+		List<UiStageInfo> stages = UiStageSelection.Instance._Grid.GetComponentsInChildren<UiStageInfo>(true).Where(s => s._Id >= 0).ToList();
+		// The arena locked by medals is refused: nothing starts.
+		UiStageSelection.Instance.OnSelectingMode(stages[1].gameObject);
+		EngineLoop.Run(30);
+		Assert.False(CGMultiplayerManager.pIsInRoom);
+
+		// The street arena: its match is played on the match clock (the wall clock), cut short here.
+		CGMatchArenaSettings.CGMatchAreana street = ((CGMatchArenaSettings)typeof(UiStageSelection).GetField("mSelectedSettings", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(UiStageSelection.Instance))._Arena[0];
+		street._PlayDuration = 4;
+		street._ExtraTimeOnMatchTie = 3;
+		int coins = UserData.pPlayer.softCurrency;
+		UiStageSelection.Instance.OnSelectingMode(stages[0].gameObject);
+		Assert.True(EngineLoop.RunUntil(() => CGMultiplayerManager.pIsInRoom, 60));
+		Assert.Equal(GameType.OneVsOne, KOTournamentManager.CurrentGameType);
+		Assert.True(EngineLoop.RunUntil(() => PlayerManager.Players.Count == 2 && CGMatch.pCurrentMatch != null && CGMatch.pCurrentMatch.GetStatus() == CGMatch.Status.Started, 60 * 40));
+		Assert.True(Players().Find(p => p.IsBot) != null);
+		// The fee is taken once the match has its players.
+		Assert.Equal(coins - street._BetAmount, UserData.pPlayer.softCurrency);
+		Assert.True(PlayUntil(() => CGMatch.pCurrentMatch.GetStatus() >= CGMatch.Status.Ended && CGMatch.pCurrentMatch.GetWinner() != null, 60 * 300));
+		UiOneVsOnePostMatch post = null;
+		Assert.True(EngineLoop.RunUntil(() => (post = GuiSingleton<UiOneVsOnePostMatch>.Instance) != null && post.isShown, 60 * 30));
+		bool won = CGMatch.pCurrentMatch.GetWinner().IsLocal;
+		Assert.Equal(coins - street._BetAmount + (won ? street._WinnerAmount : 0), UserData.pPlayer.softCurrency);
+		// The medal stake: won, or lost (no more than the player holds).
+		Assert.True(EngineLoop.RunUntil(() => SelneRa.SoccerHeroes.Gameplay.MedalSystem.MedalSystemManager.GetCurrentMedalCount() == (won ? 10 : 0), 60 * 5));
 	}
 
 	[Fact]
@@ -208,18 +272,30 @@ public class PvpModeTests : IDisposable
 		int paid = winner.IsLocal ? RealTimeTournamentManager._Tournament._WinnerAmount : finalists.Exists(p => p.IsLocal) ? RealTimeTournamentManager._Tournament._RunnerUpAmount : 0;
 		Assert.Equal(coins + paid, UserData.pPlayer.softCurrency);
 		Assert.Equal(winner.IsLocal, GSLocalServer.Requests.Exists(r => r.GetString("eventKey") == "achievementUpdateProgress" && r.GetGSData("progress").GetInt("FirstWin") == 1));
+		// After the player's final the bracket is its post-match: the post-match kitty in place of the pre-match one.
+		Assert.True(!finalists.Exists(p => p.IsLocal) || (tree.isShown && tree._PostMatchKitty.gameObject.activeSelf && !tree._PreMatchKitty.gameObject.activeSelf));
 	}
 
 	[Fact]
 	public void FriendsChallengeFromTheServerShowsItsBannerWhoseButtonAcceptsIt()
 	{
-		Push("BuddyChallengeMessage", @"{""Message"": ""Ann challenges you!"", ""BuddyCode"": ""ANN1"", ""Priority"": ""1"", ""Duration"": ""10""}");
+		// Kofi's challenge: its banner stays up for its duration, then goes untapped.
+		Push("BuddyChallengeMessage", @"{""Message"": ""Kofi challenges you!"", ""BuddyCode"": ""KOFI7"", ""Priority"": ""1"", ""Duration"": ""2""}");
 		UiBannerNotification banner = Resources.FindObjectsOfTypeAll<UiBannerNotification>()[0];
 		Assert.True(EngineLoop.RunUntil(() => banner.isShown, 600));
-		Assert.Contains(banner.GetComponentsInChildren<UILabel>(true), l => l.text == "Ann challenges you!" && l.gameObject.activeInHierarchy);
+		EngineLoop.Run(60);
+		Assert.True(banner.isShown);
+		Assert.True(EngineLoop.RunUntil(() => !banner.isShown, 60 * 5));
 
+		// Ann's challenge shows next; tapped once it has been up, it answers hers alone.
+		Push("BuddyChallengeMessage", @"{""Message"": ""Ann challenges you!"", ""BuddyCode"": ""ANN1"", ""Priority"": ""1"", ""Duration"": ""10""}");
+		Assert.True(EngineLoop.RunUntil(() => banner.isShown, 600));
+		Assert.Contains(banner.GetComponentsInChildren<UILabel>(true), l => l.text == "Ann challenges you!" && l.gameObject.activeInHierarchy);
+		EngineLoop.Run(60);
+		Assert.True(banner.isShown);
 		banner.OnButtonClick();
 		EngineLoop.Run(3);
+		Assert.DoesNotContain(GSLocalServer.Requests, r => r.GetString("eventKey") == "respondBuddyChallenge" && r.GetString("buddyCode") == "KOFI7");
 		GSData answer = Sent("respondBuddyChallenge");
 		Assert.Equal(("Approved", "ANN1"), (answer.GetString("response"), answer.GetString("buddyCode")));
 		Assert.Null(Host.Boot.Popup);
@@ -281,5 +357,82 @@ public class PvpModeTests : IDisposable
 		Assert.Equal((int)CGChallengeData.ChallengeState.Rejected, (int)sent.GetInt("State"));
 		Assert.Equal(new List<string> { "5c0000000000000000000002" }, sent.GetStringList("Receivers"));
 		Assert.True(screen._ChallengesUI._NoChallenges.activeSelf);
+	}
+
+	[Fact]
+	public void AnAcceptedChallengeIsPlayedWithKicksAndItsScoreAndStakeSettle()
+	{
+		int cash = UserData.pPlayer.softCurrency;
+		GuiSingleton<UiMainMenu>.Instance.OnModeSelect(States.ChallengeFriends);
+		EngineLoop.Run(30);
+		Rows(GuiSingleton<UiPlayWithFriends>.Instance)["challenge_ann_1"].OnClickReply();
+		EngineLoop.Run(3);
+		// The match is played on the match clock (the wall clock): its minute is cut short here.
+		CGMatchArenaSettings.CGMatchAreana street = PWFModeManager.pInstance.pArenaInfo._Arena[0];
+		(street._PlayDuration, street._ExtraTimeOnMatchTie) = (4, 3);
+		UnityEngine.Object.FindObjectOfType<UiChallengeResult>().OnClickAccept();
+		EngineLoop.Run(3);
+		// The stake is taken and the challenge goes back to Ann as accepted; the player plays it alone, with kicks.
+		Assert.Equal((int)CGChallengeData.ChallengeState.Accepted, (int)Sent("challengeSend").GetGSData("challenge").GetInt("State"));
+		Assert.True(EngineLoop.RunUntil(() => CGMatch.pCurrentMatch != null && CGMatch.pCurrentMatch.GetStatus() == CGMatch.Status.Started, 60 * 40));
+		Assert.Equal(cash - 100, UserData.pPlayer.softCurrency);
+		Assert.True(PlayUntil(() => CGMatch.pCurrentMatch.GetStatus() >= CGMatch.Status.Ended, 60 * 300));
+		KOTournamentPlayer local = Players().Find(p => p.IsLocal);
+		Assert.True(local.TotalShots > 0);
+
+		// After the end cutscene the score goes back to Ann, and the result settles the stake (Ann scored 4).
+		UiChallengeResult result = null;
+		Assert.True(EngineLoop.RunUntil(() => (result = UnityEngine.Object.FindObjectOfType<UiChallengeResult>()) != null && result.isShown, 60 * 30));
+		GSData sent = Sent("challengeSend").GetGSData("challenge");
+		Assert.Equal(((int)CGChallengeData.ChallengeState.Completed, local.Score), ((int)sent.GetInt("State"), (int)sent.GetInt("OpponentScore")));
+		Assert.Equal(cash - 100 + (local.Score > 4 ? 200 : local.Score == 4 ? 100 : 0), UserData.pPlayer.softCurrency);
+	}
+
+	[Fact]
+	public void ARemindedSentChallengeIsSentToItsReceiverAndTheLoadingCursorGoes()
+	{
+		// The server lists the player's challenge to Bob, still waiting for his answer.
+		string shipped = File.ReadAllText(Path.Combine(mData, "challengeGetAll.json"));
+		TestGame.Answer(mData, "challengeGetAll", shipped.Replace("\"challenges\": [", @"""challenges"": [ {""ChallengeID"": ""challenge_bob_2"",
+			""ChallengeOwnerUUID"": ""5c0000000000000000000001"", ""Challenger"": ""5c0000000000000000000001"", ""ChallengerName"": ""Player"",
+			""OpponentName"": ""Bob"", ""Receivers"": [""5c0000000000000000000003""], ""State"": ""Waiting"", ""ChallengerScore"": 5, ""BetAmount"": 100,
+			""RewardAmount"": 200, ""ChallengeExpiryTime"": ""2099-11-15T09:00:00Z"", ""BuzzExpireTime"": ""2020-01-01T00:00:00Z"", ""MatchData"": {""_Stage"": 0}},"));
+		GuiSingleton<UiMainMenu>.Instance.OnModeSelect(States.ChallengeFriends);
+		EngineLoop.Run(30);
+		UiChallengeItem bob = Rows(GuiSingleton<UiPlayWithFriends>.Instance)["challenge_bob_2"];
+		Assert.True(bob._NudgeBtn.gameObject.activeInHierarchy && bob._NudgeBtn.isEnabled);
+		// Remind: the loading cursor shows until the server has the challenge again.
+		bob.NudgeFriend();
+		Assert.True(EngineLoop.RunUntil(() => !UiLoadingCursor.IsActive(), 30));
+		GSData sent = Sent("challengeSend").GetGSData("challenge");
+		Assert.Equal("challenge_bob_2", sent.GetString("ChallengeID"));
+		Assert.Equal(new List<string> { "5c0000000000000000000003" }, sent.GetStringList("Receivers"));
+	}
+
+	[Fact]
+	public void TheWallCardPlayedOnTheBotsTurnMakesItsWallDefendersJump()
+	{
+		GuiSingleton<MainScreen>.Instance.OnClickPlay();
+		Assert.True(EngineLoop.RunUntil(() => CGMatch.pCurrentMatch != null && CGMatch.pCurrentMatch.GetStatus() == CGMatch.Status.Started && PlayerManager.Players.Count == 2, 60 * 40));
+		TalmeVia.UI.Audibles.UIAudible cards = Resources.FindObjectsOfTypeAll<TalmeVia.UI.Audibles.UIAudible>()[0];
+		// The bot's turn in a scenario with a wall: the cards show.
+		Assert.True(PlayUntil(() => cards.isShown && StageManager.Instance.GetScenarioData() != null && StageManager.Instance.GetScenarioData().obstacles.Exists(o => o.type == ObstacleType.WallDefender), 60 * 120));
+		int walls = StageManager.Instance.GetScenarioData().obstacles.Count(o => o.type == ObstacleType.WallDefender);
+		// The cards were drawn from those the scenario allows, the wall's among them.
+		Assert.Equal(10L, Sent("equipmentGetObserverModeCards").GetGSData("currentAudibleStates").GetNumber("Wall"));
+		List<Defender> reacting = new List<Defender>();
+		Action<Defender> react = d => reacting.Add(d);
+		Defender.OnDefenderReactingToBall += react;
+		try
+		{
+			TalmeVia.UI.Audibles.Audible wall = cards.GetComponentsInChildren<TalmeVia.UI.Audibles.Audible>(true).First(c => c.pType == AudibleManager.AudibleType.Wall);
+			UIEventListener.Get(wall.gameObject).onClick(wall.gameObject);
+			EngineLoop.Run(20);
+		}
+		finally
+		{
+			Defender.OnDefenderReactingToBall -= react;
+		}
+		Assert.Equal(walls, reacting.Distinct().Count(d => d.pType == ObstacleType.WallDefender));
 	}
 }
