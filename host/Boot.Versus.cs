@@ -125,10 +125,14 @@ namespace Host
 			Transform ballStand = scene.Add<Transform>("MannequinBall");
 			foreach (Mannequin mannequin in Resources.FindObjectsOfTypeAll<Mannequin>())
 				mannequin._BallRenderer = scene.Add<MeshRenderer>("Ball", ballStand);
-			// The home screen's bag slot strip, which learns of the bag a match result brings (its slots are the home
-			// screen's to show).
+			// The home screen's bag slot strip, which learns of the bag a match result brings: its slots left to right,
+			// each tapped through the strip.
 			foreach (MainScreen home in Resources.FindObjectsOfTypeAll<MainScreen>())
-				scene.Add<UIBagSlotContainer>("BagSlots", home.transform)._BagSlots = new UIBagSlot[0];
+			{
+				UIBagSlotContainer strip = scene.Add<UIBagSlotContainer>("BagSlots", home.transform);
+				for (int i = 0; i < UIBagSlotContainer._NumberOfBagSlots; i++)
+					strip._BagSlots[i] = BagSlot(scene, strip, i);
+			}
 			// The bag tutorial beside the gacha manager, which the post-match screen tells the match's outcome.
 			foreach (GachaManager gacha in Resources.FindObjectsOfTypeAll<GachaManager>())
 				gacha.gameObject.AddComponent<GachaTutorial>();
@@ -161,6 +165,24 @@ namespace Host
 				Set(state, "mPlayerCineMachineBrain", brain);
 				Set(state, "mPlayerVirtualCamera", followCamera);
 			}
+		}
+
+		/// <summary>A bag slot: its collider and button, and the bag that drops in, moved by its animator's node.</summary>
+		static UIBagSlot BagSlot(SceneWiring.Scene scene, UIBagSlotContainer strip, int index)
+		{
+			UIBagSlot slot = scene.Add<UIBagSlot>("BagSlot" + (index + 1), strip.transform, 3);
+			slot.gameObject.AddComponent<BoxCollider>();
+			slot.gameObject.AddComponent<UIButton>().onClick.Add(new EventDelegate(() => strip.OnBagClicked(slot)));
+			Transform drop = scene.Add<Transform>("GachaShow", slot.transform);
+			drop.gameObject.SetActive(false);
+			Animator animator = scene.Add<Animator>("Animator", drop);
+			animator.runtimeAnimatorController = new RuntimeAnimatorController { animationClips = new[] { new AnimationClip { name = "Bagjumping_in" } } };
+			animator.runtimeAnimatorController.states.Add(new RuntimeAnimatorController.State { name = "Bagjumping_in", length = 1f });
+			animator.runtimeAnimatorController.states.Add(new RuntimeAnimatorController.State { name = "Idle", length = 1f, loop = true });
+			animator.runtimeAnimatorController.transitions.Add(new RuntimeAnimatorController.Transition { from = "Bagjumping_in", to = "Idle", atEnd = true });
+			Inspector(slot, "mGachaShowAnimator", animator);
+			Inspector(slot, "mGachaAnimationTexture", scene.Add<UITexture>("GachaTexture", animator.transform));
+			return slot;
 		}
 
 		/// <summary>The loadout strip before a kick: a ball a loadout slot (with its rarity badge), the ability's mana bars
