@@ -10,6 +10,8 @@ using Xunit;
 /// and the bag slot strip.</summary>
 public class HomeScreenTests : IDisposable
 {
+	string mData;
+
 	public HomeScreenTests()
 	{
 		TestGame.Reset();
@@ -25,6 +27,15 @@ public class HomeScreenTests : IDisposable
 	public void Dispose()
 	{
 		EngineLoop.Reset();
+		if (mData != null)
+			TestGame.DropServerData(mData);
+	}
+
+	/// <summary>Waits for the tutorial step named to show, then taps on to the next.</summary>
+	static void Tap(string step)
+	{
+		Assert.True(EngineLoop.RunUntil(() => TutorialManager.Instance.pActiveTutorialName == step, 600), "waited for " + step + ", shown: " + TutorialManager.Instance.pActiveTutorialName);
+		TutorialManager.Instance.FinishTutorial();
 	}
 
 	static T Field<T>(object target, string name)
@@ -56,5 +67,50 @@ public class HomeScreenTests : IDisposable
 		Assert.True(EngineLoop.RunUntil(() => slot.pGachaContent.bagSlotState == BagSlotState.Unlocking, 120));
 		Assert.Contains(GSLocalServer.Requests, r => GSLocalServer.AnswerName(r) == "startGachaUnlock");
 		Assert.True(Field<GameObject>(slot, "mUnlockingState").activeInHierarchy);
+	}
+
+	[Fact]
+	public void BackFromTheBackgroundTheHomeScreenAsksTheServersTimeAgain()
+	{
+		TestGame.FinishedTutorials("Congrats");
+		Assert.True(Host.Boot.Run(3000));
+		EngineLoop.SetFocus(false);
+		int asked = GSLocalServer.Requests.FindAll(r => GSLocalServer.AnswerName(r) == "getServerTime").Count;
+		EngineLoop.SetFocus(true);
+		EngineLoop.Run(3);
+		Assert.Equal(asked + 1, GSLocalServer.Requests.FindAll(r => GSLocalServer.AnswerName(r) == "getServerTime").Count);
+	}
+
+	[Fact]
+	public void TheOnboardingChainAfterTheTutorialMatchOpensTheFirstBagToItsEndThenLeadsToTheInventoryAndTheName()
+	{
+		mData = TestGame.CopyServerData("home");
+		TestGame.FinishedTutorials("Congrats");
+		Assert.True(Host.Boot.Run(3000));
+
+		// The bag in the strip: its details, its unlock, the wait, then the pull that opens it.
+		Tap("gacha_slot_instruction_description");
+		Tap("unlock_gacha_description");
+		Tap("gacha_wait_for_timer");
+		Tap("gacha_open_reward_description");
+		// (The server's slot is empty once the bag is pulled.)
+		TestGame.Answer(mData, "getRemainingUnlockTimeForAllGachas", File.ReadAllText(Path.Combine(mData, "getRemainingUnlockTimeForAllGachas.json")).Replace("\"bag_bronze\"", "\"\""));
+		Tap("gacha_click_fisrt_time_description");
+		// Each tap on the bag shows one card, then the summary, which the last step shows.
+		UiBagOpen bag = GachaManager.pInstance.pCurrentBagOpen;
+		for (int taps = 0; taps < 12 && TutorialManager.Instance.pActiveTutorialName == string.Empty && bag.pGachaPull >= 0; taps++)
+		{
+			bag.OnBagButtonClick();
+			EngineLoop.Run(60);
+		}
+		Tap("gacha_show_final_reward_description");
+		// Its "Out" animation ends by closing the panel.
+		Assert.True(EngineLoop.RunUntil(() => !bag.gameObject.activeInHierarchy, 120));
+
+		// The inventory's tutorials, then the name.
+		foreach (string step in new[] { "go_to_inventory", "equip_new_balls1", "equip_new_balls2", "equip_new_balls3", "exit_inventory" })
+			Tap(step);
+		Assert.True(EngineLoop.RunUntil(() => TutorialManager.Instance.pActiveTutorialName == "PlayerNameChange", 600));
+		Assert.True(EngineLoop.RunUntil(() => UnityEngine.Object.FindObjectOfType<UiPlayerNamePopup>() != null, 120));
 	}
 }

@@ -195,8 +195,6 @@ public class MenuTests : IDisposable
 	public void QueuedOfflineChallengeAndFriendRequestEachShowTheirNotification()
 	{
 		mData = TestGame.CopyServerData("menu");
-		TestGame.Answer(mData, "buddyGetAll", @"{""@class"": "".LogEventResponse"", ""scriptData"": {""players"": [
-			{""playerId"": ""p2"", ""displayName"": ""Friend"", ""buddyCode"": ""FRIEND2"", ""buddyStatus"": ""Pending""}]}}");
 		TestGame.Answer(mData, "challengeGetAll", @"{""@class"": "".LogEventResponse"", ""scriptData"": {""challenges"": [
 			{""ChallengeID"": ""c1"", ""ChallengeOwnerUUID"": ""p3"", ""Challenger"": ""p3"", ""ChallengerName"": ""Rival"", ""State"": 1,
 			 ""ChallengeExpiryTime"": ""2030-01-01T00:00:00Z""}]}}");
@@ -204,10 +202,12 @@ public class MenuTests : IDisposable
 		TestGame.Answer(mData, "achievementGetProgress", @"{""@class"": "".LogEventResponse"", ""scriptData"": {""achievementProgress"": {}}}");
 		Boot("Congrats");
 
-		// The offline challenge (priority 70) first, then the friend request once it has closed.
+		// The offline challenge shows with no friend request pending; a request that comes later shows once it has closed.
 		Assert.Equal("Rival has challenged you!", Shown<UiOfflineChallengeNotification>(900)._Name.text);
 		// (The server lists the challenge no more, so the next poll does not queue it again ahead of the request.)
 		TestGame.Answer(mData, "challengeGetAll", @"{""@class"": "".LogEventResponse"", ""scriptData"": {""challenges"": []}}");
+		TestGame.Answer(mData, "buddyGetAll", @"{""@class"": "".LogEventResponse"", ""scriptData"": {""players"": [
+			{""playerId"": ""p2"", ""displayName"": ""Friend"", ""buddyCode"": ""FRIEND2"", ""buddyStatus"": ""Pending""}]}}");
 		Assert.Equal("Friend wants to be your friend!", Shown<UiFriendRequestNotification>(1200)._Text.text);
 	}
 

@@ -545,10 +545,11 @@ namespace SelneRa
 			(
 				e => e.buddyStatus == "Pending"
 			).ToArray();
-			// When there are no pending requests this returns before the decrement, so
-			// mLoadingCount stays above zero until the next Refresh resets it.
 			if (friendRequests.Length <= 0)
+			{
+				mLoadingCount--;
 				return;
+			}
 			Notification notification = new Notification();
 			notification._Type = NotificationType.FRIEND_REQUEST;
 			foreach (var info in friendRequests)

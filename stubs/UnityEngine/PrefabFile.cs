@@ -7,7 +7,8 @@
 // relative to the component's object ("" is that object) or else to the root ("/" is the root, "/a/b" a path from it),
 // taken as the field's type (GameObject, Transform or component);
 // a reference to art is the name of a blank placeholder, one to a data asset (a ScriptableObject) its path in the
-// data folder; an Animation's "clips" lists its clips by name;
+// data folder; an Animation's "clips" lists its clips by name; an asset the component holds as its own (an
+// Animator's controller: its states, transitions and clips with their events) is a JSON object of its members;
 // other values are JSON of the field's type. Resources.Load returns the tree as a GameObject asset: in no
 // scene, never switched on, never started; Instantiate clones it. The fields the file leaves unset are
 // filled by PrefabFile.fill, which the host sets to the same rules it uses for scene objects.
@@ -119,7 +120,7 @@ namespace UnityEngine
         static object Value(JToken value, Type type, object current, Transform at, GameObject root)
         {
             if (value.Type == JTokenType.Null) return null;
-            if (typeof(Object).IsAssignableFrom(type)) return Reference((string)value, type, at, root);
+            if (typeof(Object).IsAssignableFrom(type) && !(value is JObject)) return Reference((string)value, type, at, root);
             Type element = type.IsArray ? type.GetElementType()
                 : type.IsGenericType && typeof(IList).IsAssignableFrom(type) ? type.GetGenericArguments()[0] : null;
             if (element != null && value is JArray)

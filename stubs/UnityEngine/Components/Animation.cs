@@ -255,7 +255,7 @@ namespace UnityEngine
 			foreach (AnimationEvent e in state.clip.events)
 			{
 				if (m_Destroyed || !state.enabled) return;
-				if (e.time >= from && (e.time < to || (ends && e.time <= length))) Fire(e);
+				if (e.time >= from && (e.time < to || (ends && e.time <= length))) Fire(this, e);
 			}
 			if (!state.enabled) return;
 			if (ends)
@@ -266,11 +266,11 @@ namespace UnityEngine
 			else state.time = to;
 		}
 
-		// SendMessage to the object's scripts, each method given the event's parameter of its own type
-		void Fire(AnimationEvent e)
+		// SendMessage to the object's scripts, each method given the event's parameter of its own type (an Animator's too)
+		internal static void Fire(Component source, AnimationEvent e)
 		{
 			bool received = false;
-			foreach (MonoBehaviour mb in gameObject.GetComponents<MonoBehaviour>())
+			foreach (MonoBehaviour mb in source.gameObject.GetComponents<MonoBehaviour>())
 			{
 				if (!mb) continue;
 				MethodInfo m = Receiver(mb.GetType(), e.functionName);
@@ -280,7 +280,7 @@ namespace UnityEngine
 				Messages.Call(mb, m, ps.Length == 0 ? null : Argument(ps[0].ParameterType, e));
 			}
 			if (!received)
-				Debug.LogError("AnimationEvent '" + e.functionName + "' on animation '" + name + "' has no receiver! Are you missing a component?");
+				Debug.LogError("AnimationEvent '" + e.functionName + "' on animation '" + source.name + "' has no receiver! Are you missing a component?");
 		}
 
 		static MethodInfo Receiver(Type type, string name)

@@ -3,7 +3,9 @@
 // reported. A controller that holds a graph (what its asset would hold: states with their clip's length,
 // the first being the entry state, and transitions on a parameter's condition or at a state's end) is
 // run on the stepped clock: the current state's time advances and a transition whose condition holds
-// moves to its state, consuming the trigger it tested. Without a graph time does not advance.
+// moves to its state, consuming the trigger it tested. Without a graph time does not advance. The events of
+// the clip of the state being played (the controller's clip of the state's name) fire as its time passes them,
+// as an Animation's do.
 using System;
 using System.Collections.Generic;
 using System.Text;
@@ -233,8 +235,17 @@ namespace UnityEngine
 		{
 			Enter();
 			AnimatorStateInfo info = m_States[0];
+			float from = info.m_NormalizedTime;
 			info.m_NormalizedTime += info.m_Length > 0f ? dt * speed / info.m_Length : 1f;
 			m_States[0] = info;
+			AnimationClip clip = Array.Find(runtimeAnimatorController.animationClips, c => c != null && c.name == info.m_Name);
+			if (clip != null && from < 1f)
+				foreach (AnimationEvent e in clip.events)
+				{
+					float at = info.m_Length > 0f ? e.time / info.m_Length : 0f;
+					if (at >= from && (at < info.m_NormalizedTime || (info.m_NormalizedTime >= 1f && at <= 1f))) Animation.Fire(this, e);
+					if (m_States[0].m_Name != info.m_Name || !isActiveAndEnabled) return;
+				}
 			foreach (RuntimeAnimatorController.Transition t in runtimeAnimatorController.transitions)
 			{
 				bool fromHere = t.from == null ? t.to != info.m_Name : t.from == info.m_Name;

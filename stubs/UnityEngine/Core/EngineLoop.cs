@@ -85,10 +85,12 @@ namespace UnityEngine
         }
 
         /// <summary>The player's window gains or loses focus (the user leaves the app or comes back): every live script
-        /// gets OnApplicationFocus, as the player sends it.</summary>
+        /// gets OnApplicationFocus and OnApplicationPause (paused when it loses focus), as the player sends them.</summary>
         public static void SetFocus(bool focus)
         {
+            if (focus) BroadcastAll("OnApplicationPause", false);
             BroadcastAll("OnApplicationFocus", focus);
+            if (!focus) BroadcastAll("OnApplicationPause", true);
         }
 
         /// <summary>Destroys every object, clears scenes, invokes and coroutines, resets the clock and input,
