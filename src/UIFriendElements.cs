@@ -24,7 +24,14 @@ public class UIFriendElements
 
 			if (_Content != null)
 			{
-				_Content.SetActive(selected);
+				// The content's panel shows and hides itself (the add-friends tab fetches its random players).
+				BRADADEX.PlayWithFriends.UI.IFriendsPanel panel = _Content.GetComponent<BRADADEX.PlayWithFriends.UI.IFriendsPanel>();
+				if (panel == null)
+					_Content.SetActive(selected);
+				else if (selected)
+					panel.Show();
+				else
+					panel.Hide();
 			}
 			if (_Tab != null)
 			{

@@ -113,4 +113,21 @@ public class HomeScreenTests : IDisposable
 		Assert.True(EngineLoop.RunUntil(() => TutorialManager.Instance.pActiveTutorialName == "PlayerNameChange", 600));
 		Assert.True(EngineLoop.RunUntil(() => UnityEngine.Object.FindObjectOfType<UiPlayerNamePopup>() != null, 120));
 	}
+
+	[Fact]
+	public void TheAddFriendsTabListsRandomPlayers()
+	{
+		TestGame.FinishedTutorials("Congrats");
+		Assert.True(Host.Boot.Run(3000));
+		GuiSingleton<UiMainMenu>.Instance._MainMenu.OnFriendsButtonClick();
+		BRADADEX.PlayWithFriends.UI.UIFriends friends = null;
+		Assert.True(EngineLoop.RunUntil(() => (friends = UnityEngine.Object.FindObjectOfType<BRADADEX.PlayWithFriends.UI.UIFriends>()) != null, 120));
+		// (It opens on the friends list once the server has named the buddies.)
+		EngineLoop.Run(30);
+
+		friends.OnAddFriendsTabClick();
+		EngineLoop.Run(10);
+		Assert.Contains(GSLocalServer.Requests, r => GSLocalServer.AnswerName(r) == "playerGetRandom");
+		Assert.Contains(friends.GetComponentsInChildren<UILabel>(), l => l.text == "Marco");
+	}
 }
