@@ -416,11 +416,11 @@ public class MainScreen : GuiPanel
     private void OnTierLoaded(SelneRa.ResourceEvent inEvent, string inUrl, object inObject, object inUserData)
     {
         // If the unlock popup was requested with notify and the menu has left the main screen by
-        // the time the asset arrives, the request is dropped and the flag is reset. The loading
-        // cursor shown at request time stays as it is on this path.
+        // the time the asset arrives, the request is dropped and the flag is reset.
         if( GuiSingleton<UiMainMenu>.Instance.pEndScreenType != UiMainMenu.MainScreenType.MAINMENU && mShowingUnlockPopup == true)
         {
             mShowingUnlockPopup = false;
+            UiLoadingCursor.Show (false);
             return;
         }
 

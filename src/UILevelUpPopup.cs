@@ -2,7 +2,8 @@ using System;
 
 /// <summary>
 /// Popup for a level up: shows the credits the new level awards; collecting them calls the
-/// collect callback and hides the popup (GuiPanel's OnHide is raised then).
+/// collect callback and hides the popup (GuiPanel's OnHide is raised then), which lets the next
+/// queued popup show.
 /// </summary>
 public class UILevelUpPopup : GuiPanel
 {
@@ -30,5 +31,11 @@ public class UILevelUpPopup : GuiPanel
 			onCollect();
 		}
 		Hide(true);
+	}
+
+	protected override void OnHidden()
+	{
+		base.OnHidden();
+		SelneRa.UserNotifyManager.pInstance.DisableShowiningPopup();
 	}
 }

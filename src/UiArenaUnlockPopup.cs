@@ -49,5 +49,6 @@ public class UiArenaUnlockPopup : GuiPanel
 		_Animator.SetTrigger(_OutAnimName);
 		yield return new WaitForSeconds(0.2f);
 		Hide(false);
+		UserNotifyManager.pInstance.DisableShowiningPopup();
 	}
 }
