@@ -160,8 +160,19 @@ public class MenuTests : IDisposable
 
 		Boot("Congrats", "Tutorial_Explore");
 
-		Shown<UIRateMe>();
+		UIRateMe rateMe = Shown<UIRateMe>();
 		Assert.Equal(5, PlayerPrefs.GetInt("LastRateMePopupShowedAt"));
+		// Five stars submitted: the review is sent, the popup closes and the store page opens.
+		string log = Log(() =>
+		{
+			rateMe.OnStarButtonPressOrDragOver(Child(rateMe, "Star5").GetComponent<UITexture>());
+			rateMe.OnStarSubmitButtonClicked();
+			EngineLoop.Run(120);
+		});
+		Assert.Contains(GSLocalServer.Requests, r => GSLocalServer.AnswerName(r) == "saveUserReviews");
+		Assert.True(rateMe == null);
+		Assert.Contains("Application.OpenURL: market://", log);
+		Assert.DoesNotContain("Exception:", log);
 	}
 
 	[Fact]
@@ -178,6 +189,8 @@ public class MenuTests : IDisposable
 		Assert.Equal("English", Shown<LanguageSelectPanel>().buttonsList[0].label.text);
 		settings.HandleOnCredits();
 		Shown<CreditsPanel>();
+		// "Rate us" opens the store page that the product configuration names.
+		Assert.Contains("Application.OpenURL: market://", Log(settings.HandleOnRateUsClick));
 
 		// The prefs are read back from their file at the restart.
 		Assert.True(Host.Boot.Run(3000));
@@ -250,12 +263,16 @@ public class MenuTests : IDisposable
 		{
 			Assert.True(UiConsole.Execute("ball add all"));
 			EngineLoop.Run(3);
+			Assert.True(UiConsole.Execute("ball level 2"));
+			EngineLoop.Run(3);
 			Assert.False(UiConsole.Execute("kick all"));
 		});
 
 		Assert.Contains(GSLocalServer.Requests, r => GSLocalServer.AnswerName(r) == "ADDITEMS");
 		Assert.Contains("Successfully added all balls to players inventory!", log);
 		Assert.True(UserData.pPlayer.inventory.ContainsKey("ball_curver"));
+		Assert.Contains("Successfully set players ball level!", log);
+		Assert.Equal(2, UserData.pPlayer.inventory["ball_curver"].level);
 		Assert.Contains("Unknown command: kick", log);
 	}
 
