@@ -59,6 +59,14 @@ namespace Host
 			tutorial._GoalRecap = GoalReplay(scene);
 			tutorial._Transition = SlowMotionCameras(scene);
 
+			// The basics tutorial's flow (avatar selection, then the guided match and the bots' first matches), with the
+			// same match data; its match logic and wait list are the scene's.
+			SHBasicsTutorialFlowManager basics = scene.Add<SHBasicsTutorialFlowManager>("SHBasicsTutorialFlowManager");
+			basics._BasicsTutorialData = tutorial._BasicsTutorialData;
+			// Its wait list holds no level load back: the first launch's match is the tutorial match manager's.
+			basics._TutWait = scene.Add<SHTutorialWaitList>("TutWait", basics.transform);
+			basics._TutWait._IsReady = true;
+
 			// Its steps: the welcome shows for a while, then the first shot's lesson with the hand; after the three goals
 			// the congratulations show for a while and lead to the menu.
 			TutorialManager tutorials = Part<TutorialManager>(scene);

@@ -764,6 +764,10 @@ public class UserData
     public void SaveGenderType(bool isMale, bool save = true)
     {   
         mPlayer.isMale = isMale;
+        if (save)
+        {
+            GSUserData.ChangeUserDetails();
+        }
     }
 
     public object GetCustomizationName(string playerPrefsKey)

@@ -228,18 +228,34 @@ public class MenuTests : IDisposable
 	public void AvatarSelectionSavesTheOtherGendersOutfit()
 	{
 		Boot("Congrats");
-		AvatarSelection.ShowPanel();
+		// The settings' restart of the tutorials (its handler has no caller in the code) starts the basics flow, which
+		// opens the avatar selection.
+		GuiSingleton<UiTopBar>.Instance.OnClickSettings();
+		SettingsPanel settings = Shown<SettingsPanel>();
+		string log = Log(() =>
+		{
+			typeof(SettingsPanel).GetMethod("HandleOnRestartTutorials", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(settings, new object[] { null });
+			Shown<AvatarSelection>();
+			// The two challengers put on their outfits while the user looks.
+			EngineLoop.Run(60);
+		});
 		AvatarSelection selection = Shown<AvatarSelection>();
 		// The other gender wears a shirt drawn from the catalogue's, other than the player's.
 		string shirt = Singleton<ChallengerMannequin>.Instance.GetChallenger("Female")._OutfitData.shirt.ID;
 		Assert.NotEqual("tshirt_white", shirt);
 
-		selection.OnSelectingFemaleAvatar();
-		EngineLoop.Run(120);
+		log += Log(() =>
+		{
+			selection.OnSelectingFemaleAvatar();
+			EngineLoop.Run(120);
+		});
 
+		Assert.True(!log.Contains("Exception:"), log);
 		Assert.False(UserData.pIsMale);
 		Assert.Equal("Female", AvatarManager.pCurrentPlayer.tag);
 		Assert.Contains("\"ShirtKey\":\"" + shirt + "\"", PlayerPrefs.GetString("playerData.json"));
+		// The gender is kept with the player's details on the server.
+		Assert.Contains(GSLocalServer.Requests, r => GSLocalServer.AnswerName(r) == "playerChangeDetails" && r.GetString("isMale") == "false");
 		Assert.False(selection.isShown);
 		// Its tutorial played while the panel showed and was finished by the pick.
 		Assert.True(Singleton<TutorialManager>.Instance.IsTutorialComplete("TutorialPickPlayer"));
