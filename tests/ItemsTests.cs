@@ -46,11 +46,13 @@ public class ItemsTests : IDisposable
 	public void RewardSlotBagShowsItsDetailUnlocksOnItsTimerAndOpensThroughGachaPull()
 	{
 		EconomyTests.Boot();
-		GachaContent slot = GachaManager.pInstance.pGachaContentList[0];
+		// The home screen's strip: its first slot holds the server's bag.
+		UIBagSlot slotButton = GuiSingleton<UiMainMenu>.Instance._MainMenu.GetComponentInChildren<UIBagSlotContainer>()._BagSlots[0];
+		GachaContent slot = slotButton.pGachaContent;
 		Assert.Equal(BagSlotState.Filled, slot.bagSlotState);
 
-		// The slot's bag: its detail panel offers to start the unlock.
-		GachaManager.pInstance.HandleOnClickBag(slot);
+		// A tap on the slot: its detail panel offers to start the unlock.
+		slotButton.SendMessage("OnClick");
 		EngineLoop.Run(60);
 		UiBagDetail detail = EconomyTests.Panel<UiBagDetail>(Gui._Root.transform);
 		Assert.True(detail.gameObject.activeSelf);
@@ -63,7 +65,7 @@ public class ItemsTests : IDisposable
 		// A minute later it is ready; a tap pulls it and the bag-open panel shows what it gave.
 		EngineLoop.Run(250, 0.25f);
 		Assert.Equal(BagSlotState.ReadyToOpen, slot.bagSlotState);
-		GachaManager.pInstance.HandleOnClickBag(slot);
+		slotButton.SendMessage("OnClick");
 		EngineLoop.Run(60);
 		GSData pull = LastRequest("gachaPull");
 		Assert.Equal("bag_bronze", pull.GetString("gachaId"));
@@ -74,6 +76,13 @@ public class ItemsTests : IDisposable
 		Assert.True(open.gameObject.activeSelf);
 		Assert.Equal(Localization.Get("softcurrency"), open._CardName.text);
 		Assert.False(UiLoadingCursor.IsActive());
+		// Each tap on the bag shows the next card, then the summary; the next tap plays its "Out", which closes it.
+		for (int taps = 0; taps < 12 && open.pGachaPull >= -1; taps++)
+		{
+			open.OnBagButtonClick();
+			EngineLoop.Run(30);
+		}
+		Assert.True(EngineLoop.RunUntil(() => !open.gameObject.activeInHierarchy, 120));
 	}
 
 	[Fact]
