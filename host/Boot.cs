@@ -194,7 +194,13 @@ namespace Host
 			scene.Add<JerseyManager>("JerseyManager");
 			scene.Add<AvatarManager>("AvatarManager");
 			scene.Add<AvPhotoManager>("AvPhotoManager");
-			scene.Add<AudioGameplayController>("AudioGameplayController");
+			AudioGameplayController audio = scene.Add<AudioGameplayController>("AudioGameplayController");
+			// Its background music: a looping source of a blank clip, silent until the menu fades it in.
+			AudioSource music = scene.Add<AudioSource>("BackGroundMusic", audio.transform);
+			music.clip = Resources.Load<AudioClip>("audio/BackGroundMusic");
+			music.loop = true;
+			music.volume = 0f;
+			audio._BackGroundMusicObj = music.gameObject;
 			scene.Add<UserNotifyManager>("UserNotifyManager");
 			scene.Add<SpecialOfferPopupManager>("SpecialOfferPopupManager");
 			scene.Add<SalePromoManager>("SalePromoManager");

@@ -22,6 +22,8 @@ public class HomeScreenTests : IDisposable
 		TestGame.SetStatic(typeof(TutorialMatchManager), "mInstance", null);
 		TestGame.SetStatic(typeof(SelneRa.UserNotifyManager), "mInstance", null);
 		TutorialManager._TutorialsComplete = false;
+		// The bag tutorial's second pass, which an earlier run may have reached, starts as a new process has it.
+		TestGame.SetStatic(typeof(GachaTutorial), "mSecondGachaTutorial", false);
 	}
 
 	public void Dispose()
@@ -129,5 +131,27 @@ public class HomeScreenTests : IDisposable
 		EngineLoop.Run(10);
 		Assert.Contains(GSLocalServer.Requests, r => GSLocalServer.AnswerName(r) == "playerGetRandom");
 		Assert.Contains(friends.GetComponentsInChildren<UILabel>(), l => l.text == "Marco");
+	}
+
+	[Fact]
+	public void TheHomeScreenFindsItsCardArtAndFadesInItsMusic()
+	{
+		TestGame.FinishedTutorials("Congrats");
+		TextWriter original = Console.Out;
+		StringWriter log = new StringWriter();
+		Console.SetOut(log);
+		try
+		{
+			Assert.True(Host.Boot.Run(3000));
+			EngineLoop.Run(90);
+		}
+		finally
+		{
+			Console.SetOut(original);
+		}
+		// The cards' previews (the store's, the deals', the balls') are found.
+		Assert.DoesNotContain("ball_curver is not in the game's data", log.ToString());
+		Assert.DoesNotContain("survey_gold is not in the game's data", log.ToString());
+		Assert.Equal(0.25f, AudioGameplayController.pInstance._BackGroundMusicObj.GetComponent<AudioSource>().volume, 3);
 	}
 }
