@@ -293,28 +293,23 @@ public class MenuTests : IDisposable
 	}
 
 	[Fact]
-	public void NotificationQueueShowsTheHighestPriorityFirstAndOneAtATime()
+	public void NotificationQueueShowsTheHighestPriorityFirstAndTheNextOnceItCloses()
 	{
+		// The game queues the special offer (priority 100) and, at the rules' match count, the rate-me popup (40).
 		mData = TestGame.CopyServerData("menu");
-		TestGame.Answer(mData, "offerStart", NoOffers);
+		TestGame.Configuration(mData, c => c["common"]["show_rateus"]["attribute"] = "true");
+		JObject login = JObject.Parse(File.ReadAllText(Path.Combine(mData, "DeviceAuthenticationRequest.json")));
+		login["scriptData"]["player"]["totalMatches"] = 5;
+		TestGame.Answer(mData, "DeviceAuthenticationRequest", login.ToString());
 		Boot("Congrats", "Tutorial_Explore");
-		UserNotifyManager notify = UserNotifyManager.pInstance;
-		List<string> shown = new List<string>();
-		Action offer = () => shown.Add("offer");
-		notify.AddUserNotifyActionList(() => shown.Add("league"), 10);
-		notify.AddUserNotifyActionList(offer, 40);
-		notify.AddUserNotifyActionList(() => shown.Add("version"), 5);
-		notify.AddUserNotifyActionList(offer, 40);
 
+		Offerpopup offer = null;
+		Assert.True(EngineLoop.RunUntil(() => (offer = UnityEngine.Object.FindObjectOfType<Offerpopup>()) != null, 600));
 		EngineLoop.Run(300);
-		Assert.Equal(new[] { "offer" }, shown);
+		Assert.Null(Singleton<GuiManager>.Instance._Root.GetComponentInChildren<UIRateMe>());
 		// The next one only once the shown popup is closed.
-		notify.DisableShowiningPopup();
-		EngineLoop.Run(300);
-		Assert.Equal(new[] { "offer", "league" }, shown);
-		notify.DisableShowiningPopup();
-		EngineLoop.Run(300);
-		Assert.Equal(new[] { "offer", "league", "version" }, shown);
+		offer.OnClickClose();
+		Shown<UIRateMe>();
 	}
 
 	[Fact]
