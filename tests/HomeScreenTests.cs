@@ -154,4 +154,22 @@ public class HomeScreenTests : IDisposable
 		Assert.DoesNotContain("survey_gold is not in the game's data", log.ToString());
 		Assert.Equal(0.25f, AudioGameplayController.pInstance._BackGroundMusicObj.GetComponent<AudioSource>().volume, 3);
 	}
+
+	[Fact]
+	public void AcceptingGroupedFriendRequestsAcceptsEachOfThem()
+	{
+		mData = TestGame.CopyServerData("home");
+		TestGame.Answer(mData, "buddyGetAll", @"{""@class"": "".LogEventResponse"", ""scriptData"": {""players"": [
+			{""playerId"": ""p2"", ""displayName"": ""Ana"", ""buddyCode"": ""ANA2"", ""buddyStatus"": ""Pending""},
+			{""playerId"": ""p3"", ""displayName"": ""Cid"", ""buddyCode"": ""CID3"", ""buddyStatus"": ""Pending""}]}}");
+		TestGame.Answer(mData, "achievementGetProgress", @"{""@class"": "".LogEventResponse"", ""scriptData"": {""achievementProgress"": {}}}");
+		TestGame.FinishedTutorials("Congrats");
+		Assert.True(Host.Boot.Run(3000));
+		SelneRa.UiFriendRequestNotification notice = null;
+		Assert.True(EngineLoop.RunUntil(() => (notice = UnityEngine.Object.FindObjectOfType<SelneRa.UiFriendRequestNotification>()) != null, 1200));
+
+		notice.OnClickAccept();
+		EngineLoop.Run(5);
+		Assert.Equal(new[] { "ANA2", "CID3" }, GSLocalServer.Requests.FindAll(r => GSLocalServer.AnswerName(r) == "buddyAdd").ConvertAll(r => r.GetString("buddyCode")).ToArray());
+	}
 }

@@ -44,9 +44,8 @@ namespace SelneRa
 				mElpasedTime = 100f;
 
 			UiLoadingCursor.Show(true);
-			// Accept and reject send the first player's buddy code only, even when several
-			// requests are grouped.
-			GSBuddySystem.AddBuddy(_Notification._PlayersGS[0].buddyCode, OnFriendReqAcceptedGS);
+			foreach (var player in _Notification._PlayersGS.ToArray())
+				GSBuddySystem.AddBuddy(player.buddyCode, OnFriendReqAcceptedGS);
 
 		}
 
@@ -55,7 +54,8 @@ namespace SelneRa
 			if(mElpasedTime > 0f)
 				mElpasedTime = 100f;
 			UiLoadingCursor.Show(true);
-			GSBuddySystem.RemoveBuddy(_Notification._PlayersGS[0].buddyCode, OnBuddyRejectedGS);
+			foreach (var player in _Notification._PlayersGS.ToArray())
+				GSBuddySystem.RemoveBuddy(player.buddyCode, OnBuddyRejectedGS);
 		}
 
 
