@@ -84,7 +84,7 @@ public class HomeScreenTests : IDisposable
 	}
 
 	[Fact]
-	public void TheOnboardingChainAfterTheTutorialMatchOpensTheFirstBagToItsEndThenLeadsToTheInventoryAndTheName()
+	public void TheOnboardingChainAfterTheTutorialMatchOpensTheFirstBagThenLeadsThroughTheInventoryAndTheNameToTheBotMatch()
 	{
 		mData = TestGame.CopyServerData("home");
 		TestGame.FinishedTutorials("Congrats");
@@ -113,7 +113,13 @@ public class HomeScreenTests : IDisposable
 		foreach (string step in new[] { "go_to_inventory", "equip_new_balls1", "equip_new_balls2", "equip_new_balls3", "exit_inventory" })
 			Tap(step);
 		Assert.True(EngineLoop.RunUntil(() => TutorialManager.Instance.pActiveTutorialName == "PlayerNameChange", 600));
-		Assert.True(EngineLoop.RunUntil(() => UnityEngine.Object.FindObjectOfType<UiPlayerNamePopup>() != null, 120));
+		UiPlayerNamePopup name = null;
+		Assert.True(EngineLoop.RunUntil(() => (name = UnityEngine.Object.FindObjectOfType<UiPlayerNamePopup>()) != null, 120));
+		// A name taken, the next step points at the first match against a bot.
+		name.OnNameChange("Captain");
+		name.OnOKClicked();
+		Assert.True(EngineLoop.RunUntil(() => TutorialManager.Instance.pActiveTutorialName == "TutorialvsBot", 120));
+		Assert.Equal("Captain", UserData.pPlayer.displayName);
 	}
 
 	[Fact]
