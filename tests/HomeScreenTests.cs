@@ -46,7 +46,7 @@ public class HomeScreenTests : IDisposable
 	}
 
 	[Fact]
-	public void AfterTheTutorialMatchTheStripShowsItsBagAndItsTutorialAndATappedSlotUnlocks()
+	public void TheStripShowsTheServersBagsATappedSlotUnlocksAndABagWonLaterDropsIn()
 	{
 		TestGame.FinishedTutorials("Congrats");
 		Assert.True(Host.Boot.Run(3000));
@@ -69,6 +69,15 @@ public class HomeScreenTests : IDisposable
 		Assert.True(EngineLoop.RunUntil(() => slot.pGachaContent.bagSlotState == BagSlotState.Unlocking, 120));
 		Assert.Contains(GSLocalServer.Requests, r => GSLocalServer.AnswerName(r) == "startGachaUnlock");
 		Assert.True(Field<GameObject>(slot, "mUnlockingState").activeInHierarchy);
+
+		// Back from the background, the slots are fetched again: a bag won meanwhile drops into the second slot.
+		mData = TestGame.CopyServerData("home");
+		TestGame.Answer(mData, "getRemainingUnlockTimeForAllGachas", File.ReadAllText(Path.Combine(mData, "getRemainingUnlockTimeForAllGachas.json"))
+			.Replace("\"slot2\": { \"gachaId\": \"\"", "\"slot2\": { \"gachaId\": \"bag_silver\""));
+		EngineLoop.SetFocus(false);
+		EngineLoop.SetFocus(true);
+		Assert.True(EngineLoop.RunUntil(() => strip._BagSlots[1].pGachaContent.gachaId == "bag_silver", 120));
+		Assert.True(EngineLoop.RunUntil(() => Field<GameObject>(strip._BagSlots[1], "mFilledState").activeInHierarchy, 240));
 	}
 
 	[Fact]
