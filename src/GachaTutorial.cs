@@ -299,11 +299,11 @@ public class GachaTutorial : MonoBehaviour
 
     private void OnGachaSlotUnlocked(bool sucess)
     {
-        // A failed unlock is retried at once with no limit, and the loading cursor stays up until
-        // it succeeds.
+        // A failed unlock is told to the player, who can start it again from the bag's details.
         if (!sucess)
         {
-            GSGacha.StartGachaUnlock(mGachaManager.pCurrentGachaContent.gachaId, mGachaManager.pCurrentGachaContent.slotId, OnGachaSlotUnlocked);
+            UiLoadingCursor.Show(false);
+            Singleton<GuiManager>.Instance.popupPanel.ShowPanel("api_fail_response");
             return;
         }
 

@@ -187,4 +187,20 @@ public class HomeScreenTests : IDisposable
 		EngineLoop.Run(5);
 		Assert.Equal(new[] { "ANA2", "CID3" }, GSLocalServer.Requests.FindAll(r => GSLocalServer.AnswerName(r) == "buddyAdd").ConvertAll(r => r.GetString("buddyCode")).ToArray());
 	}
+
+	[Fact]
+	public void AnUnlockTheServerRefusesInTheBagTutorialIsToldOnce()
+	{
+		mData = TestGame.CopyServerData("home");
+		File.Delete(Path.Combine(mData, "startGachaUnlock.json"));
+		TestGame.FinishedTutorials("Congrats");
+		Assert.True(Host.Boot.Run(3000));
+		Tap("gacha_slot_instruction_description");
+		Tap("unlock_gacha_description");
+		EngineLoop.Run(60);
+
+		Assert.Single(GSLocalServer.Requests.FindAll(r => GSLocalServer.AnswerName(r) == "startGachaUnlock"));
+		Assert.False(UiLoadingCursor.IsActive());
+		Assert.NotNull(Host.Boot.Popup);
+	}
 }
