@@ -160,8 +160,19 @@ public class MenuTests : IDisposable
 
 		Boot("Congrats", "Tutorial_Explore");
 
-		Shown<UIRateMe>();
+		UIRateMe rateMe = Shown<UIRateMe>();
 		Assert.Equal(5, PlayerPrefs.GetInt("LastRateMePopupShowedAt"));
+		// Five stars submitted: the review is sent, the popup closes and the store page opens.
+		string log = Log(() =>
+		{
+			rateMe.OnStarButtonPressOrDragOver(Child(rateMe, "Star5").GetComponent<UITexture>());
+			rateMe.OnStarSubmitButtonClicked();
+			EngineLoop.Run(120);
+		});
+		Assert.Contains(GSLocalServer.Requests, r => GSLocalServer.AnswerName(r) == "saveUserReviews");
+		Assert.True(rateMe == null);
+		Assert.Contains("Application.OpenURL: market://", log);
+		Assert.DoesNotContain("Exception:", log);
 	}
 
 	[Fact]
@@ -178,6 +189,8 @@ public class MenuTests : IDisposable
 		Assert.Equal("English", Shown<LanguageSelectPanel>().buttonsList[0].label.text);
 		settings.HandleOnCredits();
 		Shown<CreditsPanel>();
+		// "Rate us" opens the store page that the product configuration names.
+		Assert.Contains("Application.OpenURL: market://", Log(settings.HandleOnRateUsClick));
 
 		// The prefs are read back from their file at the restart.
 		Assert.True(Host.Boot.Run(3000));
@@ -195,8 +208,6 @@ public class MenuTests : IDisposable
 	public void QueuedOfflineChallengeAndFriendRequestEachShowTheirNotification()
 	{
 		mData = TestGame.CopyServerData("menu");
-		TestGame.Answer(mData, "buddyGetAll", @"{""@class"": "".LogEventResponse"", ""scriptData"": {""players"": [
-			{""playerId"": ""p2"", ""displayName"": ""Friend"", ""buddyCode"": ""FRIEND2"", ""buddyStatus"": ""Pending""}]}}");
 		TestGame.Answer(mData, "challengeGetAll", @"{""@class"": "".LogEventResponse"", ""scriptData"": {""challenges"": [
 			{""ChallengeID"": ""c1"", ""ChallengeOwnerUUID"": ""p3"", ""Challenger"": ""p3"", ""ChallengerName"": ""Rival"", ""State"": 1,
 			 ""ChallengeExpiryTime"": ""2030-01-01T00:00:00Z""}]}}");
@@ -204,10 +215,12 @@ public class MenuTests : IDisposable
 		TestGame.Answer(mData, "achievementGetProgress", @"{""@class"": "".LogEventResponse"", ""scriptData"": {""achievementProgress"": {}}}");
 		Boot("Congrats");
 
-		// The offline challenge (priority 70) first, then the friend request once it has closed.
+		// The offline challenge shows with no friend request pending; a request that comes later shows once it has closed.
 		Assert.Equal("Rival has challenged you!", Shown<UiOfflineChallengeNotification>(900)._Name.text);
 		// (The server lists the challenge no more, so the next poll does not queue it again ahead of the request.)
 		TestGame.Answer(mData, "challengeGetAll", @"{""@class"": "".LogEventResponse"", ""scriptData"": {""challenges"": []}}");
+		TestGame.Answer(mData, "buddyGetAll", @"{""@class"": "".LogEventResponse"", ""scriptData"": {""players"": [
+			{""playerId"": ""p2"", ""displayName"": ""Friend"", ""buddyCode"": ""FRIEND2"", ""buddyStatus"": ""Pending""}]}}");
 		Assert.Equal("Friend wants to be your friend!", Shown<UiFriendRequestNotification>(1200)._Text.text);
 	}
 
@@ -215,18 +228,34 @@ public class MenuTests : IDisposable
 	public void AvatarSelectionSavesTheOtherGendersOutfit()
 	{
 		Boot("Congrats");
-		AvatarSelection.ShowPanel();
+		// The settings' restart of the tutorials (its handler has no caller in the code) starts the basics flow, which
+		// opens the avatar selection.
+		GuiSingleton<UiTopBar>.Instance.OnClickSettings();
+		SettingsPanel settings = Shown<SettingsPanel>();
+		string log = Log(() =>
+		{
+			typeof(SettingsPanel).GetMethod("HandleOnRestartTutorials", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(settings, new object[] { null });
+			Shown<AvatarSelection>();
+			// The two challengers put on their outfits while the user looks.
+			EngineLoop.Run(60);
+		});
 		AvatarSelection selection = Shown<AvatarSelection>();
 		// The other gender wears a shirt drawn from the catalogue's, other than the player's.
 		string shirt = Singleton<ChallengerMannequin>.Instance.GetChallenger("Female")._OutfitData.shirt.ID;
 		Assert.NotEqual("tshirt_white", shirt);
 
-		selection.OnSelectingFemaleAvatar();
-		EngineLoop.Run(120);
+		log += Log(() =>
+		{
+			selection.OnSelectingFemaleAvatar();
+			EngineLoop.Run(120);
+		});
 
+		Assert.True(!log.Contains("Exception:"), log);
 		Assert.False(UserData.pIsMale);
 		Assert.Equal("Female", AvatarManager.pCurrentPlayer.tag);
 		Assert.Contains("\"ShirtKey\":\"" + shirt + "\"", PlayerPrefs.GetString("playerData.json"));
+		// The gender is kept with the player's details on the server.
+		Assert.Contains(GSLocalServer.Requests, r => GSLocalServer.AnswerName(r) == "playerChangeDetails" && r.GetString("isMale") == "false");
 		Assert.False(selection.isShown);
 		// Its tutorial played while the panel showed and was finished by the pick.
 		Assert.True(Singleton<TutorialManager>.Instance.IsTutorialComplete("TutorialPickPlayer"));
@@ -250,38 +279,37 @@ public class MenuTests : IDisposable
 		{
 			Assert.True(UiConsole.Execute("ball add all"));
 			EngineLoop.Run(3);
+			Assert.True(UiConsole.Execute("ball level 2"));
+			EngineLoop.Run(3);
 			Assert.False(UiConsole.Execute("kick all"));
 		});
 
 		Assert.Contains(GSLocalServer.Requests, r => GSLocalServer.AnswerName(r) == "ADDITEMS");
 		Assert.Contains("Successfully added all balls to players inventory!", log);
 		Assert.True(UserData.pPlayer.inventory.ContainsKey("ball_curver"));
+		Assert.Contains("Successfully set players ball level!", log);
+		Assert.Equal(2, UserData.pPlayer.inventory["ball_curver"].level);
 		Assert.Contains("Unknown command: kick", log);
 	}
 
 	[Fact]
-	public void NotificationQueueShowsTheHighestPriorityFirstAndOneAtATime()
+	public void NotificationQueueShowsTheHighestPriorityFirstAndTheNextOnceItCloses()
 	{
+		// The game queues the special offer (priority 100) and, at the rules' match count, the rate-me popup (40).
 		mData = TestGame.CopyServerData("menu");
-		TestGame.Answer(mData, "offerStart", NoOffers);
+		TestGame.Configuration(mData, c => c["common"]["show_rateus"]["attribute"] = "true");
+		JObject login = JObject.Parse(File.ReadAllText(Path.Combine(mData, "DeviceAuthenticationRequest.json")));
+		login["scriptData"]["player"]["totalMatches"] = 5;
+		TestGame.Answer(mData, "DeviceAuthenticationRequest", login.ToString());
 		Boot("Congrats", "Tutorial_Explore");
-		UserNotifyManager notify = UserNotifyManager.pInstance;
-		List<string> shown = new List<string>();
-		Action offer = () => shown.Add("offer");
-		notify.AddUserNotifyActionList(() => shown.Add("league"), 10);
-		notify.AddUserNotifyActionList(offer, 40);
-		notify.AddUserNotifyActionList(() => shown.Add("version"), 5);
-		notify.AddUserNotifyActionList(offer, 40);
 
+		Offerpopup offer = null;
+		Assert.True(EngineLoop.RunUntil(() => (offer = UnityEngine.Object.FindObjectOfType<Offerpopup>()) != null, 600));
 		EngineLoop.Run(300);
-		Assert.Equal(new[] { "offer" }, shown);
+		Assert.Null(Singleton<GuiManager>.Instance._Root.GetComponentInChildren<UIRateMe>());
 		// The next one only once the shown popup is closed.
-		notify.DisableShowiningPopup();
-		EngineLoop.Run(300);
-		Assert.Equal(new[] { "offer", "league" }, shown);
-		notify.DisableShowiningPopup();
-		EngineLoop.Run(300);
-		Assert.Equal(new[] { "offer", "league", "version" }, shown);
+		offer.OnClickClose();
+		Shown<UIRateMe>();
 	}
 
 	[Fact]

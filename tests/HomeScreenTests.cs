@@ -1,0 +1,206 @@
+using System;
+using System.IO;
+using System.Reflection;
+using BRADADEX.WebService;
+using GameSparks.Core;
+using UnityEngine;
+using Xunit;
+
+/// <summary>The home screen as a user meets it after the first-time tutorial match (issue 28): the onboarding chain
+/// and the bag slot strip.</summary>
+public class HomeScreenTests : IDisposable
+{
+	string mData;
+
+	public HomeScreenTests()
+	{
+		TestGame.Reset();
+		PlayerPrefs.Save();
+		TestGame.ClearStaticEvents();
+		TestGame.ClearUserData();
+		TestGame.SetStatic(typeof(Data), "mPersistent", null);
+		TestGame.SetStatic(typeof(TutorialMatchManager), "mInstance", null);
+		TestGame.SetStatic(typeof(SelneRa.UserNotifyManager), "mInstance", null);
+		TutorialManager._TutorialsComplete = false;
+		// The bag tutorial's second pass, which an earlier run may have reached, starts as a new process has it.
+		TestGame.SetStatic(typeof(GachaTutorial), "mSecondGachaTutorial", false);
+	}
+
+	public void Dispose()
+	{
+		EngineLoop.Reset();
+		if (mData != null)
+			TestGame.DropServerData(mData);
+	}
+
+	/// <summary>Waits for the tutorial step named to show, then taps on to the next.</summary>
+	static void Tap(string step)
+	{
+		Assert.True(EngineLoop.RunUntil(() => TutorialManager.Instance.pActiveTutorialName == step, 600), "waited for " + step + ", shown: " + TutorialManager.Instance.pActiveTutorialName);
+		TutorialManager.Instance.FinishTutorial();
+	}
+
+	static T Field<T>(object target, string name)
+	{
+		return (T)target.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(target);
+	}
+
+	[Fact]
+	public void TheStripShowsTheServersBagsATappedSlotUnlocksAndABagWonLaterDropsIn()
+	{
+		TestGame.FinishedTutorials("Congrats");
+		Assert.True(Host.Boot.Run(3000));
+		EngineLoop.Run(60);
+
+		// The strip's four slots show the server's slots: the first holds the bronze bag, which starts the chain.
+		UIBagSlotContainer strip = GuiSingleton<UiMainMenu>.Instance._MainMenu.GetComponentInChildren<UIBagSlotContainer>();
+		Assert.Equal(UIBagSlotContainer._NumberOfBagSlots, strip._BagSlots.Length);
+		UIBagSlot slot = strip._BagSlots[0];
+		Assert.Equal("bag_bronze", slot.pGachaContent.gachaId);
+		Assert.True(Field<GameObject>(slot, "mFilledState").activeInHierarchy);
+		Assert.True(Field<GameObject>(strip._BagSlots[1], "mEmptyState").activeInHierarchy);
+		Assert.Equal("gacha_slot_instruction_description", TutorialManager.Instance.pActiveTutorialName);
+
+		// A tap on it opens the bag's details, whose unlock starts the bag's timer.
+		slot.SendMessage("OnClick");
+		UiBagDetail detail = null;
+		Assert.True(EngineLoop.RunUntil(() => (detail = UnityEngine.Object.FindObjectOfType<UiBagDetail>()) != null, 120));
+		detail.OnClickPurchase();
+		Assert.True(EngineLoop.RunUntil(() => slot.pGachaContent.bagSlotState == BagSlotState.Unlocking, 120));
+		Assert.Contains(GSLocalServer.Requests, r => GSLocalServer.AnswerName(r) == "startGachaUnlock");
+		Assert.True(Field<GameObject>(slot, "mUnlockingState").activeInHierarchy);
+
+		// Back from the background, the slots are fetched again: a bag won meanwhile drops into the second slot.
+		mData = TestGame.CopyServerData("home");
+		TestGame.Answer(mData, "getRemainingUnlockTimeForAllGachas", File.ReadAllText(Path.Combine(mData, "getRemainingUnlockTimeForAllGachas.json"))
+			.Replace("\"slot2\": { \"gachaId\": \"\"", "\"slot2\": { \"gachaId\": \"bag_silver\""));
+		EngineLoop.SetFocus(false);
+		EngineLoop.SetFocus(true);
+		Assert.True(EngineLoop.RunUntil(() => strip._BagSlots[1].pGachaContent.gachaId == "bag_silver", 120));
+		Assert.True(EngineLoop.RunUntil(() => Field<GameObject>(strip._BagSlots[1], "mFilledState").activeInHierarchy, 240));
+	}
+
+	[Fact]
+	public void BackFromTheBackgroundTheHomeScreenAsksTheServersTimeAgain()
+	{
+		TestGame.FinishedTutorials("Congrats");
+		Assert.True(Host.Boot.Run(3000));
+		EngineLoop.SetFocus(false);
+		int asked = GSLocalServer.Requests.FindAll(r => GSLocalServer.AnswerName(r) == "getServerTime").Count;
+		EngineLoop.SetFocus(true);
+		EngineLoop.Run(3);
+		Assert.Equal(asked + 1, GSLocalServer.Requests.FindAll(r => GSLocalServer.AnswerName(r) == "getServerTime").Count);
+	}
+
+	[Fact]
+	public void TheOnboardingChainAfterTheTutorialMatchOpensTheFirstBagThenLeadsThroughTheInventoryAndTheNameToTheBotMatch()
+	{
+		mData = TestGame.CopyServerData("home");
+		TestGame.FinishedTutorials("Congrats");
+		Assert.True(Host.Boot.Run(3000));
+
+		// The bag in the strip: its details, its unlock, the wait, then the pull that opens it.
+		Tap("gacha_slot_instruction_description");
+		Tap("unlock_gacha_description");
+		Tap("gacha_wait_for_timer");
+		Tap("gacha_open_reward_description");
+		// (The server's slot is empty once the bag is pulled.)
+		TestGame.Answer(mData, "getRemainingUnlockTimeForAllGachas", File.ReadAllText(Path.Combine(mData, "getRemainingUnlockTimeForAllGachas.json")).Replace("\"bag_bronze\"", "\"\""));
+		Tap("gacha_click_fisrt_time_description");
+		// Each tap on the bag shows one card, then the summary, which the last step shows.
+		UiBagOpen bag = GachaManager.pInstance.pCurrentBagOpen;
+		for (int taps = 0; taps < 12 && TutorialManager.Instance.pActiveTutorialName == string.Empty && bag.pGachaPull >= 0; taps++)
+		{
+			bag.OnBagButtonClick();
+			EngineLoop.Run(60);
+		}
+		Tap("gacha_show_final_reward_description");
+		// Its "Out" animation ends by closing the panel.
+		Assert.True(EngineLoop.RunUntil(() => !bag.gameObject.activeInHierarchy, 120));
+
+		// The inventory's tutorials, then the name.
+		foreach (string step in new[] { "go_to_inventory", "equip_new_balls1", "equip_new_balls2", "equip_new_balls3", "exit_inventory" })
+			Tap(step);
+		Assert.True(EngineLoop.RunUntil(() => TutorialManager.Instance.pActiveTutorialName == "PlayerNameChange", 600));
+		UiPlayerNamePopup name = null;
+		Assert.True(EngineLoop.RunUntil(() => (name = UnityEngine.Object.FindObjectOfType<UiPlayerNamePopup>()) != null, 120));
+		// A name taken, the next step points at the first match against a bot.
+		name.OnNameChange("Captain");
+		name.OnOKClicked();
+		Assert.True(EngineLoop.RunUntil(() => TutorialManager.Instance.pActiveTutorialName == "TutorialvsBot", 120));
+		Assert.Equal("Captain", UserData.pPlayer.displayName);
+	}
+
+	[Fact]
+	public void TheAddFriendsTabListsRandomPlayers()
+	{
+		TestGame.FinishedTutorials("Congrats");
+		Assert.True(Host.Boot.Run(3000));
+		GuiSingleton<UiMainMenu>.Instance._MainMenu.OnFriendsButtonClick();
+		BRADADEX.PlayWithFriends.UI.UIFriends friends = null;
+		Assert.True(EngineLoop.RunUntil(() => (friends = UnityEngine.Object.FindObjectOfType<BRADADEX.PlayWithFriends.UI.UIFriends>()) != null, 120));
+		// (It opens on the friends list once the server has named the buddies.)
+		EngineLoop.Run(30);
+
+		friends.OnAddFriendsTabClick();
+		EngineLoop.Run(10);
+		Assert.Contains(GSLocalServer.Requests, r => GSLocalServer.AnswerName(r) == "playerGetRandom");
+		Assert.Contains(friends.GetComponentsInChildren<UILabel>(), l => l.text == "Marco");
+	}
+
+	[Fact]
+	public void TheHomeScreenFindsItsCardArtAndFadesInItsMusic()
+	{
+		TestGame.FinishedTutorials("Congrats");
+		TextWriter original = Console.Out;
+		StringWriter log = new StringWriter();
+		Console.SetOut(log);
+		try
+		{
+			Assert.True(Host.Boot.Run(3000));
+			EngineLoop.Run(90);
+		}
+		finally
+		{
+			Console.SetOut(original);
+		}
+		// The cards' previews (the store's, the deals', the balls') are found.
+		Assert.DoesNotContain("ball_curver is not in the game's data", log.ToString());
+		Assert.DoesNotContain("survey_gold is not in the game's data", log.ToString());
+		Assert.Equal(0.25f, AudioGameplayController.pInstance._BackGroundMusicObj.GetComponent<AudioSource>().volume, 3);
+	}
+
+	[Fact]
+	public void AcceptingGroupedFriendRequestsAcceptsEachOfThem()
+	{
+		mData = TestGame.CopyServerData("home");
+		TestGame.Answer(mData, "buddyGetAll", @"{""@class"": "".LogEventResponse"", ""scriptData"": {""players"": [
+			{""playerId"": ""p2"", ""displayName"": ""Ana"", ""buddyCode"": ""ANA2"", ""buddyStatus"": ""Pending""},
+			{""playerId"": ""p3"", ""displayName"": ""Cid"", ""buddyCode"": ""CID3"", ""buddyStatus"": ""Pending""}]}}");
+		TestGame.Answer(mData, "achievementGetProgress", @"{""@class"": "".LogEventResponse"", ""scriptData"": {""achievementProgress"": {}}}");
+		TestGame.FinishedTutorials("Congrats");
+		Assert.True(Host.Boot.Run(3000));
+		SelneRa.UiFriendRequestNotification notice = null;
+		Assert.True(EngineLoop.RunUntil(() => (notice = UnityEngine.Object.FindObjectOfType<SelneRa.UiFriendRequestNotification>()) != null, 1200));
+
+		notice.OnClickAccept();
+		EngineLoop.Run(5);
+		Assert.Equal(new[] { "ANA2", "CID3" }, GSLocalServer.Requests.FindAll(r => GSLocalServer.AnswerName(r) == "buddyAdd").ConvertAll(r => r.GetString("buddyCode")).ToArray());
+	}
+
+	[Fact]
+	public void AnUnlockTheServerRefusesInTheBagTutorialIsToldOnce()
+	{
+		mData = TestGame.CopyServerData("home");
+		File.Delete(Path.Combine(mData, "startGachaUnlock.json"));
+		TestGame.FinishedTutorials("Congrats");
+		Assert.True(Host.Boot.Run(3000));
+		Tap("gacha_slot_instruction_description");
+		Tap("unlock_gacha_description");
+		EngineLoop.Run(60);
+
+		Assert.Single(GSLocalServer.Requests.FindAll(r => GSLocalServer.AnswerName(r) == "startGachaUnlock"));
+		Assert.False(UiLoadingCursor.IsActive());
+		Assert.NotNull(Host.Boot.Popup);
+	}
+}
