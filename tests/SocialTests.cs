@@ -46,10 +46,10 @@ public class SocialTests : IDisposable
 		TestGame.Answer(mData, name, json);
 	}
 
-	/// <summary>Starts the game for a player who has finished the tutorials and named themselves, and waits for the menu.</summary>
+	/// <summary>Starts the game for a player who has played through the onboarding, and waits for the menu.</summary>
 	static void Boot()
 	{
-		PlayerPrefs.SetString(TutorialManager.COMPLETED_TUTORIALS_KEY, new[] { "Congrats", "Tutorial_Explore", "PlayerNameChange" }.ToJson());
+		PlayerPrefs.SetString(TutorialManager.COMPLETED_TUTORIALS_KEY, EconomyTests.Onboarded.ToJson());
 		PlayerPrefs.Save();
 		Assert.True(Host.Boot.Run(3000));
 		// The menu settles (its screens spring into place) before the user taps.
