@@ -10,6 +10,12 @@ public class CareerTests : IDisposable
 {
 	public CareerTests()
 	{
+		Start();
+	}
+
+	/// <summary>The game started afresh on a returning device.</summary>
+	static void Start()
+	{
 		TestGame.Reset();
 		TestGame.ClearStaticEvents();
 		TestGame.ClearUserData();
@@ -282,6 +288,39 @@ public class CareerTests : IDisposable
 			Assert.Equal(cash - 5, UserData.pPlayer.hardCurrency);
 			Assert.Equal(5, EnergyManager.GetInstance().EnergyCount);
 			Assert.Equal("5/5", map._LivesText.text);
+		}
+		finally
+		{
+			TestGame.DropServerData(data);
+		}
+	}
+
+	[Fact]
+	public void TheFullRefillWithoutItsCostIsRefusedAndOpensTheCurrencyStore()
+	{
+		// A player with 3 cash, less than the refill's 5.
+		string data = TestGame.CopyServerData("refill");
+		try
+		{
+			TestGame.Answer(data, "DeviceAuthenticationRequest", System.IO.File.ReadAllText(System.IO.Path.Combine(AppContext.BaseDirectory, "GameSparks", "data", "DeviceAuthenticationRequest.json")).Replace("\"hardCurrency\": 20", "\"hardCurrency\": 3"));
+			TestGame.Answer(data, "singlePlayerMatchStart", "{\"@class\": \".LogEventResponse\", \"scriptData\": { \"matchId\": \"sp-match-1\", \"energyCurrent\": 0, \"energyMax\": 5 }}");
+			Start();
+			ScenarioLogic scenario = PlayFirstMatch();
+			PostMatchFailPanel fail = Find<PostMatchFailPanel>();
+			for (int kick = 0; kick < 5; kick++)
+			{
+				Swipe(scenario, Wide);
+				Assert.True(NextShotOr(scenario, () => fail.isShown));
+			}
+			Click(fail.mTryAgainBtn.gameObject);
+			EngineLoop.Run(3);
+			LivesRefillPanel lives = Singleton<GuiManager>.Instance._StatePanels.GetComponentInChildren<LivesRefillPanel>();
+			Assert.True(lives.isShown);
+
+			lives.OnRefillFullLiveClick();
+			Assert.True(EngineLoop.RunUntil(() => PurchaseManager.Instance._PurchasePanel != null && PurchaseManager.Instance._PurchasePanel.isShown, 300));
+			Assert.Equal(3, UserData.pPlayer.hardCurrency);
+			Assert.Equal(0, EnergyManager.GetInstance().EnergyCount);
 		}
 		finally
 		{
