@@ -125,7 +125,7 @@ namespace Host
 				foreach (FieldInfo field in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
 				{
 					if (field.IsInitOnly || field.IsNotSerialized || (!field.IsPublic && field.GetCustomAttribute<SerializeField>() == null)
-						|| sLeft.Contains(new KeyValuePair<object, string>(target, field.Name)))
+						|| sLeft.Contains(new KeyValuePair<object, string>(target, field.Name)) || PrefabFile.LeftEmpty(target, field.Name))
 						continue;
 					object value = field.GetValue(target);
 					if (value == null)

@@ -102,6 +102,14 @@ public class ItemsTests : IDisposable
 		Assert.True(UserData.GetSoftcurrency() > cash);
 		Assert.Equal(1, UIBagController.GetNumberOfBagsOpened());
 		Assert.False(UiLoadingCursor.IsActive());
+		// Each tap reveals the next reward, one more lays them out on the table, the next one closes the screen.
+		for (int taps = 0; taps < 12 && screen; taps++)
+		{
+			screen.OnClicking();
+			EngineLoop.Run(120);
+		}
+		Assert.False(screen);
+		Assert.False(UIBagController.pIsBagShowing);
 	}
 
 	[Fact]

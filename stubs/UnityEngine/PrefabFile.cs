@@ -9,7 +9,7 @@
 // a reference to art is the name of a blank placeholder, one to a data asset (a ScriptableObject) its path in the
 // data folder; an Animation's "clips" lists its clips by name; an asset the component holds as its own (an
 // Animator's controller: its states, transitions and clips with their events) is a JSON object of its members;
-// other values are JSON of the field's type. Resources.Load returns the tree as a GameObject asset: in no
+// null leaves the field empty (the host's rules do not fill it); other values are JSON of the field's type. Resources.Load returns the tree as a GameObject asset: in no
 // scene, never switched on, never started; Instantiate clones it. The fields the file leaves unset are
 // filled by PrefabFile.fill, which the host sets to the same rules it uses for scene objects.
 // Art is a blank placeholder: an empty file "<path>.<ext>" (.png/.jpg/.tga a texture, .mat a material,
@@ -34,6 +34,15 @@ namespace UnityEngine
         /// <summary>Fills the fields that a prefab file leaves unset (the host's scene rules); null leaves them.</summary>
         public static Action<GameObject> fill;
 
+        // the fields that the file gives as null (left empty in the editor), while fill runs
+        static readonly HashSet<KeyValuePair<object, string>> s_Empty = new HashSet<KeyValuePair<object, string>>();
+
+        /// <summary>True while fill runs for a field that the prefab file gives as null: it stays empty.</summary>
+        public static bool LeftEmpty(object target, string field)
+        {
+            return s_Empty.Contains(new KeyValuePair<object, string>(target, field));
+        }
+
         /// <summary>The prefab at path as a GameObject asset, or null when there is no such file.</summary>
         internal static GameObject Load(string fullPath)
         {
@@ -44,6 +53,7 @@ namespace UnityEngine
             // Values after every object exists, so that a reference can point anywhere in the tree.
             SetValues(tree, root, root);
             if (fill != null) fill(root);
+            s_Empty.Clear();
             return root;
         }
 
@@ -104,6 +114,7 @@ namespace UnityEngine
                 FieldInfo f = t.GetField(name, Members | BindingFlags.DeclaredOnly);
                 if (f != null)
                 {
+                    if (value.Type == JTokenType.Null) s_Empty.Add(new KeyValuePair<object, string>(target, name));
                     f.SetValue(target, Value(value, f.FieldType, f.GetValue(target), at, root));
                     return;
                 }
