@@ -296,6 +296,8 @@ namespace Host
 			map.gameObject.SetActive(false);
 			MapSlot slot = scene.Add<MapSlot>("MapSlot", map.transform);
 			MapTileBagItem bag = scene.Add<MapTileBagItem>("BagItem", map.transform);
+			// The sign of a stage's shut gate, with the gate's panel, that a gated stage puts on its first level.
+			LevelRequirements requirements = scene.Add<LevelRequirements>("LevelRequirements", map.transform);
 			Stage[] stages = { Stage.Street, Stage.CityPlayground, Stage.National, Stage.National_II };
 			const int levels = 2;
 			const float length = 40f;
@@ -307,6 +309,7 @@ namespace Host
 				stage._StartIndex = levels * s;
 				stage._MatchSlotPrefab = slot.gameObject;
 				stage._BagItemPrefab = bag.gameObject;
+				stage._LevelRequirementPrefab = requirements.gameObject;
 				stage._Music = new AudioClip { name = stages[s].ToString() };
 				stage._StartMarker = Node("StartMarker", stage.transform, new Vector3(0f, 0f, -length / 2));
 				stage._EndMarker = Node("EndMarker", stage.transform, new Vector3(0f, 0f, length / 2));

@@ -85,31 +85,82 @@ public class ItemsTests : IDisposable
 		Assert.True(EngineLoop.RunUntil(() => !open.gameObject.activeInHierarchy, 120));
 	}
 
+	/// <summary>The career level's slot on the map, Play on its pre-level panel, top-corner kicks until it is won and its
+	/// results show.</summary>
+	static void WinCareerLevel(int level)
+	{
+		CareerMap.MapSlots[level].SendMessage("OnClick");
+		EngineLoop.Run(3);
+		UnlockGatePanel gate = Array.Find(CareerTests.Find<CareerMap>().GetComponentsInChildren<UnlockGatePanel>(true), p => p.isShown);
+		if (level == 2)
+		{
+			// The next city's gate: the stage before it is played and its balls are collected; Continue opens it.
+			Assert.True(gate._ContinueButton.activeSelf);
+			gate.OnUnlockedGate();
+			EngineLoop.Run(3);
+		}
+		PreLevelPanel pre = Assert.Single(Gui._StatePanels.GetComponentsInChildren<PreLevelPanel>(), p => p.isShown);
+		pre.OnClickPlay();
+		ScenarioLogic scenario = CareerTests.Find<ScenarioLogic>();
+		Assert.True(EngineLoop.RunUntil(() => scenario.AcceptingSwipes, 1200));
+		for (int kicks = 0; kicks < 12 && CareerTests.State != States.PostMatch; kicks++)
+		{
+			CareerTests.Swipe(scenario, CareerTests.TopCorner);
+			Assert.True(CareerTests.NextShotOr(scenario, () => CareerTests.State == States.PostMatch));
+		}
+		PostMatchPanel results = CareerTests.Find<PostMatchPanel>();
+		Assert.True(EngineLoop.RunUntil(() => results.isShown, 300));
+	}
+
+	static void NextOnResults()
+	{
+		CareerTests.Click(CareerTests.Find<PostMatchPanel>().nextMatchButton.gameObject);
+		EngineLoop.Run(5);
+	}
+
 	[Fact]
-	public void CareerRewardBagOpensThroughTheBagControllerWithRewardsDrawnByTheRules()
+	public void CareerLevelsBagOnTheMapOpensOnceTheLevelIsWonAndItsRevealRunsToItsEnd()
 	{
 		EconomyTests.Boot();
-		int cash = UserData.GetSoftcurrency();
-
-		// Level 3 of the career rewards a common bag.
-		UIBagController.ShowSagaBagForLeve(3);
-		EngineLoop.Run(5);
+		GuiSingleton<UiMainMenu>.Instance.OnModeSelect("Career Map");
+		Assert.True(EngineLoop.RunUntil(() => CareerTests.State == States.CareerMap, 60));
+		// Level 3 rewards a common bag: its bag stands on the map, shut until the level is won.
+		MapTileBagItem bag = Array.Find(CareerTests.Find<CareerMap>().GetComponentsInChildren<MapTileBagItem>(), b => b._LevelIdx == 2);
+		Assert.Equal("Common", bag.pBagID);
+		int cash = 0;
+		for (int level = 0; level < 3; level++)
+		{
+			WinCareerLevel(level);
+			Assert.Null(EconomyTests.Panel<UiRewardsBagScreen>(Gui._Root.transform));
+			cash = UserData.GetSoftcurrency();
+			NextOnResults();
+		}
+		// Level 3 won, and back on the map: its bag opens.
+		Assert.Equal(States.CareerMap, CareerTests.State);
 		UiRewardsBagScreen screen = EconomyTests.Panel<UiRewardsBagScreen>(Gui._Root.transform);
 		Assert.True(screen.gameObject.activeSelf);
 		Assert.NotNull(UnityEngine.Object.FindObjectOfType<UiBagBehaviour>());
-		Assert.InRange(int.Parse(screen._RemainingRewardsCount.text), 3, 4);
+		int count = int.Parse(screen._RemainingRewardsCount.text);
+		Assert.InRange(count, 3, 4);
 		// The rewards are the player's at once: the common bag always gives cash first.
 		Assert.True(UserData.GetSoftcurrency() > cash);
 		Assert.Equal(1, UIBagController.GetNumberOfBagsOpened());
 		Assert.False(UiLoadingCursor.IsActive());
 		// Each tap reveals the next reward, one more lays them out on the table, the next one closes the screen.
-		for (int taps = 0; taps < 12 && screen; taps++)
+		int taps = 0;
+		for (; taps < 12 && screen; taps++)
 		{
 			screen.OnClicking();
 			EngineLoop.Run(120);
+			if (taps < count)
+				Assert.Equal((count - taps - 1).ToString(), screen._RemainingRewardsCount.text);
 		}
 		Assert.False(screen);
+		Assert.Equal(count + 2, taps);
 		Assert.False(UIBagController.pIsBagShowing);
+		// The bag is the player's: it leaves the map.
+		Assert.True(UserData.pInstance.pCareerProgress.Find(m => m.index == 2).bagAwarded);
+		Assert.False(bag.gameObject.activeSelf);
 	}
 
 	[Fact]
