@@ -1017,10 +1017,11 @@ public class UITurnbased : GuiPanel
             }
         }
 
-        // A fresh enumerator is created before StopCoroutine. The stop therefore never cancels a
-        // coroutine that is already running, so two quick calls can both fill slots.
+        if (mGoalStatusCoroutine != null)
+        {
+            StopCoroutine(mGoalStatusCoroutine);
+        }
         mGoalStatusCoroutine = WaitAndSetGoalStatus(goal, localPlayer, shotfeedBack, .75f);
-        StopCoroutine(mGoalStatusCoroutine);
         StartCoroutine(mGoalStatusCoroutine);
     }
 

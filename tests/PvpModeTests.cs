@@ -132,6 +132,9 @@ public class PvpModeTests : IDisposable
 		GuiSingleton<MainScreen>.Instance.OnClickPlay();
 		Assert.True(EngineLoop.RunUntil(() => CGMatch.pCurrentMatch != null && CGMatch.pCurrentMatch.GetStatus() == CGMatch.Status.Started && PlayerManager.Players.Count == 2, 60 * 40));
 		KOTournamentBotPlayer bot = (KOTournamentBotPlayer)Players().Find(p => p.IsBot);
+		// The bot's plan: a goal, then a miss, in turn (the third, a goal, past a wall across the middle).
+		for (int i = 0; i < bot.pBotKickStatus.Length; i++)
+			bot.pBotKickStatus[i].shot = (i + 1) % 2;
 		// Each of the bot's kicks, as it ends: goal or not, against its plan for the scenario.
 		List<(int planned, bool goal)> kicks = new List<(int, bool)>();
 		int shots = 0, goals = 0, planned = -1;
@@ -146,9 +149,9 @@ public class PvpModeTests : IDisposable
 			}
 			return CGMatch.pCurrentMatch.GetStatus() >= CGMatch.Status.Ended;
 		}, 60 * 300));
-		// A planned miss misses (a planned goal may still be saved or blown off target by the bot's ball's accuracy).
+		// A planned miss misses and a planned goal scores, its ball's accuracy spread notwithstanding.
 		Assert.True(kicks.Count >= 3);
-		Assert.All(kicks, k => Assert.True(k.planned == 1 || !k.goal));
+		Assert.All(kicks, k => Assert.Equal(k.planned == 1, k.goal));
 	}
 
 	[Fact]
