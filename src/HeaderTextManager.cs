@@ -195,8 +195,6 @@ public class HeaderTextManager : GuiPanel
     void ShowMatchResults(string inText)
     {
 		string key;
-        // The result is matched against localized strings, so the caller must pass text in the
-        // current language; any other text shows as a draw.
         if (inText == Localization.Get("youWin"))
         {
 			key = "youWin";

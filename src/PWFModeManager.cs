@@ -590,7 +590,7 @@ public class PWFModeManager : Photon.PunBehaviour
         }
         else if (playersInMatch[0].Score < mChallengeData.ChallengerScore)
         {
-            HeaderTextManager.ShowText("MatchResults", Localization.Get("youLoose"));
+            HeaderTextManager.ShowText("MatchResults", Localization.Get("you_lose"));
         }
         else
         {

@@ -366,6 +366,9 @@ public class PvpModeTests : IDisposable
 	public void AnAcceptedChallengeIsPlayedWithKicksAndItsScoreAndStakeSettle()
 	{
 		int cash = UserData.pPlayer.softCurrency;
+		// Ann's challenge, her score one the player does not reach here.
+		const int ann = 100000;
+		TestGame.Answer(mData, "challengeGetAll", File.ReadAllText(Path.Combine(mData, "challengeGetAll.json")).Replace("\"ChallengerScore\": 4", "\"ChallengerScore\": " + ann));
 		GuiSingleton<UiMainMenu>.Instance.OnModeSelect(States.ChallengeFriends);
 		EngineLoop.Run(30);
 		Rows(GuiSingleton<UiPlayWithFriends>.Instance)["challenge_ann_1"].OnClickReply();
@@ -383,12 +386,16 @@ public class PvpModeTests : IDisposable
 		KOTournamentPlayer local = Players().Find(p => p.IsLocal);
 		Assert.True(local.TotalShots > 0);
 
-		// After the end cutscene the score goes back to Ann, and the result settles the stake (Ann scored 4).
+		// After the end cutscene the score goes back to Ann, and the result settles the stake.
 		UiChallengeResult result = null;
 		Assert.True(EngineLoop.RunUntil(() => (result = UnityEngine.Object.FindObjectOfType<UiChallengeResult>()) != null && result.isShown, 60 * 30));
 		GSData sent = Sent("challengeSend").GetGSData("challenge");
 		Assert.Equal(((int)CGChallengeData.ChallengeState.Completed, local.Score), ((int)sent.GetInt("State"), (int)sent.GetInt("OpponentScore")));
-		Assert.Equal(cash - 100 + (local.Score > 4 ? 200 : local.Score == 4 ? 100 : 0), UserData.pPlayer.softCurrency);
+		Assert.True(local.Score < ann);
+		Assert.Equal(cash - 100, UserData.pPlayer.softCurrency);
+		// The header has told the player of the loss.
+		HeaderTextManager header = Resources.FindObjectsOfTypeAll<HeaderTextManager>()[0];
+		Assert.Equal((false, true, false), (header._Win.gameObject.activeSelf, header._Lose.gameObject.activeSelf, header._Tie.gameObject.activeSelf));
 	}
 
 	[Fact]
