@@ -132,9 +132,9 @@ public class PvpModeTests : IDisposable
 		GuiSingleton<MainScreen>.Instance.OnClickPlay();
 		Assert.True(EngineLoop.RunUntil(() => CGMatch.pCurrentMatch != null && CGMatch.pCurrentMatch.GetStatus() == CGMatch.Status.Started && PlayerManager.Players.Count == 2, 60 * 40));
 		KOTournamentBotPlayer bot = (KOTournamentBotPlayer)Players().Find(p => p.IsBot);
-		// The bot's plan: a goal, then a miss, in turn (the third, a goal, past a wall across the middle).
+		// The bot's plan: its second shot a miss, the others goals (the third past a wall across the middle).
 		for (int i = 0; i < bot.pBotKickStatus.Length; i++)
-			bot.pBotKickStatus[i].shot = (i + 1) % 2;
+			bot.pBotKickStatus[i].shot = i == 1 ? 0 : 1;
 		// Each of the bot's kicks, as it ends: goal or not, against its plan for the scenario.
 		List<(int planned, bool goal)> kicks = new List<(int, bool)>();
 		int shots = 0, goals = 0, planned = -1;
