@@ -132,6 +132,9 @@ public class PvpModeTests : IDisposable
 		GuiSingleton<MainScreen>.Instance.OnClickPlay();
 		Assert.True(EngineLoop.RunUntil(() => CGMatch.pCurrentMatch != null && CGMatch.pCurrentMatch.GetStatus() == CGMatch.Status.Started && PlayerManager.Players.Count == 2, 60 * 40));
 		KOTournamentBotPlayer bot = (KOTournamentBotPlayer)Players().Find(p => p.IsBot);
+		// The bot's plan: its second shot a miss, the others goals (the third past a wall across the middle).
+		for (int i = 0; i < bot.pBotKickStatus.Length; i++)
+			bot.pBotKickStatus[i].shot = i == 1 ? 0 : 1;
 		// Each of the bot's kicks, as it ends: goal or not, against its plan for the scenario.
 		List<(int planned, bool goal)> kicks = new List<(int, bool)>();
 		int shots = 0, goals = 0, planned = -1;
@@ -146,9 +149,9 @@ public class PvpModeTests : IDisposable
 			}
 			return CGMatch.pCurrentMatch.GetStatus() >= CGMatch.Status.Ended;
 		}, 60 * 300));
-		// A planned miss misses (a planned goal may still be saved or blown off target by the bot's ball's accuracy).
+		// A planned miss misses and a planned goal scores, its ball's accuracy spread notwithstanding.
 		Assert.True(kicks.Count >= 3);
-		Assert.All(kicks, k => Assert.True(k.planned == 1 || !k.goal));
+		Assert.All(kicks, k => Assert.Equal(k.planned == 1, k.goal));
 	}
 
 	[Fact]
@@ -363,6 +366,9 @@ public class PvpModeTests : IDisposable
 	public void AnAcceptedChallengeIsPlayedWithKicksAndItsScoreAndStakeSettle()
 	{
 		int cash = UserData.pPlayer.softCurrency;
+		// Ann's challenge, her score one the player does not reach here.
+		const int ann = 100000;
+		TestGame.Answer(mData, "challengeGetAll", File.ReadAllText(Path.Combine(mData, "challengeGetAll.json")).Replace("\"ChallengerScore\": 4", "\"ChallengerScore\": " + ann));
 		GuiSingleton<UiMainMenu>.Instance.OnModeSelect(States.ChallengeFriends);
 		EngineLoop.Run(30);
 		Rows(GuiSingleton<UiPlayWithFriends>.Instance)["challenge_ann_1"].OnClickReply();
@@ -380,12 +386,16 @@ public class PvpModeTests : IDisposable
 		KOTournamentPlayer local = Players().Find(p => p.IsLocal);
 		Assert.True(local.TotalShots > 0);
 
-		// After the end cutscene the score goes back to Ann, and the result settles the stake (Ann scored 4).
+		// After the end cutscene the score goes back to Ann, and the result settles the stake.
 		UiChallengeResult result = null;
 		Assert.True(EngineLoop.RunUntil(() => (result = UnityEngine.Object.FindObjectOfType<UiChallengeResult>()) != null && result.isShown, 60 * 30));
 		GSData sent = Sent("challengeSend").GetGSData("challenge");
 		Assert.Equal(((int)CGChallengeData.ChallengeState.Completed, local.Score), ((int)sent.GetInt("State"), (int)sent.GetInt("OpponentScore")));
-		Assert.Equal(cash - 100 + (local.Score > 4 ? 200 : local.Score == 4 ? 100 : 0), UserData.pPlayer.softCurrency);
+		Assert.True(local.Score < ann);
+		Assert.Equal(cash - 100, UserData.pPlayer.softCurrency);
+		// The header has told the player of the loss.
+		HeaderTextManager header = Resources.FindObjectsOfTypeAll<HeaderTextManager>()[0];
+		Assert.Equal((false, true, false), (header._Win.gameObject.activeSelf, header._Lose.gameObject.activeSelf, header._Tie.gameObject.activeSelf));
 	}
 
 	[Fact]
