@@ -766,6 +766,8 @@ public class UserData
         mPlayer.isMale = isMale;
         if (save)
         {
+            AddData("isMale", isMale);
+            Save();
             GSUserData.ChangeUserDetails();
         }
     }
@@ -863,6 +865,10 @@ public class UserData
     public static void Load()
     {
         LoadFromLocal();
+        if (mPlayer != null)
+        {
+            mPlayer.isMale = Convert.ToBoolean(GetData("isMale", mPlayer.isMale));
+        }
     }
 
     public static void Save()

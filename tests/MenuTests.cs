@@ -259,6 +259,12 @@ public class MenuTests : IDisposable
 		Assert.False(selection.isShown);
 		// Its tutorial played while the panel showed and was finished by the pick.
 		Assert.True(Singleton<TutorialManager>.Instance.IsTutorialComplete("TutorialPickPlayer"));
+
+		// Restarted, the player comes back female (the server's login answer still says male).
+		Assert.True(Host.Boot.Run(3000));
+		Assert.False(UserData.pIsMale);
+		Assert.Equal("Female", AvatarManager.pCurrentPlayer.tag);
+		Assert.Equal(shirt, UserData.pInstance.GetCustomizationName("ShirtKey"));
 	}
 
 	[Fact]
