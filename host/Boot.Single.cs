@@ -40,9 +40,14 @@ namespace Host
 			TutorialMatchManager tutorial = scene.Add<TutorialMatchManager>("TutorialMatchManager");
 			// The versus match's manager and ball loadouts are the turn-based rig's (the manager names itself when it wakes).
 			scene.Leave(tutorial, "_TurnbasedManager");
-			scene.Leave(tutorial, "_UIBallLoadOuts");
+			tutorial._UIBallLoadOuts = Part<UITurnbased>(scene)._LoadOutsUI;
 			tutorial._BasicsTutorialData = Resources.Load<MatchData>("ftue/BasicsTutorial");
 			tutorial._BasicsTutorialData.scenarios = Resources.LoadAll<ScenarioData>("ftue/basics").ToList();
+			// The onboarding's two matches against a bot (the bot tutorial, then the ability tutorial) play the bots' scenarios.
+			tutorial._BotTutorialData = Resources.Load<MatchData>("ftue/BotTutorial");
+			tutorial._AbilityTutorialData = Resources.Load<MatchData>("ftue/AbilityTutorial");
+			tutorial._BotTutorialData.scenarios = Resources.LoadAll<ScenarioData>("ftuebotscenarios").ToList();
+			tutorial._AbilityTutorialData.scenarios = Resources.LoadAll<ScenarioData>("ftuebotscenarios").ToList();
 			tutorial._ScoringSetUp = Resources.Load<ScoringSetup>("configassets/ScoringSystem");
 			// The overlay is off until a new player's match shows it; so is the hand inside it.
 			tutorial._TutorialPanel = scene.Add<UITutorialPanel>("TutorialPanel", Part<GuiManager>(scene)._StatePanels);

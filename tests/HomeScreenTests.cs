@@ -28,6 +28,9 @@ public class HomeScreenTests : IDisposable
 
 	public void Dispose()
 	{
+		// A bot match played leaves its room and players behind, which a new process starts without.
+		PhotonNetwork.Disconnect();
+		((System.Collections.Generic.List<SelneRa.Gameplay.Player>)typeof(SelneRa.Gameplay.PlayerManager).GetField("mPlayers", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
 		EngineLoop.Reset();
 		if (mData != null)
 			TestGame.DropServerData(mData);
@@ -129,6 +132,41 @@ public class HomeScreenTests : IDisposable
 		name.OnOKClicked();
 		Assert.True(EngineLoop.RunUntil(() => TutorialManager.Instance.pActiveTutorialName == "TutorialvsBot", 120));
 		Assert.Equal("Captain", UserData.pPlayer.displayName);
+
+		// The match against the bot, its lessons shown in turn; its end leads home, where the next bag's steps start.
+		Tap("TutorialvsBot");
+		PlayBotMatchUntil("match_2_end");
+		Assert.Contains(GSLocalServer.Requests, r => GSLocalServer.AnswerName(r) == "gameResult");
+		Tap("match_2_end");
+		Assert.True(EngineLoop.RunUntil(() => TutorialManager.Instance.pActiveTutorialName == "gacha_slot_instruction", 600));
+		Assert.Equal("MainMenu", BullyFSM.pInstance.current.name);
+		// The result's slots fill the strip again, one for each of its slots.
+		Assert.Equal(UIBagSlotContainer._NumberOfBagSlots, GachaManager.pInstance.pGachaContentList.Count);
+	}
+
+	/// <summary>Plays the onboarding's match against a bot until the step named shows: each lesson shown is tapped on
+	/// (the wait for the bot goes by itself), each shot is a swipe at the goal.</summary>
+	static void PlayBotMatchUntil(string step)
+	{
+		Assert.True(EngineLoop.RunUntil(() =>
+		{
+			string shown = TutorialManager.Instance.pActiveTutorialName;
+			if (shown == step)
+				return true;
+			if (shown != string.Empty && shown != "WaitTut")
+			{
+				EngineLoop.Run(30);
+				if (TutorialManager.Instance.pActiveTutorialName == shown)
+					TutorialManager.Instance.FinishTutorial();
+			}
+			ScenarioLogic scenario = UnityEngine.Object.FindObjectOfType<ScenarioLogic>();
+			if (scenario != null && scenario.AcceptingSwipes)
+			{
+				CareerTests.Drag(scenario.ball.position, new Vector3(0.5f, 1.2f, 0f));
+				EngineLoop.Run(20);
+			}
+			return false;
+		}, 60 * 300), "waited for " + step + ", shown: " + TutorialManager.Instance.pActiveTutorialName);
 	}
 
 	[Fact]
