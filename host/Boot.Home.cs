@@ -46,6 +46,8 @@ namespace Host
 			TutorialManager tutorials = Added<TutorialManager>(scene);
 			foreach (string name in TutorialNames)
 				tutorials._Tutorials.Add(new Tutorial { name = name });
+			// The wait for a bag's timer shows again in the bag tutorial's second pass.
+			tutorials.GetTutorial("gacha_wait_for_timer").isRepeatable = true;
 
 			// The debug consoles register their commands with the console.
 			Transform consoles = scene.Add<Transform>("DebugConsoles");

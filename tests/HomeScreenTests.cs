@@ -142,6 +142,25 @@ public class HomeScreenTests : IDisposable
 		Assert.Equal("MainMenu", BullyFSM.pInstance.current.name);
 		// The result's slots fill the strip again, one for each of its slots.
 		Assert.Equal(UIBagSlotContainer._NumberOfBagSlots, GachaManager.pInstance.pGachaContentList.Count);
+
+		// The match's bag: its details and unlock, then the wait shows until its timer runs out.
+		Tap("gacha_slot_instruction");
+		Tap("unlock_gacha");
+		Assert.True(EngineLoop.RunUntil(() => TutorialManager.Instance.pActiveTutorialName == "gacha_wait_for_timer", 120));
+		Assert.True(EngineLoop.RunUntil(() => TutorialManager.Instance.pActiveTutorialName == "gacha_open_reward", 60 * 70));
+		Tap("gacha_open_reward");
+		Tap("gacha_click_fisrt_time");
+		bag = GachaManager.pInstance.pCurrentBagOpen;
+		for (int taps = 0; taps < 12 && TutorialManager.Instance.pActiveTutorialName == string.Empty && bag.pGachaPull >= 0; taps++)
+		{
+			bag.OnBagButtonClick();
+			EngineLoop.Run(60);
+		}
+		Tap("gacha_show_final_reward");
+		// Then the inventory again, for a ball's upgrade.
+		foreach (string step in new[] { "go_to_inventory2", "upgrade_balls1", "upgrade_balls2" })
+			Tap(step);
+		Assert.True(EngineLoop.RunUntil(() => TutorialManager.Instance.pActiveTutorialName == "upgrade_balls4", 600));
 	}
 
 	/// <summary>Plays the onboarding's match against a bot until the step named shows: each lesson shown is tapped on
