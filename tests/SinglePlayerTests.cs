@@ -60,6 +60,23 @@ public class SinglePlayerTests : IDisposable
 		Assert.True(Goal.goal);
 	}
 
+	[Fact]
+	public void MultiBallBoughtFromTheHudShowsItsTwoBallsAndKicksThemWithTheBall()
+	{
+		Start();
+		ScenarioLogic scenario = PlayFirstMatch();
+		Hud hud = Find<Hud>();
+		hud.powerUpPanel._PowerUpSlots.Find(s => s._PowerupType == PowerupType.MultiBall).SendMessage("OnClick");
+		Click(Find<PurchaseBooster>()._BuyBtn.gameObject);
+		Assert.True(PowerupManager.PowerupIsActive(PowerupType.MultiBall));
+		MultiBall multi = (MultiBall)PowerupManager.FindFirstPowerupOfType<MultiBall>();
+		Assert.True(multi.extraBallA.gameObject.activeInHierarchy && multi.extraBallB.gameObject.activeInHierarchy);
+		Vector3 a = multi.extraBallA.transform.position, b = multi.extraBallB.transform.position;
+		Swipe(scenario, TopCorner);
+		// Both extra balls fly off towards the goal beside the ball.
+		Assert.True(multi.extraBallA.transform.position.z - a.z > 1f && multi.extraBallB.transform.position.z - b.z > 1f);
+	}
+
 	/// <summary>A new device's first launch: the start ends in the tutorial match, whose welcome leads to the first
 	/// shot's lesson.</summary>
 	static ScenarioLogic StartTutorialMatch()
