@@ -225,6 +225,25 @@ public class PvpModeTests : IDisposable
 	}
 
 	[Fact]
+	public void OneVsOneArenaDearerThanThePlayersCoinsIsRefused()
+	{
+		// The game started again for a player with 50 coins, less than the street arena's fee of 100.
+		TestGame.Answer(mData, "DeviceAuthenticationRequest", File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "GameSparks", "data", "DeviceAuthenticationRequest.json")).Replace("\"softCurrency\": 500", "\"softCurrency\": 50"));
+		EngineLoop.Reset();
+		TestGame.ClearUserData();
+		Assert.True(Host.Boot.Run(3000));
+		Assert.Equal(50, UserData.pPlayer.softCurrency);
+		GuiSingleton<UiMainMenu>.Instance.OnModeSelect(States.OneVsOne);
+		Assert.True(EngineLoop.RunUntil(() => UiStageSelection.Instance != null && UiStageSelection.Instance.isShown, 60));
+		EngineLoop.Run(10);
+		UiStageInfo street = UiStageSelection.Instance._Grid.GetComponentsInChildren<UiStageInfo>(true).First(s => s._Id >= 0);
+		UiStageSelection.Instance.OnSelectingMode(street.gameObject);
+		EngineLoop.Run(30);
+		Assert.False(CGMultiplayerManager.pIsInRoom);
+		Assert.Equal(50, UserData.pPlayer.softCurrency);
+	}
+
+	[Fact]
 	public void KOTournamentFromItsListToTheBracketAndItsMatchesToAWinner()
 	{
 		UserData.pInstance.CurrentMedals = 10;
