@@ -100,12 +100,6 @@ internal static class TestGame
 		File.WriteAllText(file, answer.ToString());
 	}
 
-	/// <summary>The shipped configuration has no skin, which a new player's default outfit needs.</summary>
-	internal static void AddSkin(string dir)
-	{
-		Configuration(dir, c => c["gameItems"]["skin_01"] = JObject.Parse(@"{""_id"": ""skin_01"", ""type"": ""SkinType"", ""previewImgId"": ""skin_01"", ""maleAssetId"": ""skin_01_m"", ""femaleAssetId"": ""skin_01_f"", ""rarity"": ""Common""}"));
-	}
-
 	internal static bool Configure()
 	{
 		bool? done = null;
@@ -125,20 +119,5 @@ internal static class TestGame
 		ArticleCatalogue.Load();
 		UserData.Load();
 		Assert.NotNull(UserData.pInstance);
-	}
-
-	/// <summary>The UI root as the scenes hold it: GuiManager with its popup panel and (unless left to the wiring) its
-	/// transition panel, its other fields wired to depth.</summary>
-	internal static GuiManager Gui(int depth = 2, bool transitionPanel = true)
-	{
-		GameObject root = new GameObject("[UI]");
-		root.SetActive(false);
-		GuiManager gui = root.AddComponent<GuiManager>();
-		gui.popupPanel = SceneWiring.Create<PopupPanel>("PopupPanel", root.transform);
-		if (transitionPanel)
-			gui._TransitionPanel = SceneWiring.Create<UiTransitionPanel>("TransitionPanel", root.transform);
-		SceneWiring.Wire(gui, depth);
-		root.SetActive(true);
-		return gui;
 	}
 }
