@@ -160,7 +160,14 @@ public class HomeScreenTests : IDisposable
 		// Then the inventory again, for a ball's upgrade.
 		foreach (string step in new[] { "go_to_inventory2", "upgrade_balls1", "upgrade_balls2" })
 			Tap(step);
-		Assert.True(EngineLoop.RunUntil(() => TutorialManager.Instance.pActiveTutorialName == "upgrade_balls4", 600));
+		// The ball the steps open, a common one, takes the bags' cards for its upgrade; then the steps point at the loadout and the way home.
+		Tap("upgrade_balls4");
+		Assert.Contains(GSLocalServer.Requests, r => GSLocalServer.AnswerName(r) == "equipmentUpgrade" && r.GetString("itemId") == "ball_classic");
+		Tap("equip_upgraded_ball");
+		Tap("equip_upgraded_ball1");
+		EngineLoop.Run(60);
+		Assert.Contains("ball_classic", GSLocalServer.Requests.FindLast(r => GSLocalServer.AnswerName(r) == "equipmentSaveLoadout").GetStringList("loadout"));
+		Tap("exit_inventory2");
 	}
 
 	/// <summary>Plays the onboarding's match against a bot until the step named shows: each lesson shown is tapped on
