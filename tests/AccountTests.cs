@@ -25,23 +25,6 @@ public class AccountTests : IDisposable
 		EngineLoop.Reset();
 	}
 
-	/// <summary>What the game logs while the action runs.</summary>
-	static string Log(Action action)
-	{
-		TextWriter original = Console.Out;
-		StringWriter log = new StringWriter();
-		Console.SetOut(log);
-		try
-		{
-			action();
-		}
-		finally
-		{
-			Console.SetOut(original);
-		}
-		return log.ToString();
-	}
-
 	/// <summary>The first career match won with two top-corner goals and a wide bonus shot, to its results.</summary>
 	static void WinFirstCareerMatch()
 	{
@@ -104,7 +87,7 @@ public class AccountTests : IDisposable
 	[Fact]
 	public void PlayedMatchSendsItsAnalyticsEvents()
 	{
-		string log = Log(() =>
+		string log = MenuTests.Log(() =>
 		{
 			WinFirstCareerMatch();
 			CareerTests.Click(CareerTests.Find<PostMatchPanel>().nextMatchButton.gameObject);

@@ -254,17 +254,8 @@ public class CareerTests : IDisposable
 		try
 		{
 			TestGame.Answer(data, "singlePlayerMatchStart", "{\"@class\": \".LogEventResponse\", \"scriptData\": { \"matchId\": \"sp-match-1\", \"energyCurrent\": 0, \"energyMax\": 5 }}");
-			ScenarioLogic scenario = PlayFirstMatch();
 			PostMatchFailPanel fail = Find<PostMatchFailPanel>();
-			for (int kick = 0; kick < 5; kick++)
-			{
-				Swipe(scenario, Wide);
-				Assert.True(NextShotOr(scenario, () => fail.isShown));
-			}
-			Click(fail.mTryAgainBtn.gameObject);
-			EngineLoop.Run(3);
-			LivesRefillPanel lives = Singleton<GuiManager>.Instance._StatePanels.GetComponentInChildren<LivesRefillPanel>();
-			Assert.True(lives.isShown);
+			LivesRefillPanel lives = MissFirstMatchAndTryAgain(fail);
 			Assert.Equal("0", lives._CurrentLivesLabel.text);
 			lives.OnCloseButtonClick();
 			Click(fail.mCloseBtn.gameObject);
@@ -305,17 +296,8 @@ public class CareerTests : IDisposable
 			TestGame.Answer(data, "DeviceAuthenticationRequest", System.IO.File.ReadAllText(System.IO.Path.Combine(AppContext.BaseDirectory, "GameSparks", "data", "DeviceAuthenticationRequest.json")).Replace("\"hardCurrency\": 20", "\"hardCurrency\": 3"));
 			TestGame.Answer(data, "singlePlayerMatchStart", "{\"@class\": \".LogEventResponse\", \"scriptData\": { \"matchId\": \"sp-match-1\", \"energyCurrent\": 0, \"energyMax\": 5 }}");
 			Start();
-			ScenarioLogic scenario = PlayFirstMatch();
 			PostMatchFailPanel fail = Find<PostMatchFailPanel>();
-			for (int kick = 0; kick < 5; kick++)
-			{
-				Swipe(scenario, Wide);
-				Assert.True(NextShotOr(scenario, () => fail.isShown));
-			}
-			Click(fail.mTryAgainBtn.gameObject);
-			EngineLoop.Run(3);
-			LivesRefillPanel lives = Singleton<GuiManager>.Instance._StatePanels.GetComponentInChildren<LivesRefillPanel>();
-			Assert.True(lives.isShown);
+			LivesRefillPanel lives = MissFirstMatchAndTryAgain(fail);
 
 			lives.OnRefillFullLiveClick();
 			Assert.True(EngineLoop.RunUntil(() => PurchaseManager.Instance._PurchasePanel != null && PurchaseManager.Instance._PurchasePanel.isShown, 300));
@@ -326,6 +308,22 @@ public class CareerTests : IDisposable
 		{
 			TestGame.DropServerData(data);
 		}
+	}
+
+	/// <summary>The first match's five kicks missed, then "Try again" on its fail panel: the lives panel shows.</summary>
+	static LivesRefillPanel MissFirstMatchAndTryAgain(PostMatchFailPanel fail)
+	{
+		ScenarioLogic scenario = PlayFirstMatch();
+		for (int kick = 0; kick < 5; kick++)
+		{
+			Swipe(scenario, Wide);
+			Assert.True(NextShotOr(scenario, () => fail.isShown));
+		}
+		Click(fail.mTryAgainBtn.gameObject);
+		EngineLoop.Run(3);
+		LivesRefillPanel lives = Singleton<GuiManager>.Instance._StatePanels.GetComponentInChildren<LivesRefillPanel>();
+		Assert.True(lives.isShown);
+		return lives;
 	}
 
 	/// <summary>The lives panel is on screen, slid in, with the icon of life 'lost' fading out and the next one whole.</summary>

@@ -54,7 +54,7 @@ public class MenuTests : IDisposable
 	static UiMainMenu Menu { get { return GuiSingleton<UiMainMenu>.Instance; } }
 
 	/// <summary>What the game logs while run runs.</summary>
-	static string Log(Action run)
+	internal static string Log(Action run)
 	{
 		TextWriter original = Console.Out;
 		StringWriter log = new StringWriter();
