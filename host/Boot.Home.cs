@@ -48,6 +48,27 @@ namespace Host
 				tutorials._Tutorials.Add(new Tutorial { name = name });
 			// The wait for a bag's timer shows again in the bag tutorial's second pass.
 			tutorials.GetTutorial("gacha_wait_for_timer").isRepeatable = true;
+			// The third match's ability lesson goes on to the ball it points at.
+			tutorials.GetTutorial("ability_start").nextTutorialName = "activate_ability";
+			// The sets the onboarding saves on the server as it goes: each names the sets before it and the steps it
+			// completes.
+			tutorials._TutCompletionTracker = new[]
+			{
+				Tracker("equip_new_balls3", new string[0], "welcome_msg", "shoot_first_shot", "shoot_first_shot-2",
+					"shoot_first_shot-RemindStraightLine", "shoot_second_shot", "curve_intruction-1", "curve_intruction-2",
+					"curve_intruction-RemindCurvedLine", "goal_areas", "Congrats"),
+				Tracker("observer_shot2-2", new[] { "equip_new_balls3" }, "gacha_slot_instruction_description",
+					"unlock_gacha_description", "gacha_open_reward_description", "gacha_click_fisrt_time_description",
+					"gacha_show_final_reward_description", "go_to_inventory", "equip_new_balls1", "equip_new_balls2",
+					"equip_new_balls3", "exit_inventory", "PlayerNameChange", "TutorialvsBot", "AccuracyTutorial",
+					"SpeedTutorial", "CurveTutorial", "draw_back_pvp", "TimeIsRunning", "SwipeUp_PVP", "observer_shot1",
+					"observer_shot2-1", "observer_shot2-2", "match_2_end"),
+				Tracker("match3_second_shot", new[] { "equip_new_balls3", "observer_shot2-2" }, "gacha_slot_instruction",
+					"unlock_gacha", "gacha_open_reward", "gacha_click_fisrt_time", "gacha_show_final_reward",
+					"go_to_inventory2", "upgrade_balls1", "upgrade_balls2", "upgrade_balls4", "equip_upgraded_ball",
+					"equip_upgraded_ball1", "exit_inventory2", "match3_start", "ability_start", "activate_ability",
+					"match3_second_shot")
+			};
 
 			// The debug consoles register their commands with the console.
 			Transform consoles = scene.Add<Transform>("DebugConsoles");
@@ -89,6 +110,14 @@ namespace Host
 			"TutorialTimer", "TutorialvsBot", "TutorialWelcomeGuest", "unlock_gacha", "unlock_gacha_description",
 			"upgrade_balls1", "upgrade_balls2", "upgrade_balls4", "WaitTut", "welcome_msg"
 		};
+
+		/// <summary>A tutorial set saved under the name: the sets before it, and it, count its steps done.</summary>
+		static TutorialManager.TutCompletionTracker Tracker(string name, string[] before, params string[] steps)
+		{
+			List<string> sets = new List<string>(before);
+			sets.Add(name);
+			return new TutorialManager.TutCompletionTracker { _TutSetName = name, _CompletedTutSet = sets.ToArray(), _CompletedTuts = steps };
+		}
 
 		/// <summary>The scene's object of type T added so far.</summary>
 		static T Added<T>(SceneWiring.Scene scene) where T : Component

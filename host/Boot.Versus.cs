@@ -158,7 +158,11 @@ namespace Host
 			scene.Add<AudibleManager>("AudibleManager", null, 3);
 			TalmeVia.UI.Audibles.UIAudible cards = scene.Add<TalmeVia.UI.Audibles.UIAudible>("UIAudible");
 			cards.bannerAffiliation = GuiPanel.BannerAffiliation.DontShow;
-			Set(cards, "mAudibles", new[] { Card(scene, cards.transform, 1), Card(scene, cards.transform, 2), Card(scene, cards.transform, 3) });
+			TalmeVia.UI.Audibles.Audible first = Card(scene, cards.transform, 1);
+			Set(cards, "mAudibles", new[] { first, Card(scene, cards.transform, 2), Card(scene, cards.transform, 3) });
+			// The onboarding's second watched shot points at the first card, which plays its highlight.
+			Added<TutorialManager>(scene).GetTutorial("observer_shot2-2").target = first.GetComponent<BoxCollider>();
+			first.gameObject.AddComponent<AnimatorEvents>();
 
 			TurnBasedReferences references = new TurnBasedReferences();
 			references._Hud = hud;
@@ -213,7 +217,8 @@ namespace Host
 			{
 				balls[i] = scene.Add<TalmeVia.UI.BallLoadOuts.BallTemplate>("Ball" + i, grid.transform);
 				balls[i]._Id = i;
-				scene.Add<BoxCollider>("Touch", balls[i].transform);
+				// (The touch area sits under the ball's button, two levels below the ball, where the ability lesson finds it.)
+				scene.Add<BoxCollider>("Touch", scene.Add<Transform>("Button", balls[i].transform));
 				badges._LoudOuts[i]._BallTemplate = balls[i];
 				badges._LoudOuts[i]._BadgeBkg = scene.Add<UISprite>("Badge", balls[i].transform);
 				badges._LoudOuts[i]._BadgeLevel = scene.Add<UILabel>("Level", badges._LoudOuts[i]._BadgeBkg.transform);

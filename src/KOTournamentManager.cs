@@ -173,7 +173,6 @@ public class KOTournamentManager : CGGameManagerBase
 
     public override void OnJoinedRoom()
     {
-        base.OnJoinedRoom();
         if (!pIsPrivateTournament)
         {
             foreach (PhotonPlayer player in PhotonNetwork.otherPlayers)

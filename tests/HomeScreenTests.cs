@@ -96,9 +96,54 @@ public class HomeScreenTests : IDisposable
 	}
 
 	[Fact]
-	public void TheOnboardingChainAfterTheTutorialMatchOpensTheFirstBagThenLeadsThroughTheInventoryAndTheNameToTheBotMatch()
+	public void TheOnboardingChainAfterTheTutorialMatchRunsThroughTheBagsTheNameAndTheBotMatchesToExplore()
 	{
 		mData = TestGame.CopyServerData("home");
+		PlayOnboarding(mData);
+		// The server keeps the last set of steps done, which counts the whole chain.
+		Assert.Equal("match3_second_shot", UserData.pPlayer.publicData["CompletedTutSet"]);
+	}
+
+	[Fact]
+	public void AfterTheOnboardingTheQueueShowsTheOfferThenTheRateMePopupWhichSubmitsAndCloses()
+	{
+		// At the rules' match count, with show_rateus on, the game queues the special offer (priority 100) and the
+		// rate-me popup (40).
+		mData = TestGame.CopyServerData("home");
+		TestGame.Configuration(mData, c => c["common"]["show_rateus"]["attribute"] = "true");
+		Newtonsoft.Json.Linq.JObject login = Newtonsoft.Json.Linq.JObject.Parse(File.ReadAllText(Path.Combine(mData, "DeviceAuthenticationRequest.json")));
+		login["scriptData"]["player"]["totalMatches"] = 5;
+		TestGame.Answer(mData, "DeviceAuthenticationRequest", login.ToString());
+		PlayOnboarding(mData);
+		Assert.True(Host.Boot.Run(3000));
+
+		Offerpopup offer = null;
+		Assert.True(EngineLoop.RunUntil(() => (offer = UnityEngine.Object.FindObjectOfType<Offerpopup>()) != null, 600));
+		EngineLoop.Run(300);
+		Assert.Null(UnityEngine.Object.FindObjectOfType<UIRateMe>());
+		// The next one only once the shown popup is closed.
+		offer.OnClickClose();
+		UIRateMe rateMe = null;
+		Assert.True(EngineLoop.RunUntil(() => (rateMe = UnityEngine.Object.FindObjectOfType<UIRateMe>()) != null, 600));
+		Assert.Equal(5, PlayerPrefs.GetInt("LastRateMePopupShowedAt"));
+		// Five stars submitted: the review is sent, the popup closes and the store page opens.
+		string log = MenuTests.Log(() =>
+		{
+			rateMe.OnStarButtonPressOrDragOver(Array.Find(rateMe.GetComponentsInChildren<UITexture>(true), t => t.name == "Star5"));
+			rateMe.OnStarSubmitButtonClicked();
+			EngineLoop.Run(120);
+		});
+		Assert.Contains(GSLocalServer.Requests, r => GSLocalServer.AnswerName(r) == "saveUserReviews");
+		Assert.True(rateMe == null);
+		Assert.Contains("Application.OpenURL: market://", log);
+		Assert.DoesNotContain("Exception:", log);
+	}
+
+	/// <summary>A returning device, from the start, through the onboarding chain to its last step: the strip's bag, the
+	/// inventory, the name, the bot match, the second bag and the ball's upgrade, the third match, the gear bag and the
+	/// locker room.</summary>
+	static void PlayOnboarding(string data)
+	{
 		TestGame.FinishedTutorials("Congrats");
 		Assert.True(Host.Boot.Run(3000));
 
@@ -108,7 +153,7 @@ public class HomeScreenTests : IDisposable
 		Tap("gacha_wait_for_timer");
 		Tap("gacha_open_reward_description");
 		// (The server's slot is empty once the bag is pulled.)
-		TestGame.Answer(mData, "getRemainingUnlockTimeForAllGachas", File.ReadAllText(Path.Combine(mData, "getRemainingUnlockTimeForAllGachas.json")).Replace("\"bag_bronze\"", "\"\""));
+		TestGame.Answer(data, "getRemainingUnlockTimeForAllGachas", File.ReadAllText(Path.Combine(data, "getRemainingUnlockTimeForAllGachas.json")).Replace("\"bag_bronze\"", "\"\""));
 		Tap("gacha_click_fisrt_time_description");
 		// Each tap on the bag shows one card, then the summary, which the last step shows.
 		UiBagOpen bag = GachaManager.pInstance.pCurrentBagOpen;
@@ -168,31 +213,60 @@ public class HomeScreenTests : IDisposable
 		EngineLoop.Run(60);
 		Assert.Contains("ball_classic", GSLocalServer.Requests.FindLast(r => GSLocalServer.AnswerName(r) == "equipmentSaveLoadout").GetStringList("loadout"));
 		Tap("exit_inventory2");
+
+		// The third match, with its ability lesson; home again, the gear bag.
+		Tap("match3_start");
+		PlayBotMatchUntil("GearGachaTut");
+		// The gear bag, tapped open to its end; then the way to the locker room.
+		bag = GachaManager.pInstance.pCurrentBagOpen;
+		for (int taps = 0; taps < 12 && TutorialManager.Instance.pActiveTutorialName != "Tut_GoToLockerRoom"; taps++)
+		{
+			bag.OnBagButtonClick();
+			EngineLoop.Run(60);
+		}
+		Tap("Tut_GoToLockerRoom");
+		Assert.True(EngineLoop.RunUntil(() => BullyFSM.pInstance.current.name == "Locker Room", 120));
+		// Home again, the last step lets the player explore.
+		EconomyTests.Tab(bar => bar.OnShoeClick());
+		Tap("Tutorial_Explore");
+		Assert.True(TutorialManager.Instance.IsTutorialComplete("Tutorial_Explore"));
 	}
 
 	/// <summary>Plays the onboarding's match against a bot until the step named shows: each lesson shown is tapped on
 	/// (the wait for the bot goes by itself), each shot is a swipe at the goal.</summary>
 	static void PlayBotMatchUntil(string step)
 	{
+		int results = GSLocalServer.Requests.FindAll(r => GSLocalServer.AnswerName(r) == "gameResult").Count;
 		Assert.True(EngineLoop.RunUntil(() =>
 		{
 			string shown = TutorialManager.Instance.pActiveTutorialName;
 			if (shown == step)
 				return true;
-			if (shown != string.Empty && shown != "WaitTut")
+			// (The first watched shot points at nothing: it shows until the player's turn; the second points at a card.)
+			if (shown == "observer_shot2-2")
+				CareerTests.Click(TutorialManager.Instance.GetTutorial(shown).target.gameObject);
+			else if (shown != string.Empty && shown != "WaitTut" && shown != "observer_shot1")
 			{
 				EngineLoop.Run(30);
 				if (TutorialManager.Instance.pActiveTutorialName == shown)
 					TutorialManager.Instance.FinishTutorial();
 			}
+			// (A shot is swiped once the kicker has run up to the ball.)
 			ScenarioLogic scenario = UnityEngine.Object.FindObjectOfType<ScenarioLogic>();
-			if (scenario != null && scenario.AcceptingSwipes)
+			if (scenario != null && scenario.AcceptingSwipes && Field<bool>(scenario, "approachComplete"))
 			{
 				CareerTests.Drag(scenario.ball.position, new Vector3(0.5f, 1.2f, 0f));
 				EngineLoop.Run(20);
 			}
+			// (The match's post-match, with no lesson on it, is left by its back button.)
+			UiOneVsOnePostMatch post = GuiSingleton<UiOneVsOnePostMatch>.Instance;
+			if (shown == string.Empty && post != null && post.isShown && GSLocalServer.Requests.FindAll(r => GSLocalServer.AnswerName(r) == "gameResult").Count > results)
+			{
+				post.Invoke("OnBackButtonClicked", 0f);
+				EngineLoop.Step();
+			}
 			return false;
-		}, 60 * 300), "waited for " + step + ", shown: " + TutorialManager.Instance.pActiveTutorialName);
+		}, 60 * 300), "waited for " + step + ", shown: " + TutorialManager.Instance.pActiveTutorialName + " in " + BullyFSM.pInstance.current.name);
 	}
 
 	[Fact]

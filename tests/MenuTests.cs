@@ -46,9 +46,6 @@ public class MenuTests : IDisposable
 		Assert.True(Host.Boot.Run(3000));
 	}
 
-	/// <summary>The server's answer when no special offer runs for the player.</summary>
-	const string NoOffers = @"{""@class"": "".LogEventResponse"", ""scriptData"": {""offers"": []}}";
-
 	static string State { get { return BullyFSM.pInstance.current.name; } }
 
 	static UiMainMenu Menu { get { return GuiSingleton<UiMainMenu>.Instance; } }
@@ -145,34 +142,6 @@ public class MenuTests : IDisposable
 
 		Assert.DoesNotContain("Exception:", log);
 		Assert.True(AvatarManager.pCurrentPlayer.gameObject.activeSelf);
-	}
-
-	[Fact]
-	public void RateMePopupOpensAtTheMatchCountTheRulesName()
-	{
-		mData = TestGame.CopyServerData("menu");
-		TestGame.Configuration(mData, c => c["common"]["show_rateus"]["attribute"] = "true");
-		JObject login = JObject.Parse(File.ReadAllText(Path.Combine(mData, "DeviceAuthenticationRequest.json")));
-		login["scriptData"]["player"]["totalMatches"] = 5;
-		TestGame.Answer(mData, "DeviceAuthenticationRequest", login.ToString());
-		// No special offer runs: its popup would show first.
-		TestGame.Answer(mData, "offerStart", NoOffers);
-
-		Boot("Congrats", "Tutorial_Explore");
-
-		UIRateMe rateMe = Shown<UIRateMe>();
-		Assert.Equal(5, PlayerPrefs.GetInt("LastRateMePopupShowedAt"));
-		// Five stars submitted: the review is sent, the popup closes and the store page opens.
-		string log = Log(() =>
-		{
-			rateMe.OnStarButtonPressOrDragOver(Child(rateMe, "Star5").GetComponent<UITexture>());
-			rateMe.OnStarSubmitButtonClicked();
-			EngineLoop.Run(120);
-		});
-		Assert.Contains(GSLocalServer.Requests, r => GSLocalServer.AnswerName(r) == "saveUserReviews");
-		Assert.True(rateMe == null);
-		Assert.Contains("Application.OpenURL: market://", log);
-		Assert.DoesNotContain("Exception:", log);
 	}
 
 	[Fact]
@@ -296,26 +265,6 @@ public class MenuTests : IDisposable
 		Assert.Contains("Successfully set players ball level!", log);
 		Assert.Equal(2, UserData.pPlayer.inventory["ball_curver"].level);
 		Assert.Contains("Unknown command: kick", log);
-	}
-
-	[Fact]
-	public void NotificationQueueShowsTheHighestPriorityFirstAndTheNextOnceItCloses()
-	{
-		// The game queues the special offer (priority 100) and, at the rules' match count, the rate-me popup (40).
-		mData = TestGame.CopyServerData("menu");
-		TestGame.Configuration(mData, c => c["common"]["show_rateus"]["attribute"] = "true");
-		JObject login = JObject.Parse(File.ReadAllText(Path.Combine(mData, "DeviceAuthenticationRequest.json")));
-		login["scriptData"]["player"]["totalMatches"] = 5;
-		TestGame.Answer(mData, "DeviceAuthenticationRequest", login.ToString());
-		Boot("Congrats", "Tutorial_Explore");
-
-		Offerpopup offer = null;
-		Assert.True(EngineLoop.RunUntil(() => (offer = UnityEngine.Object.FindObjectOfType<Offerpopup>()) != null, 600));
-		EngineLoop.Run(300);
-		Assert.Null(Singleton<GuiManager>.Instance._Root.GetComponentInChildren<UIRateMe>());
-		// The next one only once the shown popup is closed.
-		offer.OnClickClose();
-		Shown<UIRateMe>();
 	}
 
 	[Fact]
