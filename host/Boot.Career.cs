@@ -241,6 +241,19 @@ namespace Host
 				Trigger(Node("Trunk", keeper.goalieBody.transform, Vector3.zero), new Vector3(0f, 0.95f, 0f), new Vector3(0.5f, 1.9f, 0.6f)),
 				Trigger(Node("Arms", keeper.goalieBody.transform, Vector3.zero), new Vector3(0f, 1.5f, 0f), new Vector3(1.8f, 0.3f, 0.6f)),
 			};
+			// On every stage the keeper wears the catalogue's blue or red shirt (the one no challenger wears) with its other
+			// pieces and the one pair of gloves.
+			keeper._GoalieOutfitsForStages = System.Enum.GetValues(typeof(Stage)).Cast<Stage>().Select(stage => new GoalieController.GoalieStageOutfits
+			{
+				_Stage = stage,
+				_StageOutfitData = new[] { "tshirt_blue", "tshirt_red" }.Select(shirt => new GoalieController.GoalieStageOutfits.StageOutfits
+				{
+					gloveId = "gloves_01",
+					_Outfit = new[] { shirt, "shorts_white", "socks_white", "hair_short", "shoes_black", "skin_01" }.Zip(
+						new[] { ArticleType.Shirt, ArticleType.Shorts, ArticleType.Socks, ArticleType.Hair, ArticleType.Shoes, ArticleType.Skin },
+						(id, type) => new GoalieController.GoalieStageOutfits.StageOutfits.OutfitData { _ID = id, _Type = type }).ToList(),
+				}).ToList(),
+			}).ToArray();
 			return keeper;
 		}
 
