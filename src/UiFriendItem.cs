@@ -423,13 +423,13 @@ public class UiFriendItem : MonoBehaviour
 				else
 				{
 					// Gets the User Profile Picture
-					ResourceManager.Load("avatars/"+mFriendInfoGS.equippedItems[GameItem.ItemType.Avatar], OnProfilePicLoaded, ResourceManager.ResourceType.AssetBundle);
+					ResourceManager.Load("avatars/"+mFriendInfoGS.equippedItems[GameItem.ItemType.Avatar], OnProfilePicLoaded, ResourceManager.ResourceType.Object);
 				}
 			}
 			else
 			{
 				/// Gets the User Profile Picture
-				ResourceManager.Load("avatar/"+mFriendInfoGS.equippedItems[GameItem.ItemType.Avatar], OnProfilePicLoaded, ResourceManager.ResourceType.AssetBundle);
+				ResourceManager.Load("avatars/"+mFriendInfoGS.equippedItems[GameItem.ItemType.Avatar], OnProfilePicLoaded, ResourceManager.ResourceType.Object);
 			}
 			
 			if( _Table != null ) {

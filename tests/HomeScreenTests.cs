@@ -223,14 +223,21 @@ public class HomeScreenTests : IDisposable
 		{
 			Assert.True(Host.Boot.Run(3000));
 			EngineLoop.Run(90);
+			// The friends tab, with each buddy's picture.
+			GuiSingleton<UiMainMenu>.Instance._MainMenu.OnFriendsButtonClick();
+			EngineLoop.Run(60);
 		}
 		finally
 		{
 			Console.SetOut(original);
 		}
-		// The cards' previews (the store's, the deals', the balls') are found.
+		// The cards' previews (the store's, the deals', the balls'), the keeper's gloves and the buddy's picture are found.
 		Assert.DoesNotContain("ball_curver is not in the game's data", log.ToString());
 		Assert.DoesNotContain("survey_gold is not in the game's data", log.ToString());
+		Assert.DoesNotContain("goaliegloves/", log.ToString());
+		Assert.DoesNotContain("avatar/", log.ToString());
+		Assert.DoesNotContain("avatars/", log.ToString());
+		Assert.DoesNotContain("Exception:", log.ToString());
 		Assert.Equal(0.25f, AudioGameplayController.pInstance._BackGroundMusicObj.GetComponent<AudioSource>().volume, 3);
 	}
 
