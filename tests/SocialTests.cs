@@ -149,18 +149,33 @@ public class SocialTests : IDisposable
 		EngineLoop.Step();
 	}
 
-	// J40/J43: a played match's result moves medals, XP and level; back in the menu each level-up's reward is offered in
-	// turn.
+	// J40/J43: a played match's result moves medals, XP, level and arena; back home its level-up, the arena unlock and the
+	// league reward the week left show one at a time, each close bringing the next; the second result's level-up follows.
 	[Fact]
-	public void PlayedMatchesMoveMedalsAndLevelAndEachLevelUpOffersItsReward()
+	public void LevelUpsArenaUnlockAndLeagueRewardShowInTurn()
 	{
 		Answer("offerStart", "{\"scriptData\":{\"offers\":[]}}");
+		Answer("gameResult", File.ReadAllText(Path.Combine(mData, "gameResult.json")).Replace("\"arenaTier\": 0", "\"arenaTier\": 1"));
 		PlayerPrefs.SetString(TutorialManager.COMPLETED_TUTORIALS_KEY, new[] { "Congrats", "Tutorial_Explore", "PlayerNameChange", "observer_shot2-2", "TutorialvsBot" }.ToJson());
 		PlayerPrefs.Save();
 		Assert.True(Host.Boot.Run(3000));
+		// The league week ends during the session.
+		Answer("getPendingLeagueRewards", "{\"scriptData\":{\"leagueReward\":[\"bag_silver\"]}}");
 		PlayMatchAndCollect("5");
 		// The server's medal count is taken for a decided match only (a draw keeps the player's).
-		Assert.Equal((LastRequest("gameResult").GetString("won") == string.Empty ? 0 : 12, 2, 120), (UserData.pPlayer.medals, UserData.pPlayer.level, UserData.pPlayer.xp));
+		Assert.Equal((LastRequest("gameResult").GetString("won") == string.Empty ? 0 : 12, 2, 120, 1), (UserData.pPlayer.medals, UserData.pPlayer.level, UserData.pPlayer.xp, UserData.pPlayer.arenaTier));
+		UiArenaUnlockPopup arena = ShownAlone<UiArenaUnlockPopup>();
+		Assert.Equal(Localization.Get("Street"), Text(arena, "ArenaName"));
+		arena.OnClose();
+		ShownAlone<UILeagueRewardPopup>().HandleCollectReward();
+		// Its bag opens; each tap shows the next card, then the summary, whose "Out" closes it.
+		UiBagOpen bag = null;
+		Assert.True(EngineLoop.RunUntil(() => (bag = Shown<UiBagOpen>()) != null, 120));
+		for (int taps = 0; taps < 12 && bag.gameObject.activeInHierarchy; taps++)
+		{
+			bag.OnBagButtonClick();
+			EngineLoop.Run(30);
+		}
 
 		// The second result takes the player to level 3.
 		Answer("gameResult", File.ReadAllText(Path.Combine(mData, "gameResult.json")).Replace("\"level\": 2", "\"level\": 3").Replace("\"xp\": 120", "\"xp\": 320"));
@@ -172,12 +187,20 @@ public class SocialTests : IDisposable
 	{
 		PlayQuickMatchAndGoBack();
 		Assert.NotNull(LastRequest("gameResult"));
-		Assert.True(EngineLoop.RunUntil(() => Shown<UILevelUpPopup>() != null, 600));
-		UILevelUpPopup popup = Shown<UILevelUpPopup>();
+		UILevelUpPopup popup = ShownAlone<UILevelUpPopup>();
 		Assert.Equal(credits, popup._CreditsLabel.text);
 		popup.OnCollectClicked();
 		EngineLoop.Run(60);
 		Assert.False(popup.gameObject.activeSelf);
+	}
+
+	/// <summary>Waits for the home screen's popup T, and checks that no other shows with it while it stays open.</summary>
+	static T ShownAlone<T>() where T : GuiPanel
+	{
+		Assert.True(EngineLoop.RunUntil(() => Shown<T>() != null, 600));
+		EngineLoop.Run(300);
+		Assert.Equal(new GuiPanel[] { Shown<T>() }, new GuiPanel[] { Shown<UILevelUpPopup>(), Shown<UiArenaUnlockPopup>(), Shown<UILeagueRewardPopup>() }.Where(p => p != null));
+		return Shown<T>();
 	}
 
 	// J41: the friends button lists the buddies; a buddy code is sent upper-cased through buddyAdd, an empty one is
