@@ -290,28 +290,21 @@ public class HomeScreenTests : IDisposable
 	public void TheHomeScreenFindsItsCardArtAndFadesInItsMusic()
 	{
 		TestGame.FinishedTutorials("Congrats");
-		TextWriter original = Console.Out;
-		StringWriter log = new StringWriter();
-		Console.SetOut(log);
-		try
+		string log = MenuTests.Log(() =>
 		{
 			Assert.True(Host.Boot.Run(3000));
 			EngineLoop.Run(90);
 			// The friends tab, with each buddy's picture.
 			GuiSingleton<UiMainMenu>.Instance._MainMenu.OnFriendsButtonClick();
 			EngineLoop.Run(60);
-		}
-		finally
-		{
-			Console.SetOut(original);
-		}
+		});
 		// The cards' previews (the store's, the deals', the balls'), the keeper's gloves and the buddy's picture are found.
-		Assert.DoesNotContain("ball_curver is not in the game's data", log.ToString());
-		Assert.DoesNotContain("survey_gold is not in the game's data", log.ToString());
-		Assert.DoesNotContain("goaliegloves/", log.ToString());
-		Assert.DoesNotContain("avatar/", log.ToString());
-		Assert.DoesNotContain("avatars/", log.ToString());
-		Assert.DoesNotContain("Exception:", log.ToString());
+		Assert.DoesNotContain("ball_curver is not in the game's data", log);
+		Assert.DoesNotContain("survey_gold is not in the game's data", log);
+		Assert.DoesNotContain("goaliegloves/", log);
+		Assert.DoesNotContain("avatar/", log);
+		Assert.DoesNotContain("avatars/", log);
+		Assert.DoesNotContain("Exception:", log);
 		Assert.Equal(0.25f, AudioGameplayController.pInstance._BackGroundMusicObj.GetComponent<AudioSource>().volume, 3);
 	}
 
