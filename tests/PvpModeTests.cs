@@ -66,16 +66,23 @@ public class PvpModeTests : IDisposable
 		Assert.True(EngineLoop.RunUntil(() => Goal.goal || Goal.miss || CGMatch.pCurrentMatch.GetStatus() != CGMatch.Status.Started, 300));
 	}
 
-	/// <summary>The player kicks whenever the ball is theirs to kick (in a turn-based match, on their turn), until done.</summary>
+	/// <summary>The player kicks whenever the ball is theirs to kick (in a turn-based match, on their turn), until done.
+	/// A real-time match's minute runs on the wall clock, which the stepped engine outruns: the player kicks at most ten
+	/// times a match (the player's record of a match holds twenty shots), and the wait lasts its frames and as many
+	/// seconds of the wall clock as they would take at 60 frames a second.</summary>
 	static bool PlayUntil(Func<bool> done, int frames)
 	{
 		ScenarioLogic scenario = UnityEngine.Object.FindObjectOfType<ScenarioLogic>();
-		return EngineLoop.RunUntil(() =>
+		DateTime wall = DateTime.UtcNow.AddSeconds(frames / 60.0);
+		int frame = 0;
+		EngineLoop.RunUntil(() =>
 		{
-			if (!done() && scenario.AcceptingSwipes && CGMatch.pCurrentMatch.GetStatus() == CGMatch.Status.Started && (CGMatch.pCurrentMatch.pGameMode != CGMatch.GameMode.TurnBased || PlayerManager.GetLocalPlayer<Player>().pIsCurrentTurn))
+			if (!done() && scenario.AcceptingSwipes && CGMatch.pCurrentMatch.GetStatus() == CGMatch.Status.Started && PlayerManager.GetLocalPlayer<KOTournamentPlayer>().TotalShots < 10
+				&& (CGMatch.pCurrentMatch.pGameMode != CGMatch.GameMode.TurnBased || PlayerManager.GetLocalPlayer<Player>().pIsCurrentTurn))
 				Kick(scenario);
-			return done();
-		}, frames);
+			return done() || (++frame >= frames && DateTime.UtcNow >= wall);
+		}, int.MaxValue);
+		return done();
 	}
 
 	[Fact]
