@@ -195,7 +195,8 @@ namespace Host
 			scene.Add<AvatarManager>("AvatarManager");
 			scene.Add<AvPhotoManager>("AvPhotoManager");
 			AudioGameplayController audio = scene.Add<AudioGameplayController>("AudioGameplayController");
-			// Its background music: a looping source of a blank clip, silent until the menu fades it in.
+			// Its background music: a looping source of a blank clip that plays once the scene opens (playOnAwake), silent
+			// until the menu fades it in.
 			AudioSource music = scene.Add<AudioSource>("BackGroundMusic", audio.transform);
 			music.clip = Resources.Load<AudioClip>("audio/BackGroundMusic");
 			music.loop = true;

@@ -1,5 +1,6 @@
 // Stand-in for UnityEngine.AudioSource and AudioClip (Unity engine): settings and play state are kept and read
-// back; no sound is made and time does not advance, so a source plays until it is stopped.
+// back; no sound is made and time does not advance, so a source plays until it is stopped. A source with playOnAwake
+// and a clip starts playing when it is switched on, as in Unity.
 namespace UnityEngine
 {
 	public class AudioClip : Object
@@ -25,6 +26,11 @@ namespace UnityEngine
 		public float spatialBlend { get; set; }
 
 		public bool isPlaying { get { return m_Playing && !m_Paused; } }
+
+		internal override void OnEngineEnabled()
+		{
+			if (playOnAwake) Play();
+		}
 
 		public void Play()
 		{

@@ -92,6 +92,9 @@ namespace UnityEngine
             }
         }
 
+        // an engine part's own work when it is switched on (its object active and itself enabled), as Unity does it
+        internal virtual void OnEngineEnabled() { }
+
         public bool isActiveAndEnabled
         {
             get { return m_Enabled && (object)m_GameObject != null && m_GameObject.activeInHierarchy; }

@@ -195,7 +195,12 @@ namespace UnityEngine
         internal static void OnBehaviourEnabledChanged(Behaviour b)
         {
             MonoBehaviour mb = b as MonoBehaviour;
-            if ((object)mb == null || mb.m_Destroyed || (object)mb.m_GameObject == null) return;
+            if ((object)mb == null)
+            {
+                if (b.m_Enabled && b.isActiveAndEnabled && b.m_GameObject.m_WasActive) b.OnEngineEnabled();
+                return;
+            }
+            if (mb.m_Destroyed || (object)mb.m_GameObject == null) return;
             GameObject go = mb.m_GameObject;
             if (!go.m_WasActive || !go.activeInHierarchy) return;
             if (mb.m_Enabled) Activate(mb);
@@ -212,6 +217,8 @@ namespace UnityEngine
             foreach (Component c in go.m_Components.ToArray())
             {
                 MonoBehaviour mb = c as MonoBehaviour;
+                Behaviour part = c as Behaviour;
+                if ((object)mb == null && (object)part != null && now && !part.m_Destroyed && part.m_Enabled) part.OnEngineEnabled();
                 if ((object)mb == null || mb.m_Destroyed) continue;
                 if (now)
                 {
