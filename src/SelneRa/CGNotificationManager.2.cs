@@ -626,6 +626,14 @@ namespace SelneRa
 							inbox.Init(mNotificationQueue[0]);
 						}
 					}
+					else if (mNotificationQueue[0]._Type == NotificationType.PENDING_ACHIVEMENTS_NOTIFICATION)
+					{
+						UiAchievementsPendingNotification pendingAchievements = (UiAchievementsPendingNotification)Show("Panel - Notification-AchievementsPending");
+						if (pendingAchievements != null)
+						{
+							pendingAchievements.Init(mNotificationQueue[0]);
+						}
+					}
 				}
 			}
 
