@@ -707,6 +707,11 @@ public class UiMainMenu : GuiSingleton<UiMainMenu>
 		{
 			OnScreenChanged(type);
 		}
+		// The league screen opens on its league table, its first tab (after the screen change, which clears its table).
+		if (type == MainScreenType.LEAGUE)
+		{
+			_LeaderBoard.OnClickLeagueLeaderBoard();
+		}
 		// The fade reads both start and end types, so it must run after mEndScreenType is updated
 		// above.
 		FadeBackgroundAnimation();
