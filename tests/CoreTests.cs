@@ -71,6 +71,23 @@ public class CoreTests : IDisposable
 		Assert.False(gui._TransitionPanel.gameObject.activeSelf);
 	}
 
+	// J8: a start finds every article and picture it asks for: the catalogue's default facial hair, the store's video
+	// card and the gear bag's shirt (given at the start to a device that played the onboarding to its third match).
+	[Fact]
+	public void StartFindsTheDefaultArticlesAndTheCardPreviewsItAsksFor()
+	{
+		TestGame.FinishedTutorials("Congrats", "gacha_slot_instruction_description", "go_to_inventory", "PlayerNameChange", "observer_shot2-2",
+			"gacha_slot_instruction", "go_to_inventory2", "match3_second_shot");
+		string log = MenuTests.Log(() =>
+		{
+			Assert.True(Host.Boot.Run(3000));
+			EngineLoop.Run(600);
+		});
+		Assert.Contains(GSLocalServer.Requests, r => GSLocalServer.AnswerName(r) == "gachaDrop");
+		Assert.DoesNotContain("No item found", log);
+		Assert.DoesNotContain("is not in the game's data", log);
+	}
+
 	[Fact]
 	public void InfoButtonLoadsItsPanelFromTheShippedPrefabOnce()
 	{

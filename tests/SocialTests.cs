@@ -82,13 +82,14 @@ public class SocialTests : IDisposable
 		return UnityEngine.Object.FindObjectsOfType<T>().FirstOrDefault(c => c.gameObject.activeInHierarchy);
 	}
 
-	// J39: the league tab lists the league's players with the user's own row and rank; the global tab lists its rows.
+	// J39: the bottom bar's league button opens on the league table, which lists the league's players with the user's own
+	// row and rank; the global tab lists its rows.
 	[Fact]
 	public void LeagueTabListsItsPlayersWithTheUsersRowAndTheGlobalTabItsRows()
 	{
 		Boot();
 		UILeagueLeaderBoard league = GuiSingleton<UiMainMenu>.Instance._LeaderBoard;
-		league.OnClickLeagueLeaderBoard();
+		GuiSingleton<UiBottomBar>.Instance.OnClickLeague();
 		EngineLoop.Run(5);
 
 		UIPlayerInfo[] rows = league.transform.Find("mMainTable").GetComponentsInChildren<UIPlayerInfo>();
@@ -227,6 +228,22 @@ public class SocialTests : IDisposable
 		Assert.True(UserData.pPlayer.pHasBuddies);
 	}
 
+	// J44/J41: an achievement reward that waits (the shipped progress: the first victory reached, not claimed) shows its
+	// notice on the home screen; a friend request queued behind it shows once it has closed.
+	[Fact]
+	public void AWaitingAchievementRewardShowsItsNoticeAndAFriendRequestFollowsIt()
+	{
+		Answer("buddyGetAll", @"{""scriptData"": {""players"": [{""playerId"": ""p2"", ""displayName"": ""Ana"", ""buddyCode"": ""ANA2"", ""buddyStatus"": ""Pending""}]}}");
+		Boot();
+		UiAchievementsPendingNotification pending = null;
+		Assert.True(EngineLoop.RunUntil(() => (pending = Shown<UiAchievementsPendingNotification>()) != null, 1200));
+		Assert.Equal(string.Format(Localization.Get("achievement_launch_notification"), "1"), pending._NotificationsPending.text);
+		Assert.Null(Shown<UiFriendRequestNotification>());
+
+		Assert.True(EngineLoop.RunUntil(() => pending == null, 600));
+		Assert.True(EngineLoop.RunUntil(() => Shown<UiFriendRequestNotification>() != null, 600));
+	}
+
 	// J42: the profile opens with the player's stats; a new name is sent and shown, an empty one refused.
 	[Fact]
 	public void ProfileShowsTheStatsAndTakesANewName()
@@ -327,14 +344,16 @@ public class SocialTests : IDisposable
 		Assert.StartsWith("standin-", registration.GetString("pushId"));
 	}
 
-	// J57: the start's quality configuration picks the richest tier the device's memory allows.
+	// J57: the start's quality configuration picks the richest tier the device's memory allows, and the home screen's
+	// background music plays.
 	[Fact]
-	public void QualityConfigurationPicksATierByMemory()
+	public void QualityConfigurationPicksATierByMemoryAndTheMusicPlays()
 	{
 		QualitySettings.SetQualityLevel(0, false);
 		Boot();
 		int memory = MobileUtilities.GetSystemMemory();
 		string expected = memory >= 3072 ? "Fantastic" : memory >= 1024 ? "Good" : "Fast";
 		Assert.Equal(expected, QualitySettings.names[QualitySettings.GetQualityLevel()]);
+		Assert.True(AudioGameplayController.pInstance._BackGroundMusicObj.GetComponent<AudioSource>().isPlaying);
 	}
 }
