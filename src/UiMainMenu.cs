@@ -707,7 +707,8 @@ public class UiMainMenu : GuiSingleton<UiMainMenu>
 		{
 			OnScreenChanged(type);
 		}
-		// The league screen opens on its league table, its first tab (after the screen change, which clears its table).
+		// The league screen opens on its league table, its first tab; after the screen change, which
+		// clears the table.
 		if (type == MainScreenType.LEAGUE)
 		{
 			_LeaderBoard.OnClickLeagueLeaderBoard();

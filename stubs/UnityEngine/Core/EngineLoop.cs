@@ -197,7 +197,7 @@ namespace UnityEngine
             MonoBehaviour mb = b as MonoBehaviour;
             if ((object)mb == null)
             {
-                if (b.m_Enabled && b.isActiveAndEnabled && b.m_GameObject.m_WasActive) b.OnEngineEnabled();
+                if (!b.m_Destroyed && b.isActiveAndEnabled && b.m_GameObject.m_WasActive) b.OnEngineEnabled();
                 return;
             }
             if (mb.m_Destroyed || (object)mb.m_GameObject == null) return;
