@@ -16,6 +16,11 @@ namespace Host
 			MultiBallExtras(Part<PowerupManager>(scene).powerupPrefabs[(int)PowerupType.MultiBall].GetComponent<MultiBall>());
 			AddTutorialMatch(scene);
 			AddFreeKick(scene);
+			// The blitz pre-match's Play button, on its state: off until the pre-match runs.
+			BlitzPreMatchLogic preMatch = Part<BlitzPreMatchLogic>(scene);
+			preMatch._PlayBtn = scene.Add<UIButton>("PlayButton", preMatch.transform);
+			preMatch._PlayBtn.gameObject.AddComponent<BoxCollider>();
+			preMatch._PlayBtn.gameObject.SetActive(false);
 		}
 
 		/// <summary>

@@ -7,6 +7,7 @@ using UnityEngine;
 public class BlitzPreMatchLogic : StateBase
 {
     public float _UpdateServerTimeFrequency = 10;
+    public UIButton _PlayBtn;
 
     private float mUpdateServerTimeFrequency = 0;
     private int mPlayerRank;
@@ -67,6 +68,7 @@ public class BlitzPreMatchLogic : StateBase
     private void Start()
     {
             ConnectivityMonitor.AddListener(OnInternetStateChange);
+            UIEventListener.Get(_PlayBtn.gameObject).onClickBegin += (GameObject go) => { OnClickPlay(); };
     }
 
     private void OnInternetStateChange(ConnectivityMonitor.Status status)
@@ -239,6 +241,7 @@ public class BlitzPreMatchLogic : StateBase
         // the stored string is parsed with DateTime.Parse under the current culture.
         mCanPlay = nextPlayTime < ServerTime.pCurrentTime;
         Refresh();
+        _PlayBtn.gameObject.SetActive(true);
     }
 
     void SwitchAccount()
@@ -250,6 +253,7 @@ public class BlitzPreMatchLogic : StateBase
     {
         base.DeInit();
         BlitzLogic.Instance._NewRankAchieved = false;
+        _PlayBtn.gameObject.SetActive(false);
         // Leaving the pre-match state frees assets that are no longer referenced.
         Resources.UnloadUnusedAssets();
         

@@ -160,10 +160,12 @@ public class SinglePlayerTests : IDisposable
 	{
 		Start();
 		BlitzPreMatchLogic preMatch = EnterBlitz();
-		preMatch.OnClickPlay();
+		Assert.True(preMatch._PlayBtn.gameObject.activeInHierarchy);
+		Click(preMatch._PlayBtn.gameObject);
 		ScenarioLogic scenario = Find<ScenarioLogic>();
 		Assert.True(EngineLoop.RunUntil(() => scenario.AcceptingSwipes, 3000));
 		Assert.Equal(States.Blitz, State);
+		Assert.False(preMatch._PlayBtn.gameObject.activeInHierarchy);
 		Assert.NotNull(Singleton<GuiManager>.Instance._StatePanels.GetComponentInChildren<ShotFeedbackPanel>());
 
 		// Its 120 seconds run from the first kick; the scenarios start again after the tenth.
@@ -183,7 +185,7 @@ public class SinglePlayerTests : IDisposable
 		DateTime next = DateTime.Parse((string)UserData.GetData(BlitzPreMatchLogic.mNextPlayTimeKey));
 		Assert.InRange((next - SelneRa.ServerTime.pCurrentTime).TotalMinutes, 230, 240);
 		Assert.False(preMatch.pCanPlay);
-		preMatch.OnClickPlay();
+		Click(preMatch._PlayBtn.gameObject);
 		EngineLoop.Run(3);
 		Assert.Equal(States.BlitzPreMatch, State);
 	}
@@ -197,7 +199,7 @@ public class SinglePlayerTests : IDisposable
 			string file = System.IO.Path.Combine(data, "DeviceAuthenticationRequest.json");
 			System.IO.File.WriteAllText(file, System.IO.File.ReadAllText(file).Replace("\"energyCurrent\": 5", "\"energyCurrent\": 4"));
 			Start();
-			EnterBlitz().OnClickPlay();
+			Click(EnterBlitz()._PlayBtn.gameObject);
 			EngineLoop.Run(3);
 			Assert.Equal(States.BlitzPreMatch, State);
 			LivesRefillPanel lives = Singleton<GuiManager>.Instance._StatePanels.GetComponentInChildren<LivesRefillPanel>();
