@@ -28,6 +28,9 @@ namespace Host
 			mapLogic._CareerMapHud = scene.Add<UICareerHud>("UICareerHud");
 			CareerMapHUD buttons = scene.Add<CareerMapHUD>("CareerMapHUD", mapLogic._CareerMapHud.transform);
 			buttons.isShown = true;
+			// The free kick button, with the collider an NGUI button takes its taps on (switched off while it is disabled).
+			buttons._FreekKickBtn = scene.Add<CGWidget>("FreeKickButton", buttons.transform);
+			buttons._FreekKickBtn.gameObject.AddComponent<BoxCollider>();
 			// The free kick button's "ready" highlight, on the bar.
 			buttons._FreeKickHighlight = Node("FreeKickHighlight", buttons.transform, Vector3.zero).gameObject.AddComponent<Anim3D>();
 			scene.Leave(buttons, "_BuyLivesPanel");

@@ -40,8 +40,12 @@ public class CareerTests : IDisposable
 		return (T)Resources.FindObjectsOfTypeAll(typeof(T))[0];
 	}
 
+	/// <summary>A tap on a button: a switched-off collider (a disabled button's) takes no touch.</summary>
 	internal static void Click(GameObject button)
 	{
+		Collider collider = button.GetComponent<Collider>();
+		if (collider != null && !collider.enabled)
+			return;
 		UIEventListener listener = UIEventListener.Get(button);
 		if (listener.onClickBegin != null)
 			listener.onClickBegin(button);

@@ -215,47 +215,62 @@ public class SinglePlayerTests : IDisposable
 	[Fact]
 	public void AFreeKickRunPaysItsTargetsAndStartsItsCooldownAfterWhichTheMapsButtonPlaysAgain()
 	{
-		Start();
-		GuiSingleton<UiMainMenu>.Instance.OnModeSelect("Career Map");
-		Assert.True(EngineLoop.RunUntil(() => State == States.CareerMap, 60));
-		int crowns = UserData.pPlayer.softCurrency, cash = UserData.pPlayer.hardCurrency;
-		CareerMapHUD map = Find<CareerMapHUD>();
-		Click(map._FreekKickBtn.gameObject);
-		ScenarioLogic scenario = Find<ScenarioLogic>();
-		Assert.True(EngineLoop.RunUntil(() => scenario.AcceptingSwipes, 3000));
-		Assert.Equal(MatchData.Type.FREEKICK, StageManager.CurrentMatchType);
-
-		// Each of its three kicks has two targets, crowns and cash: the kicks go through the crowns.
-		for (int kick = 0; kick < 3; kick++)
+		string data = TestGame.CopyServerData("freekick");
+		try
 		{
-			Collectibles target = Array.Find(UnityEngine.Object.FindObjectsOfType<Collectibles>(), c => c.pCollectibleType == CollectibleType.GAME_CURRENCY);
-			Swipe(scenario, target.transform.position);
-			Assert.True(target.pIsCollected);
-			Assert.True(NextShotOr(scenario, () => State != States.SinglePlayer));
-		}
-		// The run over, its rewards are paid and the map shows the cooldown's time left.
-		Assert.Equal(States.CareerMap, State);
-		Assert.Equal(crowns + 300, UserData.pPlayer.softCurrency);
-		Assert.Equal(cash, UserData.pPlayer.hardCurrency);
-		EngineLoop.Step();
-		Assert.StartsWith("03:59:", map._FreeKickTimer._Label.text);
-		Assert.True(map._FreeKickTimer.gameObject.activeSelf);
+			Start();
+			GuiSingleton<UiMainMenu>.Instance.OnModeSelect("Career Map");
+			Assert.True(EngineLoop.RunUntil(() => State == States.CareerMap, 60));
+			int crowns = UserData.pPlayer.softCurrency, cash = UserData.pPlayer.hardCurrency;
+			CareerMapHUD map = Find<CareerMapHUD>();
+			Click(map._FreekKickBtn.gameObject);
+			ScenarioLogic scenario = Find<ScenarioLogic>();
+			Assert.True(EngineLoop.RunUntil(() => scenario.AcceptingSwipes, 3000));
+			Assert.Equal(MatchData.Type.FREEKICK, StageManager.CurrentMatchType);
 
-		// Four hours on, the cooldown is over and the map's button plays a run again, which starts the next cooldown.
-		TestGame.SetStatic(typeof(SelneRa.ServerTime), "mServerTime", SelneRa.ServerTime.pCurrentTime.AddHours(4).AddSeconds(-Time.realtimeSinceStartup));
-		EngineLoop.Step();
-		Assert.False(map._FreeKickTimer.gameObject.activeSelf);
-		Click(map._FreekKickBtn.gameObject);
-		Assert.True(EngineLoop.RunUntil(() => scenario.AcceptingSwipes, 3000));
-		for (int kick = 0; kick < 3; kick++)
-		{
-			Swipe(scenario, Wide);
-			Assert.True(NextShotOr(scenario, () => State != States.SinglePlayer));
+			// Each of its three kicks has two targets, crowns and cash: the kicks go through the crowns.
+			for (int kick = 0; kick < 3; kick++)
+			{
+				Collectibles target = Array.Find(UnityEngine.Object.FindObjectsOfType<Collectibles>(), c => c.pCollectibleType == CollectibleType.GAME_CURRENCY);
+				Swipe(scenario, target.transform.position);
+				Assert.True(target.pIsCollected);
+				Assert.True(NextShotOr(scenario, () => State != States.SinglePlayer));
+			}
+			// The run over, its rewards are paid and the map shows the cooldown's time left.
+			Assert.Equal(States.CareerMap, State);
+			Assert.Equal(crowns + 300, UserData.pPlayer.softCurrency);
+			Assert.Equal(cash, UserData.pPlayer.hardCurrency);
+			EngineLoop.Step();
+			Assert.StartsWith("03:59:", map._FreeKickTimer._Label.text);
+			Assert.True(map._FreeKickTimer.gameObject.activeSelf);
+			// Meanwhile the map's button is disabled: a tap starts no run.
+			Click(map._FreekKickBtn.gameObject);
+			EngineLoop.Run(120);
+			Assert.Equal(States.CareerMap, State);
+
+			// Four hours on (the server's time, asked again when the game comes back from the background), the cooldown
+			// is over and the map's button plays a run again, which starts the next cooldown.
+			TestGame.Answer(data, "getServerTime", "{\"scriptData\": {\"serverTime\": " + (SelneRa.ServerTime.pEpochTime + 4 * 3600) + "}}");
+			EngineLoop.SetFocus(false);
+			EngineLoop.SetFocus(true);
+			EngineLoop.Run(3);
+			Assert.False(map._FreeKickTimer.gameObject.activeSelf);
+			Click(map._FreekKickBtn.gameObject);
+			Assert.True(EngineLoop.RunUntil(() => scenario.AcceptingSwipes, 3000));
+			for (int kick = 0; kick < 3; kick++)
+			{
+				Swipe(scenario, Wide);
+				Assert.True(NextShotOr(scenario, () => State != States.SinglePlayer));
+			}
+			Assert.Equal(States.CareerMap, State);
+			EngineLoop.Step();
+			Assert.True(map._FreeKickTimer.gameObject.activeSelf);
+			Assert.StartsWith("03:59:", map._FreeKickTimer._Label.text);
+			Assert.False(map._FreeKickHighlight.gameObject.activeSelf);
 		}
-		Assert.Equal(States.CareerMap, State);
-		EngineLoop.Step();
-		Assert.True(map._FreeKickTimer.gameObject.activeSelf);
-		Assert.StartsWith("03:59:", map._FreeKickTimer._Label.text);
-		Assert.False(map._FreeKickHighlight.gameObject.activeSelf);
+		finally
+		{
+			TestGame.DropServerData(data);
+		}
 	}
 }
