@@ -31,8 +31,8 @@ namespace Host
 			// The free kick button, with the collider an NGUI button takes its taps on (switched off while it is disabled).
 			buttons._FreekKickBtn = scene.Add<CGWidget>("FreeKickButton", buttons.transform);
 			buttons._FreekKickBtn.gameObject.AddComponent<BoxCollider>();
-			// The free kick button's "ready" highlight, on the bar.
-			buttons._FreeKickHighlight = Node("FreeKickHighlight", buttons.transform, Vector3.zero).gameObject.AddComponent<Anim3D>();
+			// Its "ready" highlight, on the bar (no animations of its own).
+			buttons._FreeKickHighlight = scene.Add<Anim3D>("FreeKickHighlight", buttons.transform);
 			scene.Leave(buttons, "_BuyLivesPanel");
 
 			AddMatchRig(scene);
@@ -162,6 +162,18 @@ namespace Host
 			results.rewardsList._SlotTemplate = rewardLine.gameObject.AddComponent<ItemListSlot>();
 			rewardLine.gameObject.AddComponent<UILabel>();
 			results.rewardsList._SlotTemplate._Widget = rewardLine.gameObject.AddComponent<CGWidget>();
+			// The line of the bag a level gives, copied into the list: the bag's picture.
+			CGWidget bagLine = Node("BagReward", results.transform, Vector3.zero).gameObject.AddComponent<CGWidget>();
+			bagLine.gameObject.SetActive(false);
+			bagLine._Texture = bagLine.gameObject.AddComponent<UITexture>();
+			results._BagWidget = bagLine;
+			// The friends' board, whose row, copied per friend, shows a name and a score.
+			results._FriendListPanel = scene.Add<FBFriendListPanel>("FriendListPanel", results.transform);
+			results._FriendListPanel._Template = scene.Add<CGWidget>("FriendRow", results._FriendListPanel.transform);
+			results._FriendListPanel._Template.gameObject.SetActive(false);
+			UiLeaderboardItem friendRow = results._FriendListPanel._Template.gameObject.AddComponent<UiLeaderboardItem>();
+			friendRow._Name = scene.Add<UILabel>("Name", friendRow.transform);
+			friendRow._Score = scene.Add<UILabel>("Score", friendRow.transform);
 			scene.Add<ConfirmSharePanel>("ConfirmSharePanel", panels);
 			scene.Add<LevelCompletePanel>("LevelCompletePanel", panels);
 

@@ -106,8 +106,13 @@ public class CareerTests : IDisposable
 	[Fact]
 	public void CareerMapShowsItsStagesAndTheLivesButtonOpensTheBuyLivesPanel()
 	{
-		GuiSingleton<UiMainMenu>.Instance.OnModeSelect("Career Map");
-		Assert.True(EngineLoop.RunUntil(() => State == States.CareerMap, 60));
+		string log = MenuTests.Log(() =>
+		{
+			GuiSingleton<UiMainMenu>.Instance.OnModeSelect("Career Map");
+			Assert.True(EngineLoop.RunUntil(() => State == States.CareerMap, 60));
+			EngineLoop.Run(120);
+		});
+		Assert.DoesNotContain("Exception:", log);
 
 		// A slot per level of the four stage packs, on its stage; only the first is open to a new player.
 		Assert.Equal(8, CareerMap.MapSlots.Count);
@@ -142,12 +147,17 @@ public class CareerTests : IDisposable
 
 		// Two goals meet the round's objective: the kicks left turn into the bonus shot, which goes wide.
 		Assert.True(NextShotOr(scenario, () => false));
-		Swipe(scenario, Wide);
-		Assert.True(Goal.miss);
-		Assert.True(EngineLoop.RunUntil(() => State == States.PostMatch, 600));
-		Assert.Equal(90, (int)GSLocalServer.Requests.FindLast(r => r.GetString("eventKey") == "singlePlayerMatchResults").GetInt("score"));
 		PostMatchPanel results = Find<PostMatchPanel>();
-		Assert.True(EngineLoop.RunUntil(() => results.isShown, 300));
+		string log = MenuTests.Log(() =>
+		{
+			Swipe(scenario, Wide);
+			Assert.True(Goal.miss);
+			Assert.True(EngineLoop.RunUntil(() => State == States.PostMatch, 600));
+			Assert.True(EngineLoop.RunUntil(() => results.isShown, 300));
+			EngineLoop.Run(30);
+		});
+		Assert.DoesNotContain("Exception:", log);
+		Assert.Equal(90, (int)GSLocalServer.Requests.FindLast(r => r.GetString("eventKey") == "singlePlayerMatchResults").GetInt("score"));
 		// Won (first ball) and 90 reaches the stage's share of the top score (second ball), not all of it.
 		MatchInfo record = UserData.pInstance.pCareerProgress.Find(m => m.index == 0);
 		Assert.Equal(new[] { true, true, false }, record.matchBalls);

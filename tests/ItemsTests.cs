@@ -121,6 +121,8 @@ public class ItemsTests : IDisposable
 	[Fact]
 	public void CareerLevelsBagOnTheMapOpensOnceTheLevelIsWonAndItsRevealRunsToItsEnd()
 	{
+		// The map's music starts once per run of the game.
+		CareerMapAudioManager._FadeBGStarted = false;
 		EconomyTests.Boot();
 		GuiSingleton<UiMainMenu>.Instance.OnModeSelect("Career Map");
 		Assert.True(EngineLoop.RunUntil(() => CareerTests.State == States.CareerMap, 60));
@@ -128,13 +130,18 @@ public class ItemsTests : IDisposable
 		MapTileBagItem bag = Array.Find(CareerTests.Find<CareerMap>().GetComponentsInChildren<MapTileBagItem>(), b => b._LevelIdx == 2);
 		Assert.Equal("Common", bag.pBagID);
 		int cash = 0;
-		for (int level = 0; level < 3; level++)
+		string log = MenuTests.Log(() =>
 		{
-			WinCareerLevel(level);
-			Assert.Null(EconomyTests.Panel<UiRewardsBagScreen>(Gui._Root.transform));
-			cash = UserData.GetSoftcurrency();
-			NextOnResults();
-		}
+			for (int level = 0; level < 3; level++)
+			{
+				WinCareerLevel(level);
+				Assert.Null(EconomyTests.Panel<UiRewardsBagScreen>(Gui._Root.transform));
+				cash = UserData.GetSoftcurrency();
+				NextOnResults();
+			}
+		});
+		// The bag level's results list its bag and finish their update.
+		Assert.DoesNotContain("Exception:", log);
 		// Level 3 won, and back on the map: its bag opens.
 		Assert.Equal(States.CareerMap, CareerTests.State);
 		UiRewardsBagScreen screen = EconomyTests.Panel<UiRewardsBagScreen>(Gui._Root.transform);
