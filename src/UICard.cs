@@ -979,6 +979,9 @@ public class UICard : MonoBehaviour
 		
 		private void OnAdsWatched()
 		{
+			// The balance before this video, which the reward is told against: the top bar may still be
+			// counting up an earlier reward, whose end alone refreshes it.
+			UserData.pInstance.UpdatePreviousPlayerData();
 			if(mHardCurrency)
 			{
 				GSAds.GetVideoRewards(true, OnWatchAds);

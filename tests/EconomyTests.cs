@@ -344,7 +344,7 @@ public class EconomyTests : IDisposable
 	}
 
 	[Fact]
-	public void StoreVideoCardPaysTheGoldTheServerGrantsForAWatchedVideo()
+	public void StoreVideoCardsReportTheGoldTheServerGrantsForEachWatchedVideo()
 	{
 		Boot();
 		UIStore store = OpenStore();
@@ -354,6 +354,14 @@ public class EconomyTests : IDisposable
 		Assert.True(EngineLoop.RunUntil(() => LastRequest("getVideoRewards") != null, 10));
 		Assert.Equal(string.Format(Localization.Get("video_ads_message_gold"), 25 - gold), Popup());
 		Assert.Equal(25, UserData.GetHardcurrency());
+		ClosePopup();
+		// The second video of the day pays 7, watched at once (the top bar still counts the first one up).
+		TestGame.Answer(mData, "getVideoRewards", @"{""scriptData"": {""hardCurrencyBalance"": 32, ""numberOfVideoHCPlayed"": 2,
+			""softCurrencyBalance"": 500, ""numberOfVideoSCPlayed"": 0}}");
+		Tap(Card(store, "video_gold")._ButtonPurchase);
+		Assert.True(EngineLoop.RunUntil(() => Gui.popupPanel.isShown, 10));
+		Assert.Equal(string.Format(Localization.Get("video_ads_message_gold"), 7), Popup());
+		Assert.Equal(32, UserData.GetHardcurrency());
 	}
 
 	[Fact]
