@@ -129,6 +129,10 @@ public class Offerpopup : GuiPanel
 		// Shows the panel before Initialize so the countdown coroutine is started on an active
 		// object.
 		if (!gameObject.activeSelf) Show(true);
+		// The store reuses its offer panels by index, so the buy button that a purchase disabled is
+		// live again for the next offer.
+		if (!isPopup)
+			_ContainerPurchaseButtonWidget.GetComponentInChildren<UIButton>(true).enabled = true;
 		Initialize();
 	}
 

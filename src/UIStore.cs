@@ -1066,15 +1066,18 @@ public class UIStore : GuiSingleton<UIStore>
                     offer = _SpecialOffers[i];
                 }
                 offer.Init(UserData.pPlayer.offers[mActiveOfferList[i]], false);
-                // DisableSpecialOffer and RemoveOfferById unsubscribe this handler; reused popups
-                // that skip both get it added again on each populate, so one purchase can raise it
-                // more than once.
+                offer.OnOfferPurchase -= OnOfferPurchase;
                 offer.OnOfferPurchase += OnOfferPurchase;
                 offer.gameObject.SetActive(true);
                 // Index 1 + i keeps special offers in list order directly after the first child of
                 // the parent table.
                 offer.transform.SetSiblingIndex(1 + i);
             }
+        }
+        // Popups past the end of a shorter list would still show the offers they held.
+        for (int i = mActiveOfferList.Count; i < _SpecialOffers.Count; i++)
+        {
+            _SpecialOffers[i].gameObject.SetActive(false);
         }
 
         _ParentTable.DelayedReposition(null);

@@ -226,19 +226,38 @@ public class EconomyTests : IDisposable
 	}
 
 	[Fact]
-	public void StoreOfferBoughtWithGoldClosesItsPopupAndDisablesItsButton()
+	public void StoreOffersBoughtWithGoldOneAfterTheOtherCloseTheirPopupsAndLeaveTheOthersOnSale()
 	{
+		// A second gold offer on sale beside cash_offer.
+		TestGame.Configuration(mData, c =>
+		{
+			c["virtualGoods"]["tiny_offer"] = c["virtualGoods"]["cash_offer"].DeepClone();
+			c["virtualGoods"]["tiny_offer"]["_id"] = "tiny_offer";
+			c["virtualGoods"]["tiny_offer"]["currencyCosts"]["hardCurrency"] = 3;
+		});
+		TestGame.Answer(mData, "offerStart", @"{""scriptData"": {""offers"": [
+			{""_id"": ""cash_offer"", ""type"": ""player"", ""offerStatus"": {""status"": ""active"", ""expires"": 1700043200}},
+			{""_id"": ""tiny_offer"", ""type"": ""player"", ""offerStatus"": {""status"": ""active"", ""expires"": 1700043200}}]}}");
 		Boot();
 		UIStore store = OpenStore();
-		Offerpopup offer = Array.Find(store.GetComponentsInChildren<Offerpopup>(), o => o.pCurrentOffer._id == "cash_offer");
+		Func<string[]> shown = () => Array.ConvertAll(store.GetComponentsInChildren<Offerpopup>(), o => o.pCurrentOffer._id);
+		Assert.Equal(new[] { "cash_offer", "tiny_offer" }, shown());
 
-		offer.OnClickBuy();
-		Assert.Equal("Purchase Successful", Popup());
-		Assert.False(UserData.pPlayer.offers.ContainsKey("cash_offer"));
-		ClosePopup();
-		Assert.False(offer._ContainerPurchaseButtonWidget.GetComponentInChildren<UIButton>().enabled);
-		// Once the cash effect has run, the store drops the offer.
-		Assert.True(EngineLoop.RunUntil(() => !offer.gameObject.activeSelf, 300));
+		foreach (string id in new[] { "cash_offer", "tiny_offer" })
+		{
+			Offerpopup offer = Array.Find(store.GetComponentsInChildren<Offerpopup>(), o => o.pCurrentOffer._id == id);
+			UIButton buy = offer._ContainerPurchaseButtonWidget.GetComponentInChildren<UIButton>();
+			// A live button; the host does not wire it, so its handler is called.
+			Assert.True(buy.isEnabled);
+			offer.OnClickBuy();
+			Assert.Equal("Purchase Successful", Popup());
+			Assert.False(UserData.pPlayer.offers.ContainsKey(id));
+			ClosePopup();
+			Assert.False(buy.isEnabled);
+			// Once the cash effect has run, the store drops the offer and shows the others once each.
+			Assert.True(EngineLoop.RunUntil(() => Array.IndexOf(shown(), id) < 0, 300));
+			Assert.Equal(id == "cash_offer" ? new[] { "tiny_offer" } : new string[0], shown());
+		}
 	}
 
 	[Fact]
