@@ -67,7 +67,10 @@ namespace Host
 					"unlock_gacha", "gacha_open_reward", "gacha_click_fisrt_time", "gacha_show_final_reward",
 					"go_to_inventory2", "upgrade_balls1", "upgrade_balls2", "upgrade_balls4", "equip_upgraded_ball",
 					"equip_upgraded_ball1", "exit_inventory2", "match3_start", "ability_start", "activate_ability",
-					"match3_second_shot")
+					"match3_second_shot"),
+				Tracker("GearGachaTut", new[] { "equip_new_balls3", "observer_shot2-2", "match3_second_shot" }, "GearGachaTut"),
+				Tracker("Tutorial_Explore", new[] { "equip_new_balls3", "observer_shot2-2", "match3_second_shot", "GearGachaTut" },
+					"Tut_GoToLockerRoom", "Tutorial_Explore")
 			};
 
 			// The debug consoles register their commands with the console.

@@ -16,6 +16,12 @@ public class HomeScreenTests : IDisposable
 	{
 		TestGame.Reset();
 		PlayerPrefs.Save();
+		NewProcess();
+	}
+
+	/// <summary>The game's state in memory as a new process starts with it; the prefs and the server's answers stay.</summary>
+	static void NewProcess()
+	{
 		TestGame.ClearStaticEvents();
 		TestGame.ClearUserData();
 		TestGame.SetStatic(typeof(Data), "mPersistent", null);
@@ -96,12 +102,25 @@ public class HomeScreenTests : IDisposable
 	}
 
 	[Fact]
-	public void TheOnboardingChainAfterTheTutorialMatchRunsThroughTheBagsTheNameAndTheBotMatchesToExplore()
+	public void TheOnboardingChainAfterTheTutorialMatchRunsThroughTheBagsTheNameAndTheBotMatchesToExploreOnce()
 	{
 		mData = TestGame.CopyServerData("home");
 		PlayOnboarding(mData);
-		// The server keeps the last set of steps done, which counts the whole chain.
-		Assert.Equal("match3_second_shot", UserData.pPlayer.publicData["CompletedTutSet"]);
+		// The server keeps the last set of steps done, which counts the whole chain (its stand-in keeps nothing: the
+		// login answers with it).
+		Assert.True(EngineLoop.RunUntil(() => "Tutorial_Explore".Equals(UserData.pPlayer.publicData["CompletedTutSet"]), 60));
+		Newtonsoft.Json.Linq.JObject login = Newtonsoft.Json.Linq.JObject.Parse(File.ReadAllText(Path.Combine(mData, "DeviceAuthenticationRequest.json")));
+		login["scriptData"]["player"]["publicData"]["CompletedTutSet"] = "Tutorial_Explore";
+		TestGame.Answer(mData, "DeviceAuthenticationRequest", login.ToString());
+
+		// Restarted, the onboarded device goes home with no step of the chain shown again and no bag given again.
+		NewProcess();
+		int given = GSLocalServer.Requests.FindAll(r => GSLocalServer.AnswerName(r) == "gachaDrop").Count;
+		Assert.True(Host.Boot.Run(3000));
+		EngineLoop.Run(300);
+		Assert.Equal(string.Empty, TutorialManager.Instance.pActiveTutorialName);
+		Assert.Equal(given, GSLocalServer.Requests.FindAll(r => GSLocalServer.AnswerName(r) == "gachaDrop").Count);
+		Assert.True(Host.Boot.MenuShown);
 	}
 
 	[Fact]
