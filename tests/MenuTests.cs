@@ -21,6 +21,13 @@ public class MenuTests : IDisposable
 	{
 		TestGame.Reset();
 		PlayerPrefs.Save();
+		NewProcess();
+	}
+
+	/// <summary>The game's state in memory as a new process starts with it (the prefs are read back from their file at
+	/// the start).</summary>
+	static void NewProcess()
+	{
 		TestGame.ClearStaticEvents();
 		TestGame.ClearUserData();
 		TestGame.SetStatic(typeof(Data), "mPersistent", null);
@@ -145,7 +152,7 @@ public class MenuTests : IDisposable
 	}
 
 	[Fact]
-	public void SettingsKeepTheMusicAndSoundTogglesAcrossARestartAndOpenLanguagesAndCredits()
+	public void SettingsKeepTheMusicAndSoundTogglesAcrossARestartOpenLanguagesAndCreditsAndTheDebugButtonsSkipTutorialsAndUnlockLevels()
 	{
 		Boot("Congrats");
 		GuiSingleton<UiTopBar>.Instance.OnClickSettings();
@@ -165,12 +172,21 @@ public class MenuTests : IDisposable
 		Assert.True(Host.Boot.Run(3000));
 		Assert.Equal(1, PlayerPrefs.GetInt("MusicMuted"));
 		Assert.Equal(1, PlayerPrefs.GetInt("SoundMuted"));
+		// (A tester's pref shows the debug buttons.)
+		PlayerPrefs.SetInt(SettingsPanel.SHOW_DBG_BUTTONS, 1);
 		GuiSingleton<UiTopBar>.Instance.OnClickSettings();
 		settings = Shown<SettingsPanel>();
 		Assert.False(settings._MusicCheckbox.isChecked);
 		Assert.False(settings._SoundCheckbox.isChecked);
 		settings.OnToggleMusic();
 		settings.OnToggleSound();
+
+		// Their taps skip the tutorials and unlock every level.
+		EngineLoop.Run(30);
+		settings._SkipTutorials.SendMessage("OnClick");
+		settings._UnlockBtn.SendMessage("OnClick");
+		Assert.True(TutorialManager._TutorialsComplete);
+		Assert.True(StageManager.Instance.UnlockAllMatches);
 	}
 
 	[Fact]
@@ -196,19 +212,17 @@ public class MenuTests : IDisposable
 	[Fact]
 	public void AvatarSelectionSavesTheOtherGendersOutfit()
 	{
+		// With the debug buttons on, the settings' restart of the tutorials starts the basics flow, which opens the
+		// avatar selection.
+		PlayerPrefs.SetInt(SettingsPanel.SHOW_DBG_BUTTONS, 1);
 		Boot("Congrats");
-		// The settings' restart of the tutorials (its handler has no caller in the code) starts the basics flow, which
-		// opens the avatar selection.
-		GuiSingleton<UiTopBar>.Instance.OnClickSettings();
-		SettingsPanel settings = Shown<SettingsPanel>();
+		AvatarSelection selection = null;
 		string log = Log(() =>
 		{
-			typeof(SettingsPanel).GetMethod("HandleOnRestartTutorials", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(settings, new object[] { null });
-			Shown<AvatarSelection>();
+			selection = RestartTutorials();
 			// The two challengers put on their outfits while the user looks.
 			EngineLoop.Run(60);
 		});
-		AvatarSelection selection = Shown<AvatarSelection>();
 		// The other gender wears a shirt drawn from the catalogue's, other than the player's.
 		string shirt = Singleton<ChallengerMannequin>.Instance.GetChallenger("Female")._OutfitData.shirt.ID;
 		Assert.NotEqual("tshirt_white", shirt);
@@ -228,12 +242,35 @@ public class MenuTests : IDisposable
 		Assert.False(selection.isShown);
 		// Its tutorial played while the panel showed and was finished by the pick.
 		Assert.True(Singleton<TutorialManager>.Instance.IsTutorialComplete("TutorialPickPlayer"));
+		// The cut scene plays on to the welcome.
+		Assert.True(EngineLoop.RunUntil(() => Singleton<TutorialManager>.Instance.pActiveTutorialName == "TutorialWelcomeGuest", 600));
 
-		// Restarted, the player comes back female (the server's login answer still says male).
+		// Restarted as a new process (the prefs saved, as at quitting), the player comes back female (the server's login
+		// answer still says male).
+		PlayerPrefs.Save();
+		TestGame.Reset();
+		NewProcess();
 		Assert.True(Host.Boot.Run(3000));
 		Assert.False(UserData.pIsMale);
 		Assert.Equal("Female", AvatarManager.pCurrentPlayer.tag);
 		Assert.Equal(shirt, UserData.pInstance.GetCustomizationName("ShirtKey"));
+
+		// Picked again, male.
+		selection = RestartTutorials();
+		EngineLoop.Run(60);
+		selection.OnSelectingMaleAvatar();
+		Assert.True(EngineLoop.RunUntil(() => Singleton<TutorialManager>.Instance.pActiveTutorialName == "TutorialWelcomeGuest", 600));
+		Assert.True(UserData.pIsMale);
+	}
+
+	/// <summary>A tap on the settings' restart-tutorials button: the avatar selection it leads to.</summary>
+	static AvatarSelection RestartTutorials()
+	{
+		GuiSingleton<UiTopBar>.Instance.OnClickSettings();
+		SettingsPanel settings = Shown<SettingsPanel>();
+		EngineLoop.Run(30);
+		settings._RestartTutorials.SendMessage("OnClick");
+		return Shown<AvatarSelection>();
 	}
 
 	[Fact]

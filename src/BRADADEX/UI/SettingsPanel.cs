@@ -124,22 +124,27 @@ namespace BRADADEX.UI {
 
             if (_DebugBtn != null) {
                 _DebugBtn.SetActive(debugModeEnabled);
+                UIEventListener.Get(_DebugBtn).onClick += HandleDebugMode;
             }
 
             if (_ResetBtn != null) {
                 _ResetBtn.gameObject.SetActive(debugModeEnabled);
+                UIEventListener.Get(_ResetBtn).onClick += HandleResetPlayer;
             }
 
             if (_UnlockBtn != null) {
                 _UnlockBtn.gameObject.SetActive(debugModeEnabled);
+                UIEventListener.Get(_UnlockBtn).onClick += HandleUnlockLevels;
             }
 
             if (_SkipTutorials != null) {
                 _SkipTutorials.SetActive(debugModeEnabled);
+                UIEventListener.Get(_SkipTutorials).onClick += HandleOnSkipTutorials;
             }
 
             if (_RestartTutorials != null) {
                 _RestartTutorials.SetActive(debugModeEnabled);
+                UIEventListener.Get(_RestartTutorials).onClick += HandleOnRestartTutorials;
             }
 
             if (_ShowStageSelectionBtn != null) {
