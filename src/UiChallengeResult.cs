@@ -134,7 +134,7 @@ public class UiChallengeResult : GuiPanel
 			_PlayerWinEffects.SetActive(hasLocalPlayerWon);
 			_OpponentWinEffects.SetActive(!hasLocalPlayerWon);
 
-			youActuallyWon = hasLocalPlayerWon ? "you_win" : "you_lose";
+			youActuallyWon = hasLocalPlayerWon ? "youWin" : "you_lose";
 			if (hasLocalPlayerWon)
 			{
 				UserData.pInstance.TotalPWFWon++;

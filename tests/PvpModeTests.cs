@@ -368,7 +368,7 @@ public class PvpModeTests : IDisposable
 		rows["challenge_bob_1"].OnClickResult();
 		EngineLoop.Run(3);
 		UiChallengeResult result = UnityEngine.Object.FindObjectOfType<UiChallengeResult>();
-		Assert.Equal(("5", "3", "you_win"), (result._MyScore.text, result._OtherPlayerScore.text, result._ChallengeCompleteGroupResult.text));
+		Assert.Equal(("5", "3", "YOU WIN!"), (result._MyScore.text, result._OtherPlayerScore.text, result._ChallengeCompleteGroupResult.text));
 		// (the stake paid: waits on UserData.AddSoftCurrency, issue 20)
 		result.OnClickBack();
 		EngineLoop.Run(3);
