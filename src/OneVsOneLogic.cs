@@ -5,6 +5,8 @@ using UnityEngine;
 /// <summary>
 /// Game state for the 1v1 and 1v3 arenas against players or bots: the arena chosen in the stage selection is played in a
 /// tournament manager, made on the first selection and reused on later ones, for the game type the selection's toggle set.
+/// The selection's handler stays set when the state is left (as KOTournamentLogic's does): the post-match's Back goes to the
+/// main menu and shows the arenas again, and an arena chosen there is played too.
 /// </summary>
 public class OneVsOneLogic : StateBase
 {
@@ -23,7 +25,6 @@ public class OneVsOneLogic : StateBase
     protected override void DeInit()
     {
         base.DeInit();
-        UiStageSelection.OnStageSelection -= HandleOnStageSelected;
         UiOneVsOnePostMatch.OnNewMatchButtonClicked -= OnNewMatchButtonClicked;
         if (mTournamentManager != null)
         {

@@ -8,6 +8,7 @@ using SelneRa.Gameplay.Achievements;
 using SelneRa.Networking;
 using SelneRa.Facebook;
 using SelneRa.UI;
+using SelneRa.SoccerHeroes.Gameplay.MedalSystem;
 using BRADADEX;
 using WebService = BRADADEX.WebService;
 using Newtonsoft.Json.Linq;
@@ -862,7 +863,9 @@ public class UiOneVsOnePostMatch : GuiSingleton<UiOneVsOnePostMatch>
 		if (tournamentPlayer.IsLocal == true)
 		{
 			playerInfo._Medal.enabled = false;
-			playerInfo._Medal.countLabel.text = UserData.pPlayer.medals.ToString();
+			// The server's count comes with a turn-based match's result only; the real-time arenas
+			// settle their medals in the medal system.
+			playerInfo._Medal.countLabel.text = (mMatch.pGameMode == CGMatch.GameMode.TurnBased) ? UserData.pPlayer.medals.ToString() : MedalSystemManager.GetCurrentMedalCount().ToString();
 		}
 		else
 		{

@@ -229,6 +229,19 @@ public class PvpModeTests : IDisposable
 		Assert.Equal(coins - street._BetAmount + (won ? street._WinnerAmount : 0), UserData.pPlayer.softCurrency);
 		// The medal stake: won, or lost (no more than the player holds).
 		Assert.True(EngineLoop.RunUntil(() => SelneRa.SoccerHeroes.Gameplay.MedalSystem.MedalSystemManager.GetCurrentMedalCount() == (won ? 10 : 0), 60 * 5));
+		// Once its count has run (the animator is switched off), the post-match shows the player's medals.
+		Assert.True(EngineLoop.RunUntil(() => post._2PlayersMatchInfo._Players[0]._Medal.countLabel.text == (won ? "10" : "0") && !post._2PlayersMatchInfo._Players[0]._Medal.enabled, 60 * 10));
+
+		// Back shows the arenas again, and the street arena chosen there is played to its post-match too.
+		post.OnBackButtonClicked();
+		Assert.True(EngineLoop.RunUntil(() => UiStageSelection.Instance.isShown, 60 * 5));
+		EngineLoop.Run(10);
+		coins = UserData.pPlayer.softCurrency;
+		UiStageSelection.Instance.OnSelectingMode(stages[0].gameObject);
+		Assert.True(EngineLoop.RunUntil(() => PlayerManager.Players.Count == 2 && CGMatch.pCurrentMatch != null && CGMatch.pCurrentMatch.GetStatus() == CGMatch.Status.Started, 60 * 40));
+		Assert.Equal(coins - street._BetAmount, UserData.pPlayer.softCurrency);
+		Assert.True(PlayUntil(() => CGMatch.pCurrentMatch.GetStatus() >= CGMatch.Status.Ended && CGMatch.pCurrentMatch.GetWinner() != null, 60 * 300));
+		Assert.True(EngineLoop.RunUntil(() => (post = GuiSingleton<UiOneVsOnePostMatch>.Instance) != null && post.isShown, 60 * 30));
 	}
 
 	[Fact]
