@@ -334,7 +334,6 @@ public class HomeScreenTests : IDisposable
 		TestGame.Answer(mData, "buddyGetAll", @"{""@class"": "".LogEventResponse"", ""scriptData"": {""players"": [
 			{""playerId"": ""p2"", ""displayName"": ""Ana"", ""buddyCode"": ""ANA2"", ""buddyStatus"": ""Pending""},
 			{""playerId"": ""p3"", ""displayName"": ""Cid"", ""buddyCode"": ""CID3"", ""buddyStatus"": ""Pending""}]}}");
-		TestGame.Answer(mData, "achievementGetProgress", @"{""@class"": "".LogEventResponse"", ""scriptData"": {""achievementProgress"": {}}}");
 		TestGame.FinishedTutorials("Congrats");
 		Assert.True(Host.Boot.Run(3000));
 		SelneRa.UiFriendRequestNotification notice = null;

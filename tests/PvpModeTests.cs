@@ -113,6 +113,7 @@ public class PvpModeTests : IDisposable
 		EngineLoop.Step();
 		Assert.Equal(40f, CGMultiplayerManager.GetRoomProperty("Accuracy_Changed", 0f));
 		Assert.True(reticle.localScale.x > before);
+		Assert.Contains(cards.GetComponentsInChildren<UILabel>(true), l => l.text == "Rain makes the kick less accurate");
 
 		// The turns go on to the result, sent to the server; the post-match shows its medals, XP and bag.
 		Assert.True(PlayUntil(() => CGMatch.pCurrentMatch.GetStatus() >= CGMatch.Status.Ended, 60 * 300));

@@ -156,7 +156,7 @@ public class SocialTests : IDisposable
 	public void LevelUpsArenaUnlockAndLeagueRewardShowInTurn()
 	{
 		Answer("offerStart", "{\"scriptData\":{\"offers\":[]}}");
-		Answer("gameResult", File.ReadAllText(Path.Combine(mData, "gameResult.json")).Replace("\"arenaTier\": 0", "\"arenaTier\": 1"));
+		Answer("gameResult", File.ReadAllText(Path.Combine(mData, "gameResult.json")).Replace("\"arenaTier\": 0", "\"arenaTier\": 2"));
 		PlayerPrefs.SetString(TutorialManager.COMPLETED_TUTORIALS_KEY, new[] { "Congrats", "Tutorial_Explore", "PlayerNameChange", "observer_shot2-2", "TutorialvsBot" }.ToJson());
 		PlayerPrefs.Save();
 		Assert.True(Host.Boot.Run(3000));
@@ -164,9 +164,9 @@ public class SocialTests : IDisposable
 		Answer("getPendingLeagueRewards", "{\"scriptData\":{\"leagueReward\":[\"bag_silver\"]}}");
 		PlayMatchAndCollect("5");
 		// The server's medal count is taken for a decided match only (a draw keeps the player's).
-		Assert.Equal((LastRequest("gameResult").GetString("won") == string.Empty ? 0 : 12, 2, 120, 1), (UserData.pPlayer.medals, UserData.pPlayer.level, UserData.pPlayer.xp, UserData.pPlayer.arenaTier));
+		Assert.Equal((LastRequest("gameResult").GetString("won") == string.Empty ? 0 : 12, 2, 120, 2), (UserData.pPlayer.medals, UserData.pPlayer.level, UserData.pPlayer.xp, UserData.pPlayer.arenaTier));
 		UiArenaUnlockPopup arena = ShownAlone<UiArenaUnlockPopup>();
-		Assert.Equal(Localization.Get("Street"), Text(arena, "ArenaName"));
+		Assert.Equal("City Playground", Text(arena, "ArenaName"));
 		arena.OnClose();
 		ShownAlone<UILeagueRewardPopup>().HandleCollectReward();
 		// Its bag opens; each tap shows the next card, then the summary, whose "Out" closes it.
