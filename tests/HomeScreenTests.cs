@@ -16,20 +16,7 @@ public class HomeScreenTests : IDisposable
 	{
 		TestGame.Reset();
 		PlayerPrefs.Save();
-		NewProcess();
-	}
-
-	/// <summary>The game's state in memory as a new process starts with it; the prefs and the server's answers stay.</summary>
-	static void NewProcess()
-	{
-		TestGame.ClearStaticEvents();
-		TestGame.ClearUserData();
-		TestGame.SetStatic(typeof(Data), "mPersistent", null);
-		TestGame.SetStatic(typeof(TutorialMatchManager), "mInstance", null);
-		TestGame.SetStatic(typeof(SelneRa.UserNotifyManager), "mInstance", null);
-		TutorialManager._TutorialsComplete = false;
-		// The bag tutorial's second pass, which an earlier run may have reached, starts as a new process has it.
-		TestGame.SetStatic(typeof(GachaTutorial), "mSecondGachaTutorial", false);
+		TestGame.NewProcess();
 	}
 
 	public void Dispose()
@@ -114,7 +101,7 @@ public class HomeScreenTests : IDisposable
 		TestGame.Answer(mData, "DeviceAuthenticationRequest", login.ToString());
 
 		// Restarted, the onboarded device goes home with no step of the chain shown again and no bag given again.
-		NewProcess();
+		TestGame.NewProcess();
 		int given = GSLocalServer.Requests.FindAll(r => GSLocalServer.AnswerName(r) == "gachaDrop").Count;
 		Assert.True(Host.Boot.Run(3000));
 		EngineLoop.Run(300);

@@ -21,22 +21,7 @@ public class MenuTests : IDisposable
 	{
 		TestGame.Reset();
 		PlayerPrefs.Save();
-		NewProcess();
-	}
-
-	/// <summary>The game's state in memory as a new process starts with it (the prefs are read back from their file at
-	/// the start).</summary>
-	static void NewProcess()
-	{
-		TestGame.ClearStaticEvents();
-		TestGame.ClearUserData();
-		TestGame.SetStatic(typeof(Data), "mPersistent", null);
-		TestGame.SetStatic(typeof(TutorialMatchManager), "mInstance", null);
-		TestGame.SetStatic(typeof(UserNotifyManager), "mInstance", null);
-		TestGame.SetStatic(typeof(UIPlayerProfile), "mInstance", null);
-		TestGame.SetStatic(typeof(SettingsPanel), "mPanelOpenCount", 0);
-		TutorialManager._TutorialsComplete = false;
-		UiConsole.pEnableConsole = false;
+		TestGame.NewProcess();
 	}
 
 	public void Dispose()
@@ -249,7 +234,7 @@ public class MenuTests : IDisposable
 		// answer still says male).
 		PlayerPrefs.Save();
 		TestGame.Reset();
-		NewProcess();
+		TestGame.NewProcess();
 		Assert.True(Host.Boot.Run(3000));
 		Assert.False(UserData.pIsMale);
 		Assert.Equal("Female", AvatarManager.pCurrentPlayer.tag);

@@ -62,6 +62,23 @@ internal static class TestGame
 		SetStatic(typeof(SelneRa.ConnectivityMonitor), "OnInternetStateChange", null);
 	}
 
+	/// <summary>The game's state in memory as a new process starts with it; the prefs and the server's answers stay (the
+	/// prefs are read back from their file at the start).</summary>
+	internal static void NewProcess()
+	{
+		ClearStaticEvents();
+		ClearUserData();
+		SetStatic(typeof(Data), "mPersistent", null);
+		SetStatic(typeof(TutorialMatchManager), "mInstance", null);
+		SetStatic(typeof(SelneRa.UserNotifyManager), "mInstance", null);
+		SetStatic(typeof(UIPlayerProfile), "mInstance", null);
+		SetStatic(typeof(BRADADEX.UI.SettingsPanel), "mPanelOpenCount", 0);
+		TutorialManager._TutorialsComplete = false;
+		SelneRa.UiConsole.pEnableConsole = false;
+		// The bag tutorial's second pass, which an earlier run may have reached, starts as a new process has it.
+		SetStatic(typeof(GachaTutorial), "mSecondGachaTutorial", false);
+	}
+
 	/// <summary>The tutorials named count as finished on this device: the home screen shows once "Congrats" is.</summary>
 	internal static void FinishedTutorials(params string[] names)
 	{
