@@ -168,11 +168,13 @@ public class SinglePlayerTests : IDisposable
 		Assert.False(preMatch._PlayBtn.gameObject.activeInHierarchy);
 		Assert.NotNull(Singleton<GuiManager>.Instance._StatePanels.GetComponentInChildren<ShotFeedbackPanel>());
 
-		// Its 120 seconds run from the first kick; the scenarios start again after the tenth.
+		// Its 120 seconds run from the first kick; the scenarios start again after the tenth. The time may run out while
+		// the last ball flies, which then ends in neither a goal nor a miss.
 		int kicks = 0;
 		while (State == States.Blitz)
 		{
-			Swipe(scenario, TopCorner);
+			Drag(scenario.ball.position, TopCorner);
+			Assert.True(EngineLoop.RunUntil(() => Goal.goal || Goal.miss || State != States.Blitz, 300));
 			kicks++;
 			Assert.True(NextShotOr(scenario, () => State != States.Blitz));
 		}
