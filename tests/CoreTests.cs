@@ -13,8 +13,7 @@ public class CoreTests : IDisposable
 	public CoreTests()
 	{
 		TestGame.Reset();
-		TestGame.ClearStaticEvents();
-		TestGame.ClearUserData();
+		TestGame.NewProcess();
 		// A match left under way by an earlier test turned the no-internet notice off; a new process has it on.
 		TestGame.SetStatic(typeof(GuiManager), "mCanShowNoInternetPopup", true);
 		mData = TestGame.CopyServerData("core");
