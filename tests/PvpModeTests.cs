@@ -233,16 +233,33 @@ public class PvpModeTests : IDisposable
 		// Once its count has run (the animator is switched off), the post-match shows the player's medals.
 		Assert.True(EngineLoop.RunUntil(() => post._2PlayersMatchInfo._Players[0]._Medal.countLabel.text == (won ? "10" : "0") && !post._2PlayersMatchInfo._Players[0]._Medal.enabled, 60 * 10));
 
-		// Back shows the arenas again, and the street arena chosen there is played to its post-match too.
+		// Back shows the arenas again; with the 1v3 toggle set there, the street arena is played against three bots to its
+		// post-match, which shows the four players and the player's medals.
 		post.OnBackButtonClicked();
 		Assert.True(EngineLoop.RunUntil(() => UiStageSelection.Instance.isShown, 60 * 5));
 		EngineLoop.Run(10);
+		UiStageSelection.Instance._RightSelection._Toggle.OnClick();
+		UiStageSelection.Instance.OnUpdatingToggle();
+		Assert.True(EngineLoop.RunUntil(() => KOTournamentManager.CurrentGameType == GameType.OneVsThree && UiStageSelection.Instance.isShown, 60 * 5));
+		EngineLoop.Run(10);
+		street = ((CGMatchArenaSettings)typeof(UiStageSelection).GetField("mSelectedSettings", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(UiStageSelection.Instance))._Arena[0];
+		street._PlayDuration = 4;
+		street._ExtraTimeOnMatchTie = 3;
 		coins = UserData.pPlayer.softCurrency;
-		UiStageSelection.Instance.OnSelectingMode(stages[0].gameObject);
-		Assert.True(EngineLoop.RunUntil(() => PlayerManager.Players.Count == 2 && CGMatch.pCurrentMatch != null && CGMatch.pCurrentMatch.GetStatus() == CGMatch.Status.Started, 60 * 40));
-		Assert.Equal(coins - street._BetAmount, UserData.pPlayer.softCurrency);
-		Assert.True(PlayUntil(() => CGMatch.pCurrentMatch.GetStatus() >= CGMatch.Status.Ended && CGMatch.pCurrentMatch.GetWinner() != null, 60 * 300));
-		Assert.True(EngineLoop.RunUntil(() => (post = GuiSingleton<UiOneVsOnePostMatch>.Instance) != null && post.isShown, 60 * 30));
+		string log = MenuTests.Log(() =>
+		{
+			UiStageSelection.Instance.OnSelectingMode(stages[0].gameObject);
+			Assert.True(EngineLoop.RunUntil(() => PlayerManager.Players.Count == 4 && CGMatch.pCurrentMatch != null && CGMatch.pCurrentMatch.GetStatus() == CGMatch.Status.Started, 60 * 40));
+			Assert.Equal(3, Players().Count(p => p.IsBot));
+			Assert.Equal(coins - street._BetAmount, UserData.pPlayer.softCurrency);
+			Assert.True(PlayUntil(() => CGMatch.pCurrentMatch.GetStatus() >= CGMatch.Status.Ended && CGMatch.pCurrentMatch.GetWinner() != null, 60 * 300));
+			Assert.True(EngineLoop.RunUntil(() => (post = GuiSingleton<UiOneVsOnePostMatch>.Instance) != null && post.isShown, 60 * 30));
+			UiOneVsOnePostMatch.UiPostMatchPlayerInfo[] rows = post._4PlayersMatchInfo._Players;
+			Assert.Equal(Players().Select(p => p.IsLocal ? UserData.pPlayer.displayName.Split(' ')[0] : p.Name.Split(' ')[0]).OrderBy(n => n), rows.Select(r => r._Name.text).OrderBy(n => n));
+			string medals = SelneRa.SoccerHeroes.Gameplay.MedalSystem.MedalSystemManager.GetCurrentMedalCount().ToString();
+			Assert.True(EngineLoop.RunUntil(() => rows.Any(r => r._StatsRank.text == UserData.pPlayer.displayName.Split(' ')[0] && r._Medal.countLabel.text == medals && !r._Medal.enabled), 60 * 10));
+		});
+		Assert.DoesNotContain("Exception:", log);
 	}
 
 	[Fact]
