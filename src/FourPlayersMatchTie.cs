@@ -29,12 +29,16 @@ public class FourPlayersMatchTie : GuiPanel
 
     private List<KOTournamentPlayer> mPlayers = new List<KOTournamentPlayer>();
 
+    // The scores as the tie left them: a player out of the tie leaves the match, and its room with the scores, before
+    // the popup loads.
+    private Dictionary<KOTournamentPlayer, int> mScores;
+
     KOTournamentStageMatch mMatch;
 
     public static void ShowPopUp(KOTournamentStageMatch match)
     {
         UiLoadingCursor.Show();
-        SelneRa.ResourceManager.Load(BundlePath, OnUILoaded, SelneRa.ResourceManager.ResourceType.Object, match);
+        SelneRa.ResourceManager.Load(BundlePath, OnUILoaded, SelneRa.ResourceManager.ResourceType.Object, new object[] { match, match.GetPlayersInMatch<KOTournamentPlayer>().ToDictionary(p => p, p => p.Score) });
     }
 
     static void OnUILoaded(SelneRa.ResourceEvent inEvent, string inURL, object inObject, object inUserData)
@@ -43,10 +47,11 @@ public class FourPlayersMatchTie : GuiPanel
         {
             FourPlayersMatchTie ui = Utilities.Instantiate<FourPlayersMatchTie>(inObject, "Panel-FourPlayersMatchTie", Singleton<GuiManager>.Instance._Root.transform);
             Debug.Log(inUserData == null);
-            ui.mMatch = (KOTournamentStageMatch)inUserData;
-            // The match comes through the loader's user-data argument, so ShowPopUp must pass it
-            // with the load.
-            ui.mPlayers = ui.mMatch.GetPlayersInMatch<KOTournamentPlayer>();
+            // The match and its players' scores come through the loader's user-data argument, so
+            // ShowPopUp must pass them with the load.
+            ui.mMatch = (KOTournamentStageMatch)((object[])inUserData)[0];
+            ui.mScores = (Dictionary<KOTournamentPlayer, int>)((object[])inUserData)[1];
+            ui.mPlayers = ui.mScores.Keys.ToList();
             ui.Show();
         }
         else if (inEvent == SelneRa.ResourceEvent.ERROR)
@@ -62,8 +67,8 @@ public class FourPlayersMatchTie : GuiPanel
     public override void Show(bool animate = true)
     {
         base.Show(animate);
-        mPlayers.Sort((KOTournamentPlayer a, KOTournamentPlayer b) => { return b.Score.CompareTo(a.Score); });
-        int maxScore = mPlayers.Max(player => player.Score);
+        mPlayers.Sort((KOTournamentPlayer a, KOTournamentPlayer b) => { return mScores[b].CompareTo(mScores[a]); });
+        int maxScore = mPlayers.Max(player => mScores[player]);
 
         for (int i = 0; i < _PlayerInfo.Length; i++)
         {
@@ -77,16 +82,16 @@ public class FourPlayersMatchTie : GuiPanel
                     }
                 }
                 _PlayerInfo[i]._AvtarImage.SetTexture(mPlayers[i].pAvatarPicture);
-                _PlayerInfo[i]._Score.text = mPlayers[i].Score.ToString();
+                _PlayerInfo[i]._Score.text = mScores[mPlayers[i]].ToString();
 
                 // Every player tied at the top score ranks 1. Otherwise, when third and fourth
                 // place are level, each remaining row is labeled 3; failing that, the row index is
                 // used, so rows 1, 2 and 3 show 1, 2 and 3.
-                if (mPlayers[i].Score == maxScore)
+                if (mScores[mPlayers[i]] == maxScore)
                 {
                     _PlayerInfo[i]._Rank.text = "1";
                 }
-                else if (mPlayers[2].Score == mPlayers[3].Score)
+                else if (mScores[mPlayers[2]] == mScores[mPlayers[3]])
                 {
                     _PlayerInfo[i]._Rank.text = "3";
                 }

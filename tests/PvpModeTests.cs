@@ -263,6 +263,46 @@ public class PvpModeTests : IDisposable
 	}
 
 	[Fact]
+	public void OneVsThreeTiedBetweenTwoBotsAboveThePlayerShowsTheTiePopupWhoseNewMatchStartsTheArenaAgain()
+	{
+		GuiSingleton<UiMainMenu>.Instance.OnModeSelect(States.OneVsOne);
+		Assert.True(EngineLoop.RunUntil(() => UiStageSelection.Instance != null && UiStageSelection.Instance.isShown, 60));
+		EngineLoop.Run(10);
+		UiStageSelection.Instance._RightSelection._Toggle.OnClick();
+		UiStageSelection.Instance.OnUpdatingToggle();
+		Assert.True(EngineLoop.RunUntil(() => KOTournamentManager.CurrentGameType == GameType.OneVsThree && UiStageSelection.Instance.isShown, 60 * 5));
+		EngineLoop.Run(10);
+		CGMatchArenaSettings.CGMatchAreana street = ((CGMatchArenaSettings)typeof(UiStageSelection).GetField("mSelectedSettings", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(UiStageSelection.Instance))._Arena[0];
+		street._PlayDuration = 4;
+		UiStageInfo stage = UiStageSelection.Instance._Grid.GetComponentsInChildren<UiStageInfo>(true).First(s => s._Id >= 0);
+		int coins = UserData.pPlayer.softCurrency;
+		string log = MenuTests.Log(() =>
+		{
+			UiStageSelection.Instance.OnSelectingMode(stage.gameObject);
+			Assert.True(EngineLoop.RunUntil(() => PlayerManager.Players.Count == 4 && CGMatch.pCurrentMatch != null && CGMatch.pCurrentMatch.GetStatus() == CGMatch.Status.Started, 60 * 40));
+			// The player takes no kick; once the bots have ended (the player ends after the time-up is shown), the two best
+			// bots are set level above the player.
+			List<KOTournamentPlayer> bots = Players().Where(p => p.IsBot).ToList();
+			DateTime wall = DateTime.UtcNow.AddSeconds(30);
+			Assert.True(EngineLoop.RunUntil(() => bots.All(b => b.pStatus == Player.Status.Ended) || DateTime.UtcNow > wall, int.MaxValue) && DateTime.UtcNow <= wall);
+			Assert.NotEqual(Player.Status.Ended, PlayerManager.GetLocalPlayer<Player>().pStatus);
+			bots = bots.OrderByDescending(b => b.Score).ToList();
+			bots[0].Score = bots[1].Score = Math.Max(1, bots[0].Score);
+			int[] scores = Players().Select(p => p.Score).OrderByDescending(x => x).ToArray();
+			FourPlayersMatchTie tie = null;
+			Assert.True(EngineLoop.RunUntil(() => (tie = UnityEngine.Object.FindObjectOfType<FourPlayersMatchTie>()) != null && tie.isShown, 60 * 30));
+			EngineLoop.Run(5);
+			Assert.Equal(scores.Select(x => x.ToString()), tie._PlayerInfo.Select(r => r._Score.text));
+			Assert.Equal(new[] { "1", "1" }, tie._PlayerInfo.Take(2).Select(r => r._Rank.text));
+			Assert.Equal("0", Assert.Single(tie._PlayerInfo.Where(r => r._PlayerBase[0].color == tie._LocalPlayerIndicator))._Score.text);
+			tie.OnNewMatchClicked();
+			Assert.True(EngineLoop.RunUntil(() => PlayerManager.Players.Count == 4 && CGMatch.pCurrentMatch != null && CGMatch.pCurrentMatch.GetStatus() == CGMatch.Status.Started, 60 * 40));
+			Assert.Equal(coins - 2 * street._BetAmount, UserData.pPlayer.softCurrency);
+		});
+		Assert.DoesNotContain("Exception:", log);
+	}
+
+	[Fact]
 	public void OneVsOneArenaDearerThanThePlayersCoinsIsRefused()
 	{
 		// The game started again for a player with 50 coins, less than the street arena's fee of 100.
