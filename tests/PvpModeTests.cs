@@ -294,7 +294,7 @@ public class PvpModeTests : IDisposable
 			EngineLoop.Run(5);
 			Assert.Equal(scores.Select(x => x.ToString()), tie._PlayerInfo.Select(r => r._Score.text));
 			Assert.Equal(new[] { "1", "1" }, tie._PlayerInfo.Take(2).Select(r => r._Rank.text));
-			Assert.Equal("0", Assert.Single(tie._PlayerInfo.Where(r => r._PlayerBase[0].color == tie._LocalPlayerIndicator))._Score.text);
+			Assert.Equal("0", tie._PlayerInfo.Single(r => r._PlayerBase[0].color == tie._LocalPlayerIndicator)._Score.text);
 			tie.OnNewMatchClicked();
 			Assert.True(EngineLoop.RunUntil(() => PlayerManager.Players.Count == 4 && CGMatch.pCurrentMatch != null && CGMatch.pCurrentMatch.GetStatus() == CGMatch.Status.Started, 60 * 40));
 			Assert.Equal(coins - 2 * street._BetAmount, UserData.pPlayer.softCurrency);
