@@ -85,6 +85,21 @@ public class PvpModeTests : IDisposable
 		return done();
 	}
 
+	/// <summary>The street arena of the game type that the stage selection shows.</summary>
+	static CGMatchArenaSettings.CGMatchAreana StreetArena()
+	{
+		return ((CGMatchArenaSettings)typeof(UiStageSelection).GetField("mSelectedSettings", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(UiStageSelection.Instance))._Arena[0];
+	}
+
+	/// <summary>The stage selection's 1v3 toggle is tapped; the arenas of the 1v3 game type are shown.</summary>
+	static void SetOneVsThree()
+	{
+		UiStageSelection.Instance._RightSelection._Toggle.OnClick();
+		UiStageSelection.Instance.OnUpdatingToggle();
+		Assert.True(EngineLoop.RunUntil(() => KOTournamentManager.CurrentGameType == GameType.OneVsThree && UiStageSelection.Instance.isShown, 60 * 5));
+		EngineLoop.Run(10);
+	}
+
 	[Fact]
 	public void QuickPlayAgainstABotTakesTurnsWithEmojisAndCardsToTheResultAndANewMatch()
 	{
@@ -212,7 +227,7 @@ public class PvpModeTests : IDisposable
 		Assert.False(CGMultiplayerManager.pIsInRoom);
 
 		// The street arena: its match is played on the match clock (the wall clock), cut short here.
-		CGMatchArenaSettings.CGMatchAreana street = ((CGMatchArenaSettings)typeof(UiStageSelection).GetField("mSelectedSettings", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(UiStageSelection.Instance))._Arena[0];
+		CGMatchArenaSettings.CGMatchAreana street = StreetArena();
 		street._PlayDuration = 4;
 		street._ExtraTimeOnMatchTie = 3;
 		int coins = UserData.pPlayer.softCurrency;
@@ -238,11 +253,8 @@ public class PvpModeTests : IDisposable
 		post.OnBackButtonClicked();
 		Assert.True(EngineLoop.RunUntil(() => UiStageSelection.Instance.isShown, 60 * 5));
 		EngineLoop.Run(10);
-		UiStageSelection.Instance._RightSelection._Toggle.OnClick();
-		UiStageSelection.Instance.OnUpdatingToggle();
-		Assert.True(EngineLoop.RunUntil(() => KOTournamentManager.CurrentGameType == GameType.OneVsThree && UiStageSelection.Instance.isShown, 60 * 5));
-		EngineLoop.Run(10);
-		street = ((CGMatchArenaSettings)typeof(UiStageSelection).GetField("mSelectedSettings", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(UiStageSelection.Instance))._Arena[0];
+		SetOneVsThree();
+		street = StreetArena();
 		street._PlayDuration = 4;
 		street._ExtraTimeOnMatchTie = 3;
 		coins = UserData.pPlayer.softCurrency;
@@ -268,11 +280,8 @@ public class PvpModeTests : IDisposable
 		GuiSingleton<UiMainMenu>.Instance.OnModeSelect(States.OneVsOne);
 		Assert.True(EngineLoop.RunUntil(() => UiStageSelection.Instance != null && UiStageSelection.Instance.isShown, 60));
 		EngineLoop.Run(10);
-		UiStageSelection.Instance._RightSelection._Toggle.OnClick();
-		UiStageSelection.Instance.OnUpdatingToggle();
-		Assert.True(EngineLoop.RunUntil(() => KOTournamentManager.CurrentGameType == GameType.OneVsThree && UiStageSelection.Instance.isShown, 60 * 5));
-		EngineLoop.Run(10);
-		CGMatchArenaSettings.CGMatchAreana street = ((CGMatchArenaSettings)typeof(UiStageSelection).GetField("mSelectedSettings", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(UiStageSelection.Instance))._Arena[0];
+		SetOneVsThree();
+		CGMatchArenaSettings.CGMatchAreana street = StreetArena();
 		street._PlayDuration = 4;
 		UiStageInfo stage = UiStageSelection.Instance._Grid.GetComponentsInChildren<UiStageInfo>(true).First(s => s._Id >= 0);
 		int coins = UserData.pPlayer.softCurrency;
