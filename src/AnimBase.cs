@@ -158,7 +158,7 @@ public class AnimBase
 
 		if (_Position.length > 1)
 		{
-			mTransform.localPosition = toBeginning ? _FromPosition : _ToPosition;
+			mTransform.localPosition = (toBeginning ? _FromPosition : _ToPosition) + (_UsePositionAsOffset ? mDefaultPosition : Vector3.zero);
 		}
 
 		if (_Rotation.length > 1)
@@ -485,9 +485,9 @@ public class AnimBase
 					mTime -= dt * _TimeMultiplier;
 					if (mTime <= 0f)
 					{
-						// The time is restored to the full length so the anim starts from the end
-						// if it is played again.
-						mTime = mLength;
+						// The time is clamped to zero so the last pose written is the start pose.
+						// Play restores the full length if it is played again.
+						mTime = 0f;
 						Stop();
 						return;
 					}
