@@ -117,9 +117,10 @@ public class AudioGameplayController : MonoBehaviour
     private AudioSource mWindAudioSource;
 
     /// <summary>
-    /// Shared by the rain and wind fades, so starting one fade stops any other fade in progress.
+    /// Used by the rain fade, so starting a rain fade stops any earlier rain fade in progress.
     /// </summary>
     private IEnumerator mCurrentAudioSourceCouroutine;
+    private IEnumerator mWindFadeCoroutine;
 
     #endregion
 
@@ -385,14 +386,14 @@ public class AudioGameplayController : MonoBehaviour
 
     private void OnWindEnd()
     {
-        // Same single shared fade slot as rain; a running rain fade is cancelled here.
-        if (mCurrentAudioSourceCouroutine != null)
-            StopCoroutine(mCurrentAudioSourceCouroutine);
+        // Uses its own fade slot, so a running rain fade is not cancelled here.
+        if (mWindFadeCoroutine != null)
+            StopCoroutine(mWindFadeCoroutine);
 
         if (mWindAudioSource != null)
         {
-            mCurrentAudioSourceCouroutine = StopAudioSourceSmoothly(mWindAudioSource, 1.0f);
-            StartCoroutine(mCurrentAudioSourceCouroutine);
+            mWindFadeCoroutine = StopAudioSourceSmoothly(mWindAudioSource, 1.0f);
+            StartCoroutine(mWindFadeCoroutine);
         }
     }
 
@@ -620,8 +621,8 @@ public class AudioGameplayController : MonoBehaviour
         }
         
         aS = null;
-        // Clears the shared slot so the next OnRainEnd or OnWindEnd does not stop a finished
-        // coroutine.
+        // Clears the rain fade slot so the next OnRainEnd does not stop a finished coroutine; a
+        // wind fade ending clears it as well.
         mCurrentAudioSourceCouroutine = null;
     }
     #endregion
