@@ -201,10 +201,13 @@ namespace BRADADEX.UI {
                 string[] arSocialRewards = socialLinkRewards.Split(new char[] { ';' });
                 foreach (string strSocialReward in arSocialRewards) {
                     string[] arSocialRewardDetailed = strSocialReward.Split(new char[] { '|' });
+                    if (arSocialRewardDetailed.Length < 3) {
+                        continue;
+                    }
 
                     int reqValue = 0;
-                    // Index 2 is read with no length check, so every entry needs at least three
-                    // fields; a non-numeric amount parses as 0 and hides the reward.
+                    // Entries with fewer than three fields are skipped; a non-numeric amount
+                    // parses as 0 and hides the reward.
                     int.TryParse(arSocialRewardDetailed[2], out reqValue);
 
                     switch (arSocialRewardDetailed[0]) {
@@ -668,7 +671,7 @@ namespace BRADADEX.UI {
                 string[] arSocialRewards = socialLinkRewards.Split(new char[] { ';' });
                 foreach(string strSocialReward in arSocialRewards) {
                     string[] arSocialRewardDetailed = strSocialReward.Split(new char[] { '|' });
-                    if (arSocialRewardDetailed[0] == socialRewardKey) {
+                    if (arSocialRewardDetailed.Length >= 3 && arSocialRewardDetailed[0] == socialRewardKey) {
                         currencyType = (arSocialRewardDetailed[1] == "SoftCurrency") ? CurrencyType.SoftCurrency: CurrencyType.HardCurrency;
                         int.TryParse(arSocialRewardDetailed[2], out rewardValue);
                         return;
