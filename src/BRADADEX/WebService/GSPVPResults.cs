@@ -56,9 +56,14 @@ namespace BRADADEX.WebService
             .SetEventAttribute("isFTUE", isFTUE ? "true" : "false")
             .Send((response) =>
             {
-                // The reply is applied even when HasErrors is set; missing fields then read as 0
-                // or null.
+                // A reply with HasErrors set is not applied; the callback gets null rewards.
                 _IsResultSentToGameSparks = true;
+
+                if (response.HasErrors)
+                {
+                    callback(null);
+                    return;
+                }
 
                 Rewards rewards = null;
                 string newGacha = string.Empty;
