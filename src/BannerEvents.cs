@@ -9,6 +9,9 @@ public class BannerEvents : MonoBehaviour
     private const string busyTitle = "busy_title";
     private const string busyDescription = "busy_description";
 
+    //Banner whose status reply is being handled
+    private BannerNotificationManager.BannerMessageData challengeBannerData;
+
 	// Use this for initialization
 	void Start () 
     {
@@ -51,20 +54,21 @@ public class BannerEvents : MonoBehaviour
     }
 
     /// <summary>
-    /// The challenge goes to whichever banner is current when OK is clicked, and is sent only if
+    /// The challenge goes to the banner that was current when OK was clicked, and is sent only if
     /// the status check returns exactly "Online"; any other status shows a busy popup.
     /// </summary>
     private void SendChallenge()
     {
-        if (Singleton<BannerNotificationManager>.Instance.pCurrentBannerData != null)
-            GSPlayerStatus.GetStatusByBuddyCode(Singleton<BannerNotificationManager>.Instance.pCurrentBannerData.BuddyCode, (string status) => HandlePlayerStatusRecived(status));
+        var bannerData = Singleton<BannerNotificationManager>.Instance.pCurrentBannerData;
+        if (bannerData != null)
+            GSPlayerStatus.GetStatusByBuddyCode(bannerData.BuddyCode, (string status) => { challengeBannerData = bannerData; HandlePlayerStatusRecived(status); });
     }
 
     private void HandlePlayerStatusRecived(string status)
     {
         if (status.Equals("Online"))
         {
-            GSBuddyChallenge.SendChallenge(Singleton<BannerNotificationManager>.Instance.pCurrentBannerData.BuddyCode);
+            GSBuddyChallenge.SendChallenge(challengeBannerData.BuddyCode);
         }
         else
         {
