@@ -36,6 +36,13 @@ public class CarFire : BaseBehaviour
         MatchLogic.OnDeinit += HandleOnMatchEnded;
     }
 
+    void OnDestroy()
+    {
+        FireBall.OnInitialize -= HandleOnInitialize;
+        MatchLogic.OnMatchEnded -= HandleOnMatchEnded;
+        MatchLogic.OnDeinit -= HandleOnMatchEnded;
+    }
+
     void HandleOnMatchEnded()
     {
         Reset();
