@@ -174,6 +174,10 @@ public class CareerMapLogic : StateBase
             mIsLoadingPreLevelUI = true;
             ResourceManager.Load("prelevelpanel/Panel - PreLevelUI", OnPreLevelUILoaded, ResourceManager.ResourceType.Object);
         }
+        else if (CareerMapPanel.pShowPreLevelUI && _PreLevelUI != null)
+        {
+            InitPreLevelPanel();
+        }
     }
 
     void InitPreLevelPanel()
