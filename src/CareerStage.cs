@@ -180,11 +180,7 @@ public class CareerStage : MonoBehaviour
                 {
                     // The first level maps to marker 0, later ones to their offset within the
                     // stage.
-                    int idx = i;
-                    if (i > _StartIndex)
-                    {
-                        idx = i - _StartIndex;
-                    }
+                    int idx = i - _StartIndex;
                     MapTileBagItem item =
                         Utilities.Instantiate<MapTileBagItem>(_BagItemPrefab, "BagItem-" + i.ToString("000"),
                                                               _GiftMarkerParent.GetChild(idx).transform);
@@ -394,6 +390,7 @@ public class CareerStage : MonoBehaviour
         }
         else if(inEvent.Equals(ResourceEvent.ERROR))
         {
+            mLoadingPrelevelPanel = false;
             UiLoadingCursor.Show(false);
         }
     }
