@@ -366,10 +366,10 @@ public class CatalogueManager : Singleton<CatalogueManager>
         List<string> excludeList = new List<string>(excludeSets);
         List<AbstractArticle> avatarSet = new List<AbstractArticle>();
 
-        List<Shirt> shirts = LockerRoomLogic.articleCat.shirts.FindAll(e => !excludeList.Contains(e.ID));
-        List<Shorts> shorts = LockerRoomLogic.articleCat.shorts.FindAll(e => !excludeList.Contains(e.ID));
-        List<Socks> socks = LockerRoomLogic.articleCat.socks.FindAll(e => !excludeList.Contains(e.ID));
-        List<Shoes> shoes = LockerRoomLogic.articleCat.shoes.FindAll(e => !excludeList.Contains(e.ID));
+        List<Shirt> shirts = LockerRoomLogic.articleCat.shirts.FindAll(e => !excludeList.Contains(e.ID) && (!isMale || e.gender != AbstractArticle.Gender.Female));
+        List<Shorts> shorts = LockerRoomLogic.articleCat.shorts.FindAll(e => !excludeList.Contains(e.ID) && (!isMale || e.gender != AbstractArticle.Gender.Female));
+        List<Socks> socks = LockerRoomLogic.articleCat.socks.FindAll(e => !excludeList.Contains(e.ID) && (!isMale || e.gender != AbstractArticle.Gender.Female));
+        List<Shoes> shoes = LockerRoomLogic.articleCat.shoes.FindAll(e => !excludeList.Contains(e.ID) && (!isMale || e.gender != AbstractArticle.Gender.Female));
         List<Skin> skins = LockerRoomLogic.articleCat.skins.FindAll(e => !excludeList.Contains(e.ID));
         
         // Random.Range with int bounds excludes the upper bound, so rd lies in 0..Count-1.
@@ -419,16 +419,16 @@ public class CatalogueManager : Singleton<CatalogueManager>
         }
 
         int randm = UnityEngine.Random.Range(0, inventoryShirtIDs.Count);
-        avatarSet.Add(GetArticleByID(ArticleType.Shirt, inventoryShirtIDs[randm]));
+        avatarSet.Add(GetArticleByID(ArticleType.Shirt, inventoryShirtIDs.Count > 0 ? inventoryShirtIDs[randm] : null));
 
         randm = UnityEngine.Random.Range(0, inventoryShortsIDs.Count);
-        avatarSet.Add(GetArticleByID(ArticleType.Shorts, inventoryShortsIDs[randm]));
+        avatarSet.Add(GetArticleByID(ArticleType.Shorts, inventoryShortsIDs.Count > 0 ? inventoryShortsIDs[randm] : null));
 
         randm = UnityEngine.Random.Range(0, inventorySocksIDs.Count);
-        avatarSet.Add(GetArticleByID(ArticleType.Socks, inventorySocksIDs[randm]));
+        avatarSet.Add(GetArticleByID(ArticleType.Socks, inventorySocksIDs.Count > 0 ? inventorySocksIDs[randm] : null));
 
         randm = UnityEngine.Random.Range(0, inventoryShoesIDs.Count);
-        avatarSet.Add(GetArticleByID(ArticleType.Shoes, inventoryShoesIDs[randm]));
+        avatarSet.Add(GetArticleByID(ArticleType.Shoes, inventoryShoesIDs.Count > 0 ? inventoryShoesIDs[randm] : null));
 
         randm = UnityEngine.Random.Range(0, LockerRoomLogic.articleCat.skins.Count);
         avatarSet.Add(GetArticleByID(ArticleType.Skin, LockerRoomLogic.articleCat.skins[randm].ID));
@@ -516,11 +516,14 @@ public class CatalogueManager : Singleton<CatalogueManager>
                 if (equipedItems.ContainsKey(shirts[i]) && equipedItems[shirts[i]] != article.ID)
                 {
                     equipedItems.Remove(shirts[i]);
-                    // If two group entries both differ from the article, the second Add throws on
-                    // the duplicate key.
-                    equipedItems.Add(article.itemType, article.ID);
+                    // The article is added once after the loop unless already stored.
                     hasUpdated = true;
                 }
+            }
+            if (!equipedItems.ContainsKey(article.itemType))
+            {
+                equipedItems.Add(article.itemType, article.ID);
+                hasUpdated = true;
             }
         }
         else if (article.itemType == GameItem.ItemType.Shorts || article.itemType == GameItem.ItemType.Pants)
@@ -530,9 +533,13 @@ public class CatalogueManager : Singleton<CatalogueManager>
                 if (equipedItems.ContainsKey(shorts[i]) && equipedItems[shorts[i]] != article.ID)
                 {
                     equipedItems.Remove(shorts[i]);
-                    equipedItems.Add(article.itemType, article.ID);
                     hasUpdated = true;
                 }
+            }
+            if (!equipedItems.ContainsKey(article.itemType))
+            {
+                equipedItems.Add(article.itemType, article.ID);
+                hasUpdated = true;
             }
         }
         else if (equipedItems.ContainsKey(article.itemType))
