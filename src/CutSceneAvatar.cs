@@ -52,6 +52,7 @@ public class CutSceneAvatar : MonoBehaviour {
             }
             else if (outfitData.hair != null)
             {
+                mGender = outfitData._Gender;
                 LoadHair(outfitData.hair);
             }
         }
@@ -111,8 +112,8 @@ public class CutSceneAvatar : MonoBehaviour {
     {
         if (_IsDefender)
         {
-            // mGender is only set inside LoadOutfit, which this path never reaches, so it may
-            // still be null and select the female asset.
+            // mGender is set from the outfit data in Initialize before this path is reached, and
+            // selects which hair asset is loaded.
             ResourceManager.Load(mGender == "Male" ? hair.maleAssetPath : hair.femaleAssetPath, OnHairLoaded, ResourceManager.ResourceType.Object, null, true);
         }
     }
