@@ -33,6 +33,11 @@ public class CutSceneWarmup : SelneRa.SoccerHeroes.Cutscene.CutSceneBase
     private CutScenePlayer mOtherScenePlayer_2;
     private CutScenePlayer mOtherScenePlayer_3;
 
+    private KOTournamentPlayer mLocalTournamentPlayer;
+    private KOTournamentPlayer mOtherTournamentPlayer_1;
+    private KOTournamentPlayer mOtherTournamentPlayer_2;
+    private KOTournamentPlayer mOtherTournamentPlayer_3;
+
     /* Methods */
     public override void Run(params object[] parameters)
     {
@@ -59,6 +64,7 @@ public class CutSceneWarmup : SelneRa.SoccerHeroes.Cutscene.CutSceneBase
         {
             // The handler is subscribed before the current ball is read, so a later ball change is
             // still applied to the avatar.
+            mLocalTournamentPlayer = mLocalPlayer;
             mLocalPlayer.OnNewBallSelect += OnLocalPlayerNewBallEquipped;
             string newEquipBallID = mLocalPlayer.pNewEquippedBallID;
             if (!string.IsNullOrEmpty(newEquipBallID))
@@ -100,12 +106,13 @@ public class CutSceneWarmup : SelneRa.SoccerHeroes.Cutscene.CutSceneBase
 
             mOtherScenePlayer_1 = Utilities.Instantiate<CutScenePlayer>(mOtherOutfits[0]._Gender == "Male" ? _CutSceneMaleAvatar : _CutSceneFemaleAvatar, "_Opponents1", _Opponents1);
             OutfitData mData = mOtherOutfits[0];
-            // Opponents are matched by UserID against the outfit's ID. If none matches, the
-            // subscription on the next line is made on a null player.
+            // Opponents are matched by UserID against the outfit's ID. If none matches, no
+            // subscription is made and the outfit's own ball is kept.
             KOTournamentPlayer mOtherPlayer = otherPlayers.Find(p => p.UserID == mData.ID);
+            mOtherTournamentPlayer_1 = mOtherPlayer;
 
-            mOtherPlayer.OnNewBallSelect += OnOtherPlayerNewBallEquipped_1;
-            string newEquipBallID = mOtherPlayer.pNewEquippedBallID;
+            if (mOtherPlayer != null) mOtherPlayer.OnNewBallSelect += OnOtherPlayerNewBallEquipped_1;
+            string newEquipBallID = mOtherPlayer != null ? mOtherPlayer.pNewEquippedBallID : null;
             // Unlike opponents 2 and 3, the new ball is only applied when the outfit already has a
             // ball. The lookup result is assigned even when it is null.
             if (!string.IsNullOrEmpty(newEquipBallID) && mData.Ball != null)
@@ -125,8 +132,9 @@ public class CutSceneWarmup : SelneRa.SoccerHeroes.Cutscene.CutSceneBase
                 mData = mOtherOutfits[1];
                 mOtherPlayer = otherPlayers.Find(p => p.UserID == mData.ID);
 
-                mOtherPlayer.OnNewBallSelect += OnOtherPlayerNewBallEquipped_2;
-                newEquipBallID = mOtherPlayer.pNewEquippedBallID;
+                mOtherTournamentPlayer_2 = mOtherPlayer;
+                if (mOtherPlayer != null) mOtherPlayer.OnNewBallSelect += OnOtherPlayerNewBallEquipped_2;
+                newEquipBallID = mOtherPlayer != null ? mOtherPlayer.pNewEquippedBallID : null;
                 if (!string.IsNullOrEmpty(newEquipBallID))
                 {
                     BallData mBallData = BallSystemManager.GetDataForDeprecated(newEquipBallID);
@@ -142,8 +150,9 @@ public class CutSceneWarmup : SelneRa.SoccerHeroes.Cutscene.CutSceneBase
                     mData = mOtherOutfits[2];
                     mOtherPlayer = otherPlayers.Find(p => p.UserID == mData.ID);
 
-                    mOtherPlayer.OnNewBallSelect += OnOtherPlayerNewBallEquipped_3;
-                    newEquipBallID = mOtherPlayer.pNewEquippedBallID;
+                    mOtherTournamentPlayer_3 = mOtherPlayer;
+                    if (mOtherPlayer != null) mOtherPlayer.OnNewBallSelect += OnOtherPlayerNewBallEquipped_3;
+                    newEquipBallID = mOtherPlayer != null ? mOtherPlayer.pNewEquippedBallID : null;
                     if (!string.IsNullOrEmpty(newEquipBallID))
                     {
                         BallData mBallData = BallSystemManager.GetDataForDeprecated(newEquipBallID);
@@ -188,6 +197,14 @@ public class CutSceneWarmup : SelneRa.SoccerHeroes.Cutscene.CutSceneBase
         cutScenePlayer.PlayWarmingUpAnim();
     }
 
+
+    private void OnDestroy()
+    {
+        if (mLocalTournamentPlayer != null) mLocalTournamentPlayer.OnNewBallSelect -= OnLocalPlayerNewBallEquipped;
+        if (mOtherTournamentPlayer_1 != null) mOtherTournamentPlayer_1.OnNewBallSelect -= OnOtherPlayerNewBallEquipped_1;
+        if (mOtherTournamentPlayer_2 != null) mOtherTournamentPlayer_2.OnNewBallSelect -= OnOtherPlayerNewBallEquipped_2;
+        if (mOtherTournamentPlayer_3 != null) mOtherTournamentPlayer_3.OnNewBallSelect -= OnOtherPlayerNewBallEquipped_3;
+    }
 
     /// <summary>
     /// These handlers read the ball ID from the player at the moment the event fires, not from the
