@@ -142,6 +142,7 @@ public class Defender : BaseBehaviour
 	Transform ball;
 	float mPercentageAppraoch;
 	private const string APPROACH_DEFENDER_WAITDELAY = "approach_defender_delay";
+	private System.Action<Defender> mOnOtherDefenderReacting;
 
     void Start()
     {
@@ -159,7 +160,7 @@ public class Defender : BaseBehaviour
 		ScenarioLogic.OnKick += HandleOnKick;
 		// When another defender reacts, this one stops tracking the kick unless it is an approach
 		// defender. It only keeps blocking when no opponent reaction is forced.
-		OnDefenderReactingToBall += delegate (Defender inDefender) 
+		mOnOtherDefenderReacting = delegate (Defender inDefender) 
 		{
 			if (inDefender != this)
 			{
@@ -172,6 +173,7 @@ public class Defender : BaseBehaviour
 				_Blocking = string.IsNullOrEmpty(mReactToBallParamName);
 			}
 		};
+		OnDefenderReactingToBall += mOnOtherDefenderReacting;
 		OnDefenderSelected += OnTriggerDefender;
 		UIAudible.OnGetAudiblesCard += SetupMarkersForTurnBasedModeOnInit;
     }
@@ -377,15 +379,15 @@ public class Defender : BaseBehaviour
 		}
 
 		Face faces = null;
-		// faceList is read before the null check, so an empty or missing face catalogue is not
-		// handled here.
-		int faceRandom_int = UnityEngine.Random.Range(0, faceList.Count);
+		// An empty or missing face catalogue leaves faces null.
+		int faceRandom_int = facelist != null ? UnityEngine.Random.Range(0, facelist.Count) : 0;
 		if (facelist != null && facelist.Count > 0)
 		{
 			faces = facelist[faceRandom_int] as Face;
 		}
 
-		faces.Apply(skinRenderer, null, null);
+		if (faces != null)
+			faces.Apply(skinRenderer, null, null);
 
 		if (animatorTransform != null)
 		{
@@ -496,7 +498,8 @@ public class Defender : BaseBehaviour
             {
                 eyeWearRenderer = outfit.eyeWears[eyeRandom_int].ApplyFromCache(eyeWearRenderer);
 				
-				random_type.UpdateEyewearBlendShape(eyeWearRenderer, outfit.eyeWears[eyeRandom_int].ID);
+				if (random_type != null)
+					random_type.UpdateEyewearBlendShape(eyeWearRenderer, outfit.eyeWears[eyeRandom_int].ID);
             }
         }
 
@@ -523,7 +526,8 @@ public class Defender : BaseBehaviour
 				}
 				UpdateMeshInfo(headGearRenderer);
 
-				random_type.UpdateHeadGearBlendShape(headGearRenderer, outfit.headGears[headGearrandom_int].ID);
+				if (random_type != null)
+					random_type.UpdateHeadGearBlendShape(headGearRenderer, outfit.headGears[headGearrandom_int].ID);
 			}
 		}
 	}
@@ -733,6 +737,9 @@ public class Defender : BaseBehaviour
 	void OnDestroy()
 	{
 		UIAudible.OnGetAudiblesCard -= SetupMarkersForTurnBasedModeOnInit;
+		ScenarioLogic.OnKick -= HandleOnKick;
+		OnDefenderReactingToBall -= mOnOtherDefenderReacting;
+		OnDefenderSelected -= OnTriggerDefender;
 		if (initialized)
 		{
 			Deinitialize();
@@ -910,7 +917,7 @@ public class Defender : BaseBehaviour
 			else if (animatorTransform.localPosition.x < -mMoveDistance)
 				dir *= -1;
 
-			mInitPos.x	= mMoveDistance;
+			mInitPos.x	= Mathf.Sign(animatorTransform.localPosition.x) * mMoveDistance;
 			animatorTransform.localPosition = mInitPos;
 		}
 		else if (animatorTransform.localPosition.x > Mathf.Abs(mMoveVariation))
