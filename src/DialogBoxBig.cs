@@ -106,8 +106,8 @@ public class DialogBoxBig : GuiPanel
     }
 
     /// <summary>
-    /// Builds one hidden page per entry, then shows only the current one. With an empty list the
-    /// index lookup below runs before the arrow check for zero pages.
+    /// Builds one hidden page per entry, then shows only the current one. With an empty list no
+    /// page is shown and both arrows hide.
     /// </summary>
     private void ImplShowDBFor(List<DialogPage.DialogPageData> inPages)
     {
@@ -120,8 +120,11 @@ public class DialogBoxBig : GuiPanel
             mPages.Add(pageComp);
         }
 
-        mPages[mCurrentPageIdx].SetPageTitle();
-        mPages[mCurrentPageIdx].gameObject.SetActive(true);
+        if (mPages.Count > 0)
+        {
+            mPages[mCurrentPageIdx].SetPageTitle();
+            mPages[mCurrentPageIdx].gameObject.SetActive(true);
+        }
 
         // Springs the scroll view back to the fixed resting position so each page starts at the
         // top.
