@@ -22,6 +22,12 @@ public class FTUEManager : Singleton<FTUEManager>
         PauseMenu.OnGivingUp += HandleOnRestarting;
     }
 
+    private void OnDestroy()
+    {
+        PauseMenu.OnRestarting -= HandleOnRestarting;
+        PauseMenu.OnGivingUp -= HandleOnRestarting;
+    }
+
     /*
      * Segregation of Tutorial complete so the tutorial can play when the user clicks on restart and them they will not enter to the game but the tutorial
      * to perform the tutorial
@@ -41,6 +47,10 @@ public class FTUEManager : Singleton<FTUEManager>
         else if (StageManager.currentMatch == 3)
         {
             Data.Persistent.MarkTutorialComplete("TutorialCollect");
+        }
+        else if (StageManager.currentMatch == 4)
+        {
+            Data.Persistent.MarkTutorialComplete("TutorialFireBall");
         }
         else if (StageManager.currentMatch == 5)
         {
