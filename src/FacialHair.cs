@@ -182,9 +182,8 @@ public class FacialHair : ClothingArticle
         oldFacialHair = null;
         if (modifiedComponent != null)
         {
-            // This clears every material on the shared head renderer, not only the facial hair
-            // slot.
-            modifiedComponent.materials = new Material[0];
+            // This clears only the facial hair slot on the shared head renderer.
+            modifiedComponent.material.SetTexture(posTextureProperty, null);
         }
 
         string bundleName = FACIAL_HAIR_BUNDLE_NAME;
