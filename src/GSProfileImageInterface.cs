@@ -67,9 +67,8 @@ public class GSProfileImageInterface : MonoBehaviour
         }
         else
         {
-            // Destroy here is given the instance already held, not this one, and mInstance stays
-            // pointing at it.
-            Destroy(mInstance);
+            // Destroy here is given this duplicate, and mInstance keeps the instance already held.
+            Destroy(this);
         }
 
         // Components are fetched on every Awake, even for the object that did not become the
