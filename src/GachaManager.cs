@@ -407,6 +407,7 @@ public class GachaManager : MonoBehaviour {
 			}
 
 		} else if (inEvent == ResourceEvent.FAILED) {
+			UiLoadingCursor.Show(false);
 			Singleton<GuiManager>.Instance.popupPanel.ShowPanel("fail_to_load");
 		}
     }
