@@ -134,6 +134,7 @@ public class GoalieController : BaseBehaviour
     private bool mDoSideStep = false;
 
     private Vector3 _predictedSpot;
+    private System.Action mOnKick;
     private bool _perdictionSkipped = false;
 
     private bool mInitDone = false;
@@ -235,10 +236,18 @@ public class GoalieController : BaseBehaviour
         ScenarioLogic.OnMiss += HandleOnMiss;
         // Each kick refreshes the predicted end point and re-arms _canMove, which allows one
         // strafe per kick.
-        ScenarioLogic.OnKick += delegate {
+        mOnKick = delegate {
             _predictedSpot = TalmeVia.GamePlay.AimControlSystem.AimControlManager.GetPredictedEndPointOnKick();
             _canMove = true;
         };
+        ScenarioLogic.OnKick += mOnKick;
+    }
+
+    void OnDestroy()
+    {
+        ScenarioLogic.OnGoal -= HandleOnGoal;
+        ScenarioLogic.OnMiss -= HandleOnMiss;
+        ScenarioLogic.OnKick -= mOnKick;
     }
 
     void HandleOnGoal (ScenarioLogic sl, float scoreMultiplier, Vector2 relBallPos, int inScoreRangeIdx)
@@ -343,9 +352,10 @@ public class GoalieController : BaseBehaviour
         goalieBody.handController.ball = lookAtTarget;
 
 
-        // Handlers are added with += on every call, so each call subscribes this controller again.
+        // Any earlier handler is removed first, so this controller stays subscribed only once.
         foreach (var v in colliders)
         {
+            v.OnTrigger -= HandleOnTrigger;
             v.OnTrigger += HandleOnTrigger;
         }
         // The outfit is only applied when a stage is loaded, and only once per fresh match (see
