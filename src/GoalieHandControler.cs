@@ -41,6 +41,7 @@ public class GoalieHandControler : MonoBehaviour {
         // only set new ik if the Animator component is available and the anim controller is set to IK enabled
         if (animator &&  ball != null)
         {
+            animator.SetLookAtWeight (1f);
             animator.SetLookAtPosition (ball.position); // should always be looking towards the ball
             float leftBlend = 1f, rightBlend = 1f; // these represent how blended the left and right hands should be.  Most of the time want fully from the pose anim 
             if (blocking)
