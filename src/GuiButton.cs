@@ -183,7 +183,7 @@ public class GuiButton : MonoBehaviour
 	public void SetToggledState (bool toggle)
 	{
 		// update text/sprites
-		if (isSprite && toggleSpriteName != null) sprite.spriteName = toggle ? toggleSpriteName : originalSpriteName;
+		if (isSprite && !string.IsNullOrEmpty(toggleSpriteName)) sprite.spriteName = toggle ? toggleSpriteName : originalSpriteName;
 		if(hasLabel)	label.color = toggle ? labelDownColorTint : originalLabelColor;
 
 		// disable button collider while toggled
