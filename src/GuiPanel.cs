@@ -157,8 +157,8 @@ public abstract class GuiPanel : CGUI
 		}
 		else
 		{
+            mAnimInCompleteCount = mTotalAnimInCount;
             DoShow();
-            if (OnDidShow != null) OnDidShow(this);
         }
 
 
@@ -222,8 +222,7 @@ public abstract class GuiPanel : CGUI
 		}
 		else
 		{
-            // Without animation OnHide fires here and again further down, so handlers run twice.
-            if (OnHide != null) OnHide();
+            // Without animation OnHide fires once further down.
             if (OnTweenOutComplete != null) OnTweenOutComplete();
 
             currentState = State.Idle;
@@ -284,7 +283,10 @@ public abstract class GuiPanel : CGUI
                 if (Xanim != null)
                     _InAnimName = "XIn";
             }
+        }
 
+        for (int i = 0; i < mAnims.Count; i++)
+        {
             mAnims[i].SilentPlay(_InAnimName);
         }
 
