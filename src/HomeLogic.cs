@@ -342,6 +342,7 @@ public class HomeLogic : StateBase
 
     void OnPlayerPicLoaded(Texture pic)
     {
+        UserData.OnPlayerPicIsUpdated -= OnPlayerPicLoaded;
         CheckForFirstLaunch();
     }
 
