@@ -429,7 +429,7 @@ public class KOTournamentBotPlayer : KOTournamentPlayer
     protected override void Update()
     {
         base.Update();
-        if (CGMatch.pCurrentMatch != null && CGMatch.pCurrentMatch.pGameMode == 0 && pStatus >= Player.Status.StartedPlaying && pStatus < Player.Status.Ended && mCurrentShotIndex < ScoringSequence.Length)
+        if (CGMatch.pCurrentMatch != null && CGMatch.pCurrentMatch.pGameMode == 0 && pStatus >= Player.Status.StartedPlaying && pStatus < Player.Status.Ended && ScoringSequence != null && mCurrentShotIndex < ScoringSequence.Length)
         {
             mBotScoreUpdateTimer += Time.deltaTime;
             if (mBotScoreUpdateTimer < _MatchDuration && mBotScoreUpdateTimer > ScoringSequence[mCurrentShotIndex]._ScoreTime)
@@ -703,7 +703,7 @@ public class KOTournamentBotPlayer : KOTournamentPlayer
                                     mBotKickStatus[inIndex].ballToUse = UserData.pPlayer.loadout[inIndex];
                                 }
                                 GameItem ball3 = validBalls.Find((GameItem p) => p._id == mBotKickStatus[inIndex].ballToUse);
-                                mBotKickStatus[inIndex].ballLevel = MultiplayerBotManager.pInstance.GetRandomNonAbilityBallLevel((Stage)playerTier, ball3.rarity);
+                                mBotKickStatus[inIndex].ballLevel = (ball3 != null) ? MultiplayerBotManager.pInstance.GetRandomNonAbilityBallLevel((Stage)playerTier, ball3.rarity) : UnityEngine.Random.Range(1, 5);
                             }
                         }
                     }
@@ -1132,6 +1132,7 @@ public class KOTournamentBotPlayer : KOTournamentPlayer
             randomindex = UnityEngine.Random.Range(0, articles.Count);
             style._EyewearId = articles[randomindex].ID;
         }
+        articles.Clear();
         foreach (FacialHair facialHair in LockerRoomLogic.articleCat.facialHairs)
         {
             if (facialHair.gameItem.stadiumTierUnlock <= UserData.pPlayer.arenaTier)
