@@ -74,8 +74,8 @@ public class LifeCountPanel : MonoBehaviour
     }
 
     /// <summary>
-    /// Every subscription here is static or singleton, and OnDestroy removes only the two Anim3D
-    /// listeners.
+    /// Every subscription here is static or singleton, and OnDestroy removes them along with the
+    /// two Anim3D listeners.
     /// </summary>
     public void Awake()
     {
@@ -527,6 +527,22 @@ public class LifeCountPanel : MonoBehaviour
 
     void OnDestroy()
     {
+        MatchLogic.OnClimaxActivated -= HandleOnClimaxActivated;
+
+        if (PlayerIOManager.Instance != null)
+            PlayerIOManager.Instance.fsm.OnStateChange -= HandelOnStateChange;
+
+        MatchLogic.OnDeinit -= HandleOnMatchEnded;
+
+        if (StageManager.Instance != null && StageManager.matchStateData != null)
+            StageManager.matchStateData.OnChange -= HandleShotTaken;
+
+        QuestManager.OnLifeStatus -= HandleLifeStatus;
+        QuestTimer.OnTimerUpdate -= OnTimerUpdate;
+
+        ScenarioLogic.OnKick -= HandleOnKick;
+        ScenarioLogic.OnScenarioStart -= HandleOnScenarioStart;
+
         _TimerAnim._OnAnimationDone.RemoveListener(HandleOnAnimationDone);
         _LifeAnim._OnAnimationDone.RemoveListener(HandleOnAnimationDone);
     }
