@@ -28,6 +28,10 @@ public class LightMapUtilities
 
             // The lightmap array is grown with empty entries until the stored index fits. Example:
             // index 2 on an empty list adds three entries.
+            if (p.lightmapIndex < 0)
+            {
+                continue;
+            }
             while (newLightMaps.Count <= p.lightmapIndex)
             {
                 newLightMaps.Add(new LightmapData());
@@ -68,6 +72,10 @@ public class LightMapUtilities
 			outputRend.lightmapIndex = p.lightmapIndex;
 			outputRend.lightmapScaleOffset = p.lightmapScaleOffset;
 			
+			if (p.lightmapIndex < 0)
+			{
+				continue;
+			}
 			while (newLightMaps.Count <= p.lightmapIndex)
 			{
 				newLightMaps.Add(new LightmapData());
