@@ -140,8 +140,12 @@ public class LivesRefillPanel : GuiSingleton<LivesRefillPanel>
 			else
 			{
 				// Parsing uses the current culture, the same culture ServerTime.ToString used when
-				// the value was stored. An unparsable value throws here.
-				DateTime time = DateTime.Parse (lastTime);
+				// the value was stored. An unparsable value is treated as an earlier day.
+				DateTime time;
+				if (!DateTime.TryParse (lastTime, out time))
+				{
+					time = DateTime.MinValue;
+				}
 				TimeSpan span = ServerTime.pCurrentTime.Date.Subtract (time.Date);
 				// A video was already watched today, so the count is loaded and the button stays
 				// disabled.
