@@ -185,6 +185,7 @@ public class LockerRoomLogic : StateBase
             panel.OnOutfitSelect -= HandlePanelOnSelectOption;
             panel.OnSelectingArticleTab -= HandleOnArticleTabSelected;
             panel.OnArticleSelect -= HandlePanelOnSelectOption;
+            panel.OnSelectOk -= HandleOnSelectOk;
             panel.OnGenderChange -= HandleOnGenderChange;
             panel.customJerseyPanel.OnCustomJerseyToggle -= HandleOnCustomJerseyToggle;
 		}
@@ -809,10 +810,10 @@ public class LockerRoomLogic : StateBase
             }
             RestoreParts();
             StartCoroutine(MovePlayerOut(updated));
+            // The handler unhooks itself after an OK that leaves. It is subscribed again only
+            // through SubscribeEvents in Init.
+            panel.OnSelectOk -= HandleOnSelectOk;
         }
-        // The handler unhooks itself after any OK. It is subscribed again only through
-        // SubscribeEvents in Init.
-        panel.OnSelectOk -= HandleOnSelectOk;
     }
 
     public bool HasChanged()
