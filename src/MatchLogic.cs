@@ -471,13 +471,13 @@ public class MatchLogic : BaseBehaviour
             if(mLoadedStage != null)
             {
                 DestroyImmediate(mLoadedStage);
+                mIsLoadingStage = false;
                 ResourceManager.Unload(mLoadedStagePath, false, true);
             }
 
 
-			// This guard stops a second request while one is in flight. It is cleared only in
-			// DestroyStage, so any other path that drops the stage leaves it set and blocks later
-			// loads.
+			// This guard stops a second request while one is in flight. It is cleared whenever
+			// the loaded stage is dropped, so a later load can go ahead.
 			if (!mIsLoadingStage)
 			{
 				mIsLoadingStage = true;
@@ -1190,9 +1190,8 @@ public class MatchLogic : BaseBehaviour
 
                 if (StageManager.CurrentMatchType == MatchData.Type.Career)
                 {
-                    // Career submits through SubmitMatch, which raises OnMatchEnded itself. When
-                    // HandleMatchSubmit later calls SharedHandleSubmit with success, OnMatchEnded
-                    // is raised a second time.
+                    // Career submits through SubmitMatch, which raises OnMatchEnded itself, so
+                    // SharedHandleSubmit does not raise it again for career matches.
                     SubmitMatch(StageManager.matchStateData.matchScoreRecord, HandleMatchSubmit);
                 }
                 else if (StageManager.CurrentMatchType == MatchData.Type.Challenge)
@@ -1480,7 +1479,7 @@ public class MatchLogic : BaseBehaviour
 
         mStartClimaxShot = false;
         
-        if (OnMatchEnded != null)
+        if (OnMatchEnded != null && StageManager.CurrentMatchType != MatchData.Type.Career)
             OnMatchEnded();   	
     }
 
