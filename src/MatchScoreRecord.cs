@@ -193,7 +193,7 @@ public class MatchScoreRecord
 
 	public string ToJson(bool debug = false)
 	{
-        string ret = this.ToJson(false);
+        string ret = ExtensionMethods.ToJson(this, false);
 	return ret;
 	}
 
