@@ -164,8 +164,8 @@ public class MatchStateData {
 
     /// <summary>
     /// Reads the static StageManager.matchStateData, not this instance. Counts shots after the
-    /// latest goal, e.g. goal, miss, miss gives 2; with no goal at all it returns total-1, which is
-    /// -1 for an empty list.
+    /// latest goal, e.g. goal, miss, miss gives 2; with no goal at all it returns total, which is
+    /// 0 for an empty list.
     /// </summary>
     [JsonIgnore]
     public int missStreak
@@ -181,7 +181,7 @@ public class MatchStateData {
                     return total - 1 - i;
                 }
             }
-            return total - 1;
+            return total;
         }
     }
 
