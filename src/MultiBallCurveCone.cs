@@ -98,9 +98,8 @@ public class MultiBallCurveCone : PowerupEffect
                     newY = _XYAxisMinimumVariation;
                 }
 
-                // The Y range runs from newY to newY, so every ball gets the same vertical offset;
-                // only X varies.
-                mExtraBalls[i].rigidbody.velocity = velocity + new Vector3(Random.Range(-newX, newX), Random.Range(newY, newY), 0);
+                // Both X and Y vary randomly within their symmetric ranges.
+                mExtraBalls[i].rigidbody.velocity = velocity + new Vector3(Random.Range(-newX, newX), Random.Range(-newY, newY), 0);
             }
             else
             {
