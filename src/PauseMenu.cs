@@ -251,6 +251,10 @@ public class PauseMenu : GuiPanel
                     {
                         ShowOutOfEnergyPopUp();
                     }
+                    else
+                    {
+                        RestartRound();
+                    }
                 }
                 else
                 {
@@ -323,11 +327,13 @@ public class PauseMenu : GuiPanel
 	public void OnToggleSound()
 	{
 		AudioController.ToggleSoundMute();
+		mSettingsChanged = true;
 	}
 
 	public void OnToggleMusic()
 	{
 		AudioController.ToggleMusicMute();
+		mSettingsChanged = true;
 	}
 
 }
