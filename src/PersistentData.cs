@@ -110,7 +110,7 @@ public class PersistentData
 
     public void reloadAllCompletedTuts()
     {
-        this.mAllCompletedTuts.Clear();
+        if (this.mAllCompletedTuts != null) this.mAllCompletedTuts.Clear();
         this.mAllCompletedTuts = null;
         this.GetAllCompletedTutsIfNotTaken();
     }
@@ -138,7 +138,6 @@ public class PersistentData
     {
         if (_LevelSuccessAttempts.Count > inLevelID)
         {
-            _LevelSuccessAttempts[inLevelID]++;
             return _LevelSuccessAttempts[inLevelID];
         }
 
@@ -149,7 +148,6 @@ public class PersistentData
     {
         if (_LevelFailedAttempts.Count > inlevelID)
         {
-            _LevelFailedAttempts[inlevelID]++;
             return _LevelFailedAttempts[inlevelID];
         }
         return 0;
