@@ -96,7 +96,7 @@ public class PlayWithFriendsStateLogic : StateBase
         }
         else
         {
-            Destroy(mInstance);
+            Destroy(this);
         }
     }
 
