@@ -127,13 +127,15 @@ public class PlayerModelAligner : Singleton<PlayerModelAligner>, IAligner
     }
 
     /// <summary>
-    /// Stops the player's coroutines first, so a pending loop from the previous mode never fires.
+    /// Stops the player's and the aligner's coroutines first, so a pending loop from the previous
+    /// mode never fires.
     /// It clears the locker and override flags so each case starts from a known state.
     /// </summary>
     public void SetPositionMode(PositionMode positionMode)
     {
         PrototypePlayer player = AvatarManager.pCurrentPlayer;
         player.StopAllCoroutines();
+        StopAllCoroutines();
         _curPositionMode= positionMode;
         mIsLockerWarmUp = false;
         mOverRideAnimEvent = false;
@@ -478,7 +480,7 @@ public class PlayerModelAligner : Singleton<PlayerModelAligner>, IAligner
 
     /// <summary>
     /// Name format is "Category_Type", e.g. "Win_Loop" splits to category "Win", type "Loop". A
-    /// name with no underscore makes anim_name[1] throw when a category matches. Any miss falls
+    /// name with no underscore matches no type. Any miss falls
     /// through to the neutral weights below.
     /// </summary>
     void PlayFacialBlendAnimation(string animName)
@@ -505,7 +507,7 @@ public class PlayerModelAligner : Singleton<PlayerModelAligner>, IAligner
                         FacialBlendBehaviour.BlendAnimationInfo blendAnim = faceBehaviour._BlendAnimationInfo.Find((p) => { return anim_name[0].Contains(p.animationCategory); });
                         if (blendAnim != null)
                         {
-                            FacialBlendBehaviour.BlendAnimationInfo.BlendClipInfo blendAnimClip = blendAnim._BlendClipInfo.Find((clip) => { return clip.animationType == anim_name[1]; });
+                            FacialBlendBehaviour.BlendAnimationInfo.BlendClipInfo blendAnimClip = blendAnim._BlendClipInfo.Find((clip) => { return anim_name.Length > 1 && clip.animationType == anim_name[1]; });
 
                             if (blendAnimClip != null)
                             {
