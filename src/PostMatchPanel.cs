@@ -268,12 +268,12 @@ public class PostMatchPanel : GuiPanel
 		int currMatchIndex = StageManager.currentMatch;
 		
 		// Uses currentMatch + 1, the one-based level number, while the bagAwarded lookup below
-		// indexes currentMatch - 1.
+		// indexes currentMatch.
 		string currentSagaBagName = BagManager.GetSagaBagFor(currMatchIndex + 1);
 		if (currentSagaBagName != null)
 		{
-			// Precondition: currentMatch must be at least 1, or this index is -1 and throws.
-			if (StageManager.Instance.currentStageMatchInfo[currMatchIndex - 1].bagAwarded == false)
+			// Reads the bag flag of the current level.
+			if (StageManager.Instance.currentStageMatchInfo[currMatchIndex].bagAwarded == false)
 			{
 				CGWidget bagWidget = Utilities.Instantiate<CGWidget>(_BagWidget, "Bag Reward", _ItemListTable.transform);
 				bagWidget.gameObject.SetActive(true);
