@@ -38,6 +38,11 @@ public class PrototypeChallenger : MonoBehaviour , IAligner
     public Vector3 _BlobShadowOffset = Vector3.zero;
     
     private Material[] startupMaterials;
+    private Material[] startupShirtMaterials;
+    private Material[] startupShoesMaterials;
+    private Material[] startupShortsMaterials;
+    private Material[] startupSocksMaterials;
+    private Material[] startupBallMaterials;
     private Face mCurrentFace;
     private int mPlayerOutfitCount;
     private bool mIsLoadingOutfit; // Have we started loading the outfit
@@ -124,6 +129,11 @@ public class PrototypeChallenger : MonoBehaviour , IAligner
         // Read after the skin renderer is found, so that ResetOutfit can restore these materials.
         // Reading .materials gives this renderer its own copies of the materials.
         startupMaterials = skinRenderer.materials;
+        startupShirtMaterials = shirtRenderer.materials;
+        startupShoesMaterials = shoesRenderer.materials;
+        startupShortsMaterials = shortsRenderer.materials;
+        startupSocksMaterials = socksRenderer.materials;
+        startupBallMaterials = ballRenderer != null ? ballRenderer.materials : null;
     }
 
     public void SetChallengerInfo()
@@ -163,14 +173,14 @@ public class PrototypeChallenger : MonoBehaviour , IAligner
     public void ResetOutfit()
     {
         Unload();
-        // The same startup material array from the skin is given to every part, which returns all
-        // of them to the look the prefab had at Awake.
+        // Each part is given its own startup materials, which returns all of them to the look the
+        // prefab had at Awake.
         skinRenderer.materials = startupMaterials;
-        shirtRenderer.materials = startupMaterials;
-        shoesRenderer.materials = startupMaterials;
-        shortsRenderer.materials = startupMaterials;
-        socksRenderer.materials = startupMaterials;
-        ballRenderer.materials = startupMaterials;
+        shirtRenderer.materials = startupShirtMaterials;
+        shoesRenderer.materials = startupShoesMaterials;
+        shortsRenderer.materials = startupShortsMaterials;
+        socksRenderer.materials = startupSocksMaterials;
+        ballRenderer.materials = startupBallMaterials;
     }
 
     void Update()
@@ -231,7 +241,7 @@ public class PrototypeChallenger : MonoBehaviour , IAligner
 
         if (inOutfitdata.skin != null)
         {
-            if (_OutfitData.skin.ID != inOutfitdata.skin.ID)
+            if (_OutfitData.skin == null || _OutfitData.skin.ID != inOutfitdata.skin.ID)
             {
                 inOutfitdata.skin.Load(skinRenderer, challengerLimbs);
             }
@@ -244,7 +254,7 @@ public class PrototypeChallenger : MonoBehaviour , IAligner
 
         if (inOutfitdata.eyewear != null && string.IsNullOrEmpty(inOutfitdata.eyewear.ID))
         {
-            if (_OutfitData.eyewear.ID != inOutfitdata.eyewear.ID)
+            if (_OutfitData.eyewear == null || _OutfitData.eyewear.ID != inOutfitdata.eyewear.ID)
             {
                 inOutfitdata.eyewear.Load(eyewearRenderer);
             }
@@ -257,7 +267,7 @@ public class PrototypeChallenger : MonoBehaviour , IAligner
 
         if (inOutfitdata.eyewear != null)
         {
-            if (_OutfitData.eyewear.ID != inOutfitdata.eyewear.ID)
+            if (_OutfitData.eyewear == null || _OutfitData.eyewear.ID != inOutfitdata.eyewear.ID)
             {
                 inOutfitdata.eyewear.Load(eyewearRenderer);
             }
@@ -265,7 +275,7 @@ public class PrototypeChallenger : MonoBehaviour , IAligner
 
         if (inOutfitdata.hair != null)
         {
-            if (_OutfitData.hair.ID != inOutfitdata.hair.ID)
+            if (_OutfitData.hair == null || _OutfitData.hair.ID != inOutfitdata.hair.ID)
             {
                 inOutfitdata.hair.Load(hairRenderer,pChallengerMeshInfo, defaultHairInfo);
             }
@@ -273,7 +283,7 @@ public class PrototypeChallenger : MonoBehaviour , IAligner
 
         if (inOutfitdata.Face != null)
         {
-            if (_OutfitData.Face.ID != inOutfitdata.Face.ID)
+            if (_OutfitData.Face == null || _OutfitData.Face.ID != inOutfitdata.Face.ID)
             {
                 inOutfitdata.Face.Apply(skinRenderer, hairRenderer, eyewearRenderer);
             }
