@@ -98,6 +98,7 @@ public class RendererMaterialsFlipper : MonoBehaviour
     {
         mIsPlaying = true;
         mFlipTimer = _FlippingSpeed;
+        mSlowdownTimer = 0;
         mSlowdownFlippedCount = 0;
         // Cleared so a stale payload is never passed from an earlier stop.
         mUserdata = null;
@@ -123,9 +124,10 @@ public class RendererMaterialsFlipper : MonoBehaviour
 
     private IEnumerator DelayedCallback()
     {
+        object userdata = mUserdata;
         // The half-second pause lets the final material be seen before listeners react.
         yield return new WaitForSeconds(0.5f);
         if (OnFlippingStopped != null)
-            OnFlippingStopped(mUserdata);
+            OnFlippingStopped(userdata);
     }
 }
