@@ -126,7 +126,7 @@ public class SHBasicsTutorialFlowManager : Singleton<SHBasicsTutorialFlowManager
 			if(mCurrentScenario == SHTutorialStaticString.ScenarioCurl)
 			{
 				SetActiveFingerGesture(false);
-				ShowSwipeParticles(true);
+				ShowSwipeParticles(false);
 			}
 		}		
 	}
@@ -625,9 +625,9 @@ public class SHBasicsTutorialFlowManager : Singleton<SHBasicsTutorialFlowManager
 			if(Singleton<SHBasicsTutorialFlowManager>.Instance._BotInfo != null 
 				&& Singleton<SHBasicsTutorialFlowManager>.Instance._BotInfo.Count > 0)
 			{
-				// Throws if a matching candidate has no image loaded yet, because pBotImage is
+				// Candidates with no image loaded yet are skipped, because pBotImage is
 				// null.
-				SHBasicsTutorialFlowManager.BotInfo info = Singleton<SHBasicsTutorialFlowManager>.Instance._BotInfo.Find(p=>p.pBotImage.name == inBotImageName);
+				SHBasicsTutorialFlowManager.BotInfo info = Singleton<SHBasicsTutorialFlowManager>.Instance._BotInfo.Find(p=>p.pBotImage != null && p.pBotImage.name == inBotImageName);
 				if(info != null)
 				{
 					name = info._BotName;
@@ -648,9 +648,8 @@ public class SHBasicsTutorialFlowManager : Singleton<SHBasicsTutorialFlowManager
 				int index = UnityEngine.Random.Range(0, Singleton<SHBasicsTutorialFlowManager>.Instance._BotInfo.Count);
 				int removeIndex = UserData.GetInt(_UnloadBotImagesKey, -1);
 				// Rerolls until the index differs from the last persisted one, so the same bot is
-				// not picked twice in a row. If the list has one entry and that entry's index is
-				// stored, this loops forever.
-				while(index == removeIndex && removeIndex >= 0)
+				// not picked twice in a row. If the list has one entry, no reroll is made.
+				while(index == removeIndex && removeIndex >= 0 && Singleton<SHBasicsTutorialFlowManager>.Instance._BotInfo.Count > 1)
 				{
 					index = UnityEngine.Random.Range(0, Singleton<SHBasicsTutorialFlowManager>.Instance._BotInfo.Count);
 				}
