@@ -1003,7 +1003,7 @@ public class ScenarioLogic : BaseBehaviour
                 else
                 {
                     Quaternion rot = Quaternion.LookRotation(newData.playerPosition - (item.position + offset));
-                    var defender = GetDefender(Vector3.zero, rot, "Male", item.type, playerIndex);
+                    var defender = GetDefender(Vector3.zero, rot, (defenderOutfit != null) ? defenderOutfit._Gender : "Male", item.type, playerIndex);
 
                     if (defender != null)
                     {
