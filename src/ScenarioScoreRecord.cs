@@ -93,8 +93,8 @@ public class ScenarioScoreRecord
 	public ScenarioScoreRecord(object obj)
 	{
 		Dictionary<string, object> data = (Dictionary<string, object>)obj;
-        // Read as int, so a fractional saved multiplier throws; the setter lifts it to at least 1.
-        ScenarioMultiplier = (int)data["ScenarioMultiplier"];
+        // Read as a number, accepting int or double; the setter lifts it to at least 1.
+        ScenarioMultiplier = Convert.ToSingle(data["ScenarioMultiplier"]);
 		object ballPosX = data["relBallPositionX"];
 		// JSON numbers may arrive as double or int, so both forms are accepted.
 		if (ballPosX.GetType().ToString().ToLower().Contains("double"))
@@ -114,8 +114,9 @@ public class ScenarioScoreRecord
 		{
 			relBallPositionY = (int)ballPosY;
 		}
-		// Read but unused; the key must still be present or the lookup throws.
-		object gestureResult = data["gestureResult"];
+		// Read but unused; the key may be absent.
+		object gestureResult;
+		data.TryGetValue("gestureResult", out gestureResult);
 		List<object> usedPowerupRecords = new List<object>((object[])data["powerupsUsed"]);
 		List<PowerupType> usedPowerupTypes = new List<PowerupType>();
 		foreach (var item in usedPowerupRecords)
@@ -253,7 +254,7 @@ public class ScenarioScoreRecord
 
     public string ToJson(bool debug = false)
     {
-        string ret = ToJson(false);
+        string ret = ExtensionMethods.ToJson(this, false);
         return ret;
     }
 
