@@ -18,7 +18,7 @@ public class ScoreParticles3D : BaseBehaviour
 	/// Color.clear.
 	/// </summary>
 	private Color GetColor(int inStarsRange) {
-		if (_ColorData != null && _ColorData.Count >= inStarsRange) {
+		if (_ColorData != null && inStarsRange > 0 && _ColorData.Count >= inStarsRange) {
 			return _ColorData [inStarsRange - 1];
 		}
 		return Color.clear;
@@ -41,7 +41,9 @@ public class ScoreParticles3D : BaseBehaviour
 			for (int ii = 0; ii < _Multiplier.Length; ii++) {				
 				// The multiplier label appears only above 1, e.g. 3 shows "3x".
 				if (inMultiplier > 1) {
-					_FlyAnimComp.PlayDefaultAnim ();
+					if (_FlyAnimComp != null) {
+						_FlyAnimComp.PlayDefaultAnim ();
+					}
 
 					_Multiplier [ii].gameObject.SetActive (true);	
 					_Multiplier [ii].text = inMultiplier.ToString () + "x";
