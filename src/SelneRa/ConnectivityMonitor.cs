@@ -219,7 +219,7 @@ namespace SelneRa
             {
                 if (callback != null)
                 {
-                    callback(true);
+                    callback(!response.HasErrors);
                 }
             }, NETWORKTIMEOUT);
         }
