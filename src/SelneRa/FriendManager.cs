@@ -142,6 +142,7 @@ namespace SelneRa
         List<FriendInfo> mPreviousState = new List<FriendInfo>();
         List<CGPlayerInfo> mFriends = new List<CGPlayerInfo>();
         Dictionary<string, Texture> mFriendPics = new Dictionary<string, Texture>();
+        Dictionary<string, string> mFriendPicURLs = new Dictionary<string, string>();
         Dictionary<string, Action<string, Texture>> mPicLoadedCallback = new Dictionary<string, Action<string, Texture>>();
 
 
@@ -510,9 +511,9 @@ namespace SelneRa
                 // The entry is set to null before unloading, so the texture is not still
                 // referenced from the dictionary during the unload.
                 mInstance.mFriendPics[uuid] = null;
-                // mBaseURL is the first avatar URL that loaded, used here as a format string with
-                // the UUID.
-                ResourceManager.Unload(string.Format(mBaseURL, uuid), false, true);
+                // Unloads the avatar URL that was loaded for this UUID.
+                ResourceManager.Unload(mInstance.mFriendPicURLs[uuid], false, true);
+                mInstance.mFriendPicURLs.Remove(uuid);
                 mInstance.mFriendPics.Remove(uuid);
             }
         }
@@ -603,6 +604,7 @@ namespace SelneRa
                         {
                             pic.name = "Avatar-" + req._UUID + ".png";
                             mInstance.mFriendPics.Add(req._UUID, pic);
+                            mInstance.mFriendPicURLs[req._UUID] = inURL;
                         }
                     }
                     SendEvent(req, pic);
