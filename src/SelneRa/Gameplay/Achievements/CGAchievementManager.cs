@@ -356,7 +356,7 @@ namespace SelneRa.Gameplay.Achievements
             int items = 0;
             foreach (var item in UserData.pPlayer.inventory)
             {
-                if (item.Value.itemType != "Avatar" && item.Value.itemType != "Body" || (item.Value.itemType != "Ball" || item.Value.itemType != "Audibles" || item.Value.itemType != "SkinType"))
+                if (item.Value.itemType != "Avatar" && item.Value.itemType != "Body" && (item.Value.itemType != "Ball" && item.Value.itemType != "Audibles" && item.Value.itemType != "SkinType"))
                 {
                     items++;
                 }
