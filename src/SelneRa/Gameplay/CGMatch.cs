@@ -470,7 +470,7 @@ namespace SelneRa.Gameplay
 							foreach (Player player in remainingPlayers)
 							{
 								List<Player> playersMinusCurrentPlayer = remainingPlayers.FindAll(ap => ap != player);
-								retVal &= (mStatus == Status.Tied)? playersMinusCurrentPlayer.Find(op => (op.pStatus != player.pStatus)) != null : playersMinusCurrentPlayer.Find(op => (op.pStatus < Player.Status.ReadyToPlay)) != null;
+								retVal &= (mStatus == Status.Tied)? playersMinusCurrentPlayer.Find(op => (op.pStatus != player.pStatus)) == null : playersMinusCurrentPlayer.Find(op => (op.pStatus < Player.Status.ReadyToPlay)) == null;
 							}
 
 							if (retVal)
@@ -483,7 +483,7 @@ namespace SelneRa.Gameplay
 							foreach (Player player in remainingPlayers)
 							{
 								List<Player> playersMinusCurrentPlayer = remainingPlayers.FindAll(ap => ap != player);
-								retVal &= (mStatus == Status.Tied)? playersMinusCurrentPlayer.Find(op => (op.pStatus != player.pStatus)) != null : playersMinusCurrentPlayer.Find(op => (op.pStatus < Player.Status.PlayerCountDownDone)) != null;
+								retVal &= (mStatus == Status.Tied)? playersMinusCurrentPlayer.Find(op => (op.pStatus != player.pStatus)) == null : playersMinusCurrentPlayer.Find(op => (op.pStatus < Player.Status.PlayerCountDownDone)) == null;
 							}
 
 							if (retVal)
@@ -496,7 +496,7 @@ namespace SelneRa.Gameplay
 							foreach (Player player in remainingPlayers)
 							{
 								List<Player> playersMinusCurrentPlayer = remainingPlayers.FindAll(ap => ap != player);
-								retVal &= (mStatus == Status.Tied)? playersMinusCurrentPlayer.Find(op => (op.pStatus != player.pStatus)) != null : playersMinusCurrentPlayer.Find(op => (op.pStatus < Player.Status.StartedPlaying)) != null;
+								retVal &= (mStatus == Status.Tied)? playersMinusCurrentPlayer.Find(op => (op.pStatus != player.pStatus)) == null : playersMinusCurrentPlayer.Find(op => (op.pStatus < Player.Status.StartedPlaying)) == null;
 							}
 
 							if (retVal)
