@@ -35,7 +35,7 @@ namespace SelneRa.Gameplay
         {
             // Keeps the first instance; a later duplicate removes only this component, not its
             // GameObject.
-            if (mInstance != null)
+            if (mInstance != null && mInstance != this)
             {
                 Destroy(this);
 
