@@ -93,7 +93,11 @@ namespace SelneRa.Gameplay.KOTournament
             }
 
             PlayerManager.Reset ();
-            StartCoroutine (JoinTournament ());
+            if (mJoinTournamentRoutine != null)
+            {
+                StopCoroutine (mJoinTournamentRoutine);
+            }
+            mJoinTournamentRoutine = StartCoroutine (JoinTournament ());
         }
 
         public virtual void CreatePrivateTournament (CGMatchArenaSettings.CGMatchAreana arena, string privateTournamentName, string[] expectedUserIds, bool online = true)
@@ -867,6 +871,7 @@ namespace SelneRa.Gameplay.KOTournament
             {
                 SelneRa.Networking.CGMultiplayerManager.JoinPrivateRoom(mPrivateTournamentName);
             }
+            SelneRa.Networking.CGMultiplayerManager.OnNetworkEventCall -= OnNetworkEvenCallback;
             SelneRa.Networking.CGMultiplayerManager.OnNetworkEventCall += OnNetworkEvenCallback;
             mIsJoiningRoomFirstTime = true;
             float timeout = CommonData.GetFloat("time_out_on_room_join", 20.0f);
@@ -1095,6 +1100,7 @@ namespace SelneRa.Gameplay.KOTournament
 
         #region Private Variables
         float mBotJoinTimer;
+        Coroutine mJoinTournamentRoutine;
         private const string LogPrefix = "CGGameManagerBase: ";
         protected bool mIsJoiningRoomFirstTime = false;
 
