@@ -235,7 +235,7 @@ namespace SelneRa.Gameplay
         public void RPCInstantiatePlayerOverNetwork(int viewId, bool isBot)
         {
             // A full room drops the request with only an error, and no player object is created.
-            if(Players.Count == PhotonNetwork.room.MaxPlayers )
+            if(PhotonNetwork.room.MaxPlayers != 0 && Players.Count == PhotonNetwork.room.MaxPlayers )
             {
                 LogError("Room is already full");
             }
