@@ -259,6 +259,7 @@ namespace SelneRa.Gameplay.TurnBased
             OnPlayerTurnEnds(player.ID);
             if (player.ID == CGMultiplayerManager.LocalPlayer.ID)
             {
+                mCheckRemainingTimeInPlayerTurn = false;
                 OnLocalPlayerTurnEnds();
             }
 
