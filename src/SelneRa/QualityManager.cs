@@ -179,6 +179,13 @@ namespace SelneRa
                     // is caught.
                     mQualityConfig = (inObject as string).FromJson<CGQualityConfigs>();
                     SetQualityByFPSAccordingToPlatform();
+                    var loadedQualityType = (QualityType)QualitySettings.GetQualityLevel();
+                    if (loadedQualityType != mCurrentQualityType)
+                    {
+                        mCurrentQualityType = loadedQualityType;
+                        if (OnQualityChange != null)
+                            OnQualityChange(mCurrentQualityType);
+                    }
                     SetVariant();
                     // The first retune waits UpgradeTime; later ones wait DegradeTime.
                     mUpgradeTime = mQualityConfig.UpgradeTime;
