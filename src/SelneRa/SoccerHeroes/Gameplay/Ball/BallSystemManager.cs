@@ -49,7 +49,7 @@ namespace SelneRa.SoccerHeroes.Gameplay.Ball
 			get{
 				int lCurrentBallLevel = 0;
 
-				if(UserData.pPlayer.inventory != null && UserData.pPlayer.inventory.ContainsKey(pCurrentBall._id))
+				if(pCurrentBall != null && UserData.pPlayer.inventory != null && UserData.pPlayer.inventory.ContainsKey(pCurrentBall._id))
 				{
 				   lCurrentBallLevel = UserData.pPlayer.inventory[pCurrentBall._id].level - 1;
 				}
