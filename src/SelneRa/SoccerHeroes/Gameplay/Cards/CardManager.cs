@@ -17,7 +17,7 @@ namespace SelneRa.SoccerHeroes.Gameplay.Cards
 
 			var lMaxQuantity = GetRequiredQuantityForItem(ID);
 			
-			var lCardsToFill = lMaxQuantity - (lOwnedCardsAmount + cardsAmount);
+			var lCardsToFill = lMaxQuantity - lOwnedCardsAmount;
 			
 			if (lCardsToFill > 0)
 			{
