@@ -505,8 +505,7 @@ namespace SelneRa.SoccerHeroes.UI.Bag
                 if (mTapCount < mRewards.Count)
                 {
                     // The delayed check reads mRewards[mTapCount] after 0.7 s. mTapCount may have
-                    // reached Count by then, which would make the index run off the end of the
-                    // list.
+                    // reached Count by then, so the index is checked against the list first.
                     StartCoroutine(StartCashWonTut(0.7f));
 
                     mAcceptTaps = false;
@@ -549,7 +548,7 @@ namespace SelneRa.SoccerHeroes.UI.Bag
         private IEnumerator StartCashWonTut(float delay)
         {
             yield return new WaitForSeconds(delay);
-            if (!Singleton<TutorialManager>.Instance.IsTutorialComplete("TutorialCashWon") && mRewards[mTapCount].Type == Item.Type.Cash)
+            if (!Singleton<TutorialManager>.Instance.IsTutorialComplete("TutorialCashWon") && mTapCount < mRewards.Count && mRewards[mTapCount].Type == Item.Type.Cash)
                 Singleton<TutorialManager>.Instance.StartTutorial("TutorialCashWon");
         }
 
