@@ -271,6 +271,7 @@ namespace SelneRa.UI.Locker.Customisation
 
         public void AddToItems(OutfitData[] outfits, bool purchasable)
         {
+            StopAllCoroutines();
             RemoveAllItems();
             outfits = SortOutFitItems(outfits);
             if (outfits != null)
