@@ -220,6 +220,7 @@ namespace SelneRa.UI
             // Starts locked: blank timer, disabled spin button, mResetTimer set so the first
             // negative tick unlocks it.
             ResetTimer(false);
+            mResetTimer = true;
             mShowTimer = true;
         }
 
@@ -295,7 +296,7 @@ namespace SelneRa.UI
 
             _SpinButton.GetComponent<UISprite>().spriteName = (reset) ? _SpinButton.normalSprite : _SpinButton.disabledSprite;
 
-            mResetTimer = !reset;
+            mResetTimer = false;
 
 
             _SpinButton.enabled = reset;
@@ -314,10 +315,18 @@ namespace SelneRa.UI
         {
             if (!sucess)
             {
-
+                _Wheel.OnRewardDataRecieve(sucess, rewardIndex, OnSpinFailed);
+                return;
             }
             mCurrentReward = reward;
             _Wheel.OnRewardDataRecieve(sucess, rewardIndex, OnSpinStop);
+        }
+
+        private void OnSpinFailed()
+        {
+            OnSpinWheelStop();
+            mShowTimer = true;
+            SetResetTimer();
         }
 
         private void OnSpinWheelStop()
