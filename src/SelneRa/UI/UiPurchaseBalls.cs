@@ -100,6 +100,8 @@ namespace SelneRa.UI
 
         private List<BallGroup> mBallGroups = new List<BallGroup>();
 
+        private List<UiBallsMenuItem> mBallItems = new List<UiBallsMenuItem>();
+
         private bool mFirstSpring = true;
 
         public const string mBallCardsPath = "purchaseballs/Panel-PurchaseBalls";
@@ -114,10 +116,11 @@ namespace SelneRa.UI
             {
                 UIEventListener.Get(_BackButton.gameObject).onClick += delegate (GameObject go)
                 {
-                    SetDirty(true, ArticleType.Ball);
-
                     if (Mannequin.Instance != null)
-                    { Mannequin.Instance.RestoreOldParts(); }
+                    {
+                        SetDirty(true, ArticleType.Ball);
+                        Mannequin.Instance.RestoreOldParts();
+                    }
 
                     Hide();
                 };
@@ -210,6 +213,15 @@ namespace SelneRa.UI
         /// </summary>
         private void PopulateBallItems(string defaultTab="")
         {
+            foreach (UiBallsMenuItem item in mBallItems)
+            {
+                if (item != null)
+                {
+                    NGUITools.Destroy(item.gameObject);
+                }
+            }
+            mBallItems.Clear();
+
             foreach (string id in UserData.pPlayer.inventory.Keys)
             {
                 foreach (KeyValuePair<string, GameItem> go in GSConfiguration.mCatalog.gameItems)
@@ -220,6 +232,7 @@ namespace SelneRa.UI
                         {
                             UiBallsMenuItem uiBall = Utilities.Instantiate<UiBallsMenuItem>(_BallMenuTemplate, go.Key, _ParentTable.transform);
                             uiBall.InitBallData(go.Value);
+                            mBallItems.Add(uiBall);
                         }
                     }
                 }
