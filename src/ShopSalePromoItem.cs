@@ -171,6 +171,7 @@ public class ShopSalePromoItem : MonoBehaviour
 
     private void OnDestroy()
     {
+        SalePromoPanel.OnSalePromoClosed -= OnSalePromoPanelClosed;
     }
 
     #endregion
