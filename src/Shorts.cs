@@ -114,6 +114,7 @@ public class Shorts : ClothingArticle
 			if (inObject == null)
 			{
 				SelneRa.CGDebug.LogException("Shorts could not be found at path: " + inURL, SelneRa.CGDebug.Priority.High);
+				mLoadedShorts = true;
 				return;
 			}
 			
