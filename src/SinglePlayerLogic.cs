@@ -151,12 +151,10 @@ public class SinglePlayerLogic : StateBase
         base.DeInit();
         mInitialized = false;
 
-        if (StageManager.pCurrentRound == 0)
-        {
-            // Only the start handler is removed here. The finished handler is removed in
-            // MovieStopped.
-            CutsceneManager.OnMovieStart -= HandleOnMovieStart;
-        }
+        // Both movie handlers are removed here, whatever the round; removing one that is not
+        // subscribed has no effect.
+        CutsceneManager.OnMovieStart -= HandleOnMovieStart;
+        CutsceneManager.OnMovieFinished -= HandleOnMovieFinished;
 
         match.DeInitialize();
 
