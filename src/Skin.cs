@@ -154,13 +154,13 @@ public class Skin : ClothingArticle
 			if (inObject == null)
 			{
 				SelneRa.CGDebug.LogException("Head skin could not be found at path: " + inURL, SelneRa.CGDebug.Priority.High);
-				// Returns before loadCount is decreased, so a null asset means the completion
-				// handler never fires for this load.
-				return;
+				// A null asset still counts toward completion below.
 			}
-			
-			headMat = (Material)inObject;
-			AssetBundleShaderFix.FixShader(headMat);
+			else
+			{
+				headMat = (Material)inObject;
+				AssetBundleShaderFix.FixShader(headMat);
+			}
 		}
 		else if (inEvent == SelneRa.ResourceEvent.ERROR)
 		{
@@ -182,11 +182,12 @@ public class Skin : ClothingArticle
 			if (inObject == null)
 			{
 				SelneRa.CGDebug.LogException("Body Skin could not be found at path: " + inURL, SelneRa.CGDebug.Priority.High);
-				return;
 			}
-			
-			bodyMat = (Material)inObject;
-			AssetBundleShaderFix.FixShader(bodyMat);
+			else
+			{
+				bodyMat = (Material)inObject;
+				AssetBundleShaderFix.FixShader(bodyMat);
+			}
 		}
 		else if (inEvent == SelneRa.ResourceEvent.ERROR)
 		{
@@ -212,6 +213,8 @@ public class Skin : ClothingArticle
 					OnSkinLoadedToCache(this);
 				}
 				OnSkinLoadedToCache = null;
+				loadingFromCache = false;
+				loadCount = 2;
 				return;
 			}
 			else
@@ -245,7 +248,7 @@ public class Skin : ClothingArticle
 			}
 			
 			// The counter is reset so the same instance can be loaded again; the cache path
-			// returns earlier and skips this.
+			// resets it before returning earlier.
 			loadCount = 2;
 		}
 	}
