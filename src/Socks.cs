@@ -72,9 +72,9 @@ public class Socks : ClothingArticle
 	public override void Apply ()
 	{
 		this.modifiedComponent = Mannequin.Instance.socksRenderer;
-        // This replaces the old socks stored by Apply(Socks) with this instance, so the callback's
-        // removal check never removes the previous socks.
-        this.oldSocks = this;
+        // This keeps the old socks stored by Apply(Socks), so the callback's
+        // removal check removes the previous socks.
+        if (this.oldSocks == null) this.oldSocks = this;
 		Load();
 	}
 
