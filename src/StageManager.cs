@@ -829,14 +829,14 @@ public class StageManager : MonoBehaviour
 
 	/// <summary>
 	/// The snapshot is a fresh array filled element by element, so it shares no storage with the
-	/// array GetMatchBalls returns. The source must hold at most three balls and be non-null.
+	/// array GetMatchBalls returns. The source must hold at most three balls; a null source leaves all three false.
 	/// </summary>
 	public static void UpdateOldMatchBalls() 
 	{
 		bool[] oldBalls = new bool[3];
 		Instance.oldMatchBalls = new bool[3];
 		oldBalls = Instance.GetMatchBalls(currentStage, currentMatch);
-		for (int b = 0; b < oldBalls.Length; b++) 
+		for (int b = 0; oldBalls != null && b < oldBalls.Length; b++) 
 		{
 			Instance.oldMatchBalls[b] = oldBalls[b];
 		}
