@@ -33,7 +33,7 @@ namespace TalmeVia.GamePlay.RecapCapture {
 
         void Awake()
     {
-      // Static events are subscribed here and never removed in this class.
+      // Static events are subscribed here and removed in OnDestroy.
       ScenarioLogic.OnGoal += OnGoal;
 
       Goal.OnGoalPostCollision += OnGoalPostCollision;
@@ -43,6 +43,12 @@ namespace TalmeVia.GamePlay.RecapCapture {
       // The replay ball stays hidden until a recap plays.
       _Ball.gameObject.SetActive(false);
       mBallRigidbody = _Ball.GetComponent<Rigidbody>();
+    }
+
+    void OnDestroy()
+    {
+      ScenarioLogic.OnGoal -= OnGoal;
+      Goal.OnGoalPostCollision -= OnGoalPostCollision;
     }
 
     private void OnGoal (ScenarioLogic scenarioLogic, float multiplier, Vector2 realtiveBallPos, int scoringIndex) {
