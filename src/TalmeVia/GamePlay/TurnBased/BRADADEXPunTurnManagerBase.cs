@@ -354,14 +354,15 @@ namespace TalmeVia.GamePlay.TurnBased
                 if (turnPlayer.IsLocal
                             || turnPlayer.IsBot)
                 {
-                    if (!kicker.MoveWasMade)
+                    if (kicker != null && !kicker.MoveWasMade)
                         return;
                 }
             }
 
             //Reset pause time, if it was set in previous player turn
             mPausedTime = 0;
-            kicker.MoveWasMade = false;
+            if (kicker != null)
+                kicker.MoveWasMade = false;
             mPausedTimeDifference = 0;
             mTriggerTimerOverCall = false;
             OnPlayerFinishedTurn(turnPlayer, turn, move);
