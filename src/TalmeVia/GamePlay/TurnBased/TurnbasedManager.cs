@@ -137,8 +137,8 @@ namespace TalmeVia.GamePlay.TurnBased
             //Starts tutorial check timer to see if the timer runs out
             if (!TutorialManager.Instance.IsTutorialComplete("Tutorial_Explore"))
             {
-                // Started by name so the handle can be stopped when the player finishes the turn.
-                mCheckForTutorialTimePause = StartCoroutine("CheckForTutorialTimePause");
+                // The handle is kept so it can be stopped when the player finishes the turn.
+                mCheckForTutorialTimePause = StartCoroutine(CheckForTutorialTimePause());
             }
 
             base.OnNextTurnBegins(turn);
