@@ -193,7 +193,7 @@ namespace TalmeVia.GamePlay.TurnBased
             this.DisableCineMachineForPlayer();
             this._PlayerCinemachineBrain.gameObject.SetActive(true);
 
-            // The collision listener is attached only once, and DeInit removes it.
+            // The collision listener is attached once per match, and DeInit removes it.
             if(mBallCollisionAnnouncer == null)
             {
                 this.mBallCollisionAnnouncer = this.mScenarioLogic.player.ballRigidbody.GetComponent<CollisionAnnouncer>();
@@ -223,6 +223,7 @@ namespace TalmeVia.GamePlay.TurnBased
             this.mScenarioLogic.cam.HandleOnMatchEnded();
 
             this.UnAllocateViewIDsForViews();
+            this.mNetworkViews.Clear();
             this.SetCullingMaskForMainCamera(true);
 
             this.mScenarioLogic.goalieController.gameObject.SetActive(false);
@@ -261,6 +262,7 @@ namespace TalmeVia.GamePlay.TurnBased
             if (this.mBallCollisionAnnouncer != null)
             {
                 mBallCollisionAnnouncer.OnTrigger -= this.OnTrigger;
+                this.mBallCollisionAnnouncer = null;
             }
 
             base.DeInit();
@@ -1018,6 +1020,12 @@ namespace TalmeVia.GamePlay.TurnBased
                     this.mTurnDuration = 10f;
                 }
             }
+            else
+            {
+                this.mTotalShots = 5;
+                this.mExtraShots = 2;
+                this.mTurnDuration = 10f;
+            }
 
             // One second is added to the configured duration, for example 10 becomes 11. The shown
             // countdown and SetKickDelay use this value through GetTurnDuration.
@@ -1275,7 +1283,9 @@ namespace TalmeVia.GamePlay.TurnBased
             this.mPreallocatedViewIds = viewIds;
 
             //ball
-            this.mNetworkViews.Add(this.mBall.GetComponent<CGPhotonView>());
+            CGPhotonView ballView = this.mBall.GetComponent<CGPhotonView>();
+            this.mNetworkViews.Remove(ballView);
+            this.mNetworkViews.Insert(0, ballView);
             this.mNetworkViews[0].viewID = viewIds[0];
 
             //goalie
