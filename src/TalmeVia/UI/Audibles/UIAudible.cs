@@ -34,6 +34,7 @@ namespace TalmeVia.UI.Audibles
         private bool mCanShowAudibleCards       = false;
         private bool mIsTransitionOutCompleted  = false;
         private bool mTestToggle                = false;
+        private Action mUnsubscribeEvents;
         #endregion
         
         #region  Unity Event Handlers
@@ -46,24 +47,20 @@ namespace TalmeVia.UI.Audibles
 
            // Both this handler and the card callback below must fire before the panel opens,
            // whichever of them comes first.
-           UITurnbased.OnTransitionOutComplete += ( bool isMyTurn ) =>
+           UITurnbased.OnTransitionOutComplete += HandleTransitionOutComplete;
+           void HandleTransitionOutComplete( bool isMyTurn )
            {
                if( !isMyTurn )
                {
                    mIsTransitionOutCompleted = true;
                    ShowAudibleCardsIfPossible();
                }
-           };
+           }
 
-           UITurnbased.OnTransitionOutStart += ( bool isMyTurn ) =>
-           {
-               if( isMyTurn )
-               {
-                   OnTransitionOutStart( isMyTurn );
-               }
-           };
+           UITurnbased.OnTransitionOutStart += OnTransitionOutStart;
                
-           ScenarioLogic.OnScenarioStart += ( string str, bool isClimaxShot ) =>
+           ScenarioLogic.OnScenarioStart += HandleScenarioStart;
+           void HandleScenarioStart( string str, bool isClimaxShot )
            {
                // Outside a tournament-style match there is no KOTournamentPlayer, so no cards are
                // offered.
@@ -106,14 +103,15 @@ namespace TalmeVia.UI.Audibles
                            } );
                    }
                }
-           };
+           }
 
-           AudibleManager.OnAudibleConsumed += ( AudibleManager.AudibleType consumedType ) =>
+           AudibleManager.OnAudibleConsumed += HandleAudibleConsumed;
+           void HandleAudibleConsumed( AudibleManager.AudibleType consumedType )
            {
                RefreshAudibleOfType( consumedType );
                // The delay leaves the quantity refresh on screen before the panel animates out.
                StartCoroutine( WaitAndAnimateOut( 1.5f ) );
-           };
+           }
 
            if( mAudibles != null && mAudibles.Length > 0 )
            {
@@ -124,18 +122,31 @@ namespace TalmeVia.UI.Audibles
            }
 
 
-           TurnbasedPunListener.OnOpponentKicked += () => { AnimateOutIfOpen(); };
-           TurnbasedPunListener.OnTurnDecided += ( myTurn ) =>
+           TurnbasedPunListener.OnOpponentKicked += AnimateOutIfOpen;
+           TurnbasedPunListener.OnTurnDecided += HandleTurnDecided;
+           void HandleTurnDecided( bool myTurn )
            {
                if( myTurn )
                {
                    AnimateOutIfOpen();
                }
-           };
+           }
 
-           TurnbasedPunListener.OnDeinit += () =>
+           TurnbasedPunListener.OnDeinit += HandleDeinit;
+           void HandleDeinit()
            {
                Hide( true );
+           }
+
+           mUnsubscribeEvents = () =>
+           {
+               UITurnbased.OnTransitionOutComplete -= HandleTransitionOutComplete;
+               UITurnbased.OnTransitionOutStart -= OnTransitionOutStart;
+               ScenarioLogic.OnScenarioStart -= HandleScenarioStart;
+               AudibleManager.OnAudibleConsumed -= HandleAudibleConsumed;
+               TurnbasedPunListener.OnOpponentKicked -= AnimateOutIfOpen;
+               TurnbasedPunListener.OnTurnDecided -= HandleTurnDecided;
+               TurnbasedPunListener.OnDeinit -= HandleDeinit;
            };
 
            // Starts hidden; the panel only becomes visible through ShowAudibleCardsIfPossible.
@@ -146,6 +157,12 @@ namespace TalmeVia.UI.Audibles
         {
            base.OnHidden();
            mCardBlocker.enabled = false;
+        }
+
+        protected override void OnDestroy()
+        {
+           base.OnDestroy();
+           mUnsubscribeEvents?.Invoke();
         }
 
         #endregion
