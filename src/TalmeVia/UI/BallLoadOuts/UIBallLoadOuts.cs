@@ -244,6 +244,10 @@ namespace TalmeVia.UI.BallLoadOuts
 					string temp = pLoadouts[0];
 					pLoadouts[0] = pLoadouts[ballWithAbilityLevel1Id];
 					pLoadouts[ballWithAbilityLevel1Id] = temp;
+					if (faster5Currve7BallId == 0)
+					{
+						faster5Currve7BallId = ballWithAbilityLevel1Id;
+					}
 				}
 
 				if (faster5Currve7BallId != -1)
