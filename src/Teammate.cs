@@ -69,9 +69,9 @@ public class Teammate : MonoBehaviour {
 
 	private int DirToTarget{
 		get{
-			// Compares own local x with the target's position in own local space, so the sign
+			// Compares own local x with the target's position in the parent's space, so the sign
 			// picks which way to step.
-			Vector3 targetLocalPos = animatorTransform.InverseTransformPoint(targetAnimatorTransform.position);
+			Vector3 targetLocalPos = animatorTransform.parent.InverseTransformPoint(targetAnimatorTransform.position);
 			if( animatorTransform.localPosition.x > targetLocalPos.x )
 				return -1;
 			else if( animatorTransform.localPosition.x < targetLocalPos.x )
@@ -123,10 +123,9 @@ public class Teammate : MonoBehaviour {
 		if(!initialized)
 			return;
 
-		// A frozen defender stops the teammate directly through the animator, bypassing ChangeDir,
-		// so curDir keeps its old value.
+		// A frozen defender stops the teammate through ChangeDir, so curDir tracks the stop.
 		if(target.IsFrozen)
-			animator.SetInteger("Direction", 0);
+			ChangeDir(0);
 		else if(OutOfRange)
 		{
 			// Beyond the outer range the teammate walks toward the target; between the two ranges
