@@ -32,6 +32,7 @@ public class TurnBasedStateLogic : StateBase
     protected override void DeInit()
     {
         base.DeInit();
+        UiOneVsOnePostMatch.OnNewMatchButtonClicked -= OnNewMatchButtonClicked;
         if (mTurnbasedMatchManager != null)
         {
             mTurnbasedMatchManager.DeInit();
