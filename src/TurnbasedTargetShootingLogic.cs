@@ -24,8 +24,8 @@ public class TurnbasedTargetShootingLogic : StateBase {
     #region PRIVATE METHODS
 
     /// <summary>
-    /// Subscribes to the post-match new-match button; nothing shown here unsubscribes, so
-    /// re-entering this state would add a second handler.
+    /// Subscribes to the post-match new-match button; DeInit unsubscribes, so
+    /// re-entering this state does not add a second handler.
     /// </summary>
     protected override void Init() {
         base.Init();
@@ -38,6 +38,7 @@ public class TurnbasedTargetShootingLogic : StateBase {
 
     protected override void DeInit() {
         base.DeInit();
+        UiOneVsOnePostMatch.OnNewMatchButtonClicked -= OnNewMatchButtonClicked;
         // Assumes OnStageSelection ran during Init; if it did not, mTurnbasedMatchManager is null
         // here.
         mTurnbasedMatchManager.DeInit();
