@@ -64,4 +64,9 @@ public class UIAllLeagueTemplate : MonoBehaviour
             leagueName.text = Localization.Get(mLeague.ToLower());
         }
     }
+
+    void OnDestroy()
+    {
+        Localization.onLocalize -= OnLocalize;
+    }
 }
