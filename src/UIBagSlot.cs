@@ -95,6 +95,12 @@ public class UIBagSlot : MonoBehaviour
         mGachaLandedParticleSystem.gameObject.SetActive(false);
     }
 
+    private void OnDestroy()
+    {
+        if (mGachaContent != null)
+            mGachaContent.OnBagSlotStateChange -= OnBagSlotStateChanged;
+    }
+
     public void Initialize(GachaContent gachaContent, int indexNo)
     {
         if (gachaContent == null)
@@ -116,6 +122,8 @@ public class UIBagSlot : MonoBehaviour
             mIsNewGacha = false;
         }
 
+        if (mGachaContent != null)
+            mGachaContent.OnBagSlotStateChange -= OnBagSlotStateChanged;
         mGachaContent = gachaContent;
         // The collider is re-enabled before the state switch so a slot that was empty earlier
         // becomes tappable again; only the empty state turns it off.
