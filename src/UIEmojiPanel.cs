@@ -45,14 +45,22 @@ public class UIEmojiPanel : GuiSingleton<UIEmojiPanel>
     {
         mChatScrollView.onDragFinished                                          += HandleOnDragNotification;
 
-        // Re-enables the collider first because HidePanel only hides while it is enabled.
-        UiEmoji.OnEmojiOrMessageSent                                            += (message) =>
-        {
-            mHideCollider.enabled                                               = true;
-            HidePanel();
-        };
+        UiEmoji.OnEmojiOrMessageSent                                            += HandleEmojiOrMessageSent;
 
         DisableSelf();
+    }
+
+    protected override void OnDestroy()
+    {
+        base.OnDestroy();
+        UiEmoji.OnEmojiOrMessageSent                                            -= HandleEmojiOrMessageSent;
+    }
+
+    // Re-enables the collider first because HidePanel only hides while it is enabled.
+    private void HandleEmojiOrMessageSent(string message)
+    {
+        mHideCollider.enabled                                                   = true;
+        HidePanel();
     }
 
     public override void Show(bool animate = true)
@@ -63,10 +71,11 @@ public class UIEmojiPanel : GuiSingleton<UIEmojiPanel>
         gameObject.SetActive(true);
         // One snap position per nine messages: 20 messages give 3 pages at 0, -w and -2w offset
         // from the start x, with w the panel width.
+        float startX                                                            = (mPosArr != null && mPosArr.Length > 0) ? mPosArr[0] : mChatScrollView.transform.localPosition.x;
         mPosArr                                                                 = new float[(int)System.Math.Ceiling((double)(mChatMessageRoot.childCount / 9f))];
         for(int k = 0; k < mPosArr.Length; k++)
         {
-            mPosArr[k]                                                          = mChatScrollView.transform.localPosition.x - (k * mChatScrollView.panel.GetViewSize().x);
+            mPosArr[k]                                                          = startX - (k * mChatScrollView.panel.GetViewSize().x);
         }
         ResetAnimator();
         mAnimator.SetTrigger("In");
