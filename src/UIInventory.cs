@@ -655,7 +655,7 @@ public class UIInventory : GuiPanel
             }
             mIsLockedItemsPopulated = false;
         }
-        else
+        else if (!UICard._IsLoadoutMode)
         {
             mIsLockedItemsPopulated = false;
         }
@@ -672,7 +672,7 @@ public class UIInventory : GuiPanel
         mSelectedCollectionCard = null;
         mIsCollectionItemsPopulated = false;
 
-        if (mloadout != null)
+        if (mloadout != null && !mIsBagItemsPopulated)
             mloadout.Clear();
         _Scrollview.enabled = true;
         _CardSelectPanel.gameObject.SetActive(false);
