@@ -95,11 +95,11 @@ public class UILeagueLeaderBoard : GuiPanel {
         if (GSConfiguration.mCatalog.common.ContainsKey("max_league_players"))
         {
             maxLeaguePlayers = int.Parse(GSConfiguration.mCatalog.common["max_league_players"].attribute);
-            // Both requests share OnSuccess; whichever answers first fills the table, and
-            // hasPopulated makes the other one a no-op.
+            // Only the league request fills the table through OnSuccess; the global response is
+            // not used here.
             pvpLeague.GetPVPLeaderboard(maxLeaguePlayers, leagueLeaderBoard, OnSuccess, OnFailure);
 
-            GSGlobalLeaderboard.GetGlobalLeaderboard(20, OnSuccess, OnFailure);
+            GSGlobalLeaderboard.GetGlobalLeaderboard(20, inEntries => { }, OnFailure);
         }
 
         if(leagueAtlas == null)
@@ -109,7 +109,9 @@ public class UILeagueLeaderBoard : GuiPanel {
 
         Localization.onLocalize += OnLocalize;
 
-        currentLeague.text = Localization.Get(GetPlayerLeaderboard().ToLower()).ToUpper();
+        string playerLeague = GetPlayerLeaderboard();
+        if (playerLeague != null)
+            currentLeague.text = Localization.Get(playerLeague.ToLower()).ToUpper();
     }
 
     public void OnAllLeagueShowCalled()
@@ -158,7 +160,9 @@ public class UILeagueLeaderBoard : GuiPanel {
         // visit.
         Localization.onLocalize -= OnLocalize;
 
-        currentLeague.text = Localization.Get(GetPlayerLeaderboard().ToLower()).ToUpper();
+        string playerLeague = GetPlayerLeaderboard();
+        if (playerLeague != null)
+            currentLeague.text = Localization.Get(playerLeague.ToLower()).ToUpper();
     }
 
     void OnSuccess(List<LeagueLeaderboardEntry> inLeaderBoardList)
@@ -317,6 +321,7 @@ public class UILeagueLeaderBoard : GuiPanel {
 
         timerText.text = Localization.Get("ends_in") + " " + TimeUtilities.GetLargeTimerString(timeRemaining);
 
+        ServerTimeManager.pInstance.OnServerUpdateElapsedTime -= HandleServerUpdateElapsedTime;
         ServerTimeManager.pInstance.OnServerUpdateElapsedTime += HandleServerUpdateElapsedTime;
     }
 
@@ -338,6 +343,8 @@ public class UILeagueLeaderBoard : GuiPanel {
     void DeInit()
     {
         hasPopulated = false;
+
+        ServerTimeManager.pInstance.OnServerUpdateElapsedTime -= HandleServerUpdateElapsedTime;
 
         //Destroy previous
         for (int i = 0; i < mMainTable.transform.childCount; i++)
