@@ -317,6 +317,8 @@ public class UIPlayerProfile : GuiPanel , ISetter
         // Only a login started from this panel shows the connected message and switches the player
         // to the Facebook avatar.
         mFacebookClickNotifiedFromThisBehaviour = true;
+  FacebookManager.Instance.OnLogin -= LoginResult;
+  FacebookManager.Instance.OnLogin += LoginResult;
   FacebookManager.Instance.Login(null);
  }  
 
