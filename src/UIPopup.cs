@@ -420,14 +420,16 @@ public class PopupPanel : GuiPanel
 
 	void HandleBtnOkayOnClicked(GameObject obj)
 	{
-		if(OnOkayClicked != null)
-		{
-			// The callback runs before the hide. A callback that opens a new popup has its
-			// handlers cleared straight away by HidePanel.
-			OnOkayClicked();
-		}
+		System.Action onOkay = OnOkayClicked;
 
 		HidePanel(true);
+
+		if(onOkay != null)
+		{
+			// The callback runs after the hide, so a callback that opens a new popup keeps its
+			// handlers.
+			onOkay();
+		}
 	}
 
 	void HandleBtnCancelOnClicked(GameObject obj)
