@@ -20,6 +20,7 @@ public partial class UiAddFriends : GuiPanel
 	public UiFriendItem[] _RandomPlayers;
 	private List<CGPlayerInfo> mGlobalRandomPlayers = new List<CGPlayerInfo>();
 	private int mCurrentIndex = 0;
+	private string mRequestedBuddyCode = string.Empty;
 	
 	public void OnClickAdd(string buddyCode)
 	{
@@ -36,6 +37,7 @@ public partial class UiAddFriends : GuiPanel
 			return;
 		}
         UiLoadingCursor.Show(true);
+        mRequestedBuddyCode = buddyCode;
         GSBuddySystem.AddBuddy(buddyCode, OnBuddyRequestSentGS);
 	}
 
@@ -255,7 +257,7 @@ public partial class UiAddFriends : GuiPanel
 
 	public void OnClickAddRandom(UiFriendItem item)
 	{
-		OnClickAdd(item.pFriendInfo._BuddyCode);
+		OnClickAdd(item.pFriendInfoGS.buddyCode);
 	}
 
     public void OnClickShareBuddyCode()
@@ -301,11 +303,11 @@ public partial class UiAddFriends : GuiPanel
             UiLoadingCursor.Show(false);
             NotificationPanel.ShowUI(Localization.Get("friend_request_sent"));
 
-            // This reads the label that OnEnable fills with the player's own code.
-            var buddyCode = _BuddyCode.text;
+            // This reads the code that the last add request was sent for.
+            var buddyCode = mRequestedBuddyCode;
 
             mGlobalRandomPlayersGS.RemoveAll(e => e.buddyCode == buddyCode);
-            ReplacePlayerGS(Array.FindIndex(_RandomPlayers, e => e != null && e.pFriendInfo != null && e.pFriendInfo._BuddyCode == buddyCode));
+            ReplacePlayerGS(Array.FindIndex(_RandomPlayers, e => e != null && e.pFriendInfoGS != null && e.pFriendInfoGS.buddyCode == buddyCode));
         }
         else
         {
