@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 using SelneRa.SoccerHeroes.Gameplay.Bag;
 using SelneRa.SoccerHeroes.Gameplay.Cards;
 using SelneRa.SoccerHeroes.UI.Bag;
@@ -104,7 +105,7 @@ public class UiBagBallsRewardItem : UIBagRewardItem {
 
         // Clears handlers left from an earlier reward so that only this reward's completion logic
         // runs when the tween ends.
-        _ProgressBar.onFinished.ForEach(p => _ProgressBar.RemoveOnFinished(p));
+        _ProgressBar.onFinished.ToList().ForEach(p => _ProgressBar.RemoveOnFinished(p));
         _ProgressBar.AddOnFinished(() => {
             // Taps are turned back on only when the bar has finished filling.
             UiRewardsBagScreen.pAcceptTaps = true;
