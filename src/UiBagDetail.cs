@@ -676,6 +676,8 @@ public class UiBagDetail : GuiPanel
     void OnClickStore()
     {
         UiMiniStore.OnClickStore -= OnClickStore;
+        if (mCurrentGachaContent != null)
+            mCurrentGachaContent.OnBagSlotStateChange -= OnBagSlotStateChanged;
         if (_DestroyOnHide)
         {
             Destroy(gameObject);
