@@ -322,6 +322,7 @@ public class UiBagOpen : GuiPanel
             // count starts at -1 and goes up once for each reward it passes, so it ends up as the
             // index of the current reward in that fixed order.
             int count = -1;
+            if (mCurrentReward.currencies != null)
             foreach (Currencies key in mCurrentReward.currencies.Keys)
             {
                 count++;
@@ -388,8 +389,8 @@ public class UiBagOpen : GuiPanel
                     if (count >= mCurrentRewardNo)
                     {
                         // The card is added to the summary list even when the item is not in the
-                        // catalog. In that case no description is set and the call returns without
-                        // moving mCurrentRewardNo forward.
+                        // catalog. In that case no description is set, mCurrentRewardNo still moves
+                        // forward and the call returns.
                         UICard itemCard = InstantiateCard(item.id, mCurrentReward.items[index].qty, 5, null, item.id);
 
                         if (GSConfiguration.mCatalog.gameItems.ContainsKey(item.id))
@@ -431,6 +432,8 @@ public class UiBagOpen : GuiPanel
                             }
                             return;
                         }
+                        mCurrentRewardNo++;
+                        return;
                     }
                 }
             }
@@ -561,7 +564,7 @@ public class UiBagOpen : GuiPanel
         {
             // Cards with a name come from items and are looked up in the catalog; currency cards
             // have an empty name.
-            if (!string.IsNullOrEmpty(card.name) && GetGameItem(card.name).type == GameItem.ItemType.Ball)
+            if (!string.IsNullOrEmpty(card.name) && GSConfiguration.mCatalog.gameItems.ContainsKey(card.name) && GetGameItem(card.name).type == GameItem.ItemType.Ball)
             {
                 card.SetBallPrimaryType(card.name);
             }
