@@ -140,11 +140,12 @@ public class UiBallsMenuItem : MonoBehaviour
         _BallPopUp._BallProgressText.text = BRADADEX.WebService.GSEquipment.GetSoftCurrencyCostRequiredToUpgrate(mInventoryItem.upgradePath, item.Value.level,BRADADEX.WebService.GSConfiguration.mCatalog)+"/"+
         BRADADEX.WebService.GSEquipment.GetSoftCurrencyCostRequiredToUpgrate(mInventoryItem.upgradePath, item.Value.level+1,BRADADEX.WebService.GSConfiguration.mCatalog);
 
-        // The gains read levels[level], one past the current entry, so the item needs a next level
-        // defined; at the top level this index throws.
-        float upgradeingCurve = mInventoryItem.levels[item.Value.level].curve-mInventoryItem.levels[item.Value.level-1].curve;
-        float upgradeingSpeed = mInventoryItem.levels[item.Value.level].speed-mInventoryItem.levels[item.Value.level-1].speed;
-        float upgradeingAccuracy = mInventoryItem.levels[item.Value.level].accuracy-mInventoryItem.levels[item.Value.level-1].accuracy;
+        // The gains read levels[level], one past the current entry; at the top level there is no
+        // next entry, so the gains are zero.
+        bool hasNextLevel = item.Value.level < mInventoryItem.levels.Count;
+        float upgradeingCurve = hasNextLevel ? mInventoryItem.levels[item.Value.level].curve-mInventoryItem.levels[item.Value.level-1].curve : 0f;
+        float upgradeingSpeed = hasNextLevel ? mInventoryItem.levels[item.Value.level].speed-mInventoryItem.levels[item.Value.level-1].speed : 0f;
+        float upgradeingAccuracy = hasNextLevel ? mInventoryItem.levels[item.Value.level].accuracy-mInventoryItem.levels[item.Value.level-1].accuracy : 0f;
         // A gain of zero or less leaves the label blank rather than showing "+%0" or a negative
         // value.
         if(upgradeingCurve>0)
