@@ -66,7 +66,7 @@ public partial class UiChallengeItem : MonoBehaviour
 			else
 			{
 				_RefundText.text = string.Format(Localization.Get("challenge_reject_text"), mChallengeData.OpponentName, mChallengeData.BetMedalAmount);
-				MedalSystemManager.AddOrDeductCurrentAmount(mChallengeData.BetAmount, true);
+				MedalSystemManager.AddOrDeductCurrentAmount(mChallengeData.BetMedalAmount, true);
 			}
             // Picks the uuid whose profile picture is shown: the first receiver if expired, else
             // the challenger.
@@ -283,7 +283,7 @@ public partial class UiChallengeItem : MonoBehaviour
 				}
 				else
 				{
-					MedalSystemManager.AddOrDeductCurrentAmount(mChallengeData.BetAmount, true);
+					MedalSystemManager.AddOrDeductCurrentAmount(mChallengeData.BetMedalAmount, true);
 				}
 			}
 
