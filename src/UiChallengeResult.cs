@@ -135,13 +135,15 @@ public class UiChallengeResult : GuiPanel
 			_OpponentWinEffects.SetActive(!hasLocalPlayerWon);
 
 			youActuallyWon = hasLocalPlayerWon ? "youWin" : "you_lose";
-			if (hasLocalPlayerWon)
+			bool isResultFinal = mChallengeData.State == CGChallengeData.ChallengeState.Completed;
+			if (hasLocalPlayerWon && isResultFinal)
 			{
 				UserData.pInstance.TotalPWFWon++;
 			}
 
 			// Draws neither extend nor break the ChallengeFriends streak.
-			UserData.UpdateStreakFor("ChallengeFriends", hasLocalPlayerWon, true);
+			if (isResultFinal)
+				UserData.UpdateStreakFor("ChallengeFriends", hasLocalPlayerWon, true);
 		}
 		
 		// Completed and Rejected show the result group; any other state shows the reply buttons
@@ -190,7 +192,7 @@ public class UiChallengeResult : GuiPanel
 			}
 			else
 			{
-				MedalSystemManager.AddOrDeductCurrentAmount(mChallengeData.RewardMedalAmount, true);
+				MedalSystemManager.AddOrDeductCurrentAmount(mChallengeData.BetMedalAmount, true);
 			}
 		}
 		else if (mChallengeData.State == CGChallengeData.ChallengeState.Completed)
