@@ -136,6 +136,11 @@ public class UiChallenges : MonoBehaviour
 
 			UiLoadingCursor.Show(false);
 		}
+		else
+		{
+			UpdateChallengesCount(0);
+			UiLoadingCursor.Show(false);
+		}
 		
 	}
 
@@ -186,7 +191,13 @@ public class UiChallenges : MonoBehaviour
 
 		_Grid.DelayedReposition(null);
 		// The delay gives the grid time to reposition before the empty-state check.
-		this.Invoke("UpdateChallengesCount", 0.25f);
+		this.Invoke("UpdateChallengesCountAfterStatus", 0.25f);
+	}
+
+	private void UpdateChallengesCountAfterStatus()
+	{
+		List<CGChallengeData> history = PWFModeManager.GetSavedChallenges();
+		UpdateChallengesCount(mChallenges.Count + (history != null ? history.Count : 0));
 	}
 
 
