@@ -18,7 +18,7 @@ public class UiChallengesMenu : CGUIMenu
 	{
 		ClearMenu();
 
-		mChallenges = inData;
+		mChallenges = inData ?? new List<ChallengesData>();
 		// An empty or null list keeps the previous mMaxItems.
 		if (inData != null && inData.Count > 0)
 		{
