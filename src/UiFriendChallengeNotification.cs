@@ -70,6 +70,7 @@ public class UiFriendChallengeNotification : SelneRa.NotificationsBase
 		}
 		else if (UserData.GetSoftcurrency() >= mArena._BetAmount)
 		{
+			mChallengedRoomInfo = _Notification._RoomToJoin;
 			// Checks the current lobby list so a room that is closed or gone is not joined.
 			List<RoomInfo> rooms = new List<RoomInfo>(PhotonNetwork.GetRoomList());
 			RoomInfo roomInfo = rooms.Find((RoomInfo room) => { return room.Name == mChallengedRoomInfo.Name; });
