@@ -42,10 +42,10 @@ public class UiFriends : MonoBehaviour {
     }
 
 	void HandleNoFriends() {
-		// The edit button and the no-friends notice are exclusive, based on the count in the older
-		// pFriends list, not pFriendsGS.
-		_EditButton.gameObject.SetActive((FriendManager.pInstance.pFriends.Count == 0) ? (false) : (true));
-		_NoFriends.SetActive((FriendManager.pInstance.pFriends.Count == 0) ? (true) : (false));	
+		// The edit button and the no-friends notice are exclusive, based on the count in the
+		// pFriendsGS list that the screen displays.
+		_EditButton.gameObject.SetActive((FriendManager.pInstance.pFriendsGS.Count == 0) ? (false) : (true));
+		_NoFriends.SetActive((FriendManager.pInstance.pFriendsGS.Count == 0) ? (true) : (false));	
 	}
 	
 	public void OnClickEdit() {
