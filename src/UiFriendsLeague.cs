@@ -52,7 +52,7 @@ public class UiFriendsLeague : GuiPanel
         }
         else if (inEvent == WebServiceEvent.ERROR)
         {
-            UiLoadingCursor.Show(true);
+            UiLoadingCursor.Show(false);
         }
     }
     #endregion
