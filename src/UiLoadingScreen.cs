@@ -54,7 +54,7 @@ public class UiLoadingScreen : BaseBehaviour
         }
 
         SetLoadingOption(MobileUtilities.IsIPhoneX());
-        for (int i = 0; i < _LoadingOption.Length; i++)
+        for (int i = 0; i < loadingOption.Length; i++)
         {
             if (i == value)
             {
