@@ -344,6 +344,9 @@ public class UiOneVsOnePostMatch : GuiSingleton<UiOneVsOnePostMatch>
 	{
 		base.Show(animate);
 
+		playersInMatch = null;
+		playerData = null;
+
 		if(animate)
 		{
             AudioGameplayController.pInstance.PlayWinLooseSound(pIsLocalPlayerWon);
@@ -499,7 +502,7 @@ public class UiOneVsOnePostMatch : GuiSingleton<UiOneVsOnePostMatch>
 
 		if (mCurrentPlayersInfo != null)
 		{
-			// The player list is cached on the first frame and is not refreshed afterwards.
+			// The player list is cached on the first frame after each Show.
 			if (playersInMatch == null)
 				playersInMatch = PlayerManager.GetPlayersAs<Player>(); 
 
@@ -1406,8 +1409,8 @@ public class UiOneVsOnePostMatch : GuiSingleton<UiOneVsOnePostMatch>
 
         if (Singleton<TutorialManager>.Instance.IsTutorialComplete("TutorialvsBot"))
         {
-            // The profile data is built once, on the first click, and reused for the rest of this
-            // screen's lifetime.
+            // The profile data is built on the first click after each Show and reused until the
+            // screen is shown again.
             if (playerData == null)
             {
                 playerData = new PlayerData();
