@@ -181,7 +181,8 @@ public class UiProfile : GuiPanel
 		
 		ShowPlayerStats();
 
-		ChangeProfilePic();
+		if (isLocal)
+			ChangeProfilePic();
 	}
 
 	private void SetOverAllStats()
@@ -425,6 +426,12 @@ public class UiProfile : GuiPanel
 					Singleton<GuiManager>.Instance.popupPanel.ShowPanel(Localization.Get("webservice_failed"), string.Empty, null, string.Empty, null, false
 					, false, true, null, false, Localization.Get("error_title"));
 				}
+			}
+			else
+			{
+				UiLoadingCursor.Show(false);
+				Singleton<GuiManager>.Instance.popupPanel.ShowPanel(Localization.Get("webservice_failed"), string.Empty, null, string.Empty, null, false
+				, false, true, null, false, Localization.Get("error_title"));
 			}
 		}
 		else
