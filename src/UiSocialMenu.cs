@@ -70,9 +70,8 @@ public class UiSocialMenu : CGUIMenu
 					gui.OnFriendRejected = null;
 					gui.OnFriendAdded = null;
 					gui.OnFriendAdded += HandleOnFriendAdded;
-					// Rejecting uses the same handler as accepting, so a rejected request is also
-					// passed to FriendManager.AddFriend.
-					gui.OnFriendRejected += HandleOnFriendAdded;
+					// Rejecting only removes the request from the list.
+					gui.OnFriendRejected += HandleOnFriendRejected;
 					gui.Init(data._FriendRequest);
 				}
 				else if (data._FriendRequestAccepted != null && friendAcceptedItem != null)
@@ -132,13 +131,27 @@ public class UiSocialMenu : CGUIMenu
 					friendItem.OnFriendAdded = null;
 					friendItem.OnFriendRejected = null;
 					friendItem.OnFriendAdded += HandleOnFriendAdded;
-					friendItem.OnFriendRejected += HandleOnFriendAdded;
+					friendItem.OnFriendRejected += HandleOnFriendRejected;
 				}
 				else if (data._FriendRequestAccepted != null && friendAcceptedItem != null)
 				{
 					friendAcceptedItem.OnChallengeClicked = null;
 					friendAcceptedItem.OnChallengeClicked += HandleOnAccepted ;
 					friendAcceptedItem.Init(data._FriendRequestAccepted);
+				}
+				else if (data._FriendRequestGS != null && data._FriendRequestGS.displayName != null && friendItem)
+				{
+					friendItem.OnFriendAddedGS = null;
+					friendItem.OnFriendRejectedGS = null;
+					friendItem.OnFriendAddedGS += HandleOnFriendAddedGS;
+					friendItem.OnFriendRejectedGS += HandleOnFriendAddedGS;
+					friendItem.InitGS(data._FriendRequestGS);
+				}
+				else if (data._FriendRequestAceeptedGS != null && data._FriendRequestAceeptedGS.displayName != null && friendAcceptedItem != null)
+				{
+					friendAcceptedItem.OnChallengeClickedGS = null;
+					friendAcceptedItem.OnChallengeClickedGS += HandleOnAcceptedGS;
+					friendAcceptedItem.InitGS(data._FriendRequestAceeptedGS);
 				}
 			}
 		}	
@@ -174,6 +187,20 @@ public class UiSocialMenu : CGUIMenu
 			}
 		}
 		FriendManager.AddFriend (inFriend);
+		PopulateItems (mSocialElements);
+	}
+
+	void HandleOnFriendRejected (CGPlayerInfo inFriend)
+	{
+		if (mSocialElements != null && mSocialElements.Count > 0) {
+			for (int i = 0; i < mSocialElements.Count; i++) {
+				if(mSocialElements[i]._FriendRequest != null && mSocialElements[i]._FriendRequest._BuddyCode == inFriend._BuddyCode){
+
+					mSocialElements.RemoveAt(i);
+					break;
+				}
+			}
+		}
 		PopulateItems (mSocialElements);
 	}
 
