@@ -1450,7 +1450,7 @@ public class UiStageSelection : UiStageSelectionBase
 		}
 		else
 		{
-            profile2d.UserID = UserData.GetPlayerIDGS();
+            profile2d.UserID = mOpponetInfoGS.playerId;
             profile2d.UpdatePicture();
         }
 	}
