@@ -15,7 +15,7 @@ public class UiStageSelectionBase : GuiPanel
 
     protected BagDrop.Multiplayer.Drop.Bag GetBagFor(int tier, GameType gameType)
     {
-        UserData.GameMode.Tier tierData = UserData.pInstance.GetTierInfoForMode(tier, gameType);
+        UserData.GameMode.Tier tierData = UserData.pInstance.GetTierInfoForMode(tier, GetResolvedGameType(gameType));
         if(null != tierData)
         {
             // A missing bag is picked now; the return then reads the bag set during that update,
