@@ -17,6 +17,16 @@ public class UiTieredInfoPopup : GuiPanel
 
 	public void Init( TieredSpender.Tier tier )
 	{
+		// Remove rows of any tier shown before, keeping the template.
+		for( int i = _Table.transform.childCount - 1; i >= 0; i -- )
+		{
+			Transform child = _Table.transform.GetChild( i );
+			if( child.gameObject == _TierRewardsTemplate )
+				continue;
+			child.parent = null;
+			Destroy( child.gameObject );
+		}
+
 		// One row per item and per currency entry, plus one each for energy and unbounded energy
 		// when present; null groups add no rows.
 		if( tier.rewards.items != null )
