@@ -40,6 +40,7 @@ public class UiTieredSpender : GuiPanel
 
 	//Instances
 	long mTimeRemaining;
+	Coroutine mUpdateTimeRoutine;
 	int mBarActiveIndex = -1;
 	//================================================================================================
 
@@ -57,7 +58,7 @@ public class UiTieredSpender : GuiPanel
 
 			StartCoroutine( WaitAndSetUpProgressBar() );
 
-			StartCoroutine( UpdateTime() );
+			mUpdateTimeRoutine = StartCoroutine( UpdateTime() );
 
 			// The last tier is taken as the final goal, so tiers are expected in ascending
 			// triggerValue order and non-empty.
@@ -301,7 +302,11 @@ public class UiTieredSpender : GuiPanel
 		// Reset so the next build again highlights the first unmet tier.
 		UiTieredSpenderItem._TierSelected = false;
 
-		StopCoroutine( UpdateTime() );
+		if( mUpdateTimeRoutine != null )
+		{
+			StopCoroutine( mUpdateTimeRoutine );
+			mUpdateTimeRoutine = null;
+		}
 
 		mProgressBarData._FinalTierWidget._NextTierValue.gameObject.SetActive( false );
 	}
