@@ -673,6 +673,11 @@ public class UserData
 
         JersyData.Add(JERSY_COLOR, (int)color);
         Save();
+
+        if (statusCallback != null)
+        {
+            statusCallback(true);
+        }
     }
 
     public object GetJersyDataByKey(string key)
@@ -888,6 +893,7 @@ public class UserData
     // Resets ALL player data
     public static void ResetPlayerData()
     {
+        mInstance = null;
         UserData lNewData = CreateDefaultUserData();
         Save();
     }
