@@ -77,22 +77,35 @@ public class WindManager : MonoBehaviour
         PrototypePlayer.OnKickImpactTrigger += StartWindEffect;
         mScenarioLogic.OnScenarioComplete += StopWindEffect;
         ScenarioLogic.OnScenarioStart += OnScenarioStart;
-        UITurnbased.OnTransitionOutComplete += (bool obj) =>
-        {
-            // The panel only shows when there is wind to display.
-            if(mWindForce != 0)
-                mPanelWind.SetActive(true);
-        };
-        UITurnbased.OnTransitionInStart += (bool obj) =>
-        {
-            // The panel is hidden while a screen transition comes in.
-            mPanelWind.SetActive(false);
-        };
+        UITurnbased.OnTransitionOutComplete += OnTransitionOutComplete;
+        UITurnbased.OnTransitionInStart += OnTransitionInStart;
 
         mPanelWind.SetActive(false);
         // FixedUpdate stays off until a kick starts the wind, so the ball is not pushed before
         // then.
         this.enabled = false;
+    }
+
+    private void OnDestroy()
+    {
+        PrototypePlayer.OnKickImpactTrigger -= StartWindEffect;
+        mScenarioLogic.OnScenarioComplete -= StopWindEffect;
+        ScenarioLogic.OnScenarioStart -= OnScenarioStart;
+        UITurnbased.OnTransitionOutComplete -= OnTransitionOutComplete;
+        UITurnbased.OnTransitionInStart -= OnTransitionInStart;
+    }
+
+    private void OnTransitionOutComplete(bool obj)
+    {
+        // The panel only shows when there is wind to display.
+        if(mWindForce != 0)
+            mPanelWind.SetActive(true);
+    }
+
+    private void OnTransitionInStart(bool obj)
+    {
+        // The panel is hidden while a screen transition comes in.
+        mPanelWind.SetActive(false);
     }
 
     private void FixedUpdate() 
