@@ -31,9 +31,10 @@ public class localizeMe : MonoBehaviour {
 				mLblToLocalize.text = Localization.Get (mLocalizeKey);
 				
 			} else {
-				// After a first lookup the text is the translated value, so a later language
-				// change looks that up as a key.
-				mLblToLocalize.text = Localization.Get (mLblToLocalize.text);
+				// After a first lookup the text is the translated value, so keep the
+				// original text as the key for later language changes.
+				mLocalizeKey = mLblToLocalize.text;
+				mLblToLocalize.text = Localization.Get (mLocalizeKey);
 			}
 		}
 	}
