@@ -344,11 +344,10 @@ namespace Host
 				stage._MarkerParent = Node("Markers", stage.transform, Vector3.zero);
 				for (int m = 0; m < levels; m++)
 					Node("Marker" + (m + 1).ToString("00"), stage._MarkerParent, new Vector3(0f, 0f, length / levels * m));
-				// A stage's first level takes the gift marker at its level index, the others the one at their place in
-				// the stage.
+				// Each level takes the gift marker at its place in the stage.
 				stage._GiftMarkerParent = Node("GiftMarkers", stage.transform, Vector3.zero);
-				for (int m = 0; m < stage._StartIndex + levels; m++)
-					Node("GiftMarker" + (m + 1).ToString("00"), stage._GiftMarkerParent, new Vector3(1f, 0f, length / levels * (m % levels)));
+				for (int m = 0; m < levels; m++)
+					Node("GiftMarker" + (m + 1).ToString("00"), stage._GiftMarkerParent, new Vector3(1f, 0f, length / levels * m));
 			}
 			map._CameraTransform = Node("MapCamera", map.transform, Vector3.zero);
 			return map;
