@@ -184,6 +184,19 @@ public class SocialTests : IDisposable
 		Assert.Equal(3, UserData.pPlayer.level);
 	}
 
+	// A result the server answers with an error leaves the player's level, XP, cash and arena as they were.
+	[Fact]
+	public void ResultAnsweredWithAnErrorKeepsTheLevelXpCashAndArena()
+	{
+		Answer("offerStart", "{\"scriptData\":{\"offers\":[]}}");
+		Answer("gameResult", "{\"@class\": \".LogEventResponse\", \"error\": {\"gameResult\": \"UNAVAILABLE\"}, \"scriptData\": {}}");
+		Boot();
+		var before = (UserData.pPlayer.level, UserData.pPlayer.xp, UserData.pPlayer.hardCurrency, UserData.pPlayer.arenaTier);
+		PlayQuickMatchAndGoBack();
+		Assert.NotNull(LastRequest("gameResult"));
+		Assert.Equal(before, (UserData.pPlayer.level, UserData.pPlayer.xp, UserData.pPlayer.hardCurrency, UserData.pPlayer.arenaTier));
+	}
+
 	static void PlayMatchAndCollect(string credits)
 	{
 		PlayQuickMatchAndGoBack();
