@@ -846,7 +846,11 @@ public class CareerMapHUD : GuiPanel
 			}
 			else
 			{
-				DateTime refillTime = DateTime.Parse(lastEnergyRefillDate);
+				// An unparsable stored date, e.g. one written under another culture, counts as an
+				// earlier day.
+				DateTime refillTime;
+				if(!DateTime.TryParse(lastEnergyRefillDate, out refillTime))
+					refillTime = DateTime.MinValue;
 				// Only calendar dates are compared, so times of day do not matter. Example: a
 				// refill at 23:50 and a check at 00:05 the next day give Days = 1.
 				TimeSpan timeSpan = ServerTime.pCurrentTime.Date.Subtract(refillTime.Date);
@@ -978,7 +982,10 @@ public class CareerMapHUD : GuiPanel
 		}
 		else
 		{
-			DateTime rewardTime = DateTime.Parse(lastCoinsRewardDate);
+			// An unparsable stored date counts as an earlier day.
+			DateTime rewardTime;
+			if(!DateTime.TryParse(lastCoinsRewardDate, out rewardTime))
+				rewardTime = DateTime.MinValue;
 			TimeSpan timeSpan = ServerTime.pCurrentTime.Date.Subtract(rewardTime.Date);
 			
 			// Check if coins were already rewarded for today
@@ -1000,7 +1007,10 @@ public class CareerMapHUD : GuiPanel
 		}
 		else
 		{
-			DateTime rewardTime = DateTime.Parse(lastCashRewardDate);
+			// An unparsable stored date counts as an earlier day.
+			DateTime rewardTime;
+			if(!DateTime.TryParse(lastCashRewardDate, out rewardTime))
+				rewardTime = DateTime.MinValue;
 			TimeSpan timeSpan = ServerTime.pCurrentTime.Date.Subtract(rewardTime.Date);
 			
 			// Check if cash was already rewarded for today
