@@ -306,6 +306,34 @@ public class EconomyTests : IDisposable
 	}
 
 	[Fact]
+	public void OkThatClosesTheJerseyPanelLeavesTheNextOkToLeaveTheLockerRoom()
+	{
+		// The player owns a second shirt.
+		string login = Path.Combine(mData, "DeviceAuthenticationRequest.json");
+		Newtonsoft.Json.Linq.JObject answer = Newtonsoft.Json.Linq.JObject.Parse(File.ReadAllText(login));
+		answer["scriptData"]["player"]["inventory"]["tshirt_blue"] = Newtonsoft.Json.Linq.JObject.Parse(@"{""_id"": ""tshirt_blue"", ""level"": 1, ""owned"": 1, ""itemType"": ""HalfSleeve""}");
+		File.WriteAllText(login, answer.ToString());
+		Boot();
+		LockerRoomPanel panel = GuiSingleton<UiMainMenu>.Instance._LockerRoomPanel;
+		string shirt = Mannequin.Instance.shirt.ID == "tshirt_white" ? "tshirt_blue" : "tshirt_white";
+		int sent = GSLocalServer.Requests.FindAll(r => r.GetString("eventKey") == "equipmentSaveEquipped").Count;
+		Tab(bar => bar.OnClickLockerRoom());
+		panel.SelectArticleTab(ArticleType.Shirt, GameItem.Subcategory.None);
+		EngineLoop.Run(3);
+		Tap(panel.itemPanel.GetItemWithID(shirt));
+
+		// The jersey's print panel is opened; the first OK closes it, the second leaves with the new shirt.
+		panel.customJerseyPanel.OnClickOpen();
+		panel.OnClickOk();
+		EngineLoop.Run(3);
+		Assert.False(panel.customJerseyPanel._isOpen);
+		panel.OnClickOk();
+		EngineLoop.Run(60);
+		Assert.Equal(sent + 1, GSLocalServer.Requests.FindAll(r => r.GetString("eventKey") == "equipmentSaveEquipped").Count);
+		Assert.Equal(shirt, LastRequest("equipmentSaveEquipped").GetGSData("equippedItems").GetString("HalfSleeve"));
+	}
+
+	[Fact]
 	public void BagClosedAfterALockerRoomVisitStillRefreshesTheNotifications()
 	{
 		Boot();
