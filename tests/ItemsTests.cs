@@ -171,6 +171,21 @@ public class ItemsTests : IDisposable
 	}
 
 	[Fact]
+	public void CareerLevelsBagAlreadyOpenedIsNotListedAgainWhenTheLevelIsWonOnceMore()
+	{
+		CareerMapAudioManager._FadeBGStarted = false;
+		EconomyTests.Boot();
+		// The first three levels were won with all their balls, and level 3's bag was opened.
+		for (int level = 0; level < 3; level++)
+			UserData.pInstance.pCareerProgress.Add(new MatchInfo { index = level, matchBalls = new[] { true, true, true }, bagAwarded = level == 2 });
+		GuiSingleton<UiMainMenu>.Instance.OnModeSelect("Career Map");
+		Assert.True(EngineLoop.RunUntil(() => CareerTests.State == States.CareerMap, 60));
+
+		WinCareerLevel(2);
+		Assert.Null(CareerTests.Find<PostMatchPanel>()._ItemListTable.transform.Find("Bag Reward"));
+	}
+
+	[Fact]
 	public void BallsTabShowsTheOwnedBallsAndABallsDetailsUpgradeIt()
 	{
 		EconomyTests.Boot();
