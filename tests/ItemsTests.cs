@@ -300,6 +300,17 @@ public class ItemsTests : IDisposable
 	}
 
 	[Fact]
+	public void BallCardsABagGivesAreAllCountedUpToTheBallsNeed()
+	{
+		EconomyTests.Boot();
+		// A bag's two cards of a ball count as two; one more reaches the three the ball needs.
+		BagManager.AwardPlayersReward(new List<BagManager.Reward> { new BagManager.Reward("ball_curver", Item.Type.BallCard, 2, "Common") });
+		Assert.Equal(2, SelneRa.SoccerHeroes.Gameplay.Cards.CardManager.GetOwnedForItem("ball_curver"));
+		BagManager.AwardPlayersReward(new List<BagManager.Reward> { new BagManager.Reward("ball_curver", Item.Type.BallCard, 1, "Common") });
+		Assert.Equal(3, SelneRa.SoccerHeroes.Gameplay.Cards.CardManager.GetOwnedForItem("ball_curver"));
+	}
+
+	[Fact]
 	public void AchievementReachingItsTierThroughTheManagerBecomesClaimable()
 	{
 		TestGame.Configuration(mData, c =>
