@@ -327,6 +327,25 @@ public class SocialTests : IDisposable
 		Assert.StartsWith("23:59:", Text(panel, "Center/Timer"));
 	}
 
+	// J45: a spin the server refuses stops the wheel with no reward; the panel can be left and the spin tried again.
+	[Fact]
+	public void DailySpinTheServerRefusesGrantsNothingAndLetsThePlayerLeaveOrSpinAgain()
+	{
+		Answer("dailySpinnerRedeem", @"{""error"": {""code"": ""FAILED""}}");
+		Boot();
+		Home.HandleOnMiniGameClicked();
+		Assert.True(EngineLoop.RunUntil(() => Shown<UISpinPanel>() != null, 5));
+		UISpinPanel panel = Shown<UISpinPanel>();
+		Assert.True(EngineLoop.RunUntil(() => panel._SpinButton.enabled, 180));
+		int cash = UserData.pPlayer.softCurrency;
+
+		panel.OnSpinStart();
+		Assert.True(EngineLoop.RunUntil(() => panel._BackButton.gameObject.activeSelf, 600));
+		Assert.False(panel._SpinnerRewardPopUp.gameObject.activeSelf);
+		Assert.Equal(cash, UserData.pPlayer.softCurrency);
+		Assert.True(EngineLoop.RunUntil(() => panel._SpinButton.enabled, 180));
+	}
+
 	// J48: leaving the app with tickets short of full schedules the tickets-full notification.
 	[Fact]
 	public void LosingFocusWithTicketsShortSchedulesTheTicketsFullNotification()
