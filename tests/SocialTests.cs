@@ -108,6 +108,24 @@ public class SocialTests : IDisposable
 		Assert.Equal("3", Text(league, "GlobalLeaderboard/LocalPlayerDetails/mPlayerRank"));
 	}
 
+	// J39: a player not yet placed in a league (no league on the account) opens the league screen, which comes in.
+	[Fact]
+	public void LeagueTabOpensForAPlayerNotYetInALeague()
+	{
+		mData = TestGame.CopyServerData("social");
+		string auth = Path.Combine(mData, "DeviceAuthenticationRequest.json");
+		Newtonsoft.Json.Linq.JObject answer = Newtonsoft.Json.Linq.JObject.Parse(File.ReadAllText(auth));
+		answer["scriptData"]["player"]["leagueLeaderboard"] = "";
+		File.WriteAllText(auth, answer.ToString());
+		Boot();
+		UILeagueLeaderBoard league = GuiSingleton<UiMainMenu>.Instance._LeaderBoard;
+		GuiSingleton<UiBottomBar>.Instance.OnClickLeague();
+		EngineLoop.Run(5);
+
+		Assert.True(league.gameObject.activeInHierarchy);
+		Assert.Equal(UiMainMenu.MainScreenType.LEAGUE, GuiSingleton<UiMainMenu>.Instance.pEndScreenType);
+	}
+
 	// J40: a reward the last league week left shows its popup with the bag when the user comes back to the home screen.
 	[Fact]
 	public void PendingLeagueRewardShowsItsPopupWithTheBag()
@@ -239,6 +257,19 @@ public class SocialTests : IDisposable
 		Assert.Equal("LENA22", LastRequest("buddyAdd").GetString("buddyCode"));
 		Assert.Equal(Localization.Get("friend_request_sent"), Text(add, "Notifier/mMessageLabel"));
 		Assert.True(UserData.pPlayer.pHasBuddies);
+	}
+
+	// J41: a user whose buddies the list shows gets no no-friends notice, and the edit button is there.
+	[Fact]
+	public void FriendsListWithBuddiesShowsNoNoFriendsNotice()
+	{
+		Boot();
+		Home.OnFriendsButtonClick();
+		EngineLoop.Run(5);
+		UiFriends list = Shown<UiFriends>();
+		Assert.NotEmpty(list.GetComponentsInChildren<UiFriendItem>());
+		Assert.False(list._NoFriends.activeSelf);
+		Assert.True(list._EditButton.gameObject.activeSelf);
 	}
 
 	// J44/J41: an achievement reward that waits (the shipped progress: the first victory reached, not claimed) shows its
