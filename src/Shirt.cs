@@ -121,11 +121,12 @@ public class Shirt : ClothingArticle
     {
         if (inEvent == SelneRa.ResourceEvent.COMPLETE)
         {
-            // A missing asset returns before setting the loaded flag, so waiting on that flag
-            // would not end, unlike on a failed load.
+            // A missing asset sets the loaded flag before returning, as a failed load does, so
+            // waiting on that flag ends.
             if (inObject == null)
             {
                 CGDebug.LogException("Shirt could not be found at path: " + inURL, CGDebug.Priority.High);
+                mLoadedShirt = true;
                 return;
             }
             // Destroy the previous shirt.
