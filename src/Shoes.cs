@@ -106,10 +106,11 @@ public class Shoes : ClothingArticle
     {
         if (inEvent == SelneRa.ResourceEvent.COMPLETE)
         {
-            // A missing asset leaves the loaded flag unset; a failed load sets it.
+            // A missing asset sets the loaded flag, as a failed load does.
             if (inObject == null)
             {
                 SelneRa.CGDebug.LogException("Shoes could not be found at path: " + inURL, SelneRa.CGDebug.Priority.High);
+                mLoadedShoes = true;
                 return;
             }
 
