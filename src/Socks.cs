@@ -103,6 +103,7 @@ public class Socks : ClothingArticle
 			if (inObject == null)
 			{
 				SelneRa.CGDebug.LogException("Socks could not be found at path: " + inURL, SelneRa.CGDebug.Priority.High);
+				mLoadedSocks = true;
 				return;
 			}
 			
