@@ -67,9 +67,9 @@ using System.Collections.Generic;
         public override void Apply()
         {
             modifiedComponent = Mannequin.Instance.eyewearRenderer;
-            // Pointing oldEyewear at itself makes the completion handler skip removal, so the
-            // previous eyewear passed to Apply(Eyewear) is not removed by the load.
-            oldEyewear = this;
+            // The previous eyewear passed to Apply(Eyewear) is kept, so the completion handler
+            // removes it once the load arrives.
+            if (oldEyewear == null) oldEyewear = this;
             Load();
         }
 
