@@ -5,7 +5,7 @@ using Newtonsoft.Json.Linq;
 using UnityEngine;
 using Xunit;
 
-/// <summary>The player's account from the start (J4, J5, J52): Facebook connect answered cancelled, the save kept across a
+/// <summary>The player's account from the start: Facebook connect answered cancelled, the save kept across a
 /// restart or re-created when damaged, and a played match's analytics events.</summary>
 public class AccountTests : IDisposable
 {
@@ -37,7 +37,7 @@ public class AccountTests : IDisposable
 		Assert.True(EngineLoop.RunUntil(() => CareerTests.State == States.PostMatch && CareerTests.Find<PostMatchPanel>().isShown, 900));
 	}
 
-	// J4: the home screen's Facebook button, answered cancelled (the stand-in's only answer): the guest stays, the failure
+	// The home screen's Facebook button, answered cancelled (the stand-in's only answer): the guest stays, the failure
 	// is told, and the loading cursor goes, each time it is tapped.
 	[Fact]
 	public void FacebookConnectAnsweredCancelledKeepsTheGuest()
@@ -59,7 +59,7 @@ public class AccountTests : IDisposable
 		Assert.DoesNotContain(GSLocalServer.Requests, r => GSLocalServer.AnswerName(r) == "FacebookConnectRequest");
 	}
 
-	// J5: the career progress of a won match is read back at the next start; a damaged save is replaced by a new
+	// The career progress of a won match is read back at the next start; a damaged save is replaced by a new
 	// player's, and the game still reaches the menu.
 	[Fact]
 	public void SaveIsKeptAcrossARestartAndADamagedOneIsMadeAnew()
@@ -83,7 +83,7 @@ public class AccountTests : IDisposable
 		Assert.Empty(JObject.Parse(PlayerPrefs.GetString("playerData.json"))["pCareerProgress"]);
 	}
 
-	// J52: a career match played and its results closed reach the analytics with the goals scored.
+	// A career match played and its results closed reach the analytics with the goals scored.
 	[Fact]
 	public void PlayedMatchSendsItsAnalyticsEvents()
 	{

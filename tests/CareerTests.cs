@@ -4,7 +4,7 @@ using GameSparks.Core;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Career jobs from the start (J11-J14, J50, J56): the map, a match played with swipes on the input
+/// <summary>Career jobs from the start: the map, a match played with swipes on the input
 /// stand-in, won to the results and the next match, lost to the fail panel, paused and given up.</summary>
 public class CareerTests : IDisposable
 {

@@ -4,7 +4,7 @@ using SelneRa;
 using UnityEngine;
 using Xunit;
 
-/// <summary>The core the jobs rest on (issue 6), from the start: jobs J6 server time, J7 connectivity, J8 content
+/// <summary>The core the jobs rest on, from the start: server time, connectivity, content
 /// loading.</summary>
 public class CoreTests : IDisposable
 {
@@ -70,7 +70,7 @@ public class CoreTests : IDisposable
 		Assert.False(gui._TransitionPanel.gameObject.activeSelf);
 	}
 
-	// J8: a start finds every article and picture it asks for: the catalogue's default facial hair, the store's video
+	// A start finds every article and picture it asks for: the catalogue's default facial hair, the store's video
 	// card and the gear bag's shirt (given at the start to a device that played the onboarding to its third match).
 	[Fact]
 	public void StartFindsTheDefaultArticlesAndTheCardPreviewsItAsksFor()

@@ -4,7 +4,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// Data files the jobs read (issue 14), each through its real reader, and the result the job that
+/// Data files the jobs read, each through its real reader, and the result the job that
 /// rests on it gives. (Quality tiers: SocialTests; stage packs: CareerTests.)
 /// </summary>
 public class DataTests

@@ -8,7 +8,7 @@ using SelneRa.UI.Locker.Customisation;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Economy jobs (issue 23; jobs J28-J32, J50-J54) from the start: the store tab, purchases, deals, offers, the sale
+/// <summary>Economy jobs from the start: the store tab, purchases, deals, offers, the sale
 /// promotion, videos, surveys and VIP; then the rules they rest on.</summary>
 public class EconomyTests : IDisposable
 {

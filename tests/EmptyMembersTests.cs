@@ -8,7 +8,7 @@ using SelneRa.SoccerHeroes.Gameplay.MedalSystem;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Members the first commit left empty (issue 20), through their callers from the host's start. The lives
+/// <summary>Members the first commit left empty, through their callers from the host's start. The lives
 /// panel, the match headers and the stage/tournament selection panels are not in the scene yet: their callers are
 /// not reached.</summary>
 public class EmptyMembersTests : IDisposable

@@ -6,7 +6,7 @@ using GameSparks.Core;
 using UnityEngine;
 using Xunit;
 
-/// <summary>The home screen as a user meets it after the first-time tutorial match (issue 28): the onboarding chain
+/// <summary>The home screen as a user meets it after the first-time tutorial match: the onboarding chain
 /// and the bag slot strip.</summary>
 public class HomeScreenTests : IDisposable
 {

@@ -12,7 +12,7 @@ using UnityEngine;
 using Xunit;
 using Item = SelneRa.SoccerHeroes.XML.Bag.Rewards.Item;
 
-/// <summary>Bags, balls, loadouts and the locker room (issue 23; jobs J33-J37) from the start; then the rules they rest
+/// <summary>Bags, balls, loadouts and the locker room from the start; then the rules they rest
 /// on.</summary>
 public class ItemsTests : IDisposable
 {

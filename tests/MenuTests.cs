@@ -11,7 +11,7 @@ using SelneRa.SoccerHeroes.Gameplay.Avatar;
 using UnityEngine;
 using Xunit;
 
-/// <summary>The home screen's jobs (issue 18; J3, J10, J27, J38, J42, J46, J47, J49, J58), from the host's start into
+/// <summary>The home screen's jobs, from the host's start into
 /// the main menu and the handlers that its buttons call.</summary>
 public class MenuTests : IDisposable
 {

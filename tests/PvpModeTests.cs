@@ -10,7 +10,7 @@ using SelneRa.Networking;
 using UnityEngine;
 using Xunit;
 
-/// <summary>The versus modes from the start (issue 22; jobs J17-J26): quick play against a bot, target shooting, the stage
+/// <summary>The versus modes from the start: quick play against a bot, target shooting, the stage
 /// selection, the knock-out tournament from its list to its winner, a friend's challenge pushed by the server, and the
 /// challenges inbox, on the shipped data.</summary>
 public class PvpModeTests : IDisposable
@@ -449,7 +449,7 @@ public class PvpModeTests : IDisposable
 		EngineLoop.Run(3);
 		UiChallengeResult result = UnityEngine.Object.FindObjectOfType<UiChallengeResult>();
 		Assert.Equal(("5", "3", "YOU WIN!"), (result._MyScore.text, result._OtherPlayerScore.text, result._ChallengeCompleteGroupResult.text));
-		// (the stake paid: waits on UserData.AddSoftCurrency, issue 20)
+		// (the stake paid: waits on UserData.AddSoftCurrency)
 		result.OnClickBack();
 		EngineLoop.Run(3);
 		Assert.Equal("challenge_bob_1", Sent("challengeDelete").GetString("challengeId"));

@@ -4,7 +4,7 @@ using UnityEngine;
 using Xunit;
 using static CareerTests;
 
-/// <summary>Single-player jobs from the start (J9, J15, J16, J26, J55): boosters and the retake in a career match,
+/// <summary>Single-player jobs from the start: boosters and the retake in a career match,
 /// the first-time tutorial match, blitz, the free-kick mini game, the goal's replay in slow motion.</summary>
 public class SinglePlayerTests : IDisposable
 {

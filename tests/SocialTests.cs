@@ -12,7 +12,7 @@ using UnityEngine;
 using Xunit;
 using Host;
 
-/// <summary>Social and meta jobs (J39-J49, J57, J58): from the host's start into the main menu, then the handlers the
+/// <summary>Social and meta jobs: from the host's start into the main menu, then the handlers the
 /// buttons call.</summary>
 public class SocialTests : IDisposable
 {
@@ -82,7 +82,7 @@ public class SocialTests : IDisposable
 		return UnityEngine.Object.FindObjectsOfType<T>().FirstOrDefault(c => c.gameObject.activeInHierarchy);
 	}
 
-	// J39: the bottom bar's league button opens on the league table, which lists the league's players with the user's own
+	// The bottom bar's league button opens on the league table, which lists the league's players with the user's own
 	// row and rank; the global tab lists its rows.
 	[Fact]
 	public void LeagueTabListsItsPlayersWithTheUsersRowAndTheGlobalTabItsRows()
@@ -108,7 +108,7 @@ public class SocialTests : IDisposable
 		Assert.Equal("3", Text(league, "GlobalLeaderboard/LocalPlayerDetails/mPlayerRank"));
 	}
 
-	// J39: a player not yet placed in a league (no league on the account) opens the league screen, which comes in.
+	// A player not yet placed in a league (no league on the account) opens the league screen, which comes in.
 	[Fact]
 	public void LeagueTabOpensForAPlayerNotYetInALeague()
 	{
@@ -126,7 +126,7 @@ public class SocialTests : IDisposable
 		Assert.Equal(UiMainMenu.MainScreenType.LEAGUE, GuiSingleton<UiMainMenu>.Instance.pEndScreenType);
 	}
 
-	// J40: a reward the last league week left shows its popup with the bag when the user comes back to the home screen.
+	// A reward the last league week left shows its popup with the bag when the user comes back to the home screen.
 	[Fact]
 	public void PendingLeagueRewardShowsItsPopupWithTheBag()
 	{
@@ -168,7 +168,7 @@ public class SocialTests : IDisposable
 		EngineLoop.Step();
 	}
 
-	// J40/J43: a played match's result moves medals, XP, level and arena; back home its level-up, the arena unlock and the
+	// A played match's result moves medals, XP, level and arena; back home its level-up, the arena unlock and the
 	// league reward the week left show one at a time, each close bringing the next; the second result's level-up follows.
 	[Fact]
 	public void LevelUpsArenaUnlockAndLeagueRewardShowInTurn()
@@ -235,7 +235,7 @@ public class SocialTests : IDisposable
 		return Shown<T>();
 	}
 
-	// J41: the friends button lists the buddies; a buddy code is sent upper-cased through buddyAdd, an empty one is
+	// The friends button lists the buddies; a buddy code is sent upper-cased through buddyAdd, an empty one is
 	// refused without asking the server.
 	[Fact]
 	public void FriendsButtonListsTheBuddiesAndAddsOneByCode()
@@ -259,7 +259,7 @@ public class SocialTests : IDisposable
 		Assert.True(UserData.pPlayer.pHasBuddies);
 	}
 
-	// J41: a user whose buddies the list shows gets no no-friends notice, and the edit button is there.
+	// A user whose buddies the list shows gets no no-friends notice, and the edit button is there.
 	[Fact]
 	public void FriendsListWithBuddiesShowsNoNoFriendsNotice()
 	{
@@ -272,7 +272,7 @@ public class SocialTests : IDisposable
 		Assert.True(list._EditButton.gameObject.activeSelf);
 	}
 
-	// J44/J41: an achievement reward that waits (the shipped progress: the first victory reached, not claimed) shows its
+	// An achievement reward that waits (the shipped progress: the first victory reached, not claimed) shows its
 	// notice on the home screen; a friend request queued behind it shows once it has closed.
 	[Fact]
 	public void AWaitingAchievementRewardShowsItsNoticeAndAFriendRequestFollowsIt()
@@ -288,7 +288,7 @@ public class SocialTests : IDisposable
 		Assert.True(EngineLoop.RunUntil(() => Shown<UiFriendRequestNotification>() != null, 600));
 	}
 
-	// J42: the profile opens with the player's stats; a new name is sent and shown, an empty one refused.
+	// The profile opens with the player's stats; a new name is sent and shown, an empty one refused.
 	[Fact]
 	public void ProfileShowsTheStatsAndTakesANewName()
 	{
@@ -315,7 +315,7 @@ public class SocialTests : IDisposable
 		Assert.False(popup.gameObject.activeSelf);
 	}
 
-	// J44: the achievements panel lists the progress from the server, and a claim takes the reward.
+	// The achievements panel lists the progress from the server, and a claim takes the reward.
 	[Fact]
 	public void AchievementsListTheProgressAndAClaimTakesTheReward()
 	{
@@ -333,7 +333,7 @@ public class SocialTests : IDisposable
 		Assert.Equal(600, UserData.pPlayer.softCurrency);
 	}
 
-	// J45: the spin button opens the daily spin; the wheel stops on the drawn sector, OK grants its reward and the next
+	// The spin button opens the daily spin; the wheel stops on the drawn sector, OK grants its reward and the next
 	// spin waits for its time.
 	[Fact]
 	public void DailySpinStopsOnTheDrawnSectorGrantsItAndTheNextWaits()
@@ -358,7 +358,7 @@ public class SocialTests : IDisposable
 		Assert.StartsWith("23:59:", Text(panel, "Center/Timer"));
 	}
 
-	// J45: a spin the server refuses stops the wheel with no reward; the panel can be left and the spin tried again.
+	// A spin the server refuses stops the wheel with no reward; the panel can be left and the spin tried again.
 	[Fact]
 	public void DailySpinTheServerRefusesGrantsNothingAndLetsThePlayerLeaveOrSpinAgain()
 	{
@@ -377,7 +377,7 @@ public class SocialTests : IDisposable
 		Assert.True(EngineLoop.RunUntil(() => panel._SpinButton.enabled, 180));
 	}
 
-	// J48: leaving the app with tickets short of full schedules the tickets-full notification.
+	// Leaving the app with tickets short of full schedules the tickets-full notification.
 	[Fact]
 	public void LosingFocusWithTicketsShortSchedulesTheTicketsFullNotification()
 	{
@@ -397,7 +397,7 @@ public class SocialTests : IDisposable
 		Assert.Contains("LocalNotifications: 201850 scheduled", log.ToString());
 	}
 
-	// J48: the messaging token reaches the server's push registration.
+	// The messaging token reaches the server's push registration.
 	[Fact]
 	public void MessagingTokenIsRegisteredForPush()
 	{
@@ -407,7 +407,7 @@ public class SocialTests : IDisposable
 		Assert.StartsWith("standin-", registration.GetString("pushId"));
 	}
 
-	// J57: the start's quality configuration picks the richest tier the device's memory allows, and the home screen's
+	// The start's quality configuration picks the richest tier the device's memory allows, and the home screen's
 	// background music plays.
 	[Fact]
 	public void QualityConfigurationPicksATierByMemoryAndTheMusicPlays()

@@ -6,7 +6,7 @@ using GameSparks.Core;
 using UnityEngine;
 using Xunit;
 
-/// <summary>The start (issue 12; job J1): the host's start-up run in-process against a data folder of the test's own.</summary>
+/// <summary>The start: the host's start-up run in-process against a data folder of the test's own.</summary>
 public class StartTests : IDisposable
 {
 	readonly string mData;
