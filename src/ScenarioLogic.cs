@@ -1180,7 +1180,7 @@ public class ScenarioLogic : BaseBehaviour
 
             foreach (CollectibleData data in inCollectiblesData)
             {
-                var inData = data; //To avoid access to modified closure error, refer issue 1394
+                var inData = data; //To avoid access to modified closure error
                 QuestCollectData questCollectData = null;
                 if (qData != null && qData._RoundData[StageManager.pCurrentRound]._CollectData != null)
                 {
