@@ -85,7 +85,7 @@ public class BannerNotificationManager : Singleton<BannerNotificationManager>
         // Panels marked DoNothing leave the current banner permission unchanged.
         if (panel.bannerAffiliation != GuiPanel.BannerAffiliation.DoNothing)
         {
-            Singleton<BannerNotificationManager>.Instance.canShowNotification = panel.bannerAffiliation == GuiPanel.BannerAffiliation.CanShow ? true : false;
+            Singleton<BannerNotificationManager>.Instance.canShowNotification = panel.bannerAffiliation == GuiPanel.BannerAffiliation.CanShow;
 
             if (Singleton<BannerNotificationManager>.Instance.canShowNotification && uiBannerNotification.isShown == false)
             {

@@ -233,7 +233,7 @@ public partial class FieldCameraController : MonoBehaviour
     {
         // Quality changes are blocked only while in ScenarioIntro; every other state, Invalid
         // included, allows them again.
-        QualityManager._CanChangeQuality = (inState == State.ScenarioIntro) ? false : true;
+        QualityManager._CanChangeQuality = inState != State.ScenarioIntro;
         switch (inState)
         {
             case State.MatchIntro:

@@ -29,11 +29,11 @@ public class MannequinUI : MonoBehaviour
         // restored at the end.
         if( Screen.width > 1024 && Screen.height > 1024 )
         {
-            GUIUtility.ScaleAroundPivot( Vector2.one * (int)4, Vector2.zero );
+            GUIUtility.ScaleAroundPivot( Vector2.one * 4, Vector2.zero );
         }
         else
         {
-            GUIUtility.ScaleAroundPivot( Vector2.one * (int)2, Vector2.zero );
+            GUIUtility.ScaleAroundPivot( Vector2.one * 2, Vector2.zero );
         }
 
         // Make a toolbar

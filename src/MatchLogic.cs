@@ -1580,7 +1580,7 @@ public class MatchLogic : BaseBehaviour
 		};
 		
 		string modelGender = AvatarManager.GetCurrentGender();
-		var articles = CatalogueManager.GetRandomAvatarSet (modelGender == "Male" ? true : false, 
+		var articles = CatalogueManager.GetRandomAvatarSet (modelGender == "Male", 
 			gearsToBeIgnored.ToArray()); 
 		
 		return new OutfitData()

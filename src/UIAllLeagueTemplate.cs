@@ -36,8 +36,8 @@ public class UIAllLeagueTemplate : MonoBehaviour
 
         // Rows above the player and the player's own row show an up arrow, except the top league.
         // Rows below and the player's row show a down arrow, except index 0.
-        upArrow.SetActive(((!isPlayerSet || isLocalPlayer) && index != allLeagues.Length-1) ? true : false);
-        downArrow.SetActive(((isPlayerSet || isLocalPlayer) && index != 0) ? true : false);
+        upArrow.SetActive((!isPlayerSet || isLocalPlayer) && index != allLeagues.Length-1);
+        downArrow.SetActive((isPlayerSet || isLocalPlayer) && index != 0);
 
         if(allLeaguesPopup != null && allLeaguesPopup.leagueLeaderBoard.leagueAtlas != null)
         {

@@ -430,7 +430,7 @@ public class UiBagDetail : GuiPanel
             _GridGurantee.transform.parent.gameObject.SetActive(false);
         }
 
-        _GridGurantee.GetComponent<UIScrollView>().enabled = count > 3 ? true : false;
+        _GridGurantee.GetComponent<UIScrollView>().enabled = count > 3;
         _GridGurantee.Reposition();
     }
 

@@ -178,7 +178,7 @@ public class UserData
             {
                 if (PlayerPrefs.HasKey("mLocalNotificationsEnabled"))
                 {
-                    mLocalNotificationsEnabled = (PlayerPrefs.GetInt("mLocalNotificationsEnabled") == 1) ? true : false;
+                    mLocalNotificationsEnabled = PlayerPrefs.GetInt("mLocalNotificationsEnabled") == 1;
                 }                
                 else
                 {                    

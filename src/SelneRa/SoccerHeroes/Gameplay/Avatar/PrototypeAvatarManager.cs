@@ -174,7 +174,7 @@ namespace SelneRa.SoccerHeroes.Gameplay.Avatar
                 }
             }
 
-            UserData.pInstance.SaveGenderType(mCurrentPlayer.tag.Equals(Gender._Male) ? true : false);
+            UserData.pInstance.SaveGenderType(mCurrentPlayer.tag.Equals(Gender._Male));
         }
 
         void Log(string inMessage)
