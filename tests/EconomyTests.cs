@@ -278,16 +278,21 @@ public class EconomyTests : IDisposable
 		}
 	}
 
-	[Fact]
-	public void OutfitChangedInTheLockerRoomAndLeftByHomeReachesTheServer()
+	/// <summary>Starts with a second shirt owned beside the first; returns the locker room's panel.</summary>
+	LockerRoomPanel BootOwningASecondShirt()
 	{
-		// The player owns a second shirt.
 		string login = Path.Combine(mData, "DeviceAuthenticationRequest.json");
 		Newtonsoft.Json.Linq.JObject answer = Newtonsoft.Json.Linq.JObject.Parse(File.ReadAllText(login));
 		answer["scriptData"]["player"]["inventory"]["tshirt_blue"] = Newtonsoft.Json.Linq.JObject.Parse(@"{""_id"": ""tshirt_blue"", ""level"": 1, ""owned"": 1, ""itemType"": ""HalfSleeve""}");
 		File.WriteAllText(login, answer.ToString());
 		Boot();
-		LockerRoomPanel panel = GuiSingleton<UiMainMenu>.Instance._LockerRoomPanel;
+		return GuiSingleton<UiMainMenu>.Instance._LockerRoomPanel;
+	}
+
+	[Fact]
+	public void OutfitChangedInTheLockerRoomAndLeftByHomeReachesTheServer()
+	{
+		LockerRoomPanel panel = BootOwningASecondShirt();
 		// A new device wears one of the owned shirts; each visit changes to the other.
 		string worn = Mannequin.Instance.shirt.ID;
 		for (int visit = 0; visit < 2; visit++)
@@ -308,13 +313,7 @@ public class EconomyTests : IDisposable
 	[Fact]
 	public void OkThatClosesTheJerseyPanelLeavesTheNextOkToLeaveTheLockerRoom()
 	{
-		// The player owns a second shirt.
-		string login = Path.Combine(mData, "DeviceAuthenticationRequest.json");
-		Newtonsoft.Json.Linq.JObject answer = Newtonsoft.Json.Linq.JObject.Parse(File.ReadAllText(login));
-		answer["scriptData"]["player"]["inventory"]["tshirt_blue"] = Newtonsoft.Json.Linq.JObject.Parse(@"{""_id"": ""tshirt_blue"", ""level"": 1, ""owned"": 1, ""itemType"": ""HalfSleeve""}");
-		File.WriteAllText(login, answer.ToString());
-		Boot();
-		LockerRoomPanel panel = GuiSingleton<UiMainMenu>.Instance._LockerRoomPanel;
+		LockerRoomPanel panel = BootOwningASecondShirt();
 		string shirt = Mannequin.Instance.shirt.ID == "tshirt_white" ? "tshirt_blue" : "tshirt_white";
 		int sent = GSLocalServer.Requests.FindAll(r => r.GetString("eventKey") == "equipmentSaveEquipped").Count;
 		Tab(bar => bar.OnClickLockerRoom());
