@@ -85,8 +85,8 @@ public class FourPlayersMatchTie : GuiPanel
                 _PlayerInfo[i]._Score.text = mScores[mPlayers[i]].ToString();
 
                 // Every player tied at the top score ranks 1. Otherwise, when third and fourth
-                // place are level, each remaining row is labeled 3; failing that, the row index is
-                // used, so rows 1, 2 and 3 show 1, 2 and 3.
+                // place are level, each remaining row is labeled 3; failing that, each row shows its
+                // place, so rows 1, 2 and 3 show 2, 3 and 4.
                 if (mScores[mPlayers[i]] == maxScore)
                 {
                     _PlayerInfo[i]._Rank.text = "1";
@@ -97,7 +97,7 @@ public class FourPlayersMatchTie : GuiPanel
                 }
                 else
                 {
-                    _PlayerInfo[i]._Rank.text = i.ToString();
+                    _PlayerInfo[i]._Rank.text = (i + 1).ToString();
                 }
             }
         }
