@@ -56,17 +56,20 @@ public partial class UiChallengeItem : MonoBehaviour
 			_ChallengeText.gameObject.SetActive(false);
             SetButtonStatus(false, false, false, true, false);
 			// The currency used for the stake depends on the challenge; the refund is paid back in
-			// the same currency.
+			// the same currency, once for each rejected challenge however often Init runs for it.
+			bool lRefund = !UserData.HasKey("ChallengeRefunded-" + mChallengeData.ChallengeID);
+			UserData.AddData("ChallengeRefunded-" + mChallengeData.ChallengeID, 1);
 			if(!PWFModeManager.CanDeductMedalsAgainstParticipant(mChallengeData.ChallengeID))
 			{
 				_RefundText.text = string.Format(Localization.Get("challenge_reject_text"), mChallengeData.OpponentName, mChallengeData.BetAmount);
-				// The refund is credited every time Init runs for this rejected challenge.
-				PlayerIOManager.UserData.AddCurrency(CurrencyType.SoftCurrency, mChallengeData.BetAmount);
+				if (lRefund)
+					PlayerIOManager.UserData.AddCurrency(CurrencyType.SoftCurrency, mChallengeData.BetAmount);
 			}
 			else
 			{
 				_RefundText.text = string.Format(Localization.Get("challenge_reject_text"), mChallengeData.OpponentName, mChallengeData.BetMedalAmount);
-				MedalSystemManager.AddOrDeductCurrentAmount(mChallengeData.BetMedalAmount, true);
+				if (lRefund)
+					MedalSystemManager.AddOrDeductCurrentAmount(mChallengeData.BetMedalAmount, true);
 			}
             // Picks the uuid whose profile picture is shown: the first receiver if expired, else
             // the challenger.
