@@ -364,9 +364,7 @@ namespace SelneRa.Gameplay.Achievements
 
             if (items > 0)
             {
-                // This sends totalBallsUnlocked; the items count decides only whether the entry is
-                // added.
-                achievements.Add(AchievementType.GottoLookGood, UserData.pPlayer.totalBallsUnlocked);
+                achievements.Add(AchievementType.GottoLookGood, items);
             }
 
             if (achievements.Keys.Count > 0)
