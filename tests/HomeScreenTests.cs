@@ -223,6 +223,8 @@ public class HomeScreenTests : IDisposable
 		// The third match, with its ability lesson; home again, the gear bag.
 		Tap("match3_start");
 		PlayBotMatchUntil("GearGachaTut");
+		// Its shirt counts toward the outfit achievement with the player's six other pieces (the balls are counted apart).
+		Assert.Equal(7, (int)GSLocalServer.Requests.FindLast(r => r.GetString("eventKey") == "achievementUpdateProgress").GetGSData("progress").GetInt("GottoLookGood"));
 		// The gear bag, tapped open to its end; then the way to the locker room.
 		bag = GachaManager.pInstance.pCurrentBagOpen;
 		for (int taps = 0; taps < 12 && TutorialManager.Instance.pActiveTutorialName != "Tut_GoToLockerRoom"; taps++)

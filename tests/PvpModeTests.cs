@@ -290,19 +290,20 @@ public class PvpModeTests : IDisposable
 			UiStageSelection.Instance.OnSelectingMode(stage.gameObject);
 			Assert.True(EngineLoop.RunUntil(() => PlayerManager.Players.Count == 4 && CGMatch.pCurrentMatch != null && CGMatch.pCurrentMatch.GetStatus() == CGMatch.Status.Started, 60 * 40));
 			// The player takes no kick; once the bots have ended (the player ends after the time-up is shown), the two best
-			// bots are set level above the player.
+			// bots are set level above the player, the third between them and the player.
 			List<KOTournamentPlayer> bots = Players().Where(p => p.IsBot).ToList();
 			DateTime wall = DateTime.UtcNow.AddSeconds(30);
 			Assert.True(EngineLoop.RunUntil(() => bots.All(b => b.pStatus == Player.Status.Ended) || DateTime.UtcNow > wall, int.MaxValue) && DateTime.UtcNow <= wall);
 			Assert.NotEqual(Player.Status.Ended, PlayerManager.GetLocalPlayer<Player>().pStatus);
 			bots = bots.OrderByDescending(b => b.Score).ToList();
-			bots[0].Score = bots[1].Score = Math.Max(1, bots[0].Score);
+			bots[0].Score = bots[1].Score = Math.Max(2, bots[0].Score);
+			bots[2].Score = 1;
 			int[] scores = Players().Select(p => p.Score).OrderByDescending(x => x).ToArray();
 			FourPlayersMatchTie tie = null;
 			Assert.True(EngineLoop.RunUntil(() => (tie = UnityEngine.Object.FindObjectOfType<FourPlayersMatchTie>()) != null && tie.isShown, 60 * 30));
 			EngineLoop.Run(5);
 			Assert.Equal(scores.Select(x => x.ToString()), tie._PlayerInfo.Select(r => r._Score.text));
-			Assert.Equal(new[] { "1", "1" }, tie._PlayerInfo.Take(2).Select(r => r._Rank.text));
+			Assert.Equal(new[] { "1", "1", "3", "4" }, tie._PlayerInfo.Select(r => r._Rank.text));
 			Assert.Equal("0", tie._PlayerInfo.Single(r => r._PlayerBase[0].color == tie._LocalPlayerIndicator)._Score.text);
 			tie.OnNewMatchClicked();
 			Assert.True(EngineLoop.RunUntil(() => PlayerManager.Players.Count == 4 && CGMatch.pCurrentMatch != null && CGMatch.pCurrentMatch.GetStatus() == CGMatch.Status.Started, 60 * 40));
@@ -472,12 +473,18 @@ public class PvpModeTests : IDisposable
 	[Fact]
 	public void AnAcceptedChallengeIsPlayedWithKicksAndItsScoreAndStakeSettle()
 	{
-		int cash = UserData.pPlayer.softCurrency;
-		// Ann's challenge, her score one the player does not reach here.
+		int before = UserData.pPlayer.softCurrency;
+		// Ann's challenge, her score one the player does not reach here; and the player's to Bob, which Bob refused.
 		const int ann = 100000;
-		TestGame.Answer(mData, "challengeGetAll", File.ReadAllText(Path.Combine(mData, "challengeGetAll.json")).Replace("\"ChallengerScore\": 4", "\"ChallengerScore\": " + ann));
+		TestGame.Answer(mData, "challengeGetAll", File.ReadAllText(Path.Combine(mData, "challengeGetAll.json")).Replace("\"ChallengerScore\": 4", "\"ChallengerScore\": " + ann)
+			.Replace("\"challenges\": [", @"""challenges"": [ {""ChallengeID"": ""challenge_bob_3"", ""ChallengeOwnerUUID"": ""5c0000000000000000000001"",
+			""Challenger"": ""5c0000000000000000000001"", ""ChallengerName"": ""Player"", ""OpponentName"": ""Bob"", ""Receivers"": [""5c0000000000000000000003""],
+			""State"": ""Rejected"", ""BetAmount"": 100, ""RewardAmount"": 200, ""ChallengeExpiryTime"": ""2099-11-15T09:00:00Z"", ""MatchData"": {""_Stage"": 0}},"));
 		GuiSingleton<UiMainMenu>.Instance.OnModeSelect(States.ChallengeFriends);
 		EngineLoop.Run(30);
+		// The refusal's stake comes back.
+		int cash = UserData.pPlayer.softCurrency;
+		Assert.Equal(before + 100, cash);
 		Rows(GuiSingleton<UiPlayWithFriends>.Instance)["challenge_ann_1"].OnClickReply();
 		EngineLoop.Run(3);
 		// The match is played on the match clock (the wall clock): its minute is cut short here.
@@ -503,6 +510,13 @@ public class PvpModeTests : IDisposable
 		// The header has told the player of the loss.
 		HeaderTextManager header = Resources.FindObjectsOfTypeAll<HeaderTextManager>()[0];
 		Assert.Equal((false, true, false), (header._Win.gameObject.activeSelf, header._Lose.gameObject.activeSelf, header._Tie.gameObject.activeSelf));
+
+		// Closed, the result leads back to the friends' screen, which lists the refusal again and pays nothing more for it.
+		result.OnClickBack();
+		Assert.True(EngineLoop.RunUntil(() => GuiSingleton<UiPlayWithFriends>.Instance.isShown, 60 * 5));
+		EngineLoop.Run(30);
+		Assert.True(Rows(GuiSingleton<UiPlayWithFriends>.Instance)["challenge_bob_3"]._RefundText.gameObject.activeSelf);
+		Assert.Equal(cash - 100, UserData.pPlayer.softCurrency);
 	}
 
 	[Fact]
