@@ -258,9 +258,13 @@ public class AvatarSelection : GuiPanel {
             UserData.pInstance.SavePlayerCustomizationByType(ArticleType.Socks, mChosenOutfit.socks.ID, true);
             UserData.pInstance.AddToOwnedItems(mChosenOutfit.shoes.ID, 1, true);
             UserData.pInstance.SavePlayerCustomizationByType(ArticleType.Shoes, mChosenOutfit.shoes.ID, true);
-            UserData.pInstance.AddToOwnedItems(mChosenOutfit.eyewear.ID, 1, true);
-            UserData.pInstance.SavePlayerCustomizationByType(ArticleType.Eyewear, mChosenOutfit.eyewear.ID, true);
-            // An outfit may have no facial hair (the random one of the other gender has none).
+            // An outfit may have no eyewear (the catalogue's default may be missing) and no facial
+            // hair (the random one of the other gender has none).
+            if (mChosenOutfit.eyewear != null)
+            {
+                UserData.pInstance.AddToOwnedItems(mChosenOutfit.eyewear.ID, 1, true);
+                UserData.pInstance.SavePlayerCustomizationByType(ArticleType.Eyewear, mChosenOutfit.eyewear.ID, true);
+            }
             if (mChosenOutfit.facialHair != null)
             {
                 UserData.pInstance.AddToOwnedItems(mChosenOutfit.facialHair.ID, 1, true);
