@@ -372,10 +372,8 @@ public class PostMatchFailPanel : GuiPanel
             inFillerWidget.gameObject.SetActive(inVisibility);
         }
 
-        if (inVisibility)
+        if (inVisibility && inWidget != null)
         {
-            // This is reached when inVisibility is true, and it dereferences inWidget without the
-            // null check used above it.
             inWidget.PlayAnim("Pop");
         }
     }
