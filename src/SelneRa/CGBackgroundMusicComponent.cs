@@ -35,10 +35,10 @@ namespace SelneRa
                 if (clip.name == _Intro.name && !AudioController.IsPlayingMusic(_Loop))
                 {
                     AudioController.PlayMusic(_Loop, "MainMenu", true, _Volume);
+                    // Unsubscribes once the intro has ended, so other clips ending before it are
+                    // ignored. The loop was started looping, so it needs no further handling.
+                    AudioController.OnAudioClipSoundEvent -= HandleSoundEvent;
                 }
-                // Unsubscribes after the first End event of any clip, so later clip endings are
-                // ignored. The loop was started looping, so it needs no further handling.
-                AudioController.OnAudioClipSoundEvent -= HandleSoundEvent;
             }
         }
 
