@@ -195,9 +195,12 @@ public class UiFriendItem : MonoBehaviour
 	{
 		Debug.Log("Hiding _LoadingGear");
 		// Reads _LoadingGear without a null check, so any row that gets this callback needs the
-		// gear assigned.
+		// gear assigned. A row set up by Init has player info and no remote player data.
 		_LoadingGear.SetActive(false);
-		SetPlayerNameAndCountryGS();
+		if (mFriendInfoGS != null)
+			SetPlayerNameAndCountryGS();
+		else
+			SetPlayerNameAndCountry();
 	}
     
 	/// <summary>
