@@ -463,6 +463,7 @@ public class UiMainMenu : GuiSingleton<UiMainMenu>
 		{
 			Singleton<TutorialManager>.Instance.StartTutorial("go_to_inventory");
 			_Inventory.OnLeaveInventory();
+			Singleton<TutorialManager>.Instance.OnTutorialFinsihed -= OntutoralFinshed;
 			Singleton<TutorialManager>.Instance.OnTutorialFinsihed += OntutoralFinshed;
 		}
 
@@ -497,6 +498,7 @@ public class UiMainMenu : GuiSingleton<UiMainMenu>
 		if (Singleton<TutorialManager>.Instance.IsTutorialComplete("go_to_inventory2") == false)
 		{
 			Singleton<TutorialManager>.Instance.StartTutorial("go_to_inventory2");
+			Singleton<TutorialManager>.Instance.OnTutorialFinsihed -= OntutoralFinshed;
 			Singleton<TutorialManager>.Instance.OnTutorialFinsihed += OntutoralFinshed;
 			return;
 		}
@@ -583,6 +585,7 @@ public class UiMainMenu : GuiSingleton<UiMainMenu>
 		// The delay gives the gacha screen time to close before the inventory tutorial points at
 		// the bottom bar.
 		Invoke("StartInventoryTuts", 0.5f);
+		Singleton<TutorialManager>.Instance.OnTutorialFinsihed -= OntutoralFinshed;
 		Singleton<TutorialManager>.Instance.OnTutorialFinsihed += OntutoralFinshed;
 	}
 
@@ -1604,7 +1607,7 @@ public class UiMainMenu : GuiSingleton<UiMainMenu>
 		// Any currency id other than "gold" is treated as cash.
 		VideoRewardTypes _rewardType = currencyId == "gold" ? VideoRewardTypes.Coins : VideoRewardTypes.Cash;
 		Singleton<GuiManager>.Instance._VideoRewardPopupPanel.ShowRewardPopup(_rewardType, inRewardAmount,
-					Localization.Get(CGAdManager.pVideoRewardsText), OnCollectRewards);
+					Localization.Get(CGAdManager.pVideoRewardsText), null);
 
 		var currency = _rewardType == VideoRewardTypes.Cash ? CurrencyType.HardCurrency : CurrencyType.SoftCurrency;
 		UserData.pInstance.AddCurrency(currency, inRewardAmount);
