@@ -464,6 +464,9 @@ public class UiTournamentSelection : UiStageSelectionBase
     {
         if(mSelectedTier >= 0)
         {
+            // Refreshed first: it releases the touch blocker, which the bag progress and unlock
+            // animations below take again while they run.
+            UpdateBagProgress();
             int currentWin = UserData.pInstance.TotalTournamentsWon;
             string inBagID = UserData.pInstance.GetTierBagForMode(mSelectedTier, KOTournamentManager.CurrentGameType).ID;
             // A negative count means no baseline was taken, so this visit never shows progress.
@@ -483,8 +486,6 @@ public class UiTournamentSelection : UiStageSelectionBase
             {
                 CheckForTourneyUnlockAnimations();
             }
-
-            UpdateBagProgress();
         }
 
         else if(!mDidWinABag)
