@@ -61,6 +61,7 @@ public class EventFriendsLBPanel : GuiPanel
                 go.SetActive(true);
                 NGUITools.AddChild(_Grid.gameObject, go.transform);
                 go.transform.localScale = Vector3.one;
+                go.GetComponent<CGWidget>().SetText(leaderboard[i].rank + ". " + (leaderboard[i].member_data != null ? leaderboard[i].member_data.name : leaderboard[i].member) + "  " + leaderboard[i].score, true);
             }
         }
     }
