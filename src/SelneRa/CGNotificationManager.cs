@@ -445,7 +445,7 @@ namespace SelneRa
 				if (onlineCount > 0)
 				{
 					Notification notifcation = new Notification();
-					notifcation._Players = statusUpdated;
+					notifcation._Players = statusUpdated.FindAll(e => e._IsOnline && !e.pIsBlocked);
 					notifcation._Type = NotificationType.ONLINE_FRIENDS;
 					notifcation._Priority = 80;
 					AddToNotificationQueue(notifcation);
@@ -455,7 +455,7 @@ namespace SelneRa
 				if( onlineCount > 0)
 				{
 					Notification notification = new Notification();
-					notification._Players = statusUpdated.FindAll(e=> e._IsOnline  && !e.pIsBlocked);
+					notification._Players = statusUpdated.FindAll(e=> !e._IsOnline  && !e.pIsBlocked);
 					notification._Type = NotificationType.ONLINE_FRIENDS;
 					RemoveNotificationFromQueue(notification);
 				}
