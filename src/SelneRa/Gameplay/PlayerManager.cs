@@ -292,7 +292,7 @@ namespace SelneRa.Gameplay
         }
         public static T GetAs<T>( Player player ) where T : Player
         {
-            return player.GetAs<T>();
+            return player != null ? player.GetAs<T>() : null;
         }
         #endregion Gameplay
 
