@@ -615,6 +615,7 @@ public class KOTournamentManager : CGGameManagerBase
         mStageMatch = match as KOTournamentStageMatch;
         mStageMatch.OnMatchTimeOver = OnLocalPlayersMatchTimeOver;
         pLocalPlayer.pStatus = Player.Status.StartedPlaying;
+        StageManager.matchStateData.OnChange -= OnShotEnd;
         StageManager.matchStateData.OnChange += OnShotEnd;
         mIsLocalPlayerShotCompleted = true;
         mIsLocalMatchTimeOver = false;
@@ -993,6 +994,7 @@ public class KOTournamentManager : CGGameManagerBase
             UiOneVsOnePostMatch.OnPostMatchKittyGroupAnimEnd = OnPostMatchKittyAnimEnd;
             UiOneVsOnePostMatch.OnUiShownCallback += OnPostMatchUiShown;
             UiOneVsOnePostMatch.ShowPostMatch(showPlayerCeleb);
+            UiOneVsOnePostMatch.OnRematchButtonClicked -= OnRematchButtonClicked;
             UiOneVsOnePostMatch.OnRematchButtonClicked += OnRematchButtonClicked;
             HeaderTextManager.HideUi();
         }
