@@ -235,6 +235,12 @@ public class TutorialMatchManager : UnityEngine.MonoBehaviour
 
 		UITurnbased.OnTransitionInStart -= OnTransitionInStart;
 		UITurnbased.OnTransitionOutComplete -= OnTransitionOutComplete;
+
+		if (ResourceManager.pUiLoadingScreen != null)
+		{
+			ResourceManager.pUiLoadingScreen._OnLoadingComplete -= OnLoadingComplete;
+		}
+		_MatchLogic.scenarioLogic.OnScenarioComplete -= OnScenarioComplete;
 	}
 
 	void StartBallStatsTutorial()
