@@ -810,10 +810,11 @@ public class UiOneVsOnePostMatch : GuiSingleton<UiOneVsOnePostMatch>
                     int newMedal = tournamentPlayer.CachedMedals;
 					int oldMedal = tournamentPlayer.CachedMedals;
 
-					// The count animates from the cached value toward a derived value. For a
-					// winner the victory medals are subtracted and the result is clamped at 0. For
-					// a loser the lose medals are added. With cached 120 and victory 20, the count
-					// runs from 120 to 100.
+					// The cached value already holds the match's result, so the count ends on it and
+					// starts from the value before the match (the data takes the end value first).
+					// For a winner the victory medals are subtracted and the result is clamped at 0.
+					// For a loser the lose medals are added. With cached 120 and victory 20, the
+					// count runs from 100 to 120.
 					if (winner == tournamentPlayer)
                     {
 						newMedal = tournamentPlayer.CachedMedals - winMedal;
