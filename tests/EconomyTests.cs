@@ -410,23 +410,26 @@ public class EconomyTests : IDisposable
 		Assert.Equal(32, UserData.GetHardcurrency());
 	}
 
-	[Fact]
-	public void InterstitialOnReturningHomeIsShownToItsEndAndCounted()
+	// A placement that the configuration marks disabled shows no interstitial.
+	[Theory]
+	[InlineData(true, 1)]
+	[InlineData(false, 0)]
+	public void InterstitialOnReturningHomeIsShownToItsEndAndCounted(bool enabled, int shown)
 	{
 		TestGame.Configuration(mData, c =>
 		{
 			c["common"]["interstitial_status"] = Newtonsoft.Json.Linq.JObject.Parse(@"{""_id"": ""interstitial_status"", ""attribute"": ""true""}");
 			c["common"]["max_interstitials_per_session"] = Newtonsoft.Json.Linq.JObject.Parse(@"{""_id"": ""max_interstitials_per_session"", ""attribute"": ""3""}");
 			c["common"]["max_interstitials_per_day"] = Newtonsoft.Json.Linq.JObject.Parse(@"{""_id"": ""max_interstitials_per_day"", ""attribute"": ""3""}");
-			c["adPlacements"] = Newtonsoft.Json.Linq.JObject.Parse(@"{""MainMenu"": {""_id"": ""MainMenu"", ""isEnabled"": true}}");
+			c["adPlacements"] = Newtonsoft.Json.Linq.JObject.Parse(@"{""MainMenu"": {""_id"": ""MainMenu"", ""isEnabled"": " + (enabled ? "true" : "false") + "}}");
 		});
 		Boot();
 		OpenStore();
 		int watched = CGAdManager.pAdsWatchedInSession;
 
 		Tab(bar => bar.OnShoeClick());
-		Assert.Equal(watched + 1, CGAdManager.pAdsWatchedInSession);
-		Assert.Equal(watched + 1, PlayerPrefs.GetInt(CGAdManager.AdsCountInSessionKey, 0));
+		Assert.Equal(watched + shown, CGAdManager.pAdsWatchedInSession);
+		Assert.Equal(watched + shown, PlayerPrefs.GetInt(CGAdManager.AdsCountInSessionKey, 0));
 	}
 
 	[Fact]

@@ -379,9 +379,8 @@ public class CGAdManager
     }
 
     /// <summary>
-    /// Matches on the placement id; an enabled match is returned immediately. A disabled match is
-    /// also returned, since its id is kept, so ShowPlacementAd only gets an empty id when no entry
-    /// matches.
+    /// Matches on the placement id; an enabled match is returned immediately. A disabled or missing
+    /// placement gives an empty id, which ShowPlacementAd reports as not enabled.
     /// </summary>
     private string GetPlacementId(AdsPlacementType inPlacementType)
     {
@@ -393,7 +392,6 @@ public class CGAdManager
             {
                 if (entry.Value._id == inPlacementType.ToString())
                 {
-                    placementId = entry.Value._id;
                     if (entry.Value.isEnabled)
                     {
                         return entry.Value._id;
