@@ -222,19 +222,20 @@ public class UiFriendItem : MonoBehaviour
     }
 
     public void OnClickBlock() {
-        UserData.UpdateBlockedList(mFriendInfo._UUID, true);
+        // A row set up by InitGS has no player info; it is blocked by its player id.
+        UserData.UpdateBlockedList(mFriendInfo != null ? mFriendInfo._UUID : mFriendInfoGS.playerId, true);
         _BlockBtn.SetActive(false);
         _UnblockBtn.SetActive(true);
 		// Running Init again refreshes the background colour and the challenge button for the new
 		// blocked state.
-		Init(mFriendInfo);
+		if (mFriendInfo != null) Init(mFriendInfo);
     }
 
     public void OnClickUnblock() {
-        UserData.UpdateBlockedList(mFriendInfo._UUID, false);
+        UserData.UpdateBlockedList(mFriendInfo != null ? mFriendInfo._UUID : mFriendInfoGS.playerId, false);
         _BlockBtn.SetActive(true);
         _UnblockBtn.SetActive(false);
-		Init(mFriendInfo);
+		if (mFriendInfo != null) Init(mFriendInfo);
     }
 
     public void OnClickShowProfile() {
