@@ -22,6 +22,8 @@ public class Anim3D : BaseBehaviour
 	AnimBase mCurrentAnim = null; //=> reference of the currently playing animation.
 
 	bool mInitialized = false; //=> whether or not this script has been initialized.
+
+	Dictionary<AnimBase, Mode> mModesBeforeReverse = new Dictionary<AnimBase, Mode>(); //=> the modes PlayReverse replaced, put back when the anim is played forward again.
 	#endregion
 
 	#region ENUMS
@@ -124,6 +126,7 @@ public class Anim3D : BaseBehaviour
 						// nothing plays and the current anim stays unchanged.
 						if (gameObject.activeInHierarchy)
 						{
+							RestoreMode(_Anims[a]);
 							mCurrentAnim = _Anims[a];
 							_Anims[a].Play(true);						
 						}
@@ -150,6 +153,7 @@ public class Anim3D : BaseBehaviour
 				{
 					if (!string.IsNullOrEmpty(_Anims[a]._Name) && Utilities.Equals(_Anims[a]._Name, animName))
 					{
+						RestoreMode(_Anims[a]);
 						mCurrentAnim = _Anims[a];
 						_Anims[a].Play(false);
 						return true;
@@ -173,8 +177,12 @@ public class Anim3D : BaseBehaviour
 					if (!string.IsNullOrEmpty(_Anims[a]._Name) && Utilities.Equals(_Anims[a]._Name, animName))
 					{
 						mCurrentAnim = _Anims[a];
-						// Setting the mode here is permanent, so a later Play of the same name
-						// also runs in reverse.
+						// The anim's own mode is kept, so a later Play of the same name runs as
+						// it did before.
+						if (!mModesBeforeReverse.ContainsKey(_Anims[a]))
+						{
+							mModesBeforeReverse[_Anims[a]] = _Anims[a].pMode;
+						}
 						_Anims[a].pMode = Mode.REVERSE_ONESHOT;
 						_Anims[a].Play(true);
 						break;
@@ -208,6 +216,16 @@ public class Anim3D : BaseBehaviour
 		}
 
 		mCurrentAnim = null;
+	}
+
+	void RestoreMode(AnimBase anim)
+	{
+		Mode mode;
+		if (mModesBeforeReverse.TryGetValue(anim, out mode))
+		{
+			anim.pMode = mode;
+			mModesBeforeReverse.Remove(anim);
+		}
 	}
 
 	void Init()
