@@ -203,10 +203,14 @@ public class UiSocial : GuiPanel
 
 	private void OnGetBuddyRequestsGS(List<RemotePlayerData> players)
 	{
-		if (players == null)
-			return;
-
+		// A failed or empty answer still counts as loaded, so the menu is filled once the
+		// challenges are in too.
 		mLoadedBuddyRequest = true;
+		if (players == null)
+		{
+			AddToMenu();
+			return;
+		}
 
 		RemotePlayerData[] requests = players.FindAll(e =>  e.buddyStatus == "Pending").ToArray();
 		if (requests.Length > 0)
@@ -225,8 +229,7 @@ public class UiSocial : GuiPanel
 			
 			UpdateCount();
 			_Grid.Reposition();
-			
-			AddToMenu();
 		}
+		AddToMenu();
 	}
 }
